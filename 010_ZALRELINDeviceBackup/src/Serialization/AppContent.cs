@@ -1,0 +1,11 @@
+namespace ZALRELIN.Device.Backup.Serialization
+{
+    /// <summary>
+    /// Root of the saved app list.
+    /// </summary>
+    internal class AppContent
+    {
+        public AppRecord[] Applications;
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device.Backup.Serialization
+{
+    /// <summary>
+    /// Video folder with its videos.
+    /// </summary>
+    internal class VideoFolderRecord : MediaFolderRecord
+    {
+        public VideoRecord[] Items;
+    }
+}

@@ -1,0 +1,2 @@
+namespace ZALRELIN.Device{public enum AppInstallMedia{Unknown=-1,Auto=0,Memory=1,SD=
+2,}}

@@ -1,0 +1,2 @@
+namespace ZALRELIN.Device{public delegate bool AsyncTaskExecutionHandler(
+IAsyncTaskExecution sender,object userState);}

@@ -1,0 +1,2 @@
+namespace ZALRELIN.Device{public delegate bool AsyncTaskWorkCallback(AsyncTask sender
+,object userState);}

@@ -1,0 +1,2 @@
+namespace ZALRELIN.Device{public delegate void BatteryNotifyEventHandler(object
+sender,BatteryNotifyEventArgs e);}

@@ -1,0 +1,15 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Unknown is 0, so a call item with no type set reads as Unknown.
+    /// </summary>
+    public enum CallType
+    {
+        Unknown = 0,
+        OutAccept = 1,
+        OutMissed = 2,
+        InAccept = 3,
+        InMissed = 4,
+        Unsaved = 5,
+    }
+}

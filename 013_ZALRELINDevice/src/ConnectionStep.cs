@@ -1,0 +1,19 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Steps are numbered in the order a connection runs, ending at Finished.
+    /// </summary>
+    public enum ConnectionStep : int
+    {
+        None = 0,
+        StopDaemon = 1,
+        StartDaemon = 2,
+        StartSession = 3,
+        UpdateDaemon = 4,
+        NeedAllowUnknownSource = 5,
+        ConfirmUpdateDaemon = 6,
+        Loading = 7,
+        Loaded = 8,
+        Finished = 9
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Raised each time the connection moves to another ConnectionStep.
+    /// </summary>
+    public delegate void ConnectionStepChangedEventHandler(object sender, ConnectionStepChangedEventArgs e);
+}

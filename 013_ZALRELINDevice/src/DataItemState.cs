@@ -1,0 +1,18 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Bit flags, so a state may combine values, for example Added | Modified = 20.
+    /// </summary>
+    [Flags]
+    public enum DataItemState : int
+    {
+        None = 0,
+        Detached = 1,
+        Unchanged = 2,
+        Added = 4,
+        Deleted = 8,
+        Modified = 16
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// AllOk = 0xF is all four check bits set together; a new check bit would also have to be added
+    /// to AllOk.
+    /// </summary>
+    [Flags]
+    public enum DeviceConnectPrepareStatus
+    {
+        None = 0x0,
+        DriverOk = 0x1,
+        DeviceInterfaceOk = 0x2,
+        ServiceOk = 0x4,
+        SoftwareOk = 0x8,
+        AllOk = 0xF
+    }
+}

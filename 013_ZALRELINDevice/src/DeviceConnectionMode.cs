@@ -1,0 +1,17 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Backup and Restore are counted as connection modes here, next to the real transports.
+    /// </summary>
+    public enum DeviceConnectionMode
+    {
+        None = 0,
+        USB = 1,
+        WiFi = 2,
+        BlueTooth = 3,
+        Infrared = 4,
+        SerialPort = 5,
+        Backup = 6,
+        Restore = 7,
+    }
+}

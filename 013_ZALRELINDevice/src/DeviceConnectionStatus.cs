@@ -1,0 +1,19 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// None is 0 and Offline is 1, so a status that was never set is told apart from a device known
+    /// to be offline.
+    /// </summary>
+    public enum DeviceConnectionStatus : int
+    {
+        None = 0,
+        Offline = 1,
+        Connecting = 2,
+        Online = 3,
+        Sleep = 4,
+        Auth = 5,
+        Password = 6,
+        Freeze = 7,
+        Recovery = 8,
+    }
+}

@@ -1,0 +1,4 @@
+namespace ZALRELIN.Device
+{
+    public delegate void DeviceShutdowningEventHandler(object sender, DeviceShutdowningEventArgs e);
+}

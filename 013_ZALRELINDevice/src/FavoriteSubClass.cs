@@ -1,0 +1,15 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// User shares 0 with None, so the two compare equal.
+    /// </summary>
+    public enum FavoriteSubClass
+    {
+        None = 0, 
+        Default = 1,
+        Face = 3,
+        Event = 4,
+        Library = 5,
+        User = 0
+    }
+}

@@ -1,0 +1,16 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Write is 2, so ReadWrite = 3 and Full = 3 | 4 | 8 = 15.
+    /// </summary>
+    public enum FileAttribute : int
+    {
+        None = FileStreamAccess.None,
+        Read = FileStreamAccess.Read,
+        Write = FileStreamAccess.ReadWrite,
+        ReadWrite = Read | Write,
+        Delete = 4,
+        Execute = 8,
+        Full = ReadWrite | Delete | Execute,
+    }
+}

@@ -1,0 +1,4 @@
+namespace ZALRELIN.Device
+{
+    public delegate void IAsyncTaskCompletedEventHandler(object sender, IAsyncTaskCompletedEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+	public interface IMobileWriteSync
+	{
+		/// <summary>
+		/// Saves all pending changes.
+		/// </summary>
+		IAsyncTask Save(SyncCompletedHandler completed, object userState);
+	}
+}

@@ -1,0 +1,920 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Xml.Serialization;
+using System.IO;
+using System.Collections;
+using System.Drawing;
+using System.ComponentModel;
+using System.Threading;
+namespace ZALRELIN.Device
+{
+	public interface ISmsItemList : System.Collections.ICollection, IMobileListSync, System.Collections.IEnumerable, IMobileSync, IMobileReadSync, IMobileWriteSync
+	{
+		/// <summary>
+		/// numbers is a single string, while ISmsThread.Numbers is a string array.
+		/// </summary>
+		ISmsItem Add(SmsType SmsType, string numbers, string body);
+		ISmsItem Find(int id);
+		void Clear();
+		bool Remove(ISmsItem value);
+		void RemoveAt(int index);
+		ISmsItem this[int index]
+		{
+			get;
+		}
+	}
+	public interface ISmsManager : IMobilePrepareSaveSync
+	{
+		ISmsThreadList Threads
+		{
+			get;
+		}
+		ISmsItemList AllSms
+		{
+			get;
+		}
+		ISmsItem SendSms(string toNumber, string content, SmsType smsType, SyncCompletedHandler completed, out IAsyncTask task);
+		SmsCapacitabilities Capacitabilities
+		{
+			get;
+		}
+		int SMSCount
+		{
+			get;
+		}
+		event SmsNotificationEventHandler SmsNotification;
+	}
+	public interface ISmsThread : IDataItem, IIntIdKeyDataItem, IMobileItemSync
+	{
+		IAsyncTask Load(SyncCompletedHandler completed, object userState);
+		ISmsItem SendSms(string toNumber, string content, SmsType smsType, SyncCompletedHandler completed, out IAsyncTask task);
+		int MessageCount
+		{
+			get;
+		}
+		int UnReadCount
+		{
+			get;
+		}
+		bool AllRead
+		{
+			get;
+		}
+		string Snippet
+		{
+			get;
+		}
+		DateTime Time
+		{
+			get;
+		}
+		string[] Numbers
+		{
+			get;
+		}
+		string DisplayName
+		{
+			get;
+		}
+		SmsContactName[] Names
+		{
+			get;
+		}
+		ISmsItemList Items
+		{
+			get;
+		}
+	}
+	public interface ISmsThreadList : System.Collections.ICollection, IMobileListSync, System.Collections.IEnumerable, IMobileSync, IMobileReadSync, IMobileWriteSync
+	{
+		ISmsThread Add(int id);
+		ISmsThread Add(int id, string[] numbers, DateTime lastTime);
+		ISmsThread Find(int id);
+		/// <summary>
+		/// Looks a thread up by its set of recipient numbers instead of by id.
+		/// </summary>
+		ISmsThread Find(string[] numbers);
+		void Clear();
+		bool Remove(ISmsThread value);
+		void RemoveAt(int index);
+		ISmsThread this[int index]
+		{
+			get;
+		}
+	}
+	public interface ISoundSetting : IMobileSync, IMobileReadSync, IMobileWriteSync
+	{
+		int RingerVolume
+		{
+			get;
+			set;
+		}
+		int MediaVolume
+		{
+			get;
+			set;
+		}
+		string CallRingtone
+		{
+			get;
+			set;
+		}
+		string NotifyRingtone
+		{
+			get;
+			set;
+		}
+		string AlarmRingtone
+		{
+			get;
+			set;
+		}
+		bool Silent
+		{
+			get;
+			set;
+		}
+		bool Vibrate
+		{
+			get;
+			set;
+		}
+	}
+	public interface IStatItem
+	{
+		int Count
+		{
+			get;
+		}
+		long Size
+		{
+			get;
+		}
+		bool IsDirtied
+		{
+			get;
+		}
+	}
+	public interface IStorageSpaceInfo
+	{
+		long Total
+		{
+			get;
+		}
+		long Available
+		{
+			get;
+		}
+		long Used
+		{
+			get;
+		}
+		StoreMedium StoreMedium
+		{
+			get;
+		}
+		string RootPath
+		{
+			get;
+		}
+		StorageMountState MountState
+		{
+			get;
+		}
+		bool CanWrite
+		{
+			get;
+		}
+	}
+	public interface IStorageSpaceInfos : IMobileReadSync
+	{
+		IStorageSpaceInfo Memory
+		{
+			get;
+		}
+		IStorageSpaceInfo Card
+		{
+			get;
+		}
+		IStorageSpaceInfo ExternalCard
+		{
+			get;
+		}
+		event EventHandler MountedChanged;
+	}
+	public interface IStringIdKeyDataItem
+	{
+		string Id
+		{
+			get;
+		}
+	}
+	public interface ISyncTaskEvents
+	{
+		event ProgressChangedEventHandler ProgressChanged;
+		event SyncCompletedHandler Completed;
+	}
+	public interface ITaskProgresser
+	{
+		void OnProgress(int percent);
+		int ProgressPercentage
+		{
+			get;
+		}
+	}
+	public interface ITitledObject
+	{
+		string Title
+		{
+			get;
+		}
+	}
+    public interface IVideoFolder : IMediaFolder, IBaseFolder, IObjectIdKeyDataItem, IDataItem, IMobileItemSync
+	{
+		IVideoList Items
+		{
+			get;
+		}
+	}
+    public interface IVideoFolderList : ICollection, IEnumerable
+    {
+        IVideoFolder Add(string path, MediaFolderCategory category);
+        IVideoFolder Find(string path);
+        IVideoFolder CameraFolder
+        {
+            get;
+        }
+        void Clear();
+        bool Remove(IVideoFolder value);
+        void RemoveAt(int index);
+        IVideoFolder this[int index] { get; }
+    }
+    public interface IVideoList : ICollection, IEnumerable
+    {
+        IVideo Add(string destFileName);
+        IVideo Add(string destFileName, MediaCategoryType category);
+        void Clear();
+        bool Remove(IVideo value);
+        void RemoveAt(int index);
+        IVideo this[int index] { get; }
+    }
+    public interface IVideoManager : IMobileListSync, IMobilePrepareSaveSync, IMediaCapacitability, IMobileSync, IMobileReadSync, IMobileWriteSync
+	{
+		IVideoFolderList Folders
+		{
+			get;
+		}
+		int VideoCount
+		{
+			get;
+		}
+	}
+	public interface IVisualMedia : IMedia, IFileMedia, IBaseMedia, IDataItem, IMobileItemSync
+	{
+		Size Resolution
+		{
+			get;
+		}
+	}
+	public interface IWallpaperSetting : IMobileSync, IMobileReadSync, IMobileWriteSync
+	{
+		string Wallpaper
+		{
+			get;
+			set;
+		}
+	}
+	/// <summary>
+	/// Both wipe calls return an IAsyncTask and report through the completed callback and the
+	/// step-changed handler; state is the caller's own object, handed back to them.
+	/// </summary>
+	public interface IWipeManager
+	{
+		IAsyncTask FullWipe(WipeLevel level, WipeCategory category, SyncCompletedHandler callback, WipeStepChangedEventHandler stepChanged, object state);
+		IAsyncTask PartWipe(WipeLevel level, WipeSomeCategory somecategory, SyncCompletedHandler callback, WipeStepChangedEventHandler stepChanged, object state);
+        bool DeEncryBackup(string backupPassword);
+	}
+	public interface IiCloudBackupFileInfo : IBackupFileInfo
+	{
+		iCloudBackupDownloadState DownloadState
+		{
+			get;
+		}
+		string DeviceName
+		{
+			get;
+		}
+		string DeviceType
+		{
+			get;
+		}
+		ulong PackageSize
+		{
+			get;
+		}
+		string OsVersion
+		{
+			get;
+		}
+		void DeleteSrcFolder();
+	}
+	public interface IiCloudSyncTask
+	{
+		void Cancel();
+		void Pause();
+		void Resume();
+		event System.ComponentModel.ProgressChangedEventHandler ProgressChanged;
+	}
+	public interface IiOSManagers
+	{
+		IiTunes ITunesManager
+		{
+			get;
+		}
+	}
+	public interface IiTunes
+	{
+		string BackupFolder
+		{
+			get;
+			set;
+		}
+        AsyncTask Backup(SyncCompletedHandler completed, object userState);
+        AsyncTask BackupAndCopyFiles(SyncCompletedHandler completed, object userState, bool isDeleteFiles);
+        int IsEncryBeforeBackup();
+        bool IsEncryAfterBackup(string backupFolder);
+        bool Backup(string backupFolder);
+        bool SmsBackup(string folder);
+        bool ChangePassword(string oldPassword, string newPassword);
+		int ClearPassword(string password);
+		bool AddPassword(string password);
+		bool IsOpenFindMyiPhone(string backupFolder, string password);
+		bool Restore(string backupFolder, string Password);
+		void DeleteAllBackupFiles();
+	}
+	[Flags]
+	public enum MediaAttributes
+	{
+		None = 0,
+		CanRemove = 1,
+		CanRename = 2,
+		CanModify = 4,
+		/// <summary>
+		/// CanAdd is given 128, above the status bits 8 through 64 that come after it; a combined
+		/// value still decodes bit by bit.
+		/// </summary>
+		CanAdd = 128,
+		NewAdded = 8,
+		IsUploading = 16,
+		IsDeleteting = 32,
+		IsMovingPlace = 64
+	}
+	[Flags]
+	public enum MediaCapacitability
+	{
+		Location = 1,
+		Stream = 2,
+		RandomAccess = 4,
+		DenyNotSupported = 8,
+		FavoriteFolder = 16,
+		CameraReadOnly = 32
+	}
+	[Flags]
+	public enum MediaCategoryType
+	{
+		Unknown = 0,
+		Music = 1,
+		Movie = 2,
+		Photo = 4,
+		/// <summary>
+		/// CameraPhoto shares the value 4 with Photo, so the two names cannot be told apart at run
+		/// time, and ToString on either may print either name.
+		/// </summary>
+		CameraPhoto = 4,
+		CameraVideo = 8,
+		Tones = 16,
+		VoiceMemos = 32,
+		Podcast = 64,
+		iTunesU = 128,
+		MusicVideo = 256,
+		TVShow = 512,
+		AudioBook = 1024,
+		HomeVideos = 2048,
+		Book = 4096,
+		Data = 8192,
+		Keybag = 16384,
+		/// <summary>
+		/// Media and All carry the same bits, so a switch over this enum cannot use both as case
+		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
+		/// </summary>
+		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos
+	}
+	public enum MediaFolderCategory
+	{
+		None,
+		Library,
+		Camera,
+		Download,
+		Virtual,
+		MyStream,
+		SharedStream
+	}
+	public enum MediaType
+	{
+		Unknown = 0,
+		Audio = 1,
+		Video = 2,
+		Image = 4,
+		App = 8,
+		Text = 16,
+		Book = 32,
+		Playlist = 64,
+		Archive = 128,
+		/// <summary>
+		/// Media is Audio | Video = 3. A MediaType that holds both bits compares equal to Media,
+		/// not to either one alone.
+		/// </summary>
+		Media = Audio | Video,
+		vCard = 256,
+		TextFile = 512
+	}
+	public enum MobileFileErrorCode
+	{
+		None,
+		UnknownError,
+		NotEnoughSpace,
+		FileTooLarge,
+		FileNotFound,
+		FileCreate,
+		AccessDenied,
+		TooManyOpenFiles
+	}
+	[Flags]
+	public enum MobilePlatformID
+	{
+		/// <summary>
+		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
+		/// (value &amp; All) == value fails for any value that carries Backup.
+		/// </summary>
+		All = 63,
+		Unknown = 0,
+		Android = 1,
+		iOS = 2,
+		Symbian = 4,
+		Windows = 8,
+		BlackBerry = 16,
+		MTK = 32,
+		Backup = 64
+	}
+	[Flags]
+	public enum MobileSyncMethods
+	{
+		None = 0,
+		/// <summary>
+		/// All is defined by name before Batch and Smart, which C# allows; it evaluates to 3 and
+		/// leaves out Transaction (4).
+		/// </summary>
+		All = Smart | Batch,
+		Batch = 1,
+		Smart = 2,
+		Transaction = 4
+	}
+	[Flags]
+	public enum MobileSyncSupports
+	{
+		None = 0,
+		Read = 1,
+		Write = 2,
+		ReadWrite = Read | Write
+	}
+	internal static class NativeMethods
+	{
+		public const int CM_PROB_NOT_CONFIGURED = 1;
+		public const int CM_PROB_NEED_RESTART = 14;
+		public const int CM_PROB_REINSTALL = 18;
+		public const int CM_PROB_WILL_BE_REMOVED = 21;
+		public const int CM_PROB_DISABLED = 22;
+		public const int CM_PROB_DEVICE_NOT_THERE = 24;
+		public const int CM_PROB_FAILED_INSTALL = 28;
+		public const int CM_PROB_DRIVER_FAILED_PRIOR_UNLOAD = 38;
+		public const int CM_PROB_DRIVER_FAILED_LOAD = 39;
+		public const int CM_PROB_HELD_FOR_EJECT = 47;
+		public const int CM_PROB_FAILED_START = 10;
+		public const int CM_PROB_WAITING_ON_DEPENDENCY = 51;
+		public const int CM_PROB_UNSIGNED_DRIVER = 52;
+	}
+	public enum PhotoOrientation
+	{
+		/// <summary>
+		/// The values are rotation angles in degrees, so they can be used directly as rotation
+		/// amounts.
+		/// </summary>
+		Up = 0,
+		Left = 90,
+		Right = 270,
+		Down = 180
+	}
+	public enum PhotoType
+	{
+		Camera,
+		AllPhotos
+	}
+	public enum PlaylistKind
+	{
+		Normal,
+		/// <summary>
+		/// Customer is set to 0 like Normal, so the two are the same value, and Smart follows
+		/// Customer and takes 1.
+		/// </summary>
+		Customer = 0,
+		Smart
+	}
+	public enum PrivatedRootStatus
+	{
+		kPrivatedRooted,
+		kNotPrivatedRooted
+	}
+	public enum PropertyLabelKind
+	{
+		None,
+		Preset,
+		User,
+		All
+	}
+	[Flags]
+	public enum PropertyLabelType
+	{
+		None = 0,
+		Custom = 1,
+		Number = 2,
+		Email = 4,
+		Im = 8,
+		Address = 32,
+		Organization = 64,
+		SipAddress = 128,
+		WebSites = 256,
+		IMProviders = 512,
+		Dates = 1024,
+		NickName = 2048,
+		Note = 4096,
+		InternetCall = 8192,
+		Groups = 16384,
+		/// <summary>
+		/// All is 4095, which covers bits 1 through 2048 but leaves out InternetCall (8192) and
+		/// Groups (16384), so masking with All drops those two.
+		/// </summary>
+		All = 4095
+	}
+	public enum PublicRootStatus
+	{
+		kPublicRootedWithAllowed,
+		kPublicRootedWithDenied,
+		kNotPublicRooted
+	}
+	public enum PurposeOfPrepareSave
+	{
+		/// <summary>
+		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
+		/// </summary>
+		Add = 1,
+		Change,
+		Clear
+	}
+	public enum RecoverDataType
+	{
+		SE_NONE,
+		SE_Contact,
+		SE_Message,
+		SE_CallHistory,
+		SE_CalendarReminder,
+		SE_Notes,
+		SE_SafariBookmark,
+		SE_VoiceEmail,
+		SE_WhatsappMessage,
+		SE_VoiceMemo,
+		SE_PhotoStream,
+		SE_CameraRoll,
+		SE_MsgAttachment,
+		SE_WhatsappAttachment,
+		SE_Photos,
+		SE_Music
+	}
+	/// <summary>
+	/// Every string here is marshalled as an inline buffer of SizeConst characters, so the native
+	/// layout is fixed; changing a size or the order of fields shifts every later field. A longer
+	/// managed string is cut off to fit the buffer when it is marshalled.
+	/// </summary>
+	public struct RootDeviceDetail
+	{
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+		public string manufacturer;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+		public string model;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+		public string androidVersion;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 100)]
+		public string buildID;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+		public string productName;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
+		public string platform;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+		public string bandVersion;
+
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 50)]
+		public string linuxRelease;
+
+		/// <summary>
+		/// rootMethods is marshalled as exactly 100 inline entries; a managed array that is not 100
+		/// elements long is rejected when it is marshalled to native memory.
+		/// </summary>
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 100)]
+		public RootMethodDetail[] rootMethods;
+	}
+	/// <summary>
+	/// Cdecl has to match the native caller. Any delegate passed to native code must stay
+	/// referenced for as long as the native side may call it, or the garbage collector can collect
+	/// it.
+	/// </summary>
+	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+	public delegate int RootEventCallback(int eventType, IntPtr data);
+	public struct RootMethodDetail
+	{
+		/// <summary>
+		/// RootName is held inline in 10 characters, so longer names are cut off when marshalled.
+		/// </summary>
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
+		public string RootName;
+
+		public int Result;
+	}
+	/// <summary>
+	/// Flags enum, so a device may report several root kinds at once, such as AdbRoot | PublicRoot
+	/// = 3; NotRoot is 0 and is only ever the empty set.
+	/// </summary>
+	[Flags]
+	public enum RootStatus
+	{
+		NotRoot = 0,
+		AdbRoot = 1,
+		PublicRoot = 2,
+		PrivateRoot = 4
+	}
+	public enum RootStatusFlags
+	{
+		kNotRoot,
+		kIsAdbRoot,
+		kIsPublicRoot,
+		/// <summary>
+		/// kIsPrivateRoot is 4 to match PrivateRoot in RootStatus, so a RootStatusFlags value casts
+		/// to the RootStatus bit of the same name; the members run 0, 1, 2, 4.
+		/// </summary>
+		kIsPrivateRoot = 4
+	}
+	[Flags]
+	public enum SmsCapacitabilities
+	{
+		None = 0,
+		/// <summary>
+		/// Thread is defined through Folders, so both equal 2 and a check for either flag also
+		/// matches the other.
+		/// </summary>
+		Thread = Folders,
+		Folders = 2,
+		MMS = 8,
+		MultiRecipients = 16,
+		SendMsg = 32
+	}
+	public enum SmsChatType
+	{
+		Chat,
+		GroupChat = 1
+	}
+	public struct SmsContactName
+	{
+		public string Number;
+		public int ContactId;
+		public string ContactName;
+	}
+	public enum SmsDirection
+	{
+		Inbox,
+		Outbox = 1
+	}
+	public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
+    public enum SmsSendState
+    {
+        None,
+        InBox,
+        Sent,
+        Draft,
+        Pending,
+        Fail,
+        Sending
+    }
+    /// <summary>
+    /// 表示sms的类型
+    /// SMS —— 短信服务
+    /// MMS —— 彩信
+    /// </summary>
+    public enum SmsType
+	{
+		/// <summary>
+		/// 短信服务
+		/// </summary>
+		SMS,
+        /// <summary>
+        /// 彩信
+        /// </summary>
+		MMS,
+        /// <summary>
+        /// iMessage
+        /// </summary>
+        iMessage = 2,
+        /// <summary>
+        /// 未知
+        /// </summary>
+        Unknown = -1
+	}
+	public enum StorageCardState
+	{
+		Mounted,
+		Unmounted,
+		Shared,
+		Removed
+	}
+	public enum StorageMountState
+	{
+		None = 0,
+		/// <summary>
+		/// Unmounted follows None and takes 1, so Mounted is 2. This numbering differs from
+		/// StorageCardState, where Mounted is 0, so convert between the two by name.
+		/// </summary>
+		Unmounted,
+		Mounted,
+		Shared
+	}
+	public enum StoreMedium
+	{
+		Unknown = 0,
+		Memory,
+		SDCard,
+		BuiltinCard
+	}
+	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
+	public enum SyncItemAction
+	{
+		None = 0,
+		Add,
+		Delete,
+		Change
+	}
+	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
+	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
+	public enum SyncResult
+	{
+		Unknown = 0,
+		Success,
+		Failure,
+		/// <summary>
+		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
+		/// </summary>
+		Failed = Failure,
+		Timeout,
+		Cancelled
+	}
+	public enum SyncState
+	{
+		None,
+		Loading,
+		Loaded,
+		Saving,
+		Error
+	}
+	public enum TaskCompletedStatus
+	{
+		Unknown,
+		Success,
+		Failure,
+        [System.Obsolete]
+		Failed = Failure,
+		Timeout,
+		Cancelled
+	}
+	public enum TaskStep
+	{
+		Unknown
+	}
+	public enum WaitReadyState
+	{
+		/// <summary>
+		/// The first value is 1, so a default (zero) WaitReadyState matches no named member.
+		/// </summary>
+		Exists = 1,
+		Online,
+		Connected,
+		Freeze,
+		Reconnect
+	}
+	/// <summary>
+	/// This enum has no Flags attribute, yet from Media onward its values are single bits, and
+	/// BackupEncry (1) and App (2) are bits as well, so callers can combine them with bitwise OR.
+	/// </summary>
+	public enum WipeCategory
+	{
+		None = 0,
+		BackupEncry,
+		App,
+		Media = 4,
+		Photo = 8,
+		Setting = 16,
+		WipeData = 32,
+		OpenFindMyiPhone = 64,
+		ResetFactory = 128
+	}
+	public enum WipeLevel
+	{
+		High = 0,
+		Medium,
+		Lower
+	}
+	/// <summary>
+	/// The values are single bits like WipeCategory, so several categories can be ORed for
+	/// PartWipe, but they do not line up with WipeCategory: Photo is 8 there and 256 here.
+	/// </summary>
+	public enum WipeSomeCategory
+	{
+		None = 0,
+		BackupEncry,
+		Contacts = 2,
+		Messages = 4,
+		CallHistory = 8,
+		CalendarAndReminder = 16,
+		Notes = 32,
+		VoiceMemo = 64,
+		SafariBookmark = 128,
+		Photo = 256,
+		App = 512,
+		RestoreiDevice = 1024,
+		WipeData = 2048,
+		RebootEfficient = 4096,
+		iTunesBackup = 8192,
+		OpenFindMyiPhone = 16384
+	}
+	/// <summary>
+	/// Steps are numbered in sequence rather than as bits, and they do not line up with
+	/// WipeCategory or WipeSomeCategory, so translate by name and never by casting.
+	/// </summary>
+	public enum WipeStep
+	{
+		None,
+		Backup,
+		OpenFindMyiPhone,
+		App = 3,
+		Media = 4,
+		Photo = 5,
+		Setting = 6,
+		Contacts = 7,
+		Messages = 8,
+		CallHistory = 9,
+		CalendarAndReminder = 10,
+		Notes = 11,
+		VoiceMemo = 12,
+		SafariBookmark = 13,
+		EraserPhoto = 14,
+		EraseriTunesBackup = 15,
+		Reboot = 16,
+		WipeData = 17,
+		BackupiDevice = 18,
+		RestoreiDevice = 19,
+		RebootEfficient = 20
+	}
+	public delegate void WipeStepChangedEventHandler(object sender, WipeStepChangedEventArgs e);
+
+    /// <summary>
+    /// 用于表示iCloud的下载状态
+    /// </summary>
+    public enum iCloudBackupDownloadState
+    {
+        /// <summary>
+        /// 未定义，无下载状态
+        /// </summary>
+        None,
+        /// <summary>
+        /// 全部下载
+        /// </summary>
+        All,
+        /// <summary>
+        /// 未全部下载，还有一部分在下载中
+        /// </summary>
+        Part
+    }
+}
