@@ -12,5 +12,8 @@ namespace Product.Helper {
 		rWarning,
 		rError,
 		rQuit,
+		GARNOVOCheckRegistedSucc = rOK,
+		GARNOVOCheckRegistFail = rError,
+		GARNOVOCheckRealtimeNetShut = rQuit,
 	}
 }

@@ -9,5 +9,7 @@ namespace Product.Helper {
 	public enum GARNOVORegCheckType : int {
 		RcCheckOnStart,
 		rCheckOnRegister,
+		CheckFirst = RcCheckOnStart,
+		CheckAfterRegister = rCheckOnRegister,
 	}
 }

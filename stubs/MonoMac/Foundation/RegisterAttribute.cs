@@ -1,4 +1,6 @@
-// Stand-in for MonoMac.Foundation: the attributes and classes the program uses.
+// Stand-in for MonoMac.Foundation.RegisterAttribute: the Objective-C class name of a managed type
+// (IsWrapper: the type binds a native class and implements none of its messages).
+// On a NativeObject subclass it names the native class the stand-in implements.
 using System;
 
 namespace MonoMac.Foundation
