@@ -139,6 +139,8 @@ namespace MonoMac.ObjCRuntime
 
 		static void RegisterIfUser (Assembly assembly)
 		{
+			if (assembly.IsDynamic)
+				return;
 			if (assembly == typeof (Class).Assembly || assembly.GetReferencedAssemblies ().Any (n => n.Name == "MonoMac"))
 				Register (assembly);
 		}
