@@ -97,6 +97,8 @@ namespace MonoMac.AppKit
 		// The next line typed, running posted work meanwhile; null at the end.
 		internal static string ReadLine ()
 		{
+			if (main == null)
+				return Console.In.ReadLine ();
 			while (!Quitting) {
 				var line = Next ();
 				if (line != null)
