@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
-	public delegate bool AsyncTaskWorkCallback (IAsyncTaskExecution task, object workUserState);
 	
     public class AsyncTask : BaseAsyncTask, IAsyncTask, IAsyncTask2, IAsyncTaskExecution, IAsyncTaskControl, ISchedulableAsyncTask
     {
@@ -1146,7 +1145,7 @@ namespace ZALRELIN.Device
                     sr = SyncResult.Success;
                 }
                 else {
-                    sr = SyncResult.Fail;
+                    sr = SyncResult.Failure;
                 }
                 SyncItemCompletedEventArgs e = 
                     new SyncItemCompletedEventArgs(null, null, sr, 0, string.Empty, SyncItemAction.None);
@@ -1181,7 +1180,7 @@ namespace ZALRELIN.Device
                 }
                 else
                 {
-                    sr = SyncResult.Fail;
+                    sr = SyncResult.Failure;
                 }
                 SyncCompletedEventArgs e =
                     new SyncCompletedEventArgs(null, null, sr, 0, errorText, null);
@@ -1210,7 +1209,7 @@ namespace ZALRELIN.Device
                         sr = SyncResult.Cancelled;
                     }
                     else {
-                        sr = SyncResult.Fail;
+                        sr = SyncResult.Failure;
                     }
                 }
                 SyncItemCompletedEventArgs args = 

@@ -13,6 +13,7 @@ namespace ZALRELIN.Device
         Change = 2,
         Rollback = 4,
         Commit = 8,
-        Add = 16
+        Add = 16,
+        Clear = 32
     }
 }

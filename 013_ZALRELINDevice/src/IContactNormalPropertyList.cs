@@ -11,4 +11,8 @@ namespace ZALRELIN.Device
         T Add(string name, string value);
         T Add(int labelId, string value);
     }
+
+    public interface IContactNormalPropertyList : IContactNormalPropertyList<IContactNormalProperty>
+    {
+    }
 }

@@ -1,0 +1,8 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+	public interface IContactProperty : ICloneable, IIntIdKeyDataItem, IDataItem
+	{
+	}
+}
