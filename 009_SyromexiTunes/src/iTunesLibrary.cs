@@ -6,7 +6,7 @@ using System.IO;
 
 using System.Security.Cryptography;
 
-using DORLAVIO.Zip.Compression.Streams;
+using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
 using System.Diagnostics;
 using System.Globalization;
@@ -628,7 +628,7 @@ namespace Syromex.iTunes
                     }
                 }
 
-                byte[] data = memStream.GetBuffer();
+                byte[] data = memStream.ToArray();
                 byte[] comp = iTunesLibrary.Compression(data);
                 // This mirrors Parse. Only the first DecryptDataLength bytes of the compressed
                 // data are encrypted, and zero means all of it. The header value itself is not
@@ -757,7 +757,7 @@ namespace Syromex.iTunes
                         {
                             mem.Write(buffer, 0, readLength);
                         }
-                        return mem.GetBuffer();
+                        return mem.ToArray();
                     }
                 }
             }
@@ -771,7 +771,7 @@ namespace Syromex.iTunes
                 {
                     // The deflater must be disposed before the buffer is read, so that its final
                     // block has been flushed into mem.
-                    using (DORLAVIO.Zip.Compression.Streams.DeflaterOutputStream inflater = new DORLAVIO.Zip.Compression.Streams.DeflaterOutputStream(mem))
+                    using (DeflaterOutputStream inflater = new DeflaterOutputStream(mem))
                     {
                         byte[] buffer = new byte[1024];
                         int readLength = 0;

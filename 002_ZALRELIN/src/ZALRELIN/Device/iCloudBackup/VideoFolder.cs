@@ -4,7 +4,7 @@ using System.IO;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Conversion;
 
-using tunesdatabase = Syromex.iTunes.TunesDatabase;
+using tunesdatabase = Syromex.iTunes.iTunesLibrary;
 using track = Syromex.iTunes.Track;
 
 namespace ZALRELIN.Device.iCloudBackup
