@@ -1,3 +1,4 @@
+using ProtoBuf.Meta;
 namespace Google.ProtoBuf.Meta
 {
     /// <summary>
