@@ -29,7 +29,7 @@ namespace ZALRELIN.Device
 		public virtual T Record
 		{
 			get { return record; }
-			protected set { record = value; }
+			protected internal set { record = value; }
 		}
 
 		object IDataItem.Record
