@@ -1,0 +1,7 @@
+namespace Syromex.Multimedia.Interfaces
+{
+	public interface IMediaAudioInfo
+	{
+		int						Id				{ get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace Syromex.Multimedia.Interfaces
+{
+	public interface IMediaAudioInfos
+	{
+		int						Count			{ get; }
+		IMediaAudioInfo			this[int index]	{ get; }
+	}
+}

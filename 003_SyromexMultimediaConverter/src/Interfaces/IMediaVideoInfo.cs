@@ -1,0 +1,9 @@
+namespace Syromex.Multimedia.Interfaces
+{
+	public interface IMediaVideoInfo
+	{
+		int						Id				{ get; }
+		int						Width			{ get; }
+		int						Height			{ get; }
+	}
+}

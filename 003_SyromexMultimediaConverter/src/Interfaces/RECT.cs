@@ -1,0 +1,18 @@
+namespace Syromex.Multimedia.Interfaces
+{
+	public struct RECT
+	{
+		public int	Left;
+		public int	Top;
+		public int	Right;
+		public int	Bottom;
+
+		public RECT( int left, int top, int right, int bottom )
+		{
+			Left	= left;
+			Top		= top;
+			Right	= right;
+			Bottom	= bottom;
+		}
+	}
+}
