@@ -20,8 +20,6 @@ using ZALRELIN.Device.iTunesBackupDevice;
 using ZALRELIN.Device;
 using ZalrelinCommon = global::ZALRELIN.Common;
 using Helper.Controller;
-using Transface;
-using iCloudBackupDevice;
 using ZALRELIN.Lang;
 using MobileTransUpdate;
 using MobileTrans.UI;

@@ -1,6 +1,5 @@
 using System;
 using WsConverter;
-using Transface;
 using Helper;
 using ZALRELIN.Configuration;
 using System.Security.Cryptography;

@@ -4,7 +4,6 @@ using MonoMac.AppKit;
 using System;
 using System.Linq.Expressions;
 
-using Transface;
 
 using MobileTrans;
 using MobileTrans.UI;

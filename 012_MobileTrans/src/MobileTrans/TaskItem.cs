@@ -1053,5 +1053,50 @@ namespace MobileTrans
             // return false.
             return this.state == TaskState.Finished;
         }
+
+        #region IAsyncTask (013's task contract, over this task's states and events)
+        AsyncTaskState IAsyncTask.State
+        {
+            get
+            {
+                switch (state)
+                {
+                    case TaskState.None: return AsyncTaskState.None;
+                    case TaskState.Waiting: return AsyncTaskState.Waiting;
+                    case TaskState.Running:
+                    case TaskState.Paused: return AsyncTaskState.Working;
+                    default: return AsyncTaskState.End;
+                }
+            }
+        }
+
+        bool IAsyncTask.CanContinue
+        {
+            get { return !IsCompleted && RequestedState != TaskState.Cancelled; }
+        }
+
+        IAsyncTaskCompletedEventArgs IAsyncTask.WaitResult(int millisecondsTimeout)
+        {
+            if (!WaitDone(millisecondsTimeout) && !IsCompleted)
+                throw new TimeoutException(Name);
+            TaskCompletedStatus status = state == TaskState.Finished ? TaskCompletedStatus.Success
+                : state == TaskState.Cancelled ? TaskCompletedStatus.Cancelled : TaskCompletedStatus.Failure;
+            return new AsyncTaskCompletedEventArgs(this, null, null, status, 0, errorText, null);
+        }
+
+        event EventHandler IAsyncTaskEvents.StateChanged
+        {
+            add { StateChanged += new TaskStateChangedEventHandler(value); }
+            remove { StateChanged -= new TaskStateChangedEventHandler(value); }
+        }
+
+        // A task item reports its end through Completed (TaskCompletedEventHandler) and its steps
+        // through its own events: these of 013's contract are never raised.
+        event SyncCompletedHandler ISyncTaskEvents.Completed { add { } remove { } }
+        event IAsyncTaskCompletedEventHandler IAsyncTaskEvents.AsyncCompleted { add { } remove { } }
+        event IProgressChangedEventHandler IAsyncTaskEvents.AsyncProgressChanged { add { } remove { } }
+        event EventHandler IAsyncTaskEvents.Canceling { add { } remove { } }
+        event IAsyncTaskStepEventHandler IAsyncTaskEvents.StepChanged { add { } remove { } }
+        #endregion
     }
 }

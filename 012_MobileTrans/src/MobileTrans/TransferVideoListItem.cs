@@ -9,7 +9,6 @@ using ZALRELIN;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 
-using Transface;
 
 using AssemblyLoader;
 
