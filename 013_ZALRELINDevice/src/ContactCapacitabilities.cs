@@ -8,6 +8,9 @@ namespace ZALRELIN.Device
     [Flags]
     public enum ContactCapacitabilities
     {
+        ContactGroups = Groups,
+        ContactNickNameMulitple = MultiNickNames,
+        ContactNotesMultiple = MultiNotes,
         Groups = 0x1,
         CustomLabels = 0x2,
         MultiOrganizations = 0x4,

@@ -8,6 +8,9 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
+        Completed = Unchanged,
+        Created = Added,
+        Virtual = Detached,
         None = 0,
         Detached = 1,
         Unchanged = 2,

@@ -6,6 +6,14 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceCapacitabilities : int
     {
+        App = AppManagable,
+        Apps = AppManagable,
+        CallHistory = CallLog,
+        Calllog = CallLog,
+        Contacts = Contact,
+        Musics = Music,
+        Photos = Photo,
+        SMS = Sms,
         None = 0,
         ProcessManager = 0x1,
         Daemon = 0x2,

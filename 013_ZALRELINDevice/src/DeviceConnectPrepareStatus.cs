@@ -9,6 +9,10 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
+        OK = DriverOk,
+        FileTransModeEnable = DeviceInterfaceOk,
+        NeedPendingInstall = ServiceOk,
+        NeedInstallToolKernel = SoftwareOk,
         None = 0x0,
         DriverOk = 0x1,
         DeviceInterfaceOk = 0x2,

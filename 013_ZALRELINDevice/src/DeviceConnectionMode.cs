@@ -5,6 +5,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionMode
     {
+        Local = Backup,
+        PC = Backup,
+        Mobile = Restore,
+        Sync = 10,
         None = 0,
         USB = 1,
         WiFi = 2,

@@ -6,6 +6,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Connected = Online,
+        Pending = Auth,
+        NeedPermission = Password,
+        LessDeviceTrustExpired = 11,
         None = 0,
         Offline = 1,
         Connecting = 2,

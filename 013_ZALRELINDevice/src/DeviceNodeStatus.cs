@@ -7,6 +7,11 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceNodeStatus
     {
+        NotConnected = OK,
+        DeviceOffline = 100,
+        DeviceUnauthorized = 101,
+        NotSupported = 102,
+        DeviceLocked = 103,
         /// <summary>
         /// Unknown is -1, so 0 stays free for OK.
         /// </summary>

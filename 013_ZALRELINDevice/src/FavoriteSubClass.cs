@@ -5,6 +5,7 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FavoriteSubClass
     {
+        All = 2,
         None = 0, 
         Default = 1,
         Face = 3,

@@ -383,6 +383,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
 		Movie = 2,
@@ -419,10 +420,15 @@ namespace ZALRELIN.Device
 		Download,
 		Virtual,
 		MyStream,
-		SharedStream
+		SharedStream,
+		CameraRoll = Camera,
+		CameraSync = Camera,
+		Hidden = 11,
+		Video = 12,
 	}
 	public enum MediaType
 	{
+		VCard = vCard,
 		Unknown = 0,
 		Audio = 1,
 		Video = 2,
@@ -458,6 +464,14 @@ namespace ZALRELIN.Device
 		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
 		/// (value &amp; All) == value fails for any value that carries Backup.
 		/// </summary>
+		Mac = All,
+		Apple = iOS,
+		IOS = iOS,
+		iPhoneOS = iOS,
+		iPhoneiPod = iOS,
+		kMobilePlatformID_iOS = iOS,
+		WP = Windows,
+		WinPhone = Windows,
 		All = 63,
 		Unknown = 0,
 		Android = 1,
@@ -471,6 +485,12 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Item = Smart,
+		List = Batch,
+		LocalMode = Batch,
+		RemoteMode = Smart,
+		Add = Smart,
+		BackupProvider = 0x10000,
 		None = 0,
 		/// <summary>
 		/// All is defined by name before Batch and Smart, which C# allows; it evaluates to 3 and
@@ -541,11 +561,17 @@ namespace ZALRELIN.Device
 		None,
 		Preset,
 		User,
-		All
+		All,
+		Predefined = Preset,
 	}
 	[Flags]
 	public enum PropertyLabelType
 	{
+		Phone = Number,
+		IM = Im,
+		Sip = SipAddress,
+		Date = Dates,
+		Website = WebSites,
 		None = 0,
 		Custom = 1,
 		Number = 2,
@@ -578,6 +604,18 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
 		/// </summary>
+		Save = Add,
+		open = Add,
+		WillAppend = Add,
+		AppendUsingExchange = Add,
+		PreAppendUsingExchange = Add,
+		PrepareSaveForAppending = Add,
+		SyncUsingExchange = Clear,
+		PrepareSaveForReplacing = Clear,
+		WillReplace = Clear,
+		DeleteAll = Clear,
+		ForReset = Clear,
+		clean = Clear,
 		Add = 1,
 		Change,
 		Clear
@@ -718,7 +756,9 @@ namespace ZALRELIN.Device
         Draft,
         Pending,
         Fail,
-        Sending
+        Sending,
+        PendingSend = Pending,
+        SendFailed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -735,6 +775,8 @@ namespace ZALRELIN.Device
         /// 彩信
         /// </summary>
 		MMS,
+        Received = 4,
+        Miscellaneous = 5,
         /// <summary>
         /// iMessage
         /// </summary>
@@ -781,6 +823,15 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		Successed = Success,
+		Completed = Success,
+		Done = Success,
+		Cancel = Cancelled,
+		Canceled = Cancelled,
+		Error = Failure,
+		Fail = Failure,
+		SourceNotExists = 5,
+		TargetNotExists = 6,
 		Unknown = 0,
 		Success,
 		Failure,
@@ -797,7 +848,13 @@ namespace ZALRELIN.Device
 		Loading,
 		Loaded,
 		Saving,
-		Error
+		Error,
+		Complete = Loaded,
+		Done = Loaded,
+		LoadComplete = Loaded,
+		Success = Loaded,
+		NotLoaded = None,
+		Cancelled = Error,
 	}
 	public enum TaskCompletedStatus
 	{
@@ -818,6 +875,8 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// The first value is 1, so a default (zero) WaitReadyState matches no named member.
 		/// </summary>
+		ReConnect = Reconnect,
+		ReCheckUsbDebug = Online,
 		Exists = 1,
 		Online,
 		Connected,
@@ -830,6 +889,13 @@ namespace ZALRELIN.Device
 	/// </summary>
 	public enum WipeCategory
 	{
+		eWipeApp = App,
+		eWipeMedia = Media,
+		ewipePhoto = Photo,
+		eWipeBattery = WipeData,
+		eWipeFactoryReset = ResetFactory,
+		eWipePersonalInfo = 256,
+		eWipeFreeSpace = 1024,
 		None = 0,
 		BackupEncry,
 		App,
@@ -842,6 +908,8 @@ namespace ZALRELIN.Device
 	}
 	public enum WipeLevel
 	{
+		Privateinformation = Medium,
+		TemporaryLevel = Lower,
 		High = 0,
 		Medium,
 		Lower
@@ -878,6 +946,11 @@ namespace ZALRELIN.Device
 		None,
 		Backup,
 		OpenFindMyiPhone,
+		Unknown = None,
+		FullWipeApp = App,
+		FullWipeMedia = Media,
+		FullWipePhoto = Photo,
+		FullWipeBattery = WipeData,
 		App = 3,
 		Media = 4,
 		Photo = 5,
