@@ -1,2 +1,3 @@
-namespace ZALRELIN.Device{public enum AppInstallMedia{Unknown=-1,Auto=0,Memory=1,SD=
+namespace ZALRELIN.Device{public enum AppInstallMedia{File = Auto,
+Unknown=-1,Auto=0,Memory=1,SD=
 2,}}

@@ -373,6 +373,11 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCapacitability
 	{
+		FullPath = 0x1000000,
+		MediaExtension = 0x2000000,
+		CameraSubFolder = 0x4000000,
+		SyncFromFile = 0x8000000,
+		SdProperty = 0x10000000,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -485,6 +490,15 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Write = All,
+		AsyncWrite = Batch,
+		save_one_after_stored = Smart,
+		multiple_save = Batch,
+		Tansaction = Transaction,
+		Simple = Batch,
+		Incremental = Smart,
+		BothSync = All,
+		ReadonlySync = Batch,
 		Item = Smart,
 		List = Batch,
 		LocalMode = Batch,
@@ -504,6 +518,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncSupports
 	{
+		Load = Read,
 		None = 0,
 		Read = 1,
 		Write = 2,
@@ -720,6 +735,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
+		SupportRead = None,
 		None = 0,
 		/// <summary>
 		/// Thread is defined through Folders, so both equal 2 and a check for either flag also

@@ -5,6 +5,7 @@ namespace MobileTrans
 	/// </summary>
 	public enum TaskScheduleReason
 	{
+		StartNextTask = TaskRequest,
 		TaskRequest = 0,
 		TaskFinish,
 		//taskStage changed

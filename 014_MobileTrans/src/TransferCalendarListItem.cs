@@ -277,7 +277,7 @@ namespace MobileTrans
             else
             {
                 this.StepState = StepStates.Failed;
-				this.destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)this.destDevice.SmsManager.Threads).RejectChanges();
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.Timers;
 using MonoMac.Foundation;
 using MonoMac.AppKit;

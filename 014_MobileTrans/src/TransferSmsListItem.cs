@@ -14,6 +14,8 @@ using MonoMac.AppKitIntegration;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using ZALRELIN.Common;
+using Loger = ZALRELIN.Common.Loger;
+using SMSFeature = ZALRELIN.Device.SmsCapacitabilities;
 
 namespace MobileTrans
 {
@@ -559,7 +561,7 @@ namespace MobileTrans
                     {
                         Loger.WriteLine("[TransferSmsListItem] TransferSms Rollback");
                         tran.Rollback();
-                        destDevice.SmsManager.Threads.RejectChanges();
+                        ((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
                     }
                     else
                     {
@@ -595,7 +597,7 @@ namespace MobileTrans
 			if (e.Result != SyncResult.Done)
 			{
 				StepState = StepStates.Failed;
-				destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
 			}
 		}
 
@@ -608,7 +610,7 @@ namespace MobileTrans
 			else
 			{
 				StepState = StepStates.Failed;
-				destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
 			}
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Device;
+using SyncCapacitabilities = ZALRELIN.Device.MobileSyncSupports;
 
 namespace MobileTrans
 {

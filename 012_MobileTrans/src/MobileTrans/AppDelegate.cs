@@ -968,7 +968,7 @@ namespace MobileTrans
         // MonoMac.Foundation.NSBundle.MainBundle.BundlePath is ../MobileTrans/WSTransfer.app/Contents/Resources
         private void RestoreAppResource()
         {
-            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationSupport);
+            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             apPath = System.IO.Path.GetDirectoryName(apPath);
             String volFilePath = System.IO.Path.Combine(new string[] { System.IO.Path.Combine(apPath, "WSTransfer/currentversion.ws")});
             if (NSFileManager.DefaultManager.FileExists(volFilePath))
@@ -993,7 +993,7 @@ namespace MobileTrans
         // extract the resource setting.xml
         private void InitializeAppResource()
         {
-            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationSupport);
+            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             apPath = System.IO.Path.GetDirectoryName(apPath);
 
             String volFilePath = System.IO.Path.Combine(new string[] { System.IO.Path.Combine(apPath, "WSTransfer/setting.wapp")});

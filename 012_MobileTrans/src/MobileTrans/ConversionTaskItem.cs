@@ -419,10 +419,10 @@ namespace MobileTrans
                     videoParams.Width = encodeParams.VideoWidth;
                     videoParams.Height = encodeParams.VideoHeight;
                 }
-                videoParams.InterpolationMode = encodeParams.Interpolation;
-                videoParams.ZoomMode = encodeParams.ResizeStyle;
-                videoParams.Norm = encodeParams.TVNorm;
-                videoParams.MpegFormat = encodeParams.MPEGFormat;
+                videoParams.InterpolationMode = (VideoInterpolationMode)encodeParams.Interpolation;
+                videoParams.ZoomMode = (VideoZoomMode)encodeParams.ResizeStyle;
+                videoParams.Norm = (TVNorm)encodeParams.TVNorm;
+                videoParams.MpegFormat = (MPEGFormat)encodeParams.MPEGFormat;
                 videoParams.UseVBR = encodeParams.VideoVBR;
                 // Allows VBR peaks of twice the nominal rate. For example, a bitrate of 1000 gives
                 // a maximum of 2000.

@@ -16,7 +16,7 @@ using AssemblyLoader;
 
 namespace MobileTrans
 {
-    public class DeviceConnectController : NSObject, IConnectionPage
+    public class DeviceConnectController : NSObject, IConnectionPage, IConnectControl
     {
         private string _title;
         private IMobileDevice _device;

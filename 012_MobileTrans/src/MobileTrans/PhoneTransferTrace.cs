@@ -6,14 +6,13 @@ namespace MobileTrans
     public static class PhoneTransferTrace
     {
         /// <summary>
-        /// Writes nothing even when the logger flag is on; callers only pay for building the
-        /// message string.
+        /// Writes the message to the trace log (AppDelegate.InitializeTracer) when the logger flag is on.
         /// </summary>
         public static void Log(string message)
         {
             if (ZalrelinConfig.AppConfig.Logger.PhoneTransferLog)
             {
-
+                System.Diagnostics.Trace.WriteLine(message);
             }
         }
     }

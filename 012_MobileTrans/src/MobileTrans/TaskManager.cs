@@ -282,7 +282,7 @@ namespace MobileTrans {
 
                 foreach(TaskItem taskItem in this.tasks)
                 {
-                    XmlElement itemNode = doc.CreateElement(TaskItem.NodeName);
+                    XmlElement itemNode = doc.CreateElement(TaskItem.XmlNodeName);
                     // An item is written only when its Save returns true; this lets an item leave
                     // itself out of the file.
                     if( taskItem.Save(itemNode) )

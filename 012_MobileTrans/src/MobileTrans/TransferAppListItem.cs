@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ZALRELIN.Device;
+using SyncMethods = ZALRELIN.Device.MobileSyncMethods;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Common;
 using MonoMac.Foundation;
@@ -165,7 +166,7 @@ namespace MobileTrans
                     {
                         if (!String.Equals(app.PackageName, daemonAppPackageName, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            app.Delete();
+                            ((IDataItem)app).Delete();
                             curTask = app.Save(null, null);
                             bool res = curTask.WaitDone();
                             curTask = null;
@@ -247,7 +248,7 @@ namespace MobileTrans
                                     
                                     // Drops the pending list entry that Install created for the
                                     // failed app, before it is retried or given up.
-                                    appItem.RejectChanges();
+                                    ((IDataItem)appItem).RejectChanges();
                                     curTask = null;
                                     // Set by OnSaveAppCompletedMain when the user chose to go on
                                     // after the iOS "too many apps" alert. The install is then

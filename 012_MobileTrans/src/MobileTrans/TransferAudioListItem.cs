@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZALRELIN.Device;
+using MediaCapacitabilities = ZALRELIN.Device.MediaCapacitability;
 using MobileTrans;
 using AssemblyLoader;
 
@@ -314,7 +315,7 @@ namespace MobileTrans
                     {
                         // Ids are compared directly and also as strings, because the two devices
                         // may give a track id different types for the same value.
-                        if (srcMusic.Id.Equals(item.MediaId) || (srcMusic.Id != null && item.MediaId != null && srcMusic.Id.ToString().Equals(item.MediaId.ToString())))
+                        if (((IObjectIdKeyDataItem)srcMusic).Id.Equals(item.MediaId) || (((IObjectIdKeyDataItem)srcMusic).Id != null && item.MediaId != null && ((IObjectIdKeyDataItem)srcMusic).Id.ToString().Equals(item.MediaId.ToString())))
                         {
                             playlistTitle = srcPlaylist.Title;
                             foreach (IPlaylist playlist in DstPlaylists)
@@ -372,7 +373,7 @@ namespace MobileTrans
                     if (isReal)
                     {
                         //do add action
-                        dstPlaylist.Items.Add(dstMusic.Id);
+                        dstPlaylist.Items.Add(((IObjectIdKeyDataItem)dstMusic).Id);
                     }
                 }
             }
@@ -454,7 +455,7 @@ namespace MobileTrans
                     {
                         // The placeholder entry is removed so a failed copy leaves no empty track
                         // behind. Errors during removal are only logged.
-                        IAudio music = targetMgr.Musics.Find(target.Id);
+                        IAudio music = targetMgr.Musics.Find(((IObjectIdKeyDataItem)target).Id);
                         targetMgr.Musics.Remove(music);
                     }
                     catch (System.Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using ZALRELIN.Device;
+using SyncMethods = ZALRELIN.Device.MobileSyncMethods;
 using MobileTrans.UI;
 
 namespace MobileTrans

@@ -92,7 +92,7 @@ namespace MobileTrans
 
                 // The preparation mode is chosen in this order: clean-before-transfer takes
                 // priority, then the trial mode, then a plain append.
-                this.curTask = ((IMobilePrepareSaveSync)(this.destDevice.ContactManager)).PrepareSave(purpose);
+                this.curTask = ((IMobilePrepareSaveSync)(this.destDevice.ContactManager)).PrepareSave(purpose, null, null);
                 if (this.curTask != null)
                 {
                     this.curTask.WaitDone();
@@ -139,7 +139,7 @@ namespace MobileTrans
                         assignableLabel.Assign(item);
                     }
                 }
-                curTask = ((IMobileWriteSync)localAccounts).Save();
+                curTask = ((IMobileWriteSync)localAccounts).Save(null, null);
                 if (curTask != null)
                 {
                     bool result = curTask.WaitDone();
@@ -162,7 +162,7 @@ namespace MobileTrans
                         assignableLocalAccount.Assign(item);
                     }
                 }
-                curTask = ((IMobileWriteSync)localAccounts).Save();
+                curTask = ((IMobileWriteSync)localAccounts).Save(null, null);
                 if (curTask != null)
                 {
                     curTask.WaitDone();
@@ -244,7 +244,7 @@ namespace MobileTrans
                             }
                         }
                         PhoneTransferTrace.Log("SubmitContactGroup");
-                        this.curTask = ((IMobileWriteSync)dstConatctMgr.Groups).Save();
+                        this.curTask = ((IMobileWriteSync)dstConatctMgr.Groups).Save(null, null);
                         if (curTask != null)
                         {
                             var result = curTask.WaitDone();
@@ -337,7 +337,7 @@ namespace MobileTrans
                     this.PrepareAndSaveGroup(fullGroupName);
                 }
             }
-            this.curTask = ((IMobileWriteSync)this.destDevice.ContactManager.Groups).Save();
+            this.curTask = ((IMobileWriteSync)this.destDevice.ContactManager.Groups).Save(null, null);
             // In batch mode the group save is not waited on, because it runs inside the open
             // transaction.
             if (!m_supportBatchSave && curTask != null)
@@ -758,7 +758,7 @@ namespace MobileTrans
                         }
                         if ((m_supportBatchSave) && (batchSaveCount >= batchSaveMaxCount))
                         {
-                            curTask = dstTransaction.Commit();
+                            curTask = dstTransaction.Commit(null, null);
                             curTask.WaitDone();
                             curTask = null;
                             batchSaveCount = 0;
@@ -785,7 +785,7 @@ namespace MobileTrans
                 {
                     if ((((IMobileSync)dstContacts).SupportSyncMethods & MobileSyncMethods.List) == MobileSyncMethods.List)
                     {
-                        this.curTask = ((IMobileListSync)dstContacts).Save(OnBatchSave);
+                        this.curTask = ((IMobileListSync)dstContacts).Save(OnBatchSave, null, null);
                         if (curTask != null)
                         {
                             var result = this.curTask.WaitDone();
@@ -811,7 +811,7 @@ namespace MobileTrans
                     else
                     {
                         StepState = StepStates.Synchron;
-                        this.curTask = dstTransaction.Commit(OnBatchCommit);
+                        this.curTask = dstTransaction.Commit(OnBatchCommit, null);
                         bool saveResult = this.curTask.WaitDone();
                         this.curTask = null;
                     }

@@ -276,7 +276,7 @@ namespace MobileTrans
                     }
                     if (curItem.Step != DetialStepStates.Finish)
                     {
-                        destMedia.RejectChanges();
+                        ((IDataItem)destMedia).RejectChanges();
                     }
                 }
                 else
@@ -284,7 +284,7 @@ namespace MobileTrans
                     if (curItem.Step == DetialStepStates.Failed ||
                         curItem.Step == DetialStepStates.Cancelled)
                     {
-                        destMedia.RejectChanges();
+                        ((IDataItem)destMedia).RejectChanges();
                         DeleteFile();
                     }
                 }

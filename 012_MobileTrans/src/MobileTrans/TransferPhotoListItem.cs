@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using ZALRELIN.Device;
+using MediaCapacitabilityType = ZALRELIN.Device.MediaCapacitability;
+using MediaSyncMethods = ZALRELIN.Device.MobileSyncMethods;
 using System.Drawing;
 using MobileTrans.UI;
 using AssemblyLoader;
@@ -231,7 +233,7 @@ namespace MobileTrans
                         // run, because the map holds only copied photos.
                         if (this.photoIdMap.TryGetValue(folder.CoverMediaId, out favoritePhoto))
                         {
-                            tempDestFavoriteFolder.CoverMediaId = favoritePhoto.Id;
+                            tempDestFavoriteFolder.CoverMediaId = ((IObjectIdKeyDataItem)favoritePhoto).Id;
                         }
                     }
                     foreach (IFavoriteItem favorite in folder.Items)
@@ -246,7 +248,7 @@ namespace MobileTrans
                         // rather than added with a dangling id.
                         if (this.photoIdMap.TryGetValue(favorite.MediaId, out favoritePhoto))
                         {
-                            IFavoriteItem item = tempDestFavoriteFolder.Items.Add(destCameraFolderId, favoritePhoto.Id);
+                            IFavoriteItem item = tempDestFavoriteFolder.Items.Add(destCameraFolderId, ((IObjectIdKeyDataItem)favoritePhoto).Id);
                         }
                     }
                 }
@@ -276,9 +278,9 @@ namespace MobileTrans
                             return;
                         }
                         IPhoto favoritePhoto;
-                        if (this.photoIdMap.TryGetValue(photo.Id, out favoritePhoto))
+                        if (this.photoIdMap.TryGetValue(((IObjectIdKeyDataItem)photo).Id, out favoritePhoto))
                         {
-                            IFavoriteItem item = tempDestFavoriteFolder.Items.Add(destCameraFolderId, favoritePhoto.Id);
+                            IFavoriteItem item = tempDestFavoriteFolder.Items.Add(destCameraFolderId, ((IObjectIdKeyDataItem)favoritePhoto).Id);
                         }
                     }
                 }
@@ -464,7 +466,7 @@ namespace MobileTrans
                         // A newly added folder must exist on the device before items are added to
                         // it. Inside a transaction the commit creates it, so it is saved here only
                         // when no transaction is open.
-                        if ((tempDestPhotoFolder.ItemState == DataItemState.Added) && (!bStrartTraction))
+                        if ((((IDataItem)tempDestPhotoFolder).ItemState == DataItemState.Added) && (!bStrartTraction))
                         {
                             this.curTask = tempDestPhotoFolder.Save(null, null);
                             if ((this.curTask != null) && (!this.curTask.WaitDone()))
@@ -503,7 +505,7 @@ namespace MobileTrans
                                                 // Add throws on a duplicate source id. The exception
                                                 // is swallowed, so the first destination photo stays
                                                 // mapped to that id.
-                                                this.photoIdMap.Add(child.Id, destChild);
+                                                this.photoIdMap.Add(((IObjectIdKeyDataItem)child).Id, destChild);
                                             }
                                             catch
                                             {
@@ -645,14 +647,14 @@ namespace MobileTrans
                 // failed photo-manager save.
                 if (StepState != StepStates.Finish)
                 {
-                    destDevice.PhotoManager.Folders.RejectChanges();
+                    ((IDataItemList)destDevice.PhotoManager.Folders).RejectChanges();
                     foreach (IPhotoFolder folder in destDevice.PhotoManager.Folders)
                     {
-                        folder.Items.RejectChanges();
+                        ((IDataItemList)folder.Items).RejectChanges();
                     }
                     if (destDevice.PhotoManager.FavoriteFolders != null)
                     {
-                        destDevice.PhotoManager.FavoriteFolders.RejectChanges();
+                        ((IDataItemList)destDevice.PhotoManager.FavoriteFolders).RejectChanges();
                     }
                 }
             }

@@ -8,6 +8,7 @@ using MonoMac.Foundation;
 using ZALRELIN;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
+using SyncMethods = ZALRELIN.Device.MobileSyncMethods;
 
 
 using AssemblyLoader;
@@ -151,8 +152,8 @@ namespace MobileTrans
 
             // Source paths are reused only when both sides expose the SD property; otherwise the
             // name is rebuilt from title and extension.
-            bool srcSdSupported = (sourceDevice.VideoManager.Capacitabilities & DeviceCapacitabilities.SdProperty) == DeviceCapacitabilities.SdProperty;
-            bool destSdSupported = (destDevice.VideoManager.Capacitabilities & DeviceCapacitabilities.SdProperty) == DeviceCapacitabilities.SdProperty;
+            bool srcSdSupported = (sourceDevice.VideoManager.Capacitabilities & MediaCapacitability.SdProperty) == MediaCapacitability.SdProperty;
+            bool destSdSupported = (destDevice.VideoManager.Capacitabilities & MediaCapacitability.SdProperty) == MediaCapacitability.SdProperty;
             bool destSearchable = (srcSdSupported && destSdSupported);
             if (!destSearchable)
             {
@@ -203,8 +204,8 @@ namespace MobileTrans
                 destIsMobileSync = (mobileTransaction != null);
             }
 
-            bool srcSearchable = (srcManager.Capacitabilities & DeviceCapacitabilities.SdProperty) == DeviceCapacitabilities.SdProperty;
-            bool destSearchable = (destManager.Capacitabilities & DeviceCapacitabilities.SdProperty) == DeviceCapacitabilities.SdProperty;
+            bool srcSearchable = (srcManager.Capacitabilities & MediaCapacitability.SdProperty) == MediaCapacitability.SdProperty;
+            bool destSearchable = (destManager.Capacitabilities & MediaCapacitability.SdProperty) == MediaCapacitability.SdProperty;
             bool searchable = (srcSearchable && destSearchable);
 
             // Fallback folder for targets without SD paths: the first Video-category folder, into
@@ -403,10 +404,10 @@ namespace MobileTrans
                 // pending folder and item changes.
                 if (StepState != StepStates.Finish)
                 {
-                    destDevice.VideoManager.Folders.RejectChanges();
+                    ((IDataItemList)destDevice.VideoManager.Folders).RejectChanges();
                     foreach (IVideoFolder folder in destDevice.VideoManager.Folders)
                     {
-                        folder.Items.RejectChanges();
+                        ((IDataItemList)folder.Items).RejectChanges();
                     }
                 }
             }

@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using MonoMac.AppKit;
+using MonoMac.Foundation;
+using MobileTrans.UI;
+using ZALRELIN.Configuration;
+using ZALRELIN.Device;
+
+namespace MobileTrans
+{
+    /// <summary>
+    /// Runs one copy from the source to the destination: a group (Transfer*ListItem) for each kind
+    /// of content the TransferParam asks for, shown in the transfer window, run one after another on
+    /// a worker thread while the window runs modally. Groups and items number from 1, each group
+    /// followed by its items (group 1, items 2..n, next group n+1...).
+    /// </summary>
+    public class TransferController : IRootTransferTask
+    {
+        private readonly IMobileDevice destDevice;
+        private readonly IMobileDevice sourceDevice;
+        private readonly TransferParam param;
+        private readonly int trialContactLimit;
+        private readonly Transface transUI;
+        private readonly List<TransferListItem> groups = new List<TransferListItem>();
+        private readonly Dictionary<int, int> groupSteps = new Dictionary<int, int>();
+        private TransferListItem currentGroup;
+        private TransferWorkState state;
+        private int totalSteps;
+        private int doneSteps;
+
+        public TransferController(IMobileDevice dest, IMobileDevice source, TransferParam param, int trialContactLimit, Transface ui)
+        {
+            this.destDevice = dest;
+            this.sourceDevice = source;
+            this.param = param;
+            this.trialContactLimit = trialContactLimit;
+            this.transUI = ui;
+        }
+
+        /// <summary>
+        /// Runs the copy to its end; 1 when every group ran (some items may have failed), 0 when it
+        /// was cancelled, a device went away or it could not start.
+        /// </summary>
+        public int StartTransfer()
+        {
+            if (state == TransferWorkState.Working)
+                return 0;
+            state = TransferWorkState.Working;
+            CreateGroups();
+            transUI.TransferWillStart();
+            foreach (TransferListItem group in groups)
+            {
+                transUI.AddTransferGroup(group.GroupID, group.ListType, group.SubItems.Count);
+                foreach (TransferItem item in group.SubItems)
+                    transUI.AddTransferTask(item.ID, item.Title, group.GroupID);
+                totalSteps += Math.Max(group.TotalCount, 1);
+            }
+            transUI.TransferDidStart();
+            TransferItem.stateChangedNotify += OnItemStateChanged;
+            NSApplication app = NSApplication.SharedApplication;
+            Thread worker = new Thread(() =>
+            {
+                Run();
+                app.BeginInvokeOnMainThread(() => app.StopModalWithCode((int)state));
+            }) { IsBackground = true, Name = "transfer" };
+            worker.Start();
+            app.RunModalForWindow(transUI.TransferWindow);
+            worker.Join();
+            TransferItem.stateChangedNotify -= OnItemStateChanged;
+            return state == TransferWorkState.Completed ? 1 : 0;
+        }
+
+        private void CreateGroups()
+        {
+            int id = 1;
+            if (param.ContactNeedTransfer)
+                id = AddGroup(new TransferContactListItem(id, sourceDevice, destDevice, this, trialContactLimit, trialContactLimit != int.MaxValue));
+            if (param.CalendarNeedTransfer)
+                id = AddGroup(new TransferCalendarListItem(id, sourceDevice, destDevice, this));
+            if (param.CallLogNeedTransfer)
+                id = AddGroup(new TransferCallLogListItem(id, sourceDevice, destDevice, this));
+            if (param.SMSNeedTransfer)
+                id = AddGroup(new TransferSmsListItem(id, sourceDevice, destDevice, this));
+            if (param.PhotoNeedTransfer)
+                id = AddGroup(new TransferPhotoListItem(id, sourceDevice, destDevice, this));
+            if (param.MusicNeedTransfer)
+                id = AddGroup(new TransferAudioListItem(id, sourceDevice, destDevice, this));
+            if (param.VideoNeedTransfer)
+                id = AddGroup(new TransferVideoListItem(id, sourceDevice, destDevice, this));
+            if (param.AppNeedTransfer)
+                id = AddGroup(new TransferAppListItem(id, sourceDevice, destDevice, this));
+        }
+
+        private int AddGroup(TransferListItem group)
+        {
+            groups.Add(group);
+            groupSteps[group.GroupID] = 0;
+            return group.GroupID + group.SubItems.Count + 1;
+        }
+
+        private void Run()
+        {
+            using (new NSAutoreleasePool())
+            {
+                foreach (TransferListItem group in groups)
+                {
+                    if (IsCanceled || !IsDevicesOnline)
+                        break;
+                    currentGroup = group;
+                    try
+                    {
+                        group.PrepareTransfer();
+                        if (!IsCanceled)
+                            group.Transfer();
+                    }
+                    catch (Exception ex)
+                    {
+                        PhoneTransferTrace.Log("transfer of " + group.ListType + " failed: " + ex);
+                        group.StepState = StepStates.Failed;
+                    }
+                    finally
+                    {
+                        group.Cleanup();
+                    }
+                }
+                currentGroup = null;
+                if (!IsCanceled)
+                    state = IsDevicesOnline ? TransferWorkState.Completed : TransferWorkState.Failed;
+            }
+        }
+
+        public void CancelTransfer()
+        {
+            if (state != TransferWorkState.Working)
+                return;
+            state = TransferWorkState.Canceled;
+            TransferListItem group = currentGroup;
+            if (group != null)
+                group.Cancel();
+        }
+
+        private void OnItemStateChanged(object sender, ItemChangedEventArgs e)
+        {
+            TransferTaskState taskState;
+            switch (e.ItemState)
+            {
+                case DetialStepStates.Finish: taskState = TransferTaskState.Finished; break;
+                case DetialStepStates.Failed: taskState = TransferTaskState.Failed; break;
+                case DetialStepStates.Cancelled: taskState = TransferTaskState.Skipped; break;
+                case DetialStepStates.Normal: return;
+                default: taskState = TransferTaskState.Transfering; break;
+            }
+            transUI.BeginInvokeOnMainThread(() => transUI.SetTaskState(e.ItemID, taskState));
+        }
+
+        #region IRootTransferTask
+        public void Cancel()
+        {
+            CancelTransfer();
+        }
+
+        /// <summary>
+        /// Whether the destination's card, or else its memory, has needSpace bytes free.
+        /// </summary>
+        public bool CheckDestDeviceFreeSpace(long needSpace)
+        {
+            IStorageSpaceInfos infos = destDevice.StorageInfos;
+            if (infos == null)
+                return true;
+            IStorageSpaceInfo space = infos.Card != null && infos.Card.Total > 0 ? infos.Card : infos.Memory;
+            return space == null || space.Available >= needSpace;
+        }
+
+        /// <summary>
+        /// step items of group nGroupID are done (a negative step rolls the group back).
+        /// </summary>
+        public void UpdateProgress(int nGroupID, int step)
+        {
+            float progress;
+            int groupDone;
+            lock (groupSteps)
+            {
+                int done;
+                groupSteps.TryGetValue(nGroupID, out done);
+                groupSteps[nGroupID] = groupDone = Math.Max(0, done + step);
+                doneSteps = Math.Max(0, doneSteps + step);
+                progress = totalSteps == 0 ? 1f : Math.Min(1f, (float)doneSteps / totalSteps);
+            }
+            transUI.BeginInvokeOnMainThread(() =>
+            {
+                transUI.SetGroupFinishItemCount(nGroupID, groupDone);
+                transUI.SetTransferProgress(progress);
+            });
+        }
+
+        public string TransferCachePath
+        {
+            get { return ZalrelinConfig.AppConfig.WorkingDirectory.TransferCachePath; }
+        }
+
+        public bool CleanBeforeTransfer
+        {
+            get { return param.CleanBeforeTransfer; }
+        }
+
+        public TransferWorkState CurrentState
+        {
+            get { return state; }
+        }
+
+        public bool IsCompleted
+        {
+            get { return state == TransferWorkState.Completed; }
+        }
+
+        public bool IsCanceled
+        {
+            get { return state == TransferWorkState.Canceled; }
+        }
+
+        public string TransferTipInfo { get; set; }
+
+        public Transface TransferUI
+        {
+            get { return transUI; }
+        }
+
+        public bool IsDevicesOnline
+        {
+            get { return sourceDevice.IsOnline && destDevice.IsOnline; }
+        }
+        #endregion
+    }
+}
