@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using ZALRELIN.Common;
 using System.Drawing;
-using CALRILIO.Mobile.Data;
 using ZALRELIN.Device.Backup.Serialization;
-using CALRILIO.IO;
 
 namespace ZALRELIN.Device.Backup
 {
@@ -104,6 +102,18 @@ namespace ZALRELIN.Device.Backup
 		#endregion
 
 		#region IAttachment Members
+		/// <summary>
+		/// The stored thumbnail at the given size; null when none is stored.
+		/// </summary>
+		public Image GetThumbnailImage(Size resolution)
+		{
+			byte[] thumbnail = Record.Thumbnail;
+			if (thumbnail == null || thumbnail.Length == 0)
+				return null;
+			using (Image image = Image.FromStream(new MemoryStream(thumbnail)))
+				return new Bitmap(image, resolution);
+		}
+
 		string IFileMedia.Extension
 		{
 			get { return base.Extension; }

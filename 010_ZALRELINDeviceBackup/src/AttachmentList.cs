@@ -1,7 +1,6 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
 using System.Collections.Generic;
-using CALRILIO.Xml.Serialization;
 
 
 namespace ZALRELIN.Device.Backup
@@ -24,12 +23,12 @@ namespace ZALRELIN.Device.Backup
             this.smsItem = smsItem;
         }
 
-		protected override bool OnLoad(CALRILIO.Mobile.AsyncTask task, object userState)
+		protected override bool OnLoad(AsyncTask task, object userState)
 		{
 			return true;
 		}
 
-		protected override bool OnSave(CALRILIO.Mobile.AsyncTask task, object userState)
+		protected override bool OnSave(AsyncTask task, object userState)
 		{
 			return true;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Xml.Serialization;
 using System.Diagnostics;
@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.Backup
     /// Device identity held in the archive as a property-list file, with the raw dictionary kept
     /// alongside the typed fields.
     /// </summary>
-    internal class DeviceInfo : Serialization.DeviceInfoContent, IBackupDeviceInfo
+    internal class DeviceInfo : Serialization.DeviceInfoContent, IBackupDeviceInfo, IDeviceInfo
     {
         const string DeviceInfoListFileName = "DeviceInfo.list";
 

@@ -65,9 +65,9 @@ namespace ZALRELIN.Device.Backup
         {
             if (!String.IsNullOrEmpty(fullName))
             {
-                Record.Title = Path.GetFileNameWithoutExtension(fullName);
-                Record.FileName = Path.GetFileName(fullName);
-                Record.Extension = Path.GetExtension(fullName).TrimStart(new char[] { '.' });
+                Record.Title = System.IO.Path.GetFileNameWithoutExtension(fullName);
+                Record.FileName = System.IO.Path.GetFileName(fullName);
+                Record.Extension = System.IO.Path.GetExtension(fullName).TrimStart(new char[] { '.' });
                 Record.Path = fullName;
             }
             // Times are stored in UTC and converted to local time by the AddedTime and

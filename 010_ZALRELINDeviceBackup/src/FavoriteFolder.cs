@@ -1,3 +1,5 @@
+using Core = ZALRELIN.Device;
+
 namespace ZALRELIN.Device.Backup
 {
    /// <summary>

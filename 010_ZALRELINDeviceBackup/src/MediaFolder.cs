@@ -1,6 +1,5 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.OpCode;
 using System.ComponentModel;
 using System.IO;
 
@@ -79,7 +78,7 @@ namespace ZALRELIN.Device.Backup
         public MediaFolder(string fullName, MediaFolderCategory category)
             : this()
         {
-            Record.Title = Path.GetFileNameWithoutExtension(fullName);
+            Record.Title = System.IO.Path.GetFileNameWithoutExtension(fullName);
             // Leading slashes are stripped so the path matches archive entry names. For
             // "/DCIM/100" this gives Path "DCIM/100" and Title "100".
             Record.Path = fullName.TrimStart(new char[] { '/' });

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZALRELIN.Data.Backup;
 using System.IO;
-using ifunc2.Common;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZALRELIN.Conversion;
-using ZALRELIN.Data.Backup;
-using ifunc2.Common;
 using ZALRELIN.Device.Backup.Serialization;
 
 namespace ZALRELIN.Device.Backup

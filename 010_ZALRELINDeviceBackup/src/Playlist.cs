@@ -1,6 +1,6 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
-using ZALRELIN.Device.Backup.Core;
+using ZALRELIN.Device;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,7 +1,5 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
-using CALRILIO.Mobile.Serialization;
-using CALRILIO.IO;
 
 namespace ZALRELIN.Device.Backup
 {

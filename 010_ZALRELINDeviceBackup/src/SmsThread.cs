@@ -1,6 +1,5 @@
 using ZALRELIN.Device.Backup.Serialization;
 using System;
-using CALRILIO.Mobile.Data;
 using System.ComponentModel;
 
 namespace ZALRELIN.Device.Backup

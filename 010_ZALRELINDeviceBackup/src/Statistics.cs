@@ -1,9 +1,5 @@
 using System;
 using ZALRELIN.Device.Backup.Serialization;
-using CALRILIO.Mobile.Serialization;
-using CALRILIO.Xml.Serialization;
-using CALRILIO.IO;
-using ZALRELIN.Utilities;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
-using CALRILIO.IO;
-using CALRILIO.Xml.Serialization;
-using CALRILIO.Reflection;
 using IO = System.IO;
-using CALRILIO.Mobile.Data;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,13 +1,7 @@
 using System;
 using System.IO;
-using CALRILIO.IO;
-using CALRILIO.Xml.Serialization;
 using System.Security.Cryptography;
-using CALRILIO.Mobile.MediaFile;
-using CALRILIO.Imaging;
 using Microsoft.Win32;
-using CALRILIO.Win32;
-using CALRILIO.Mobile.Mime;
 using System.Runtime.InteropServices;
 
 
@@ -20,7 +14,7 @@ namespace ZALRELIN.Device.Backup
 		/// <summary>
 		/// Converts local time to UTC time
 		/// </summary>
-		public static DateTime LocalToUtc(DateTime value)
+		public static DateTime LocalToUtc(this DateTime value)
 		{
 			// DateTime.MinValue is kept as it is, so an unset time stays recognisable instead of
 			// being shifted by the time zone.

@@ -1,4 +1,5 @@
 using System;
+using Core = ZALRELIN.Device;
 using System.Drawing;
 
 namespace ZALRELIN.Device.Backup

@@ -1,10 +1,6 @@
 using System;
 using System.IO;
-using CALRILIO.Mobile.Data;
-using CALRILIO.IO;
-using CALRILIO.Xml.Serialization;
 using System.Drawing;
-using CALRILIO.Mobile.Serialization;
 using ZALRELIN.Device.Backup.Serialization;
 using System.ComponentModel;
 
@@ -53,7 +49,7 @@ namespace ZALRELIN.Device.Backup
 
         #region IVideoFolder Members
 
-        protected override CALRILIO.Mobile.FileManager FileManager
+        protected override FileManager FileManager
         {
             get { return this.owner.Device.FileManager; }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CALRILIO.Mobile.Data;
 using System.IO;
 using ZALRELIN.Device.Backup.Serialization;
 

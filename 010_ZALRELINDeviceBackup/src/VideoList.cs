@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CALRILIO.Mobile.Data;
-using CALRILIO.IO;
 using ZALRELIN.Device.Backup.Serialization;
 
 namespace ZALRELIN.Device.Backup

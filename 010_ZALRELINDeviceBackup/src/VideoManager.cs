@@ -1,4 +1,3 @@
-using CALRILIO.Mobile.Data;
 using ZALRELIN.Device.Backup.Serialization;
 
 namespace ZALRELIN.Device.Backup
@@ -112,11 +111,11 @@ namespace ZALRELIN.Device.Backup
             get { return supportFileExtensions; }
         }
 
-        public CALRILIO.Mobile.MediaFile.Conversion.IEncodeParams EncodeParams
+        public IEncodeParams EncodeParams
         {
             get
             {
-                return ZALRELIN.Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize,MediaType.Video, CALRILIO.Mobile.Device.MobilePlatformID.All);
+                return ZALRELIN.Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize,MediaType.Video, MobilePlatformID.All);
             }
         }
 

@@ -13,7 +13,9 @@ namespace ZALRELIN.Device
         NeedAllowUnknownSource = 5,
         ConfirmUpdateDaemon = 6,
         Loading = 7,
+        LoadingDeviceInfo = Loading,
         Loaded = 8,
+        Ready = Finished,
         Finished = 9
     }
 }

@@ -15,6 +15,8 @@ namespace ZALRELIN.Device
         MultiNotes = 0x10,
         MultiDates = 0x20,
         IMLabels = 0x40,
+        Readable = 0x100,
+        Writeable = 0x200,
         IMProviders = 0x80
     }
 }

@@ -10,10 +10,15 @@ namespace ZALRELIN.Device
     {
         Nothing = 0,
         Delete = 1,
+        Remove = Delete,
+        Removed = Delete,
         Change = 2,
+        Changed = Change,
         Rollback = 4,
         Commit = 8,
         Add = 16,
+        Insert = Add,
+        Inserted = Add,
         Clear = 32
     }
 }

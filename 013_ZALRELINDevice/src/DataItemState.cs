@@ -11,8 +11,13 @@ namespace ZALRELIN.Device
         None = 0,
         Detached = 1,
         Unchanged = 2,
+        Original = Unchanged,
+        Saved = Unchanged,
         Added = 4,
+        New = Added,
         Deleted = 8,
+        Delete = Deleted,
+        Modify = Modified,
         Modified = 16
     }
 }

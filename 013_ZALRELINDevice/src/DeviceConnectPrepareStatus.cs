@@ -14,6 +14,8 @@ namespace ZALRELIN.Device
         DeviceInterfaceOk = 0x2,
         ServiceOk = 0x4,
         SoftwareOk = 0x8,
+        Ready = AllOk,
+        RestoreDirNoFile = 0x10,
         AllOk = 0xF
     }
 }

@@ -6,12 +6,15 @@ namespace ZALRELIN.Device
     public enum DeviceConnectionMode
     {
         None = 0,
+        Normal = None,
         USB = 1,
         WiFi = 2,
         BlueTooth = 3,
         Infrared = 4,
         SerialPort = 5,
         Backup = 6,
+        BackupToPC = Backup,
         Restore = 7,
+        RestoreOnPC = Restore,
     }
 }

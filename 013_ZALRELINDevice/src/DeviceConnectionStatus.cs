@@ -8,8 +8,10 @@ namespace ZALRELIN.Device
     {
         None = 0,
         Offline = 1,
+        Disconnected = Offline,
         Connecting = 2,
         Online = 3,
+        Connected = Online,
         Sleep = 4,
         Auth = 5,
         Password = 6,

@@ -12,6 +12,7 @@ namespace ZALRELIN.Device
         /// </summary>
         Unknown = -1,
         OK = 0,
+        Installed = OK,
         NotConfured = 1,
         [Obsolete]
         NeedReboot = NeedRestart,

@@ -6,7 +6,9 @@ namespace ZALRELIN.Device
     public enum FavoriteSubClass
     {
         None = 0, 
+        Unknown = None,
         Default = 1,
+        Basic = Default,
         Face = 3,
         Event = 4,
         Library = 5,

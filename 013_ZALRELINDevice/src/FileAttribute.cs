@@ -12,5 +12,6 @@ namespace ZALRELIN.Device
         Delete = 4,
         Execute = 8,
         Full = ReadWrite | Delete | Execute,
+        Archive = 16,
     }
 }

@@ -9,5 +9,6 @@ namespace ZALRELIN.Device
         Read = 1,
         ReadWrite = 2,
         Create = 3,
+        WriteOnly = Create,
     }
 }

@@ -357,9 +357,13 @@ namespace ZALRELIN.Device
 	public enum MediaAttributes
 	{
 		None = 0,
+		ReadOnly = None,
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
+		Writeable = CanModify,
+		Write = CanModify,
+		ReadWrite = CanModify,
 		/// <summary>
 		/// CanAdd is given 128, above the status bits 8 through 64 that come after it; a combined
 		/// value still decodes bit by bit.
@@ -368,6 +372,9 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		Visible = 256,
+		SystemFile = 512,
+		IncludeMtp = 1024,
 		IsMovingPlace = 64
 	}
 	[Flags]
@@ -378,6 +385,16 @@ namespace ZALRELIN.Device
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
+		CanRead = 64,
+		CanWrite = 128,
+		Write = CanWrite,
+		CanNewFile = 256,
+		Add = CanNewFile,
+		Delete = 512,
+		Rename = 1024,
+		CanReorder = 2048,
+		Organized = 4096,
+		Avaliable = 8192,
 		CameraReadOnly = 32
 	}
 	[Flags]
@@ -385,7 +402,9 @@ namespace ZALRELIN.Device
 	{
 		Unknown = 0,
 		Music = 1,
+		Realtime = Music,
 		Movie = 2,
+		Video = Movie,
 		Photo = 4,
 		/// <summary>
 		/// CameraPhoto shares the value 4 with Photo, so the two names cannot be told apart at run
@@ -415,19 +434,26 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Library,
+		System = Library,
 		Camera,
+		PhoneCamera = Camera,
+		User = Camera,
 		Download,
 		Virtual,
+		Playlist = Virtual,
 		MyStream,
 		SharedStream
 	}
 	public enum MediaType
 	{
 		Unknown = 0,
+		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		JPEG = Image,
 		App = 8,
+		Application = App,
 		Text = 16,
 		Book = 32,
 		Playlist = 64,
@@ -459,6 +485,7 @@ namespace ZALRELIN.Device
 		/// (value &amp; All) == value fails for any value that carries Backup.
 		/// </summary>
 		All = 63,
+		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
 		iOS = 2,
@@ -466,6 +493,7 @@ namespace ZALRELIN.Device
 		Windows = 8,
 		BlackBerry = 16,
 		MTK = 32,
+		Host = Backup,
 		Backup = 64
 	}
 	[Flags]
@@ -479,6 +507,7 @@ namespace ZALRELIN.Device
 		All = Smart | Batch,
 		Batch = 1,
 		Smart = 2,
+		Auto = Smart,
 		Transaction = 4
 	}
 	[Flags]
@@ -486,7 +515,12 @@ namespace ZALRELIN.Device
 	{
 		None = 0,
 		Read = 1,
+		Readable = Read,
+		Load = Read,
+		CanLoad = Read,
 		Write = 2,
+		Writeable = Write,
+		Save = Write,
 		ReadWrite = Read | Write
 	}
 	internal static class NativeMethods
@@ -540,6 +574,7 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		System = Preset,
 		User,
 		All
 	}
@@ -579,8 +614,22 @@ namespace ZALRELIN.Device
 		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
 		/// </summary>
 		Add = 1,
+		OnlyNewMode = Add,
+		EnsureLoaded = Add,
+		SaveAsNewData = Add,
+		Back = Add,
 		Change,
-		Clear
+		OnlyModifyMode = Change,
+		SaveOptional = Change,
+		UpdateExisted = Change,
+		Restore = Change,
+		Modify = Change,
+		Clear,
+		AllClearAndNewMode = Clear,
+		ResetIfSavingNow = Clear,
+		RewriteAll = Clear,
+		SyncReplaceAll = Clear,
+		Delete = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -713,6 +762,7 @@ namespace ZALRELIN.Device
     public enum SmsSendState
     {
         None,
+        Before = None,
         InBox,
         Sent,
         Draft,
@@ -767,15 +817,21 @@ namespace ZALRELIN.Device
 		Unknown = 0,
 		Memory,
 		SDCard,
-		BuiltinCard
+		ExternalCard = SDCard,
+		BuiltinCard,
+		Card = BuiltinCard,
+		Device = 4
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
 	{
 		None = 0,
+		Unknown = None,
 		Add,
+		New = Add,
 		Delete,
-		Change
+		Change,
+		Modify = Change
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
@@ -783,21 +839,29 @@ namespace ZALRELIN.Device
 	{
 		Unknown = 0,
 		Success,
+		Succeed = Success,
+		Succeeded = Success,
+		Successed = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
 		/// </summary>
 		Failed = Failure,
 		Timeout,
-		Cancelled
+		Cancelled,
+		Canceled = Cancelled
 	}
 	public enum SyncState
 	{
 		None,
+		NotLoad = None,
 		Loading,
 		Loaded,
+		Completed = Loaded,
+		Clean = Loaded,
 		Saving,
-		Error
+		Error,
+		Unloaded = Error
 	}
 	public enum TaskCompletedStatus
 	{

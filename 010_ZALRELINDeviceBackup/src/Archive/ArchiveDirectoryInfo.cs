@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using DORLAVIO.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace ZALRELIN.Device.Backup.Archive
 {

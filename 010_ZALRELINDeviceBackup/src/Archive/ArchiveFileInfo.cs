@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using WUL.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace ZALRELIN.Device.Backup.Archive
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using DORLAVIO.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Diagnostics;
 using System.Threading;
 
@@ -206,7 +206,7 @@ namespace ZALRELIN.Device.Backup.Archive
             int index = zipFile.FindEntry(entryName, true);
             if (index >= 0)
             {
-                return zipFile.GetInputStream(index);
+                return new EntryInputStream(zipFile.GetInputStream(index), zipFile[index].Size);
             }
             else
             {
@@ -224,7 +224,7 @@ namespace ZALRELIN.Device.Backup.Archive
         {
             Initial(true);
 
-            zipFile.Add((IStaticDataSource)sourceStream, entryName, CompressionMethod.Deflated);
+            zipFile.Add(new StaticDataSource(sourceStream), entryName, CompressionMethod.Deflated);
         }
 
         internal void AddDirectory(string entryName)

@@ -1,4 +1,3 @@
-using ZALRELIN.ObjectModel;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,6 +1,4 @@
 using System;
-using ZALRELIN.ObjectModel;
-using ZALRELIN.Diagnostics;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Diagnostics;
 
 namespace ZALRELIN.Device.Backup
 {

@@ -1,4 +1,3 @@
-using ZALRELIN.Diagnostics;
 
 namespace ZALRELIN.Device.Backup
 {
