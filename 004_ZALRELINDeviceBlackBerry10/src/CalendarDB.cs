@@ -6,8 +6,6 @@ using ZALRELIN.Common.Data;
 using ZALRELIN.Resources;
 using ZALRELIN.Common;
 using System.Diagnostics;
-using ZALRELIN.Common.Utility;
-using ZALRELIN.Common.TimeZoneTranslation;
 using Mono.Data.Sqlite;
 
 namespace ZALRELIN.Device.BlackBerry10

@@ -225,7 +225,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
                 // The "All" entry has id -1 and lists every kept track. It stays at index 0
                 // because playlists are later inserted at index 1.
-                PlayListInfo playListAll = new PlayListInfo(-1, WUL.Localization.ML.GetText("INF_AllMusic", "All"), allMusicIds.ToArray());
+                PlayListInfo playListAll = new PlayListInfo(-1, DORLAVIO.Localization.ML.GetText("INF_AllMusic", "All"), allMusicIds.ToArray());
                 BackupDiretoryManager.PlayList.Add(playListAll);
 
                 if (library.Playlists != null && library.Playlists.Count > 0)

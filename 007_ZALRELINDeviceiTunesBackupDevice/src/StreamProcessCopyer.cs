@@ -4,6 +4,7 @@ using System.IO;
 using Syromex.IOSDatabase.Photos;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Common;
+using Loger = Syromex.IOSDatabase.Photos.Loger;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -77,7 +78,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     {
                         if (progress.UserAbort)
                         {
-                            progress.SyncResult = ZALRELIN.Common.SyncResult.UserAbort;
+                            progress.SyncResult = ZALRELIN.Device.SyncResult.Cancelled;
                             break;  //退出循环,中断拷贝
                         }
                     }
@@ -100,7 +101,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             catch(Exception ex)
             {
                 Loger.WriteLine(string.Format("Stream Copy Exception:{0}", ex.Message), LogerLevel.Debug);
-                progress.SyncResult = ZALRELIN.Common.SyncResult.Failure;
+                progress.SyncResult = ZALRELIN.Device.SyncResult.Failure;
                 progress.ErrorText = "Read Stream or Write Error";
             }
             // With invokeComplete false the caller must fire completion itself.

@@ -7,6 +7,7 @@ using MonoMac.ObjCRuntime;
 using MonoMac.AppKit;
 using MobileTrans.UI;
 using ZALRELIN.Configuration;
+using DeviceHelper = ZALRELIN.Common.DeviceHelper;
 using ZALRELIN.XmlConvert;
 using ZALRELIN.Device;
 using ZALRELIN.DeviceManagement;

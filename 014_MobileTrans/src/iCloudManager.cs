@@ -46,7 +46,7 @@ namespace MobileTrans
 						}
 						catch
 						{
-							Loger.WriteLine("create icloud backup device has version error:("+info.Version+")",LogLevel.ERROR);
+							Loger.WriteLine("create icloud backup device has version error:("+info.Version+")",LogLevel.Error);
 							// An unparseable version string falls back to 7.0.4 instead of failing
 							// the fetch.
 							version = new Version(7,0,4);

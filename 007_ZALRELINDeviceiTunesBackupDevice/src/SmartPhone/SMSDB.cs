@@ -9,6 +9,7 @@ using System.Xml;
 using System.IO;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common;
+using Loger = Syromex.IOSDatabase.Photos.Loger;
 
 namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 {

@@ -6,7 +6,7 @@ using System.Text;
 using Mono.Data.Sqlite;
 using Syromex.IOSDevice.Wrapper;
 using ZALRELIN.Common.Data;
-using WUL.Localization;
+using DORLAVIO.Localization;
 
 namespace Syromex.IOSDatabase.Photos
 {

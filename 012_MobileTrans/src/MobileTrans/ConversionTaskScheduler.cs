@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalrelinCommon;
+using ZALRELIN.Common;
 using ZALRELIN;
 using ZALRELIN.Configuration;
 

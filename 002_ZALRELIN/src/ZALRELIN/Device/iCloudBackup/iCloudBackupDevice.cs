@@ -4,7 +4,7 @@ using System.IO;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device;
 using Syromex.IOSDatabase;
-using ZalrelinCommon;
+using ZALRELIN.Common;
 using System.Drawing;
 using Mono.Data.Sqlite;
 using Syromex.IOSDatabase.Photos;

@@ -1,0 +1,4 @@
+namespace ZALRELIN.Common
+{
+    public delegate void AsyncExecuteCompletedEventHandler(object sender, AsyncExecuteCompletedEventArgs e);
+}
