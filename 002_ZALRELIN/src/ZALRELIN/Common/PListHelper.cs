@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Text;
 using Claunia.PropertyList;
 
@@ -8,20 +7,19 @@ namespace ZALRELIN.Common
     public static class PListHelper
     {
         /// <summary>
-        /// The XML form, as UTF-8 bytes, of a property list in any form (binary, XML, ASCII);
-        /// false when data is not a property list.
+        /// Converts a binary (or XML) plist to the UTF-8 text of its XML form. Gives false, and no
+        /// output, when data is no plist.
         /// </summary>
-        public static bool Plist2XML(byte[] data, out byte[] xml)
+        public static bool Plist2XML(byte[] data, out byte[] output)
         {
-            xml = null;
+            output = null;
             try
             {
-                xml = Encoding.UTF8.GetBytes(PropertyListParser.Parse(data).ToXmlPropertyList());
+                output = Encoding.UTF8.GetBytes(PropertyListParser.Parse(data).ToXmlPropertyList());
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Trace.WriteLine("Plist2XML: " + ex.Message);
                 return false;
             }
         }
