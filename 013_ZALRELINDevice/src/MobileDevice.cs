@@ -357,7 +357,6 @@ namespace ZALRELIN.Device
 	public enum MediaAttributes
 	{
 		None = 0,
-		ReadOnly = None,
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
@@ -372,9 +371,10 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
-		Visible = 256,
-		SystemFile = 512,
-		IncludeMtp = 1024,
+		ReadOnly = 1024,
+		Visible = 0x80000,
+		SystemFile = 0x100000,
+		IncludeMtp = 0x200000,
 		IsMovingPlace = 64
 	}
 	[Flags]
@@ -388,13 +388,13 @@ namespace ZALRELIN.Device
 		CanRead = 64,
 		CanWrite = 128,
 		Write = CanWrite,
-		CanNewFile = 256,
+		CanNewFile = 512,
 		Add = CanNewFile,
-		Delete = 512,
-		Rename = 1024,
-		CanReorder = 2048,
-		Organized = 4096,
-		Avaliable = 8192,
+		Delete = 0x200000,
+		Rename = 0x400000,
+		CanReorder = 0x800000,
+		Organized = 0x1000000,
+		Avaliable = 0x2000000,
 		CameraReadOnly = 32
 	}
 	[Flags]
@@ -437,10 +437,10 @@ namespace ZALRELIN.Device
 		System = Library,
 		Camera,
 		PhoneCamera = Camera,
-		User = Camera,
 		Download,
 		Virtual,
 		Playlist = Virtual,
+		User = Virtual,
 		MyStream,
 		SharedStream
 	}
@@ -820,7 +820,7 @@ namespace ZALRELIN.Device
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
-		Device = 4
+		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
