@@ -1,5 +1,8 @@
 using Xunit;
 
+// Tests share the program's static settings (ZalrelinConfig.AppConfig): they run one at a time.
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
 namespace Tests
 {
 	public class StartTests
