@@ -19,5 +19,22 @@ namespace ZALRELIN.Device
         EveryMonthWeeks = 5,
         EveryMonth = 6,
         EveryYear = 7,
+        Null = None,
+        Daily = EveryDay,
+        WeekDays = EveryWorkingDay,
+        Weekly = EveryWeek,
+        Fortnightly = EveryTwoWeeks,
+        Monthly = EveryMonth,
+        Yearly = EveryYear,
+        ctNever = Never,
+        ctDaily = EveryDay,
+        ctWeekly = EveryWeek,
+        ctBiWeekly = EveryTwoWeeks,
+        ctMonthly = EveryMonth,
+        ctYearly = EveryYear,
+        /// <summary>
+        /// A rule none of the others describes.
+        /// </summary>
+        ctCustom = 8,
     }
 }

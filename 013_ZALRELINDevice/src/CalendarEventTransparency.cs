@@ -7,5 +7,7 @@ namespace ZALRELIN.Device
     {
         Busy = 0,
         Free = 1,
+        ctOpaque = Busy,
+        ctTransparent = Free,
     }
 }

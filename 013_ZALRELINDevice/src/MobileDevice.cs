@@ -714,10 +714,12 @@ namespace ZALRELIN.Device
     {
         None,
         InBox,
+        Inbox = InBox,
         Sent,
         Draft,
         Pending,
         Fail,
+        Failed = Fail,
         Sending
     }
     /// <summary>
@@ -739,6 +741,9 @@ namespace ZALRELIN.Device
         /// iMessage
         /// </summary>
         iMessage = 2,
+        Sms = SMS,
+        Mms = MMS,
+        IMessage = iMessage,
         /// <summary>
         /// 未知
         /// </summary>

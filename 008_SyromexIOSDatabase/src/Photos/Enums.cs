@@ -1,13 +1,15 @@
 namespace Syromex.IOSDatabase.Photos
 {
     /// <summary>
-    /// Camera, Library and Stream take bit values 1, 2 and 4. None is 5.
+    /// Camera, Library and Stream take bit values 1, 2 and 4. None is 5. Sampledata holds all
+    /// three: a reader of the whole library.
     /// </summary>
     public enum AlbumCategory
     {
         Camera = 1,
         Library = 2,
         Stream = 4,
+        Sampledata = Camera | Library | Stream,
 
         None = 5,
     }

@@ -13,8 +13,8 @@ namespace Syromex.IOSDatabase.Photos
 {
     public static class IOSUtils
     {
-        private const string KeyiTunesDLLPath = "\t\tSOFTWARE\\Apple Computer, Inc.\\iPod\\RegisteredApps\\4";
-        private const string KeyAppleMobileDeviceSupportPath = "\t\tSOFTWARE\\Apple Inc.\\Apple Mobile Device Support\\Shared";
+        private const string KeyiTunesDLLPath = "SOFTWARE\\Apple Computer, Inc.\\iPod\\RegisteredApps\\4";
+        private const string KeyAppleMobileDeviceSupportPath = "SOFTWARE\\Apple Inc.\\Apple Mobile Device Support\\Shared";
         private const int SM_DBCSENABLED = 42;
         private const string imobiledevicedll = "@executable_path/../MonoBundle/iMobileDevice.dylib";
 
@@ -389,8 +389,8 @@ namespace Syromex.IOSDatabase.Photos
         }
 
         /// <summary>
-        /// Hashes the UTF-8 bytes of the string itself, not a file's contents. Bytes are written in
-        /// decimal with no padding or separator, so output length varies.
+        /// Hashes the UTF-8 bytes of the string itself, not a file's contents, as 40 lowercase hex
+        /// characters: the name a backup gives the file of that domain path.
         /// </summary>
         public static string GetFileSHA1(string value)
         {
@@ -401,7 +401,7 @@ namespace Syromex.IOSDatabase.Photos
                 StringBuilder sb = new StringBuilder(hash.Length);
                 foreach (byte b in hash)
                 {
-                    sb.AppendFormat("{0}", b);
+                    sb.AppendFormat("{0:x2}", b);
                 }
                 return sb.ToString();
             }

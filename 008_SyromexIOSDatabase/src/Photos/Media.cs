@@ -1,6 +1,4 @@
 using System;
-using WAT.Data;
-using OMA.Ringtone;
 using System.Drawing;
 using System.Drawing.Imaging;
 

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Text;
 using Mono.Data.Sqlite;
-using Syromex.IOSDevice.Wrapper;
 using ZALRELIN.Common.Data;
 using WUL.Localization;
 

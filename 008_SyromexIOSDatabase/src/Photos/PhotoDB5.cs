@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.PhoneUtil;
 using ZALRELIN.Common;
 using ZALRELIN.Common.Data;
 
@@ -14,19 +13,15 @@ namespace Syromex.IOSDatabase.Photos
     /// </summary>
     public class PhotoDB5 : IPhotoDB, IDisposable
     {
-        /// <summary>
-        /// These paths start with tab characters, and Path.Combine keeps them in the joined fields
-        /// below.
-        /// </summary>
-        private const string mdFilePath = "\t\t/PhotoData/";
+        private const string mdFilePath = "/PhotoData/";
         private const string PhotoDbeFileName = "Photos.sqlite";
         private const string PhotoDbeFileNameWithShm = "-shm"; //Photos.sqlite-shm
         private const string PhotoDbeFileNameWithWal = "-wal"; //Photos.sqlite-wal
-        private const string mdLibPath = "\t\t/Photos/Sync/";
-        private const string mdLibUUIDFilePath = "\t\t/Photos/Sync/CurrentLibraryUUID.plist";
-        private const string mdLibBackupFilePath = "\t\t/Photos/Sync/PhotoLibrary.plist.lastsynced";
-        private const string mdLibSyncFilePath = "\t\t/Photos/Sync/PhotoLibrary.plist";
-        private const string mdThumbPath = "\t\t/Photos/Thumbs/";
+        private const string mdLibPath = "/Photos/Sync/";
+        private const string mdLibUUIDFilePath = "/Photos/Sync/CurrentLibraryUUID.plist";
+        private const string mdLibBackupFilePath = "/Photos/Sync/PhotoLibrary.plist.lastsynced";
+        private const string mdLibSyncFilePath = "/Photos/Sync/PhotoLibrary.plist";
+        private const string mdThumbPath = "/Photos/Thumbs/";
 
         private const string PhotoThumbWithExt = ".mthmb";
         private const int Thumbnail_SIZE = 500;
@@ -43,8 +38,6 @@ namespace Syromex.IOSDatabase.Photos
         private readonly string _photoDbFileName; //이름
         private readonly int _photoDBLibrary; //Camera Roll, NewPhotoStream, PhotoLibrary
         private IPhotoDao _photoDBT; //Albums and Photos tables.
-        private readonly ThumbFormat[] _photoDbThumbSizes;
-        private readonly ThumbFormat[] _photoDefaultThumbFormats;
         private int _screenHeight;
         private int _screenWidth;
         private string _filePathCurrentLibraryUUID = Path.Combine(mdLibPath, "CurrentLibraryUUID.plist");
