@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common.Data;
-using WUL.Localization;
+using DORLAVIO.Localization;
 
 namespace Syromex.IOSDatabase.Photos
 {
