@@ -714,13 +714,13 @@ namespace ZALRELIN.Device
     {
         None,
         InBox,
-        Inbox = InBox,
         Sent,
         Draft,
         Pending,
         Fail,
+        Sending,
+        Inbox = InBox,
         Failed = Fail,
-        Sending
     }
     /// <summary>
     /// 表示sms的类型
