@@ -768,7 +768,9 @@ namespace ZALRELIN.Device
         Draft,
         Pending,
         Fail,
-        Sending
+        Sending,
+        Inbox = InBox,
+        Failed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -789,6 +791,9 @@ namespace ZALRELIN.Device
         /// iMessage
         /// </summary>
         iMessage = 2,
+        Sms = SMS,
+        Mms = MMS,
+        IMessage = iMessage,
         /// <summary>
         /// 未知
         /// </summary>
