@@ -10,12 +10,15 @@ namespace ZALRELIN.Device
         Mobile = Restore,
         Sync = 10,
         None = 0,
+        Normal = None,
         USB = 1,
         WiFi = 2,
         BlueTooth = 3,
         Infrared = 4,
         SerialPort = 5,
         Backup = 6,
+        BackupToPC = Backup,
         Restore = 7,
+        RestoreOnPC = Restore,
     }
 }

@@ -7,7 +7,9 @@ namespace ZALRELIN.Device
     {
         All = 2,
         None = 0, 
+        Unknown = None,
         Default = 1,
+        Basic = Default,
         Face = 3,
         Event = 4,
         Library = 5,

@@ -360,6 +360,9 @@ namespace ZALRELIN.Device
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
+		Writeable = CanModify,
+		Write = CanModify,
+		ReadWrite = CanModify,
 		/// <summary>
 		/// CanAdd is given 128, above the status bits 8 through 64 that come after it; a combined
 		/// value still decodes bit by bit.
@@ -368,6 +371,10 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		ReadOnly = 1024,
+		Visible = 0x80000,
+		SystemFile = 0x100000,
+		IncludeMtp = 0x200000,
 		IsMovingPlace = 64
 	}
 	[Flags]
@@ -383,6 +390,16 @@ namespace ZALRELIN.Device
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
+		CanRead = 64,
+		CanWrite = 128,
+		Write = CanWrite,
+		CanNewFile = 512,
+		Add = CanNewFile,
+		Delete = 0x200000,
+		Rename = 0x400000,
+		CanReorder = 0x800000,
+		Organized = 0x1000000,
+		Avaliable = 0x2000000,
 		CameraReadOnly = 32
 	}
 	[Flags]
@@ -391,7 +408,9 @@ namespace ZALRELIN.Device
 		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
+		Realtime = Music,
 		Movie = 2,
+		Video = Movie,
 		Photo = 4,
 		/// <summary>
 		/// CameraPhoto shares the value 4 with Photo, so the two names cannot be told apart at run
@@ -421,9 +440,13 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Library,
+		System = Library,
 		Camera,
+		PhoneCamera = Camera,
 		Download,
 		Virtual,
+		Playlist = Virtual,
+		User = Virtual,
 		MyStream,
 		SharedStream,
 		CameraRoll = Camera,
@@ -435,10 +458,13 @@ namespace ZALRELIN.Device
 	{
 		VCard = vCard,
 		Unknown = 0,
+		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		JPEG = Image,
 		App = 8,
+		Application = App,
 		Text = 16,
 		Book = 32,
 		Playlist = 64,
@@ -478,6 +504,7 @@ namespace ZALRELIN.Device
 		WP = Windows,
 		WinPhone = Windows,
 		All = 63,
+		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
 		iOS = 2,
@@ -485,6 +512,7 @@ namespace ZALRELIN.Device
 		Windows = 8,
 		BlackBerry = 16,
 		MTK = 32,
+		Host = Backup,
 		Backup = 64
 	}
 	[Flags]
@@ -513,6 +541,7 @@ namespace ZALRELIN.Device
 		All = Smart | Batch,
 		Batch = 1,
 		Smart = 2,
+		Auto = Smart,
 		Transaction = 4
 	}
 	[Flags]
@@ -521,7 +550,12 @@ namespace ZALRELIN.Device
 		Load = Read,
 		None = 0,
 		Read = 1,
+		Readable = Read,
+		Load = Read,
+		CanLoad = Read,
 		Write = 2,
+		Writeable = Write,
+		Save = Write,
 		ReadWrite = Read | Write
 	}
 	internal static class NativeMethods
@@ -575,6 +609,7 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		System = Preset,
 		User,
 		All,
 		Predefined = Preset,
@@ -632,8 +667,22 @@ namespace ZALRELIN.Device
 		ForReset = Clear,
 		clean = Clear,
 		Add = 1,
+		OnlyNewMode = Add,
+		EnsureLoaded = Add,
+		SaveAsNewData = Add,
+		Back = Add,
 		Change,
-		Clear
+		OnlyModifyMode = Change,
+		SaveOptional = Change,
+		UpdateExisted = Change,
+		Restore = Change,
+		Modify = Change,
+		Clear,
+		AllClearAndNewMode = Clear,
+		ResetIfSavingNow = Clear,
+		RewriteAll = Clear,
+		SyncReplaceAll = Clear,
+		Delete = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -767,6 +816,7 @@ namespace ZALRELIN.Device
     public enum SmsSendState
     {
         None,
+        Before = None,
         InBox,
         Sent,
         Draft,
@@ -775,6 +825,8 @@ namespace ZALRELIN.Device
         Sending,
         PendingSend = Pending,
         SendFailed = Fail,
+        Inbox = InBox,
+        Failed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -797,6 +849,9 @@ namespace ZALRELIN.Device
         /// iMessage
         /// </summary>
         iMessage = 2,
+        Sms = SMS,
+        Mms = MMS,
+        IMessage = iMessage,
         /// <summary>
         /// 未知
         /// </summary>
@@ -825,15 +880,21 @@ namespace ZALRELIN.Device
 		Unknown = 0,
 		Memory,
 		SDCard,
-		BuiltinCard
+		ExternalCard = SDCard,
+		BuiltinCard,
+		Card = BuiltinCard,
+		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
 	{
 		None = 0,
+		Unknown = None,
 		Add,
+		New = Add,
 		Delete,
-		Change
+		Change,
+		Modify = Change
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
@@ -850,19 +911,26 @@ namespace ZALRELIN.Device
 		TargetNotExists = 6,
 		Unknown = 0,
 		Success,
+		Succeed = Success,
+		Succeeded = Success,
+		Successed = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
 		/// </summary>
 		Failed = Failure,
 		Timeout,
-		Cancelled
+		Cancelled,
+		Canceled = Cancelled
 	}
 	public enum SyncState
 	{
 		None,
+		NotLoad = None,
 		Loading,
 		Loaded,
+		Completed = Loaded,
+		Clean = Loaded,
 		Saving,
 		Error,
 		Complete = Loaded,
@@ -871,6 +939,7 @@ namespace ZALRELIN.Device
 		Success = Loaded,
 		NotLoaded = None,
 		Cancelled = Error,
+		Unloaded = Error
 	}
 	public enum TaskCompletedStatus
 	{

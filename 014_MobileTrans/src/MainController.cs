@@ -7,7 +7,7 @@ using MonoMac.ObjCRuntime;
 using MonoMac.AppKit;
 using MobileTrans.UI;
 using ZALRELIN.Configuration;
-using ZALRELIN.Common;
+using DeviceHelper = ZALRELIN.Common.DeviceHelper;
 using ZALRELIN.Device;
 using DeviceInterfaceStatus = ZALRELIN.Device.DeviceNodeStatus;
 using ZALRELIN.DeviceManagement;

@@ -4,9 +4,8 @@ using System.Data;
 using System.IO;
 using System.Text;
 using Mono.Data.Sqlite;
-using Syromex.IOSDevice.Wrapper;
 using ZALRELIN.Common.Data;
-using WUL.Localization;
+using DORLAVIO.Localization;
 
 namespace Syromex.IOSDatabase.Photos
 {
