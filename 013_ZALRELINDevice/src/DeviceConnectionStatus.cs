@@ -6,7 +6,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
-        Connected = Online,
         Pending = Auth,
         NeedPermission = Password,
         LessDeviceTrustExpired = 11,

@@ -380,11 +380,11 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCapacitability
 	{
-		FullPath = 0x1000000,
-		MediaExtension = 0x2000000,
-		CameraSubFolder = 0x4000000,
-		SyncFromFile = 0x8000000,
-		SdProperty = 0x10000000,
+		FullPath = 0x4000000,
+		MediaExtension = 0x8000000,
+		CameraSubFolder = 0x10000000,
+		SyncFromFile = 0x20000000,
+		SdProperty = 0x40000000,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -547,7 +547,6 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncSupports
 	{
-		Load = Read,
 		None = 0,
 		Read = 1,
 		Readable = Read,
@@ -900,11 +899,9 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
-		Successed = Success,
 		Completed = Success,
 		Done = Success,
 		Cancel = Cancelled,
-		Canceled = Cancelled,
 		Error = Failure,
 		Fail = Failure,
 		SourceNotExists = 5,
