@@ -1,8 +1,6 @@
 using System;
 
 using ZALRELIN.Device;
-using ZALRELIN.Device.iOS;
-using ZALRELIN.Device.BlackBerry;
 using MonoMac.Foundation;
 
 namespace MobileTrans

@@ -11,8 +11,6 @@ using DeviceHelper = ZALRELIN.Common.DeviceHelper;
 using ZALRELIN.Device;
 using DeviceInterfaceStatus = ZALRELIN.Device.DeviceNodeStatus;
 using ZALRELIN.DeviceManagement;
-using ZALRELIN.Provider;
-using ZALRELIN.CrossPlatForm;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using ZALRELIN.USBDeviceNotifier;

@@ -10,8 +10,6 @@ using MonoMac.Foundation;
 using MonoMac.AppKit;
 
 using Timer = System.Timers.Timer;
-using Syromex.Common.Backup;
-using Syromex.Common;
 using Syromex.GARNOVO;
 using System.Diagnostics;
 using ZALRELIN.Device.Backup.Archive;
@@ -19,9 +17,6 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device.iTunesBackupDevice;
 using ZALRELIN.Device;
 using ZalrelinCommon = global::ZALRELIN.Common;
-using Helper.Controller;
-using ZALRELIN.Lang;
-using MobileTransUpdate;
 using MobileTrans.UI;
 
 namespace MobileTrans

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using ZALRELIN.Device;
-using ZALRELIN.Device.iOS;
 using ZALRELIN.Common;
 
 using MobileTrans.UI;

@@ -4,7 +4,6 @@ using MonoMac.AppKit;
 using MonoMac.Foundation;
 using System.Timers;
 
-using WsConverter;
 using System.Threading.Tasks;
 using System.Runtime.Remoting.Messaging;
 

@@ -10,7 +10,6 @@ using ZALRELIN.Device.Android;
 using ZALRELIN.Device.IOS;
 
 
-using MonoMac.AppKitIntegration;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using ZALRELIN.Common;

@@ -14,13 +14,7 @@ using MobileTrans.UI;
 using Product.Sparkle;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
-using ZALRELIN.CacheDb;
-using ZALRELIN.Model;
 using ZALRELIN.Device;
-using ZALRELIN.DeviceDb;
-using ZALRELIN.Transfer;
-using ZALRELIN.Plist;
-using ZALRELIN.SEIOSDevice;
 using AssemblyLoader;
 
 namespace MobileTrans
@@ -1219,6 +1213,17 @@ namespace MobileTrans
 
         [Action("clickFAQMenuItem:")]
         void clickFAQMenuItem(NSObject sender)
+        {
+            if (Reg != null)
+            {
+                Reg.ClickSupportURL(sender);
+            }
+        }
+
+        // The Help menu's support item, which InitializeTools titles "Support <app>", opens the
+        // support page as the FAQ item does.
+        [Action("clickSupportMenuItem:")]
+        void clickSupportMenuItem(NSObject sender)
         {
             if (Reg != null)
             {

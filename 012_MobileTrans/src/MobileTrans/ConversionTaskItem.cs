@@ -12,9 +12,7 @@ using MobileTrans.Resources;
 using ZALRELIN;
 using ZALRELIN.Common;
 using ZALRELIN.Device;
-using ZALRELIN.Thumb;
 using ZALRELIN.Conversion;
-using ZALRELIN.iTunes;
 using System.Text;
 
 namespace MobileTrans

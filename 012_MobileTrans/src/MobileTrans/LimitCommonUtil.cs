@@ -1,6 +1,4 @@
 using System;
-using WsConverter;
-using Helper;
 using ZALRELIN.Configuration;
 using System.Security.Cryptography;
 using System.Text;

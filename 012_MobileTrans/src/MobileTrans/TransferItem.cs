@@ -4,13 +4,8 @@ using System.ComponentModel.Design.Serialization;
 
 using ZALRELIN.Configuration;
 using ZALRELIN.Conversion;
-using ZALRELIN.BaseModel.Media.SQLiteAPI;
 using ZALRELIN.Device;
-using ZALRELIN.BaseModel.Device.AndroidDevice;
-using ZALRELIN.BaseModel.Device.iOSDevice;
-using ZALRELIN.BaseModel.Media;
 
-using ZALRELIN.FavoritesController;
 
 using MonoMac.AppKit;
 using MonoMac.Foundation;

@@ -5,9 +5,6 @@ using System.ComponentModel;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Conversion;
-using ZALRELIN.BaseModel.Media;
-using ZALRELIN.BaseModel.Media.SQLiteAPI;
-using ZALRELIN.BaseModel.Device.AndroidDevice;
 
 namespace MobileTrans
 {
