@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Threading;
 using System.Collections.Generic;
 using ZALRELIN.Common;
+using ICmdAsyncTask = ZALRELIN.Device.iCloudBackup.ICmdAsyncTask;
+using ICommand = ZALRELIN.Device.iCloudBackup.ICommand;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

@@ -2,10 +2,73 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Threading;
+using System.Collections.Generic;
 using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
+    /// <summary>
+    /// Finds the iTunes backups of this computer and opens its iTunes library for music mode, and
+    /// keeps the music and playlists chosen for a transfer.
+    /// </summary>
+    public static class BackupDiretoryManager
+    {
+        private static readonly string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+
+        /// <summary>
+        /// The folder iTunes keeps its backups in, one folder a backup (a setting).
+        /// </summary>
+        public static string BackupRoot = System.IO.Path.Combine(home, "Library/Application Support/MobileSync/Backup");
+
+        /// <summary>
+        /// The folder of this computer's iTunes library (a setting).
+        /// </summary>
+        public static string ITunesFolder = System.IO.Path.Combine(home, "Music/iTunes");
+
+        internal static List<PlayListInfo> PlayList = new List<PlayListInfo>();
+        internal static List<long> TransferPlaylistIds = new List<long>();
+        internal static Dictionary<MusicDetail, bool> TransferMusics = new Dictionary<MusicDetail, bool>();
+
+        /// <summary>
+        /// Every folder under BackupRoot that holds a Manifest.plist; none when the root is missing.
+        /// </summary>
+        public static IBackupFileInfo[] GetAllBackupDiretoryInfo()
+        {
+            List<IBackupFileInfo> list = new List<IBackupFileInfo>();
+            if (Directory.Exists(BackupRoot))
+            {
+                foreach (string dir in Directory.GetDirectories(BackupRoot))
+                {
+                    if (File.Exists(System.IO.Path.Combine(dir, "Manifest.plist")))
+                    {
+                        list.Add(new BackupDiretoryInfo(dir));
+                    }
+                }
+            }
+            return list.ToArray();
+        }
+
+        /// <summary>
+        /// Opens the iTunes library as a music-mode device and loads it; its playlists start with
+        /// the "All" list.
+        /// </summary>
+        public static MusicDevice GetMusicDevice()
+        {
+            iTunesBackupDevice device = new iTunesBackupDevice(new BackupDiretoryInfo(ITunesFolder), true);
+            device.Connect();
+            device.MusicManager.Load(null, null).WaitDone();
+            return new MusicDevice(device, PlayList.ToArray());
+        }
+
+        /// <summary>
+        /// The songs chosen (true) for the transfer; the music manager lists only those.
+        /// </summary>
+        public static void SetTransferMusics(Dictionary<MusicDetail, bool> musics)
+        {
+            TransferMusics = new Dictionary<MusicDetail, bool>(musics);
+        }
+    }
+
     /// <summary>
     /// Base for items read from a backup folder. The folder is read-only, so saving never writes
     /// anything and only hands back a task that is already done.

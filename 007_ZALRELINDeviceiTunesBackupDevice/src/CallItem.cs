@@ -2,6 +2,7 @@ using System;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Common;
 using ZALRELIN.Device.IOS;
+using IOSUtils = Syromex.IOSDatabase.Photos.IOSUtils;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

@@ -5,6 +5,7 @@ using System.IO;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.IOS;
+using IOSUtils = Syromex.IOSDatabase.Photos.IOSUtils;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -74,7 +75,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                 }
                                 // In the older database, date is in seconds since 1970 and
                                 // duration is in seconds.
-                                DateTime time = ZALRELIN.Device.IOS.IOSUtils.DateTimeFrom1970(node.date);
+                                DateTime time = IOSUtils.DateTimeFrom1970(node.date);
                                 TimeSpan ts = TimeSpan.FromSeconds(node.duration);
                                 ZALRELIN.Device.iTunesBackupDevice.CallItem logitem = new CallItem(owner,
                                     node.address,

@@ -27,7 +27,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return this.device; }
         }
 
-        public IAsyncTask Hangup(ZALRELIN.Device.iTunesBackupDevice.SyncCompletedHandler completed)
+        public IAsyncTask Hangup(SyncCompletedHandler completed)
         {
             return null;
         }
@@ -44,7 +44,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return CallCapacitabilities.None; }
         }
 
-        public IAsyncTask ClearAll(ZALRELIN.Device.iTunesBackupDevice.SyncCompletedHandler callback, object userState)
+        public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState)
         {
             return null;
         }
@@ -53,7 +53,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         #region IMobilePrepareSaveSync 成员
 
-        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, ZALRELIN.Device.iTunesBackupDevice.SyncCompletedHandler completed, object userState)
+        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
         {
             return null;
         }

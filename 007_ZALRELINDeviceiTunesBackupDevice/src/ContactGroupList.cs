@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using DORLAVIO.SPC;
 
 namespace ZALRELIN.Device.iTunesBackupDevice {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using DORLAVIO.SPC;
 using System.ComponentModel;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Syromex.IOSDatabase.Photos;
 using System.Diagnostics;
+using ContactLabelType = ZALRELIN.Device.iCloudBackup.ContactLabelType;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

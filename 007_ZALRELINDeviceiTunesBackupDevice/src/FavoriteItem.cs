@@ -1,4 +1,3 @@
-using Syromex.IOSDatabase.iPod;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -6,7 +5,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// A favourite entry names one photo in one album; its identity is the pair of those ids, so
     /// the same photo in two albums gives two entries.
     /// </summary>
-    internal class FavoriteItem : DataItem<FavoriteItem.ItemRecord>, IFavoriteItem
+    internal class FavoriteItem : DeviceObject<FavoriteItem.ItemRecord>, IFavoriteItem
     {
         private IMedia media;
         private IMediaFolder folder;

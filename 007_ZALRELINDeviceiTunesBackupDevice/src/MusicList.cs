@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ZALRELIN;
-using iMobile;
 using ZALRELIN.Device.Backup;
 using System.Linq;
-using ZALRELIN.Collections;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

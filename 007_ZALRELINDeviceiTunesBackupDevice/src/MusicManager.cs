@@ -4,10 +4,8 @@ using System.IO;
 
 using Syromex.iTunes;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.IO;
 using System.Xml.Serialization;
 using ZALRELIN.Serialization;
-using ZALRELIN.Conversion;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

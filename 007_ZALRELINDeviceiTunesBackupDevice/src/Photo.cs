@@ -264,6 +264,21 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new System.NotSupportedException();
         }
 
+        public IAsyncTask Write(Stream stream, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IAsyncTask GetThumbnail(Stream destStream, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
         public double Longitude
         {
             get { return 0; }

@@ -1,5 +1,4 @@
 using System;
-using System.Database;
 using System.IO;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
@@ -179,6 +178,16 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             add { }
             remove { }
+        }
+
+        public IAsyncTask GetThumbnail(Stream destStream, System.Drawing.Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotImplementedException();
         }
 
         public class FolderRecoder : DataRecord

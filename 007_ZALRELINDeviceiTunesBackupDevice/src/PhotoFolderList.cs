@@ -1,5 +1,4 @@
 using System;
-using System.Database;
 using System.Diagnostics.Contracts;
 
 namespace ZALRELIN.Device.iTunesBackupDevice

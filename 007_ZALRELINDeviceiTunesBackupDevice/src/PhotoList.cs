@@ -27,6 +27,16 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             return null;
         }
 
+        public IPhoto Add(string destFileName)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public IPhoto Add(string destFileName, MediaType mediaType, System.DateTime createTime, System.DateTime modifiedTime)
+        {
+            throw new System.NotImplementedException();
+        }
+
         void IPhotoList.Clear()
         {
             base.Clear();

@@ -1,5 +1,7 @@
 using ZALRELIN.Serialization;
 using Syromex.IOSDatabase.Photos;
+using ZALRELIN.Device.iCloudBackup.Common;
+using ContactLabelType = ZALRELIN.Device.iCloudBackup.ContactLabelType;
 
 
 namespace ZALRELIN.Device.iTunesBackupDevice.Common

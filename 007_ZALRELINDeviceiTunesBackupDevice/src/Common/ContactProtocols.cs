@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ZALRELIN.Serialization;
+using ZALRELIN.Device.iCloudBackup.Common;
 
 namespace ZALRELIN.Device.iTunesBackupDevice.Common
 {

@@ -9,6 +9,7 @@ using System.Xml;
 using System.IO;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common;
+using ZALRELIN.Device.iCloudBackup.SmartPhone;
 
 namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 {

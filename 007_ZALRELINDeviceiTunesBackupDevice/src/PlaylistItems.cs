@@ -1,0 +1,32 @@
+using System;
+
+namespace ZALRELIN.Device.iTunesBackupDevice
+{
+    /// <summary>
+    /// The songs of a playlist; items are found by track id.
+    /// </summary>
+    internal class PlaylistItems : DataItemList<PlaylistItem, IPlaylistItem>, IPlaylistItems
+    {
+        public IPlaylistItem Add(object mediaId)
+        {
+            PlaylistItem item = new PlaylistItem(Convert.ToInt32(mediaId), Count);
+            Add(item);
+            return item;
+        }
+
+        public IPlaylistItem FindById(object id)
+        {
+            return Find(id);
+        }
+
+        public bool RemoveById(object id)
+        {
+            return Remove(Find(id));
+        }
+
+        IPlaylistItem IPlaylistItems.this[int index]
+        {
+            get { return this[index]; }
+        }
+    }
+}
