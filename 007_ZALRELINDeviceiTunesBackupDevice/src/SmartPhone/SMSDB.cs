@@ -10,6 +10,7 @@ using System.IO;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common;
 using ZALRELIN.Device.iCloudBackup.SmartPhone;
+using Loger = Syromex.IOSDatabase.Photos.Loger;
 
 namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 {
