@@ -45,9 +45,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 IAlbumInfo[] temp = PhotoDB.GetAlbums();
                 foreach (IAlbumInfo album in temp)
                 {
-                    switch (album.Kind)
+                    switch (album.Category)
                     {
-                        case AlbumKind.Camera:
+                        case AlbumCategory.Camera:
                             {
                                 IAlbumInfo realAlbum = album;
                                 // Reads the backing field directly; this works because the PhotoDB
@@ -55,7 +55,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                 IPhotoInfo[] pics = photoDB.GetPhotos(realAlbum.Id);
                                 foreach (IPhotoInfo pic in pics)
                                 {
-                                    if (pic.Type == PhotoType.Video)
+                                    if (pic.Type == Syromex.IOSDatabase.Photos.PhotoType.Video)
                                     {
                                         string picPath = this.Device.BackupDiretoryInfo.GetPhotoPath(pic.Path);
                                         // Videos listed in the database whose file is absent from

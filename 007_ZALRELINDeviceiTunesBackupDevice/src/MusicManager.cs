@@ -85,14 +85,14 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                         {
                             if (e.Key.ID.ToString() == audio.Id.ToString() && e.Value)
                             {
-                                list.Add(audio);
+                                list.Add(music);
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        list.Add(audio);
+                        list.Add(music);
                     }
                 }
                 return list;
@@ -231,8 +231,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     int id=1;
                     foreach (Syromex.iTunes.Playlist item in library.Playlists)
                     {
-                        //1:播放历史，0：最近添加
-                        if (item.Kind == PlaylistKind.Empty || item.Kind == PlaylistKind.Book) continue;
+                        //0: the master list (all tracks, the "All" entry above), 1: category lists
+                        if (item.Kind == Syromex.iTunes.PlaylistKind.Master || item.Kind == Syromex.iTunes.PlaylistKind.Category) continue;
 
                         List<MusicDetail> playListAllMusicIds = new List<MusicDetail>();
                         if (item.Items != null && item.Items.Count > 0)

@@ -71,7 +71,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 case Syromex.IOSDatabase.Photos.PhotoType.Video:
                     this.Record.type = MediaType.Video;
                     break;
-                case Syromex.IOSDatabase.Photos.PhotoType.Image:
+                case Syromex.IOSDatabase.Photos.PhotoType.Photo:
                     this.Record.type = MediaType.Photo;
                     break;
                 default:

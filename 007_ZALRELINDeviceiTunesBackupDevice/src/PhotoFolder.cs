@@ -81,7 +81,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     category = MediaFolderCategory.Camera;
                     attributes |= MediaAttributes.Protected;
                     break;
-                case Syromex.IOSDatabase.Photos.AlbumCategory.PhotoStream:
+                case Syromex.IOSDatabase.Photos.AlbumCategory.Stream:
                     category = MediaFolderCategory.PhotoStream;
                     break;
 

@@ -16,7 +16,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             items = new PlaylistItems();
             foreach (Syromex.iTunes.PlaylistItem item in playlist.Items)
             {
-                items.ListAdd(new PlaylistItem(item.TrackId, items.Count));
+                items.ListAdd(new PlaylistEntry(item.TrackId, items.Count));
             }
         }
 

@@ -5,11 +5,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// The songs of a playlist; items are found by track id.
     /// </summary>
-    internal class PlaylistItems : DataItemList<PlaylistItem, IPlaylistItem>, IPlaylistItems
+    internal class PlaylistItems : DataItemList<PlaylistEntry, IPlaylistItem>, IPlaylistItems
     {
         public IPlaylistItem Add(object mediaId)
         {
-            PlaylistItem item = new PlaylistItem(Convert.ToInt32(mediaId), Count);
+            PlaylistEntry item = new PlaylistEntry(Convert.ToInt32(mediaId), Count);
             Add(item);
             return item;
         }

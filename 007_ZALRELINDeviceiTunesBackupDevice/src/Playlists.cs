@@ -45,6 +45,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new NotImplementedException();
         }
 
+        public void Add(IPlaylist playlist)
+        {
+            Add((Playlist)playlist);
+        }
+
         public IPlaylist Add(string name)
         {
             throw new NotImplementedException();

@@ -98,7 +98,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		public IAsyncTask ClearAll(SyncCompletedHandler callback, object userState)
 		{
 			threads.ListClear();
-			return new DummyAsyncTask(success: true, callback, userState);
+			return new DummyAsyncTask(result: true, callback, userState);
 		}
 
 		public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)

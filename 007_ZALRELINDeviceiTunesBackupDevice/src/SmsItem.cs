@@ -200,7 +200,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
 		{
 			// Saving always reports failure because the backup is read-only.
-			return new DummyAsyncTask(success: false, completed, userState);
+			return new DummyAsyncTask(result: false, completed, userState);
 		}
 	}
 }

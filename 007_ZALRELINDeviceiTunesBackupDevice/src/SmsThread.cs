@@ -203,12 +203,12 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
 		public IAsyncTask Load(SyncCompletedHandler completed, object userState)
 		{
-			return new DummyAsyncTask(success: false, completed, userState);
+			return new DummyAsyncTask(result: false, completed, userState);
 		}
 
 		public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
 		{
-			return new DummyAsyncTask(success: false, completed, userState);
+			return new DummyAsyncTask(result: false, completed, userState);
 		}
 
 		public ISmsItem SendSms(string toNumber, string content, SmsType smsType, SyncCompletedHandler completed, out IAsyncTask task)

@@ -170,7 +170,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             Stream stream = null;
             switch (attachmentDBItem.type)
             {
-                case AttachmentDBItemType.Media:
+                case AttachmentDBItemType.GUID:
                     {
                         if (string.IsNullOrEmpty(attachmentDBItem.location))
                         {
@@ -196,7 +196,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 
                         break;
                     }
-                case AttachmentDBItemType.BLOB:
+                case AttachmentDBItemType.Pieces:
                     {
                         try
                         {
@@ -221,7 +221,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         }
                         catch (Exception e)
                         {
-                            Loger.WriteLine("GetAttachmentStream ExecuteReader" + e.Message, LogerLevel.Exception);
+                            Loger.WriteLine("GetAttachmentStream ExecuteReader" + e.Message, LogerLevel.Error);
                         }
                         break;
                     }
@@ -718,7 +718,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
 
                 object msgCount = row["msgcount"];
                 thread.messageCount = row["msgcount"] == DBNull.Value ? 0 : Convert.ToInt32(msgCount.ToString());
-                thread.service = Convert.ToString(row["service"]) == "SMS" ? SmsDBServiceType.SMS : SmsDBServiceType.iMessage;
+                thread.service = Convert.ToString(row["service"]) == "SMS" ? SmsDBServiceType.SMS : SmsDBServiceType.IMeassage;
 
                 thread.unReadCount = row["unreadcount"] == DBNull.Value ? 0 : Convert.ToInt32(row["unreadcount"]);
 
@@ -770,7 +770,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine(ex.Message, LogerLevel.Exception);
+                    Loger.WriteLine(ex.Message, LogerLevel.Error);
                 }
                 if (numberTable == null || numberTable.Rows.Count == 0)
                 {
@@ -835,7 +835,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine("GetSmsAttachmentFileName ExecuteReader" + ex.Message, LogerLevel.Exception);
+                    Loger.WriteLine("GetSmsAttachmentFileName ExecuteReader" + ex.Message, LogerLevel.Error);
                     return null;
                 }
 
@@ -884,7 +884,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine("GetSmsAttachmentList data reader" + ex.Message, LogerLevel.Exception);
+                    Loger.WriteLine("GetSmsAttachmentList data reader" + ex.Message, LogerLevel.Error);
                     return null;
                 }
                 
@@ -958,7 +958,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                 smsDBItemId = item.id,
                                 mimeType = "text/plain",
                                 value = newStr,
-                                type = AttachmentDBItemType.MessageField
+                                type = AttachmentDBItemType.Text
                             });
                             sb.Remove(0, sb.Length);
                         }
@@ -979,7 +979,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                         filename = IOSUtils.ReplaceFileNameInvliadChars(fileNames[fileNames.Length - 1], '_'),
                                         location = mediaList[zeroInt].location,
                                         mimeType = mediaList[zeroInt].mimeType,
-                                        type = AttachmentDBItemType.Media
+                                        type = AttachmentDBItemType.GUID
                                     });
                             }
                         }
@@ -1007,7 +1007,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         smsDBItemId = item.id,
                         mimeType = "text/plain",
                         value = newStr,
-                        type = AttachmentDBItemType.MessageField
+                        type = AttachmentDBItemType.Text
                     });
                     sb.Remove(0, sb.Length);
                 }
@@ -1041,8 +1041,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     string strService = Convert.ToString(row["service"]);
                     if (string.Compare(strService, "iMessage", StringComparison.CurrentCultureIgnoreCase) == 0)
                     {
-                        item.smsType = SmsDBType.iMessage;
-                        item.service = SmsDBServiceType.iMessage;
+                        item.smsType = SmsDBType.IMessage;
+                        item.service = SmsDBServiceType.IMeassage;
                     }
                     else
                     {
@@ -1087,13 +1087,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     }
                     else
                     {
-                        item.sendState = SmsDBSendState.SendFailed;
+                        item.sendState = SmsDBSendState.Fail;
                     }
                 }
                 else
                 {
                     int isread = Convert.ToInt32(row["isread"].ToString());
-                    item.sendState = SmsDBSendState.Received;
+                    item.sendState = SmsDBSendState.InBox;
                     item.read = isread == 1;
                 }
                 return item;
@@ -1575,7 +1575,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     }
                 }
 
-                thread.lastState = SmsDBSendState.Unknown;
+                thread.lastState = SmsDBSendState.None;
                 // Group chats list their participants from the plist "string" entries. One-to-one
                 // chats use the chat identifier as the only number.
                 if (dataRow["roomname"] != DBNull.Value && dataRow["participants"] != DBNull.Value)
@@ -1603,7 +1603,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     thread.numbers = new string[] { Convert.ToString(dataRow["chat_identifier"]) };
                 }
 
-                thread.service = SmsDBServiceType.iMessage;
+                thread.service = SmsDBServiceType.IMeassage;
                 return thread;
             }
 
@@ -1640,7 +1640,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine(ex.Message, LogerLevel.Exception);
+                    Loger.WriteLine(ex.Message, LogerLevel.Error);
                 }
                 if (numberTable == null || numberTable.Rows.Count == 0)
                 {
@@ -1661,7 +1661,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 {
                     case (int)SMSFlags.Read:
                         {
-                            thread.lastState = SmsDBSendState.Received;
+                            thread.lastState = SmsDBSendState.InBox;
                             break;
                         }
                     case (int)SMSFlags.Send:
@@ -1670,7 +1670,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                             break;
                         }
                     default:
-                        thread.lastState = SmsDBSendState.Unknown;
+                        thread.lastState = SmsDBSendState.None;
                         break;
                 }
                 thread.service = SmsDBServiceType.SMS;
@@ -1727,7 +1727,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 // SendFailed.
                 if (flags is DBNull)
                 {
-                    thread.lastState = SmsDBSendState.SendFailed;
+                    thread.lastState = SmsDBSendState.Fail;
                 }
                 else
                 {
@@ -1737,17 +1737,17 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         case (int)MadridFlags.Read:
                         case (int)MadridFlags.UnreadLink:
                         case (int)MadridFlags.ReadLink:
-                            thread.lastState = SmsDBSendState.Received;
+                            thread.lastState = SmsDBSendState.InBox;
                             break;
                         case (int)MadridFlags.Send:
                             thread.lastState = SmsDBSendState.Sent;
                             break;
                         case (int)MadridFlags.SendError:
                         case (int)MadridFlags.SendLinkError:
-                            thread.lastState = SmsDBSendState.SendFailed;
+                            thread.lastState = SmsDBSendState.Fail;
                             break;
                         default:
-                            thread.lastState = SmsDBSendState.Unknown;
+                            thread.lastState = SmsDBSendState.None;
                             break;
                     }
                 }
@@ -1777,7 +1777,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     thread.numbers = new string[] { Convert.ToString(dataRow["madrid"]) };
                 }
 
-                thread.service = SmsDBServiceType.iMessage;
+                thread.service = SmsDBServiceType.IMeassage;
                 return thread;
             }
 
@@ -1855,7 +1855,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 DataTable dt;
                 // iMessage threads are fetched by room name and SMS threads by group id. The iOS4
                 // query is used when the madrid columns are not read.
-                if (threadType == SmsDBServiceType.iMessage)
+                if (threadType == SmsDBServiceType.IMeassage)
                 {
                     dt = msgSqlite.ExecuteDataTable(IMSGThreadItemsQuerySql,
                     new SqliteParameter("@roomName", roomName));
@@ -1991,9 +1991,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     }
                 }
 
-                if (threadType == SmsDBServiceType.iMessage)
+                if (threadType == SmsDBServiceType.IMeassage)
                 {
-                    item.smsType = SmsDBType.iMessage;
+                    item.smsType = SmsDBType.IMessage;
                 }
                 else
                 {
@@ -2005,20 +2005,20 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 // iMessage flags decide both the send state and the read state, and override the
                 // read column set just above. Flags 45069 and 102405 are treated as sent together
                 // with MadridFlags.Send. Any flag not listed gives Unknown.
-                if (threadType == SmsDBServiceType.iMessage)
+                if (threadType == SmsDBServiceType.IMeassage)
                 {
                     switch (flags)
                     {
                         case (int)MadridFlags.Unread:
                             {
-                                item.sendState = SmsDBSendState.Received;
+                                item.sendState = SmsDBSendState.InBox;
                                 item.read = false;
                                 break;
                             }
                         case (int)MadridFlags.Read:
                         case (int)MadridFlags.ReadLink:
                             {
-                                item.sendState = SmsDBSendState.Received;
+                                item.sendState = SmsDBSendState.InBox;
                                 item.read = true;
                                 break;
                             }
@@ -2032,7 +2032,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                        
                         default:
                             {
-                                item.sendState = SmsDBSendState.Unknown;
+                                item.sendState = SmsDBSendState.None;
                                 break;
                             }
                             
@@ -2043,20 +2043,20 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     switch (flags)
                     {
                         case (int)SMSFlags.Read:
-                            item.sendState = SmsDBSendState.Received;
+                            item.sendState = SmsDBSendState.InBox;
                             break;
                         case (int)SMSFlags.Send:
                             item.sendState = SmsDBSendState.Sent;
                             break;
                         case (int)SMSFlags.SendError:
-                            item.sendState = SmsDBSendState.SendFailed;
+                            item.sendState = SmsDBSendState.Fail;
                             break;
                         // Rows with flag 129 are left out of the SMS list completely: a null
                         // return makes GetThreadItems skip the row.
                         case 129:
                             return null;//ios 6.0,hide this message
                         default:
-                            item.sendState = SmsDBSendState.Unknown;
+                            item.sendState = SmsDBSendState.None;
                             break;
                     }
                 }
@@ -2071,7 +2071,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         // are dropped. dateList holds the dates seen in the current GetThreadItems
                         // call, so the first row with a given date wins and later ones return
                         // null.
-                        if (threadType == SmsDBServiceType.SMS && item.sendState != SmsDBSendState.Received)
+                        if (threadType == SmsDBServiceType.SMS && item.sendState != SmsDBSendState.InBox)
                         {
                             if (!dateList.Contains(time))
                             {
@@ -2097,7 +2097,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 int error = IOSUtils.SafeGetInt(row, "madridError");
                 if (error != 0)
                 {
-                    item.sendState = SmsDBSendState.SendFailed;
+                    item.sendState = SmsDBSendState.Fail;
                 }
                 item.attachments = ParseAttachmentList(msgSqlite, row, item);
                 return item;
@@ -2136,7 +2136,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         smsDBItemId = record.id,
                         mimeType = "text/plain",
                         value = str,
-                        type = AttachmentDBItemType.MessageField
+                        type = AttachmentDBItemType.Text
                     });
                 }
                 else if (row["attributedBody"] != DBNull.Value)
@@ -2157,7 +2157,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                             smsDBItemId = record.id,
                             mimeType = "text/plain",
                             value = str,
-                            type = AttachmentDBItemType.MessageField
+                            type = AttachmentDBItemType.Text
                         });
                     }
                     else
@@ -2265,7 +2265,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                                 smsDBItemId = record.id,
                                                 mimeType = "text/plain",
                                                 value = newStr,
-                                                type = AttachmentDBItemType.MessageField
+                                                type = AttachmentDBItemType.Text
                                             });
                                             //处理一个文件之后，字符设置为空
                                             StringBuilder subAttachment1 = sb.Remove(0, sb1.ToString().Length);
@@ -2321,7 +2321,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                         smsDBItemId = record.id,
                                         mimeType = "text/plain",
                                         value = newStr,
-                                        type = AttachmentDBItemType.MessageField
+                                        type = AttachmentDBItemType.Text
                                     });
                                     StringBuilder subAttachment1 = sb.Remove(0, sb1.ToString().Length);
                                 }
@@ -2363,7 +2363,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                             smsDBItemId = record.id,
                                             mimeType = "text/plain",
                                             value = strtext,
-                                            type = AttachmentDBItemType.MessageField
+                                            type = AttachmentDBItemType.Text
                                         });
                                     }
                                     else
@@ -2375,7 +2375,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                         {
                                             id = msgMediaId,
                                             mimeType = mimeType,
-                                            type = AttachmentDBItemType.BLOB,
+                                            type = AttachmentDBItemType.Pieces,
                                             smsDBItemId = record.id,
                                             location = sqliteReader["contentLoc"] as string,
                                             filename = sqliteReader["contentLoc"] as string
@@ -2387,7 +2387,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                     }
                     catch (Exception ex)
                     {
-                        Loger.WriteLine("ParseAttachmentList SQLiteDataReader " + ex.Message, LogerLevel.Exception);
+                        Loger.WriteLine("ParseAttachmentList SQLiteDataReader " + ex.Message, LogerLevel.Error);
                     }
                 }
                 return attachmentList.ToArray();
@@ -2421,7 +2421,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                                     filename = IOSUtils.ReplaceFileNameInvliadChars(location[location.Length - 1], '_'),
                                     location = filename,
                                     smsDBItemId = parentId,
-                                    type = AttachmentDBItemType.Media,
+                                    type = AttachmentDBItemType.GUID,
                                     mimeType = mimeType
                                 });
                             }
@@ -2430,7 +2430,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                 }
                 catch (Exception ex)
                 {
-                    Loger.WriteLine("GetSmsAttachmentFileName exception" + ex.Message, LogerLevel.Exception);
+                    Loger.WriteLine("GetSmsAttachmentFileName exception" + ex.Message, LogerLevel.Error);
                 }
             }
 

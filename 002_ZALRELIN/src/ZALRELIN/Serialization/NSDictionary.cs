@@ -26,6 +26,37 @@ namespace ZALRELIN.Serialization
         }
 
         /// <summary>
+        /// The value for key as text; null when the dictionary has none.
+        /// </summary>
+        public string TryGetString(string key)
+        {
+            object value = this[key];
+            return value != null ? value.ToString() : null;
+        }
+
+        /// <summary>
+        /// Sets key to value, a null value too.
+        /// </summary>
+        public void TrySetValue(string key, object value)
+        {
+            this[key] = value;
+        }
+
+        public void TrySetString(string key, string value)
+        {
+            this[key] = value;
+        }
+
+        /// <summary>
+        /// Sets key to value unless value is null.
+        /// </summary>
+        public void TrySetNotNullString(string key, string value)
+        {
+            if (value != null)
+                this[key] = value;
+        }
+
+        /// <summary>
         /// Reads a binary or XML plist; null when its root is not a dictionary.
         /// </summary>
         public static NSDictionary FromStream(Stream stream)

@@ -3,9 +3,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// <summary>
     /// A song of a playlist, by its track id.
     /// </summary>
-    internal class PlaylistItem : DataItem<PlaylistItem.ItemRecord>, IPlaylistItem
+    internal class PlaylistEntry : DataItem<PlaylistEntry.ItemRecord>, IPlaylistItem
     {
-        public PlaylistItem(int trackId, int order)
+        public PlaylistEntry(int trackId, int order)
         {
             Record.trackId = trackId;
             Record.order = order;
