@@ -841,6 +841,14 @@ namespace ZALRELIN.Device.Android
             }
         }
 
+        /// <summary>
+        /// False once a connect found the phone waiting for the user to allow this computer's adb key.
+        /// </summary>
+        public bool IsAuth()
+        {
+            return connectionStatus != DeviceConnectionStatus.AuthenticationFailed;
+        }
+
         public bool IsBlockingEvents
         {
             get

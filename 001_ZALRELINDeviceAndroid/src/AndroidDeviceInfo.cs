@@ -5,7 +5,6 @@ namespace ZALRELIN.Device.Android
     using System.Diagnostics;
     using System.Globalization;
     using System.Xml;
-    using ZALRELIN.UI;
     using ZALRELIN.Device.Android.Protocols;
     using ZALRELIN.Device.Android.Protocols.Packets;
     using ZALRELIN.Common;

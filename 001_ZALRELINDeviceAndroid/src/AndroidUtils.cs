@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Android
         /// </summary>
         private readonly static DateTime originalDateTime = new DateTime(1970, 1, 1, 0, 0, 0);
 
-        public static string UpperFirstLetter(string value)
+        public static string UpperFirstLetter(this string value)
         {
             if (!string.IsNullOrEmpty(value))
             {

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
-using MediaInfo.ZALRELIN;
-using MediaInfo.ZALRELIN.Device;
+using ZALRELIN;
+using ZALRELIN.Device;
 using ZALRELIN.Common;
 using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;

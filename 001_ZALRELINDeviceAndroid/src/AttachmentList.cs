@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using MediaInfo.ZALRELIN;
-using MediaInfo.ZALRELIN.Device;
-using MediaInfo.ZALRELIN.Device.Sms;
+using ZALRELIN;
+using ZALRELIN.Device;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.Android
@@ -200,12 +199,12 @@ namespace ZALRELIN.Device.Android
 			return doc.OuterXml;
 		}
 
-		public MediaInfo.ZALRELIN.IAsyncTask Save(SyncCompletedHandler callback, object userState)
+		public IAsyncTask Save(SyncCompletedHandler callback, object userState)
 		{
 			return this.Save(callback, null, userState);
 		}
 
-		public MediaInfo.ZALRELIN.IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
+		public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
 		{
 			MultiAsyncTask task = new MultiAsyncTask(allCompleted, userState);
 
@@ -221,7 +220,7 @@ namespace ZALRELIN.Device.Android
 			return task;
 		}
 
-		public MediaInfo.ZALRELIN.IAsyncTask Load(SyncCompletedHandler callback, object userState)
+		public IAsyncTask Load(SyncCompletedHandler callback, object userState)
 		{
 			throw new NotSupportedException();
 		}

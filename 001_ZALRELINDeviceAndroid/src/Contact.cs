@@ -380,7 +380,7 @@ namespace ZALRELIN.Device.Android
         #endregion
 
         #region Task
-        public IxveTor.Threading.IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
+        public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
         {
             IQQueryTask task = this.GetSaveTask(completed, userState);
             // GetSaveTask returns null both for unchanged contacts and for deletes completed

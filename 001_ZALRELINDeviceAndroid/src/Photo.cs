@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Android
     /// One picture on the phone. The phone's media id is 0 until an upload has been scanned.
     /// </summary>
     internal class Photo : DataItem<Photo.PhotoRecord>,
-        IPhoto
+        IPhoto, IObjectIdKeyDataItem
     {
         public Photo(PhotoFolder folder, AP.ImageNode node)
         {

@@ -7,7 +7,7 @@ using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;
 using ZALRELIN.Conversion;
 
-namespace ZALRELIN.Device.Android
+namespace ZALRELIN.Device.Android.Protocols
 {
     internal class SessionManager : IDisposable
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using MediaInfo.ZALRELIN;
-using MediaInfo.ZALRELIN.Device;
+using ZALRELIN;
+using ZALRELIN.Device;
 using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;
 
@@ -303,7 +303,7 @@ namespace ZALRELIN.Device.Android
 			}
 		}
 
-		public MediaInfo.ZALRELIN.IAsyncTask Load(SyncCompletedHandler completed, object userState)
+		public IAsyncTask Load(SyncCompletedHandler completed, object userState)
 		{
 			// A thread with no phone id cannot be queried, so the summary is recomputed from the
 			// locally held messages and the task completes at once.
@@ -377,7 +377,7 @@ namespace ZALRELIN.Device.Android
 			}
 		}
 
-		public MediaInfo.ZALRELIN.IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
+		public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
 		{
 			IQQueryTask task = this.GetSaveTask(completed, userState);
 			// Queued through the owner's delayed commit rather than run immediately. Deleted
@@ -391,11 +391,11 @@ namespace ZALRELIN.Device.Android
 		{
 			switch (this.ItemState)
 			{
-				case MediaInfo.ZALRELIN.Device.DataItemState.Inserted:
+				case DataItemState.Inserted:
 					{
 						return this.GetSaveTask(MediaAction.add, OnAddThread, completed, userState);
 					}
-				case MediaInfo.ZALRELIN.Device.DataItemState.Deleted:
+				case DataItemState.Deleted:
 					{
 						// A thread never stored on the phone is deleted locally. The delete is
 						// accepted and reported as OK without a request.
@@ -408,13 +408,13 @@ namespace ZALRELIN.Device.Android
 							this.AcceptChanges();
 
 							if (completed != null)
-								completed(this, new SyncItemCompletedEventArgs(userState, this, MediaInfo.ZALRELIN.SyncResult.OK, 0, string.Empty, SyncItemAction.Delete));
+								completed(this, new SyncItemCompletedEventArgs(userState, this, SyncResult.OK, 0, string.Empty, SyncItemAction.Delete));
 
 						}
 
 						break;
 					}
-				case MediaInfo.ZALRELIN.Device.DataItemState.Updated:
+				case DataItemState.Updated:
 					{
 						return this.GetSaveTask(MediaAction.update, OnUpdateThread, completed, userState);
 					}

@@ -1,1 +1,1 @@
-namespace ZALRELIN.Device{public enum AccountKind{Unknown=0,Local=1,Cloud=2,SIM=3,}}
+namespace ZALRELIN.Device{public enum AccountKind{Unknown=0,Local=1,Cloud=2,SIM=3,Static=Local,AllowEdit=Cloud,}}

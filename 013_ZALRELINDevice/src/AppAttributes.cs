@@ -3,4 +3,5 @@ namespace ZALRELIN.Device{using System;[Flags]public enum AppAttributes:int{None
 /// <summary>
 /// Flag values start at 0x2; bit 0x1 is unassigned.
 /// </summary>
-CanntMove=0x00000010,IsBoot=0x00000020,}}
+CanntMove=0x00000010,IsBoot=0x00000020,
+		System = IsSystem}}

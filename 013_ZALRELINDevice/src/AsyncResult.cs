@@ -23,7 +23,7 @@ CompletedSynchronously{get{return this.isCompleted&&this.synchronous;}}
 /// <summary>
 /// A handle created after completion starts signalled, so late waiters never block.
 /// </summary>
-public bool Synchronous{get{return synchronous;}}public bool IsCompleted{get{
+public bool Synchronous{get{return synchronous;}}public virtual bool IsCompleted{get{
 return isCompleted;}}public object AsyncState{get{return userState;}}public
 object UserState{get{return userState;}}public object SyncRoot{get{return
 invokeSyncObject;}}}}

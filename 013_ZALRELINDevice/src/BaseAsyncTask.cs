@@ -31,7 +31,7 @@ synchronous||this.taskState==AsyncTaskState.None)Complete();}}public void
 Sleep(int millisecondsTimeout){if(millisecondsTimeout<=500)WaitDoneInternal(
 millisecondsTimeout);else{int tickCount=Environment.TickCount;while(!
 IsCancelled&&!IsCompleted&&Environment.TickCount-tickCount<millisecondsTimeout)
-WaitDoneInternal(500);}}public bool WaitDone(){return this.WaitDone(-1);}public
+WaitDoneInternal(500);}}public virtual bool WaitDone(){return this.WaitDone(-1);}public
 virtual bool WaitDone(int millisecondsTimeout){OnWaiting(EventArgs.Empty);
 // WaitDone raises Waiting before blocking; -1 waits with no time limit.
 return WaitDoneInternal(millisecondsTimeout);}public
@@ -118,7 +118,7 @@ value;}}public Exception Error{get{return error;}protected set{error=value;}}
 /// <summary>
 /// Lock-free subscribe with compare-and-swap retry, like the other events.
 /// </summary>
-public event ProgressChangedEventHandler ProgressChanged{add{
+public virtual event ProgressChangedEventHandler ProgressChanged{add{
 ProgressChangedEventHandler eventHandler=this.progressChanged,WrappedHandler=
 null;do{WrappedHandler=eventHandler;eventHandler=Interlocked.CompareExchange<
 ProgressChangedEventHandler>(ref this.progressChanged,(

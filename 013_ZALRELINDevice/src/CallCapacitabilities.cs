@@ -11,6 +11,9 @@ namespace ZALRELIN.Device
         None = 0x0,
         Call = 0x2,
         Hangup = 0x4,
-        CallInNotify = 0x8
+        CallInNotify = 0x8,
+        GetList = 0x10,
+        AddNormalProperty = 0x20,
+        DeleteNormalProperty = 0x40
     }
 }

@@ -11,5 +11,9 @@ namespace ZALRELIN.Device
         InAccept = 3,
         InMissed = 4,
         Unsaved = 5,
+        incoming = InAccept,
+        missed = InMissed,
+        outgoing = OutAccept,
+        unknown = Unknown
     }
 }

@@ -14,6 +14,15 @@ namespace ZALRELIN.Device
         ConfirmUpdateDaemon = 6,
         Loading = 7,
         Loaded = 8,
-        Finished = 9
+        Finished = 9,
+        AndroidSettingTip = NeedAllowUnknownSource,
+        BeginOperateDaemon = StartDaemon,
+        WaitDaemonStarting = StartDaemon,
+        InstallDaemon = UpdateDaemon,
+        ForwardPort = StartSession,
+        ConnectCommandChannel = StartSession,
+        ConnectDaemonCommandChannel = StartSession,
+        CheckStorageInfo = Loading,
+        DeviceConnected = Finished
     }
 }

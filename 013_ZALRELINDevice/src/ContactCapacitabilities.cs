@@ -15,6 +15,12 @@ namespace ZALRELIN.Device
         MultiNotes = 0x10,
         MultiDates = 0x20,
         IMLabels = 0x40,
-        IMProviders = 0x80
+        IMProviders = 0x80,
+        GetList = 0x100,
+        AddContact = 0x200,
+        DeleteContact = 0x400,
+        AddNormalProperty = 0x800,
+        DeleteNormalProperty = 0x1000,
+        UpdateNormalProperty = 0x2000
     }
 }

@@ -14,6 +14,11 @@ namespace ZALRELIN.Device
         Rollback = 4,
         Commit = 8,
         Add = 16,
-        Clear = 32
+        Clear = 32,
+        AcceptChanges = Commit,
+        RejectChanges = Rollback,
+        Insert = Add,
+        Remove = Delete,
+        Item_ItemProperyChanged = Change
     }
 }

@@ -13,6 +13,17 @@ namespace ZALRELIN.Device
         Unchanged = 2,
         Added = 4,
         Deleted = 8,
-        Modified = 16
+        Modified = 16,
+        Add = Added,
+        Inserted = Added,
+        New = Added,
+        Change = Modified,
+        Changed = Modified,
+        Updated = Modified,
+        Delete = Deleted,
+        Remove = Deleted,
+        Removed = Deleted,
+        UnChanged = Unchanged,
+        Clean = Unchanged
     }
 }

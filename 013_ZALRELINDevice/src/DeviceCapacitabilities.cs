@@ -4,7 +4,7 @@ namespace ZALRELIN.Device
     /// Each member is its own bit but there is no [Flags] attribute, so ToString prints a number
     /// for a combined value instead of the member names.
     /// </summary>
-    public enum DeviceCapacitabilities : int
+    public enum DeviceCapacitabilities : long
     {
         None = 0,
         ProcessManager = 0x1,
@@ -35,6 +35,19 @@ namespace ZALRELIN.Device
         /// <summary>
         /// ClearPrivacy is bit 25; adding a capability must take the next unused bit.
         /// </summary>
-        ClearPrivacy = 0x2000000
+        ClearPrivacy = 0x2000000,
+        Application = AppManagable,
+        CallHistory = CallLog,
+        FileExplorer = FileManagable,
+        Picture = Photo,
+        SMS = Sms,
+        BackupRestore = 0x4000000,
+        Chat = 0x8000000,
+        DataTransferInOut = 0x10000000,
+        DeviceInfo = 0x20000000,
+        FtpManager = 0x40000000,
+        Settings = 0x80000000,
+        UserInfo = 0x100000000,
+        Wipe = 0x200000000
     }
 }

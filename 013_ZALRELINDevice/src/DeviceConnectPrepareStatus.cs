@@ -14,6 +14,10 @@ namespace ZALRELIN.Device
         DeviceInterfaceOk = 0x2,
         ServiceOk = 0x4,
         SoftwareOk = 0x8,
-        AllOk = 0xF
+        AllOk = 0xF,
+        HealthyDriver = DriverOk,
+        AdbInterface = DeviceInterfaceOk,
+        Exist = ServiceOk,
+        Normal = SoftwareOk
     }
 }

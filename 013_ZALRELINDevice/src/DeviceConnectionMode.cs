@@ -13,5 +13,8 @@ namespace ZALRELIN.Device
         SerialPort = 5,
         Backup = 6,
         Restore = 7,
+        Cable = USB,
+        Emulated = 8,
+        UsbStorage = 9
     }
 }

@@ -15,5 +15,10 @@ namespace ZALRELIN.Device
         Password = 6,
         Freeze = 7,
         Recovery = 8,
+        Connected = Online,
+        Unknown = None,
+        AuthenticationFailed = Auth,
+        Disabled = 9,
+        Missing = 10
     }
 }

@@ -11,5 +11,8 @@ namespace ZALRELIN.Device
         NeedsReinstall = 3,
         FailedInstall = 4,
         FinishInstall = 5,
+        Unknow = None,
+        Unknown = None,
+        Banned = 6
     }
 }

@@ -368,7 +368,29 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
-		IsMovingPlace = 64
+		IsMovingPlace = 64,
+		ALLOWDELETE = CanRemove,
+		Delete = CanRemove,
+		Removable = CanRemove,
+		Rename = CanRename,
+		CanRenamed = CanRename,
+		ALLOWWRITE = CanModify,
+		ALLOWINSERT = CanAdd,
+		Extendible = CanAdd,
+		NEWADDED = NewAdded,
+		NewCreated = NewAdded,
+		Uploading = IsUploading,
+		Overwrite = 256,
+		ALLOWREAD = 512,
+		ReadOnly = 1024,
+		Authorization = 2048,
+		Authorized = 4096,
+		Drag = 8192,
+		HasArt = 16384,
+		HideFileSystemFolder = 32768,
+		HideInOnlineStore = 65536,
+		HideInPC = 131072,
+		SmartAlbum = 262144
 	}
 	[Flags]
 	public enum MediaCapacitability
@@ -378,7 +400,22 @@ namespace ZALRELIN.Device
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
-		CameraReadOnly = 32
+		CameraReadOnly = 32,
+		CanGet = 64,
+		CanPut = 128,
+		CanClear = 256,
+		Add = 512,
+		Asyncable = 1024,
+		Batchable = 2048,
+		DeleteFromDevice = 4096,
+		LoadList = 8192,
+		LoadThumbnail = 16384,
+		ModifyName = 32768,
+		Playback = 65536,
+		QualitativeAspectRatio = 131072,
+		Record = 262144,
+		SyncFiles = 524288,
+		Updatable = 1048576
 	}
 	[Flags]
 	public enum MediaCategoryType
@@ -409,7 +446,8 @@ namespace ZALRELIN.Device
 		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
-		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos
+		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Video = Movie
 	}
 	public enum MediaFolderCategory
 	{
@@ -419,7 +457,11 @@ namespace ZALRELIN.Device
 		Download,
 		Virtual,
 		MyStream,
-		SharedStream
+		SharedStream,
+		MyCamera = Camera,
+		MyPhotos = Library,
+		Ordinary = None,
+		User = Virtual
 	}
 	public enum MediaType
 	{
@@ -438,7 +480,15 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
-		TextFile = 512
+		TextFile = 512,
+		Music = Audio,
+		audio = Audio,
+		video = Video,
+		image = Image,
+		Photos = Image,
+		JpgMedia = Image,
+		none = Unknown,
+		SmilDocument = 1024
 	}
 	public enum MobileFileErrorCode
 	{
@@ -466,7 +516,8 @@ namespace ZALRELIN.Device
 		Windows = 8,
 		BlackBerry = 16,
 		MTK = 32,
-		Backup = 64
+		Backup = 64,
+		Blackberry = BlackBerry
 	}
 	[Flags]
 	public enum MobileSyncMethods
@@ -479,7 +530,20 @@ namespace ZALRELIN.Device
 		All = Smart | Batch,
 		Batch = 1,
 		Smart = 2,
-		Transaction = 4
+		Transaction = 4,
+		Incremental = Smart,
+		GetAll = 8,
+		PutAll = 16,
+		Read = 32,
+		Write = 64,
+		List = 128,
+		Page = 256,
+		Data = 512,
+		Full = 1024,
+		Asynchronous = 2048,
+		Synchronous = 4096,
+		PassiveReadWrite = 8192,
+		Statistics = 16384
 	}
 	[Flags]
 	public enum MobileSyncSupports
@@ -487,7 +551,18 @@ namespace ZALRELIN.Device
 		None = 0,
 		Read = 1,
 		Write = 2,
-		ReadWrite = Read | Write
+		ReadWrite = Read | Write,
+		GetAll = Read,
+		PutAll = Write,
+		PageRead = 4,
+		Add = 8,
+		Remove = 16,
+		Modified = 32,
+		New = 64,
+		GetInfo = 128,
+		MultiFolder = 256,
+		Sound = 512,
+		Video = 1024
 	}
 	internal static class NativeMethods
 	{
@@ -504,6 +579,7 @@ namespace ZALRELIN.Device
 		public const int CM_PROB_FAILED_START = 10;
 		public const int CM_PROB_WAITING_ON_DEPENDENCY = 51;
 		public const int CM_PROB_UNSIGNED_DRIVER = 52;
+		public static readonly Guid AndroidWinUSBClassId = new Guid("3F966BD9-FA04-4EC5-991C-D326973B5128");
 	}
 	public enum PhotoOrientation
 	{
@@ -529,7 +605,8 @@ namespace ZALRELIN.Device
 		/// Customer and takes 1.
 		/// </summary>
 		Customer = 0,
-		Smart
+		Smart,
+		Order = Normal
 	}
 	public enum PrivatedRootStatus
 	{
@@ -541,7 +618,9 @@ namespace ZALRELIN.Device
 		None,
 		Preset,
 		User,
-		All
+		All,
+		Static = Preset,
+		AllowEdit = User
 	}
 	[Flags]
 	public enum PropertyLabelType
@@ -565,7 +644,14 @@ namespace ZALRELIN.Device
 		/// All is 4095, which covers bits 1 through 2048 but leaves out InternetCall (8192) and
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
-		All = 4095
+		All = 4095,
+		Phone = Number,
+		PhoneNumber = Number,
+		IM = Im,
+		Sip = SipAddress,
+		SpecialDate = Dates,
+		Event = Dates,
+		Relation = 16
 	}
 	public enum PublicRootStatus
 	{
@@ -580,7 +666,26 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Add = 1,
 		Change,
-		Clear
+		Clear,
+		Save = Add,
+		SaveChanges = Add,
+		SaveNowVisible = Add,
+		SyncChanges = Add,
+		DeletingItems = Add,
+		Normal = Add,
+		Load = Change,
+		LoadAll = Change,
+		AddNewChanges = Change,
+		ModifyingItems = Change,
+		MatchItem = Change,
+		Sync = Change,
+		ClearAll = Clear,
+		SaveAll = Clear,
+		SyncAll = Clear,
+		OverwriteAllChanges = Clear,
+		ReplacingAll = Clear,
+		Replace = Clear,
+		MakeVerion = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -691,7 +796,11 @@ namespace ZALRELIN.Device
 		Folders = 2,
 		MMS = 8,
 		MultiRecipients = 16,
-		SendMsg = 32
+		SendMsg = 32,
+		Asyncable = 1,
+		Batchable = 4,
+		Updatable = 64,
+		Transactionable = 128
 	}
 	public enum SmsChatType
 	{
@@ -707,7 +816,9 @@ namespace ZALRELIN.Device
 	public enum SmsDirection
 	{
 		Inbox,
-		Outbox = 1
+		Outbox = 1,
+		Incoming = Inbox,
+		Srv2MT = Inbox
 	}
 	public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
     public enum SmsSendState
@@ -718,7 +829,11 @@ namespace ZALRELIN.Device
         Draft,
         Pending,
         Fail,
-        Sending
+        Sending,
+        Inbox = InBox,
+        InSending = Sending,
+        Queued = Pending,
+        Finish = Sent
     }
     /// <summary>
     /// 表示sms的类型
@@ -742,7 +857,8 @@ namespace ZALRELIN.Device
         /// <summary>
         /// 未知
         /// </summary>
-        Unknown = -1
+        Unknown = -1,
+		MmsPush = 3
 	}
 	public enum StorageCardState
 	{
@@ -760,14 +876,22 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Unmounted,
 		Mounted,
-		Shared
+		Shared,
+		Unmount = Unmounted
 	}
 	public enum StoreMedium
 	{
 		Unknown = 0,
 		Memory,
 		SDCard,
-		BuiltinCard
+		BuiltinCard,
+		Null = Unknown,
+		Internal = Memory,
+		Device = Memory,
+		Card = BuiltinCard,
+		ExternalCard = SDCard,
+		ExtSDCard = SDCard,
+		ExternalMemory = SDCard
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
@@ -775,7 +899,12 @@ namespace ZALRELIN.Device
 		None = 0,
 		Add,
 		Delete,
-		Change
+		Change,
+		Added = Add,
+		Modified = Change,
+		Remove = Delete,
+		Removed = Delete,
+		AsyncSaveRecord = Delete
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
@@ -789,7 +918,22 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Failed = Failure,
 		Timeout,
-		Cancelled
+		Cancelled,
+		Completed = Success,
+		OK = Success,
+		Ok = Success,
+		Succeed = Success,
+		SucceedCompleted = Success,
+		Succeeded = Success,
+		Successful = Success,
+		Sucess = Success,
+		completed = Success,
+		Error = Failure,
+		Fail = Failure,
+		error = Failure,
+		UnkownError = Unknown,
+		cancelled = Cancelled,
+		timeout = Timeout
 	}
 	public enum SyncState
 	{
@@ -797,7 +941,39 @@ namespace ZALRELIN.Device
 		Loading,
 		Loaded,
 		Saving,
-		Error
+		Error,
+		Default = None,
+		NotInited = None,
+		NotLoaded = None,
+		NotSync = None,
+		Unsync = None,
+		Unknown = None,
+		Ready = None,
+		Inited = Loading,
+		InSync = Loading,
+		Running = Loading,
+		Sync = Loading,
+		Syncing = Loading,
+		Pending = Loading,
+		Complete = Loaded,
+		Completed = Loaded,
+		Done = Loaded,
+		Finish = Loaded,
+		Succeed = Loaded,
+		Successful = Loaded,
+		SyncCompleted = Loaded,
+		Synced = Loaded,
+		Synchronized = Loaded,
+		InSave = Saving,
+		SaveSyncing = Saving,
+		Saveing = Saving,
+		Fail = Error,
+		Failed = Error,
+		LoadFailed = Error,
+		NetError = Error,
+		SyncExceptionError = Error,
+		SyncFailed = Error,
+		SyncFailure = Error
 	}
 	public enum TaskCompletedStatus
 	{
@@ -822,7 +998,9 @@ namespace ZALRELIN.Device
 		Online,
 		Connected,
 		Freeze,
-		Reconnect
+		Reconnect,
+		ADBDevice = Online,
+		CommandChannel = Connected
 	}
 	/// <summary>
 	/// This enum has no Flags attribute, yet from Media onward its values are single bits, and
@@ -838,7 +1016,10 @@ namespace ZALRELIN.Device
 		Setting = 16,
 		WipeData = 32,
 		OpenFindMyiPhone = 64,
-		ResetFactory = 128
+		ResetFactory = 128,
+		FactoryRestore = ResetFactory,
+		Message = 256,
+		Sdcard = 512
 	}
 	public enum WipeLevel
 	{
@@ -895,7 +1076,12 @@ namespace ZALRELIN.Device
 		WipeData = 17,
 		BackupiDevice = 18,
 		RestoreiDevice = 19,
-		RebootEfficient = 20
+		RebootEfficient = 20,
+		Common_Mobile_WipeApp = App,
+		Common_Mobile_WipeMusic = Media,
+		Common_Mobile_WipePhoto = Photo,
+		Common_Mobile_WipeSMS = Messages,
+		Common_Mobile_WipeSdcard = 21
 	}
 	public delegate void WipeStepChangedEventHandler(object sender, WipeStepChangedEventArgs e);
 

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Android.Protocols
     using System.Threading;
     using System.Net.Sockets;
     using System.Timers;
-    using ZalrelinCommon;
+    using ZALRELIN.Common;
     using ZALRELIN.Device.Android.Protocols.Packets;
     using ZALRELIN.Serialization;
 

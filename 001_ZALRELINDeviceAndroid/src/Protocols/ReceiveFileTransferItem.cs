@@ -3,7 +3,7 @@ namespace ZALRELIN.Device.Android.Protocols
     using System;
     using System.IO;
     using System.Diagnostics;
-    using ZalrelinCommon;
+    using ZALRELIN.Common;
 
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Xml;
+using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.Android.Protocols.Packets
 {

@@ -3,7 +3,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
     using System;
     using System.Xml.Serialization;
     using System.Xml;
-    using ZalrelinCommon;
+    using ZALRELIN.Common;
     using ZALRELIN.Serialization;
 
 

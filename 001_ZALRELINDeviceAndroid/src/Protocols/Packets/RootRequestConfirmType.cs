@@ -8,6 +8,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
     public enum RootRequestConfirmType
     {
         [XmlEnum("1")]
-        DaemonRequestRoot = 0
+        DaemonRequestRoot = 0,
+        requestpower = DaemonRequestRoot
     }
 }
