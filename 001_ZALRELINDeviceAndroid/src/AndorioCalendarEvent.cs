@@ -325,7 +325,7 @@ namespace ZALRELIN.Device.Android {
                     Description     = node.desc;
                     CalendarId      = node.calendarid;
                     CalendarName    = node.calendarname;
-                    Repeat          = node.repeat;
+                    Repeat          = (CalendarEventRepeatType)node.repeat;
                     Transparency    = (CalendarEventTransparency)node.transparency;
                     Interval        = node.interval;
                     // int.Parse throws on a non-numeric originalid. That exception is caught by
@@ -338,7 +338,7 @@ namespace ZALRELIN.Device.Android {
                     AllDay = (node.allday == 0) ? false : true;
                     HasAlarm = node.hasalarm == 0 ? false : true;
                     Visibility      = (CalendarEventVisibility)node.visibility;
-                    Status          = node.status;
+                    Status          = (CalendarEventStatus)node.status;
                     RepeatByDay     = node.repeatByDay;
                     TimeZone = node.timezone;
                     // An event without a time zone is treated as UTC.
@@ -442,14 +442,14 @@ namespace ZALRELIN.Device.Android {
                             node.desc = string.IsNullOrEmpty(Notes) ? Description : Notes + Environment.NewLine + Description;
                             node.calendarid = CalendarId;
                             node.calendarname = CalendarName;
-                            node.repeat = Repeat;
+                            node.repeat = (EventRepeatType)Repeat;
                             node.repeatuntiltime = RepeatUtilTime;
                             node.accountname = AccountName;
                             node.accounttype = AccountType;
                             node.allday = AllDay ? 1 : 0;
                             node.hasalarm = Reminders != null && Reminders.Count > 0 ? 1 : 0;
                             node.visibility = (int)Visibility;
-                            node.status = Status;
+                            node.status = (EventStatus)Status;
                             // The original duration string read from the device is sent back
                             // unchanged when present. Otherwise it is rebuilt from Duration.
                             if (Sduration != null)

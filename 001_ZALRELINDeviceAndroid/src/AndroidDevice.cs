@@ -673,7 +673,7 @@ namespace ZALRELIN.Device.Android
                 bool hasRetryAuth = false;
 
                 //等待设备上线
-                IAsyncTask waitDeviceTask = AdbHelper.WaitForDevice(this, deviceInfo.PSN, null, null);
+                IAsyncTask waitDeviceTask = AdbHelper.WaitForDevice(this, deviceInfo.PSN, (SyncCompletedHandler)null, null);
                 // Loops until the device appears or the task is cancelled. A timeout alone never
                 // ends the wait.
                 while (!(result = task.WaitTaskDone(waitDeviceTask, 10 * 1000)))

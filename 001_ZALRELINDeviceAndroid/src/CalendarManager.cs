@@ -227,7 +227,7 @@ namespace ZALRELIN.Device.Android
                 // the old id is kept to find its events once the save completes.
                 int oldId = calendar.Id;
                 // Bind for calendar
-                IAsyncTask task = calendar.GetSaveTask(delegate(object sender, SyncItemCompletedEventArgs e) 
+                IQQueryTask task = calendar.GetSaveTask(delegate(object sender, SyncItemCompletedEventArgs e) 
                 {
                     
                     if (e.Result == SyncResult.Successful)
@@ -241,7 +241,7 @@ namespace ZALRELIN.Device.Android
                                 // device's id, and are added to the running batch from this
                                 // callback.
                                 calEvent.CalendarId = calendar.Id;
-                                IAsyncTask calEventTask = calEvent.GetSaveTask(null, null);
+                                IQQueryTask calEventTask = calEvent.GetSaveTask(null, null);
                                 if (calEventTask != null)
                                 {
                                     tasks.Add(calEventTask);

@@ -1123,6 +1123,10 @@ namespace ZALRELIN.Device.Android
             {
                 this.owner = owner;
             }
+            public PropertyList(IEnumerable<TI> collection)
+                : base(collection)
+            {
+            }
             public PropertyList(Contact owner, IEnumerable<TI> collection)
                 : this(collection)
             {
@@ -1251,7 +1255,7 @@ namespace ZALRELIN.Device.Android
                 // Group links made here carry the list's owner so that their Name can be resolved
                 // through the contact's manager.
                 IContactGroupProperty item = new GroupProperty(this.owner, groupid);
-                this.Add(item);
+                this.Add((GroupProperty)item);
                 return item;
             }
 
@@ -1465,7 +1469,7 @@ namespace ZALRELIN.Device.Android
             public IContactDateProperty Add(string name, DateTime value)
             {
                 IContactDateProperty iitem = new DateProperty(name, value);
-                base.Add(iitem);
+                base.Add((DateProperty)iitem);
                 return iitem;
             }
 

@@ -404,7 +404,7 @@ namespace ZALRELIN.Device.Android
                     this.filesize = node.filesize;
                 else
                     this.filesize = node.size;
-                this.orientation = node.orientation;
+                this.orientation = (PhotoOrientation)node.orientation;
                 this.addedTime = AndroidUtils.AutoUTCToDateTime(node.addtime);
                 this.modifiedTime = AndroidUtils.AutoUTCToDateTime(node.lastmodified);
                 this.mimetype = node.mimetype;
@@ -419,7 +419,7 @@ namespace ZALRELIN.Device.Android
                     case DataItemState.Added:
                         node.path = this.path;
                         node.size = this.filesize;
-                        node.orientation = this.orientation;
+                        node.orientation = (AP.ImageOrientation)this.orientation;
                         node.addtime = AndroidUtils.DateTimeToUTC(this.addedTime);
                         node.lastmodified = AndroidUtils.DateTimeToUTC(this.modifiedTime);
                         node.mimetype = this.mimetype;

@@ -194,9 +194,9 @@ namespace ZALRELIN.Device.Android
                 case PurposeOfPrepareSave.SaveNowVisible:
                     return new DummyAsyncTask(true, completed, userState);
 
-                // SaveAll loads from the device only when the threads are not already fully
+                // Change loads from the device only when the threads are not already fully
                 // synced.
-                case PurposeOfPrepareSave.SaveAll:
+                case PurposeOfPrepareSave.Change:
                     if (threads.SyncState == SyncState.SyncCompleted)
                     {
                         return new DummyAsyncTask(true, completed, userState);
@@ -221,7 +221,7 @@ namespace ZALRELIN.Device.Android
             {
                 // The default SMS app role exists only from Android KitKat. Below it, reads return
                 // the cached name and writes do nothing.
-                return device.DeviceInfo.AndroidVersionCode >= AndroidVersionCodeDefinition.ANDROID_KITKAT;
+                return device.DeviceInfo.AndroidVersionCode >= AndroidVersionCode.KitKat;
             }
         }
 
@@ -290,7 +290,7 @@ namespace ZALRELIN.Device.Android
                 {
                     // Fire-and-forget: the result is not awaited, so a read straight after may
                     // still return the old app.
-                    var task = Session.SendIQPacket(new IQPacket(IQPacketType.set, new AppInfoQuery(MediaAction.smsapp, value)), null, null);
+                    var task = Session.SendIQPacket(new IQPacket(IQPacketType.set, new AppInfoQuery(MediaAction.smsapp, value)), (IQResponseEventHandler)null, null);
                 }
             }
         }

@@ -61,7 +61,7 @@ namespace ZALRELIN.Device.Android
                 {
                     Session session = this.smsManager.Device.Session;
                     IQPacket packet = new IQPacket(IQPacketType.set, new SmsBatchUpdateQuery(MediaAction.batch, list.ToArray()));
-                    IQAsyncResult result = session.SendIQPacket(packet, new IQResponseEventHandler(this.OnSaveSmses), null);
+                    IIQAsyncResult result = session.SendIQPacket(packet, new IQResponseEventHandler(this.OnSaveSmses), null);
                     return base.WaitTaskDone(result);
                 }
             }

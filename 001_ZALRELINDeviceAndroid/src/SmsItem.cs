@@ -48,7 +48,7 @@ namespace ZALRELIN.Device.Android
                 number = node.number;
                 smstype = node.smstype;
                 time = AndroidUtils.UTCToDateTime(node.time);
-                sendstate = node.type;
+                sendstate = (SmsSendState)node.type;
                 contactid = node.contactid.ToString(CultureInfo.InvariantCulture);
                 threadid = node.threadid;
                 locked = (node.locked != 0);
@@ -97,7 +97,7 @@ namespace ZALRELIN.Device.Android
                         node.number = this.number;
                         node.smstype = this.smstype;
                         node.time = AndroidUtils.DateTimeToUTC(this.time);
-                        node.type = this.sendstate;
+                        node.type = (PacketSmsSendState)this.sendstate;
                         node.threadid = smsItem.thread.Id;
                         node.locked = (!this.locked ? 0 : 1);
                         node.read = (!this.read ? 0 : 1);

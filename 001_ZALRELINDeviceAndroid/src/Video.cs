@@ -268,7 +268,7 @@ namespace ZALRELIN.Device.Android
       {
         // A detached item was removed from its list during the upload, so it is neither reloaded
         // nor accepted.
-        if (this.ItemState != ZALRELIN.DataItemState.Detached)
+        if (this.ItemState != DataItemState.Detached)
         {
           if (mediaTask.ScanResult.mediascanner != null)
             this.Load(mediaTask.ScanResult.mediascanner);

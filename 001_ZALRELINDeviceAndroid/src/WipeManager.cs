@@ -110,7 +110,7 @@ namespace ZALRELIN.Device.Android
                                     try
                                     {
                                         bool ret = AdbHelper.ClearAppData(this.device, list[j].PackageName, this.device.DeviceInfo.PSN, out msg);
-                                        list[j].Delete();
+                                        ((IDataItem)list[j]).Delete();
                                         bool flag = list[j].Save(null, null).WaitDone();
                                         // Progress is shared evenly across apps. For example, with
                                         // 4 apps, the third one reports 75.

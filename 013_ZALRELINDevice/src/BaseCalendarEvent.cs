@@ -70,6 +70,7 @@ namespace ZALRELIN.Device
 		public int RepeatCount
 		{
 			get { return Record.RepeatCount; }
+			set { Record.RepeatCount = value; }
 		}
 
 		public string RepeatByDay
@@ -159,11 +160,13 @@ namespace ZALRELIN.Device
 		public int OriginID
 		{
 			get { return Record.OriginID; }
+			set { Record.OriginID = value; }
 		}
 
 		public DateTime OriginDate
 		{
 			get { return Record.OriginDate; }
+			set { Record.OriginDate = value; }
 		}
 
 		public ICalendarReminderList Reminders

@@ -267,7 +267,7 @@ namespace ZALRELIN.Device
 			get { return false; }
 		}
 
-		object ICollection.SyncRoot
+		public object SyncRoot
 		{
 			get { return ((ICollection)items).SyncRoot; }
 		}

@@ -558,7 +558,7 @@ namespace ZALRELIN.Device.Android.Protocols{
                                                 if(int.TryParse(reader.Value,out bindPort)){
                                                     //中止当前会话
                                                     this.OnPacketLog(string.Format("<{0} port=\"{1}\">",
-                                                        this.SessionNodeName,
+                                                        SessionNodeName,
                                                         bindPort), PacketDirection.Recv);
                                                     this.KillSession(true);
                                                     this.DisConnect(false, EventArgs.Empty);

@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+	public class MobileNotEnoughSpaceException : MobileIOException
+	{
+		public MobileNotEnoughSpaceException()
+			: base("There is not enough space on the device.")
+		{
+		}
+	}
+}
