@@ -19,6 +19,9 @@ namespace ZALRELIN.Device
         Add = 16,
         Insert = Add,
         Inserted = Add,
-        Clear = 32
+        Clear = 32,
+        AcceptChanges = Commit,
+        RejectChanges = Rollback,
+        Item_ItemProperyChanged = Change
     }
 }

@@ -18,6 +18,15 @@ namespace ZALRELIN.Device
         Deleted = 8,
         Delete = Deleted,
         Modify = Modified,
-        Modified = 16
+        Modified = 16,
+        Add = Added,
+        Inserted = Added,
+        Change = Modified,
+        Changed = Modified,
+        Updated = Modified,
+        Remove = Deleted,
+        Removed = Deleted,
+        UnChanged = Unchanged,
+        Clean = Unchanged
     }
 }

@@ -16,6 +16,10 @@ namespace ZALRELIN.Device
         SoftwareOk = 0x8,
         Ready = AllOk,
         RestoreDirNoFile = 0x10,
-        AllOk = 0xF
+        AllOk = 0xF,
+        HealthyDriver = DriverOk,
+        AdbInterface = DeviceInterfaceOk,
+        Exist = ServiceOk,
+        Normal = SoftwareOk
     }
 }

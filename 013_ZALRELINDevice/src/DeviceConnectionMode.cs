@@ -16,5 +16,8 @@ namespace ZALRELIN.Device
         BackupToPC = Backup,
         Restore = 7,
         RestoreOnPC = Restore,
+        Cable = USB,
+        Emulated = 8,
+        UsbStorage = 9
     }
 }

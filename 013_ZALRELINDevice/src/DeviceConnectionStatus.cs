@@ -17,5 +17,9 @@ namespace ZALRELIN.Device
         Password = 6,
         Freeze = 7,
         Recovery = 8,
+        Unknown = None,
+        AuthenticationFailed = Auth,
+        Disabled = 9,
+        Missing = 10
     }
 }

@@ -375,7 +375,28 @@ namespace ZALRELIN.Device
 		Visible = 256,
 		SystemFile = 512,
 		IncludeMtp = 1024,
-		IsMovingPlace = 64
+		IsMovingPlace = 64,
+		ALLOWDELETE = CanRemove,
+		Delete = CanRemove,
+		Removable = CanRemove,
+		Rename = CanRename,
+		CanRenamed = CanRename,
+		ALLOWWRITE = CanModify,
+		ALLOWINSERT = CanAdd,
+		Extendible = CanAdd,
+		NEWADDED = NewAdded,
+		NewCreated = NewAdded,
+		Uploading = IsUploading,
+		Overwrite = 256,
+		ALLOWREAD = 512,
+		Authorization = 2048,
+		Authorized = 4096,
+		Drag = 8192,
+		HasArt = 16384,
+		HideFileSystemFolder = 32768,
+		HideInOnlineStore = 65536,
+		HideInPC = 131072,
+		SmartAlbum = 262144
 	}
 	[Flags]
 	public enum MediaCapacitability
@@ -395,7 +416,21 @@ namespace ZALRELIN.Device
 		CanReorder = 2048,
 		Organized = 4096,
 		Avaliable = 8192,
-		CameraReadOnly = 32
+		CameraReadOnly = 32,
+		CanGet = 64,
+		CanPut = 128,
+		CanClear = 256,
+		Asyncable = 1024,
+		Batchable = 2048,
+		DeleteFromDevice = 4096,
+		LoadList = 8192,
+		LoadThumbnail = 16384,
+		ModifyName = 32768,
+		Playback = 65536,
+		QualitativeAspectRatio = 131072,
+		Record = 262144,
+		SyncFiles = 524288,
+		Updatable = 1048576
 	}
 	[Flags]
 	public enum MediaCategoryType
@@ -428,7 +463,7 @@ namespace ZALRELIN.Device
 		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
-		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos
+		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 	}
 	public enum MediaFolderCategory
 	{
@@ -442,7 +477,10 @@ namespace ZALRELIN.Device
 		Virtual,
 		Playlist = Virtual,
 		MyStream,
-		SharedStream
+		SharedStream,
+		MyCamera = Camera,
+		MyPhotos = Library,
+		Ordinary = None,
 	}
 	public enum MediaType
 	{
@@ -464,7 +502,15 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
-		TextFile = 512
+		TextFile = 512,
+		Music = Audio,
+		audio = Audio,
+		video = Video,
+		image = Image,
+		Photos = Image,
+		JpgMedia = Image,
+		none = Unknown,
+		SmilDocument = 1024
 	}
 	public enum MobileFileErrorCode
 	{
@@ -494,7 +540,8 @@ namespace ZALRELIN.Device
 		BlackBerry = 16,
 		MTK = 32,
 		Host = Backup,
-		Backup = 64
+		Backup = 64,
+		Blackberry = BlackBerry
 	}
 	[Flags]
 	public enum MobileSyncMethods
@@ -508,7 +555,20 @@ namespace ZALRELIN.Device
 		Batch = 1,
 		Smart = 2,
 		Auto = Smart,
-		Transaction = 4
+		Transaction = 4,
+		Incremental = Smart,
+		GetAll = 8,
+		PutAll = 16,
+		Read = 32,
+		Write = 64,
+		List = 128,
+		Page = 256,
+		Data = 512,
+		Full = 1024,
+		Asynchronous = 2048,
+		Synchronous = 4096,
+		PassiveReadWrite = 8192,
+		Statistics = 16384
 	}
 	[Flags]
 	public enum MobileSyncSupports
@@ -521,7 +581,18 @@ namespace ZALRELIN.Device
 		Write = 2,
 		Writeable = Write,
 		Save = Write,
-		ReadWrite = Read | Write
+		ReadWrite = Read | Write,
+		GetAll = Read,
+		PutAll = Write,
+		PageRead = 4,
+		Add = 8,
+		Remove = 16,
+		Modified = 32,
+		New = 64,
+		GetInfo = 128,
+		MultiFolder = 256,
+		Sound = 512,
+		Video = 1024
 	}
 	internal static class NativeMethods
 	{
@@ -538,6 +609,7 @@ namespace ZALRELIN.Device
 		public const int CM_PROB_FAILED_START = 10;
 		public const int CM_PROB_WAITING_ON_DEPENDENCY = 51;
 		public const int CM_PROB_UNSIGNED_DRIVER = 52;
+		public static readonly Guid AndroidWinUSBClassId = new Guid("3F966BD9-FA04-4EC5-991C-D326973B5128");
 	}
 	public enum PhotoOrientation
 	{
@@ -563,7 +635,8 @@ namespace ZALRELIN.Device
 		/// Customer and takes 1.
 		/// </summary>
 		Customer = 0,
-		Smart
+		Smart,
+		Order = Normal
 	}
 	public enum PrivatedRootStatus
 	{
@@ -576,7 +649,9 @@ namespace ZALRELIN.Device
 		Preset,
 		System = Preset,
 		User,
-		All
+		All,
+		Static = Preset,
+		AllowEdit = User
 	}
 	[Flags]
 	public enum PropertyLabelType
@@ -600,7 +675,14 @@ namespace ZALRELIN.Device
 		/// All is 4095, which covers bits 1 through 2048 but leaves out InternetCall (8192) and
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
-		All = 4095
+		All = 4095,
+		Phone = Number,
+		PhoneNumber = Number,
+		IM = Im,
+		Sip = SipAddress,
+		SpecialDate = Dates,
+		Event = Dates,
+		Relation = 16
 	}
 	public enum PublicRootStatus
 	{
@@ -629,7 +711,26 @@ namespace ZALRELIN.Device
 		ResetIfSavingNow = Clear,
 		RewriteAll = Clear,
 		SyncReplaceAll = Clear,
-		Delete = Clear
+		Delete = Clear,
+		Save = Add,
+		SaveChanges = Add,
+		SaveNowVisible = Add,
+		SyncChanges = Add,
+		DeletingItems = Add,
+		Normal = Add,
+		Load = Change,
+		LoadAll = Change,
+		AddNewChanges = Change,
+		ModifyingItems = Change,
+		MatchItem = Change,
+		Sync = Change,
+		ClearAll = Clear,
+		SaveAll = Clear,
+		SyncAll = Clear,
+		OverwriteAllChanges = Clear,
+		ReplacingAll = Clear,
+		Replace = Clear,
+		MakeVerion = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -740,7 +841,11 @@ namespace ZALRELIN.Device
 		Folders = 2,
 		MMS = 8,
 		MultiRecipients = 16,
-		SendMsg = 32
+		SendMsg = 32,
+		Asyncable = 1,
+		Batchable = 4,
+		Updatable = 64,
+		Transactionable = 128
 	}
 	public enum SmsChatType
 	{
@@ -756,7 +861,9 @@ namespace ZALRELIN.Device
 	public enum SmsDirection
 	{
 		Inbox,
-		Outbox = 1
+		Outbox = 1,
+		Incoming = Inbox,
+		Srv2MT = Inbox
 	}
 	public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
     public enum SmsSendState
@@ -770,7 +877,10 @@ namespace ZALRELIN.Device
         Pending,
         Fail,
         Failed = Fail,
-        Sending
+        Sending,
+        InSending = Sending,
+        Queued = Pending,
+        Finish = Sent
     }
     /// <summary>
     /// 表示sms的类型
@@ -797,7 +907,8 @@ namespace ZALRELIN.Device
         /// <summary>
         /// 未知
         /// </summary>
-        Unknown = -1
+        Unknown = -1,
+		MmsPush = 3
 	}
 	public enum StorageCardState
 	{
@@ -815,7 +926,8 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Unmounted,
 		Mounted,
-		Shared
+		Shared,
+		Unmount = Unmounted
 	}
 	public enum StoreMedium
 	{
@@ -825,7 +937,11 @@ namespace ZALRELIN.Device
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
-		Device = 4
+		Device = 4,
+		Null = Unknown,
+		Internal = Memory,
+		ExtSDCard = SDCard,
+		ExternalMemory = SDCard
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
@@ -836,7 +952,12 @@ namespace ZALRELIN.Device
 		New = Add,
 		Delete,
 		Change,
-		Modify = Change
+		Modify = Change,
+		Added = Add,
+		Modified = Change,
+		Remove = Delete,
+		Removed = Delete,
+		AsyncSaveRecord = Delete
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
@@ -854,7 +975,20 @@ namespace ZALRELIN.Device
 		Failed = Failure,
 		Timeout,
 		Cancelled,
-		Canceled = Cancelled
+		Canceled = Cancelled,
+		Completed = Success,
+		OK = Success,
+		Ok = Success,
+		SucceedCompleted = Success,
+		Successful = Success,
+		Sucess = Success,
+		completed = Success,
+		Error = Failure,
+		Fail = Failure,
+		error = Failure,
+		UnkownError = Unknown,
+		cancelled = Cancelled,
+		timeout = Timeout
 	}
 	public enum SyncState
 	{
@@ -866,7 +1000,38 @@ namespace ZALRELIN.Device
 		Clean = Loaded,
 		Saving,
 		Error,
-		Unloaded = Error
+		Unloaded = Error,
+		Default = None,
+		NotInited = None,
+		NotLoaded = None,
+		NotSync = None,
+		Unsync = None,
+		Unknown = None,
+		Ready = None,
+		Inited = Loading,
+		InSync = Loading,
+		Running = Loading,
+		Sync = Loading,
+		Syncing = Loading,
+		Pending = Loading,
+		Complete = Loaded,
+		Done = Loaded,
+		Finish = Loaded,
+		Succeed = Loaded,
+		Successful = Loaded,
+		SyncCompleted = Loaded,
+		Synced = Loaded,
+		Synchronized = Loaded,
+		InSave = Saving,
+		SaveSyncing = Saving,
+		Saveing = Saving,
+		Fail = Error,
+		Failed = Error,
+		LoadFailed = Error,
+		NetError = Error,
+		SyncExceptionError = Error,
+		SyncFailed = Error,
+		SyncFailure = Error
 	}
 	public enum TaskCompletedStatus
 	{
@@ -891,7 +1056,9 @@ namespace ZALRELIN.Device
 		Online,
 		Connected,
 		Freeze,
-		Reconnect
+		Reconnect,
+		ADBDevice = Online,
+		CommandChannel = Connected
 	}
 	/// <summary>
 	/// This enum has no Flags attribute, yet from Media onward its values are single bits, and
@@ -907,7 +1074,10 @@ namespace ZALRELIN.Device
 		Setting = 16,
 		WipeData = 32,
 		OpenFindMyiPhone = 64,
-		ResetFactory = 128
+		ResetFactory = 128,
+		FactoryRestore = ResetFactory,
+		Message = 256,
+		Sdcard = 512
 	}
 	public enum WipeLevel
 	{
@@ -964,7 +1134,12 @@ namespace ZALRELIN.Device
 		WipeData = 17,
 		BackupiDevice = 18,
 		RestoreiDevice = 19,
-		RebootEfficient = 20
+		RebootEfficient = 20,
+		Common_Mobile_WipeApp = App,
+		Common_Mobile_WipeMusic = Media,
+		Common_Mobile_WipePhoto = Photo,
+		Common_Mobile_WipeSMS = Messages,
+		Common_Mobile_WipeSdcard = 21
 	}
 	public delegate void WipeStepChangedEventHandler(object sender, WipeStepChangedEventArgs e);
 
