@@ -6,6 +6,14 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceCapacitabilities : long
     {
+        App = AppManagable,
+        Apps = AppManagable,
+        CallHistory = CallLog,
+        Calllog = CallLog,
+        Contacts = Contact,
+        Musics = Music,
+        Photos = Photo,
+        SMS = Sms,
         None = 0,
         ProcessManager = 0x1,
         Daemon = 0x2,
@@ -45,10 +53,8 @@ namespace ZALRELIN.Device
         /// </summary>
         ClearPrivacy = 0x2000000,
         Application = AppManagable,
-        CallHistory = CallLog,
         FileExplorer = FileManagable,
         Picture = Photo,
-        SMS = Sms,
         BackupRestore = 0x4000000,
         Chat = 0x8000000,
         DataTransferInOut = 0x10000000,

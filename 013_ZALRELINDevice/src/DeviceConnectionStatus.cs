@@ -6,12 +6,15 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Connected = Online,
+        Pending = Auth,
+        NeedPermission = Password,
+        LessDeviceTrustExpired = 11,
         None = 0,
         Offline = 1,
         Disconnected = Offline,
         Connecting = 2,
         Online = 3,
-        Connected = Online,
         Sleep = 4,
         Auth = 5,
         Password = 6,

@@ -5,6 +5,7 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FavoriteSubClass
     {
+        All = 2,
         None = 0, 
         Unknown = None,
         Default = 1,

@@ -435,6 +435,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
 		Realtime = Music,
@@ -481,9 +482,14 @@ namespace ZALRELIN.Device
 		MyCamera = Camera,
 		MyPhotos = Library,
 		Ordinary = None,
+		CameraRoll = Camera,
+		CameraSync = Camera,
+		Hidden = 11,
+		Video = 12,
 	}
 	public enum MediaType
 	{
+		VCard = vCard,
 		Unknown = 0,
 		None = Unknown,
 		Audio = 1,
@@ -530,6 +536,14 @@ namespace ZALRELIN.Device
 		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
 		/// (value &amp; All) == value fails for any value that carries Backup.
 		/// </summary>
+		Mac = All,
+		Apple = iOS,
+		IOS = iOS,
+		iPhoneOS = iOS,
+		iPhoneiPod = iOS,
+		kMobilePlatformID_iOS = iOS,
+		WP = Windows,
+		WinPhone = Windows,
 		All = 63,
 		AllDevice = All,
 		Unknown = 0,
@@ -546,6 +560,12 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Item = Smart,
+		List = Batch,
+		LocalMode = Batch,
+		RemoteMode = Smart,
+		Add = Smart,
+		BackupProvider = 0x10000,
 		None = 0,
 		/// <summary>
 		/// All is defined by name before Batch and Smart, which C# allows; it evaluates to 3 and
@@ -561,7 +581,6 @@ namespace ZALRELIN.Device
 		PutAll = 16,
 		Read = 32,
 		Write = 64,
-		List = 128,
 		Page = 256,
 		Data = 512,
 		Full = 1024,
@@ -651,11 +670,17 @@ namespace ZALRELIN.Device
 		User,
 		All,
 		Static = Preset,
-		AllowEdit = User
+		AllowEdit = User,
+		Predefined = Preset,
 	}
 	[Flags]
 	public enum PropertyLabelType
 	{
+		Phone = Number,
+		IM = Im,
+		Sip = SipAddress,
+		Date = Dates,
+		Website = WebSites,
 		None = 0,
 		Custom = 1,
 		Number = 2,
@@ -676,10 +701,7 @@ namespace ZALRELIN.Device
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
 		All = 4095,
-		Phone = Number,
 		PhoneNumber = Number,
-		IM = Im,
-		Sip = SipAddress,
 		SpecialDate = Dates,
 		Event = Dates,
 		Relation = 16
@@ -695,6 +717,18 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
 		/// </summary>
+		Save = Add,
+		open = Add,
+		WillAppend = Add,
+		AppendUsingExchange = Add,
+		PreAppendUsingExchange = Add,
+		PrepareSaveForAppending = Add,
+		SyncUsingExchange = Clear,
+		PrepareSaveForReplacing = Clear,
+		WillReplace = Clear,
+		DeleteAll = Clear,
+		ForReset = Clear,
+		clean = Clear,
 		Add = 1,
 		OnlyNewMode = Add,
 		EnsureLoaded = Add,
@@ -712,7 +746,6 @@ namespace ZALRELIN.Device
 		RewriteAll = Clear,
 		SyncReplaceAll = Clear,
 		Delete = Clear,
-		Save = Add,
 		SaveChanges = Add,
 		SaveNowVisible = Add,
 		SyncChanges = Add,
@@ -880,7 +913,9 @@ namespace ZALRELIN.Device
         Sending,
         InSending = Sending,
         Queued = Pending,
-        Finish = Sent
+        Finish = Sent,
+        PendingSend = Pending,
+        SendFailed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -897,6 +932,8 @@ namespace ZALRELIN.Device
         /// 彩信
         /// </summary>
 		MMS,
+        Received = 4,
+        Miscellaneous = 5,
         /// <summary>
         /// iMessage
         /// </summary>
@@ -963,11 +1000,19 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		Successed = Success,
+		Completed = Success,
+		Done = Success,
+		Cancel = Cancelled,
+		Canceled = Cancelled,
+		Error = Failure,
+		Fail = Failure,
+		SourceNotExists = 5,
+		TargetNotExists = 6,
 		Unknown = 0,
 		Success,
 		Succeed = Success,
 		Succeeded = Success,
-		Successed = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
@@ -975,16 +1020,12 @@ namespace ZALRELIN.Device
 		Failed = Failure,
 		Timeout,
 		Cancelled,
-		Canceled = Cancelled,
-		Completed = Success,
 		OK = Success,
 		Ok = Success,
 		SucceedCompleted = Success,
 		Successful = Success,
 		Sucess = Success,
 		completed = Success,
-		Error = Failure,
-		Fail = Failure,
 		error = Failure,
 		UnkownError = Unknown,
 		cancelled = Cancelled,
@@ -1031,7 +1072,10 @@ namespace ZALRELIN.Device
 		NetError = Error,
 		SyncExceptionError = Error,
 		SyncFailed = Error,
-		SyncFailure = Error
+		SyncFailure = Error,
+		LoadComplete = Loaded,
+		Success = Loaded,
+		Cancelled = Error,
 	}
 	public enum TaskCompletedStatus
 	{
@@ -1052,6 +1096,8 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// The first value is 1, so a default (zero) WaitReadyState matches no named member.
 		/// </summary>
+		ReConnect = Reconnect,
+		ReCheckUsbDebug = Online,
 		Exists = 1,
 		Online,
 		Connected,
@@ -1066,6 +1112,13 @@ namespace ZALRELIN.Device
 	/// </summary>
 	public enum WipeCategory
 	{
+		eWipeApp = App,
+		eWipeMedia = Media,
+		ewipePhoto = Photo,
+		eWipeBattery = WipeData,
+		eWipeFactoryReset = ResetFactory,
+		eWipePersonalInfo = 256,
+		eWipeFreeSpace = 1024,
 		None = 0,
 		BackupEncry,
 		App,
@@ -1081,6 +1134,8 @@ namespace ZALRELIN.Device
 	}
 	public enum WipeLevel
 	{
+		Privateinformation = Medium,
+		TemporaryLevel = Lower,
 		High = 0,
 		Medium,
 		Lower
@@ -1117,6 +1172,11 @@ namespace ZALRELIN.Device
 		None,
 		Backup,
 		OpenFindMyiPhone,
+		Unknown = None,
+		FullWipeApp = App,
+		FullWipeMedia = Media,
+		FullWipePhoto = Photo,
+		FullWipeBattery = WipeData,
 		App = 3,
 		Media = 4,
 		Photo = 5,
