@@ -5,7 +5,7 @@ using System.IO;
 using ZALRELIN.Common.Data;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Device.IOS;
-using IOSUtils = Syromex.IOSDatabase.Photos.IOSUtils;
+using Syromex.IOSDatabase.Photos;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

@@ -72,7 +72,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     this.Record.type = MediaType.Video;
                     break;
                 case Syromex.IOSDatabase.Photos.PhotoType.Photo:
-                    this.Record.type = MediaType.Photo;
+                    this.Record.type = MediaType.Image;
                     break;
                 default:
                     break;
@@ -311,8 +311,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             public PhotoOrientation orientation;
             public string mimetype;
             public Syromex.IOSDatabase.Photos.PhotoType photoType;
-            public StoreMedium storeMedium = StoreMedium.Phone;
-            public MediaType type = MediaType.Photo;
+            public StoreMedium storeMedium = StoreMedium.Memory;
+            public MediaType type = MediaType.Image;
         }
     }
 }

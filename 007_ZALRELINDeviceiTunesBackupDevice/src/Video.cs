@@ -130,9 +130,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             get { return MediaCategoryType.CameraVideo; }
         }
 
-        public Size Resolution
+        public System.Drawing.Size Resolution
         {
-            get { return Size.Empty; }
+            get { return System.Drawing.Size.Empty; }
         }
 
         public double Duration

@@ -5,6 +5,11 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum CallType
     {
+        In = InAccept,
+        Out = OutAccept,
+        NoAnswered = InMissed,
+        UnClaimed = OutMissed,
+        Other = Unknown,
         Unknown = 0,
         OutAccept = 1,
         OutMissed = 2,

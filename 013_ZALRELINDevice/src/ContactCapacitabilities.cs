@@ -8,6 +8,12 @@ namespace ZALRELIN.Device
     [Flags]
     public enum ContactCapacitabilities
     {
+        ContactDate = MultiDates,
+        ContactGroup = Groups,
+        ContactCreateTime = 0x4000,
+        ContactModifyTime = 0x8000,
+        ContactCustomRingtone = 0x10000,
+        ContactPicture = 0x20000,
         ContactGroups = Groups,
         ContactNickNameMulitple = MultiNickNames,
         ContactNotesMultiple = MultiNotes,

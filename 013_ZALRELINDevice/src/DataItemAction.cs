@@ -8,6 +8,8 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemAction : int
     {
+        Modify = Change,
+        Set = Change,
         Nothing = 0,
         Delete = 1,
         Remove = Delete,

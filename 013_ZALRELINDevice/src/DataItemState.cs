@@ -8,6 +8,7 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
+        Unmodified = Unchanged,
         Completed = Unchanged,
         Created = Added,
         Virtual = Detached,

@@ -6,6 +6,12 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceCapacitabilities : long
     {
+        Audio = Music,
+        File = FileManagable,
+        Graph = Photo,
+        MediaLibrary = Media,
+        Message = Sms,
+        Phone = Contact | CallLog,
         App = AppManagable,
         Apps = AppManagable,
         CallHistory = CallLog,

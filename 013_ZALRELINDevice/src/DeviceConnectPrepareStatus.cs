@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
+        All = AllOk,
         OK = DriverOk,
         FileTransModeEnable = DeviceInterfaceOk,
         NeedPendingInstall = ServiceOk,

@@ -6,6 +6,8 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Located = Offline,
+        Normal = Online,
         Connected = Online,
         Pending = Auth,
         NeedPermission = Password,

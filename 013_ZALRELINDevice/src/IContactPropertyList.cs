@@ -18,6 +18,8 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// Undoes local edits to the list that have not yet been saved.
 		/// </summary>
+		void AcceptChanges();
+
 		void RejectChanges();
 	}
 }

@@ -356,6 +356,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaAttributes
 	{
+		Protected = SystemFile,
 		None = 0,
 		ReadOnly = None,
 		CanRemove = 1,
@@ -401,6 +402,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCapacitability
 	{
+		Audio = 0x200000,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -435,6 +437,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Visual = CameraVideo,
 		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
@@ -486,6 +489,8 @@ namespace ZALRELIN.Device
 		CameraSync = Camera,
 		Hidden = 11,
 		Video = 12,
+		PhotoStream = MyStream,
+		Pictures = Camera,
 	}
 	public enum MediaType
 	{
@@ -532,6 +537,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobilePlatformID
 	{
+		Other = Unknown,
 		/// <summary>
 		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
 		/// (value &amp; All) == value fails for any value that carries Backup.
@@ -560,6 +566,10 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Local = LocalMode,
+		Primary = 0x80000,
+		Modify = 0x20000,
+		Delete = 0x40000,
 		Item = Smart,
 		List = Batch,
 		LocalMode = Batch,
@@ -592,6 +602,8 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncSupports
 	{
+		Contact = 2048,
+		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
 		Readable = Read,
@@ -865,6 +877,12 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
+		Send = SendMsg,
+		Sync = 256,
+		Add = 512,
+		Remove = 1024,
+		Clear = 2048,
+		SmsChanged = 4096,
 		None = 0,
 		/// <summary>
 		/// Thread is defined through Folders, so both equal 2 and a check for either flag also
@@ -968,6 +986,7 @@ namespace ZALRELIN.Device
 	}
 	public enum StoreMedium
 	{
+		Storage = Memory,
 		Unknown = 0,
 		Memory,
 		SDCard,
@@ -1000,6 +1019,7 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		UserAbort = Cancelled,
 		Successed = Success,
 		Completed = Success,
 		Done = Success,
@@ -1076,6 +1096,10 @@ namespace ZALRELIN.Device
 		LoadComplete = Loaded,
 		Success = Loaded,
 		Cancelled = Error,
+		Aborted = Error,
+		Connected = Loaded,
+		Failure = Error,
+		LoadCanceled = Error,
 	}
 	public enum TaskCompletedStatus
 	{

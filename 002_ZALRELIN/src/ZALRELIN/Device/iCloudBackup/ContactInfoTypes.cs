@@ -18,6 +18,7 @@ namespace ZALRELIN.Device.iCloudBackup
 		/// inserting a name shifts every later value.
 		/// </summary>
 		Unknown = -1,
+		None = Unknown,
 		Other, Home, Work, Mobile, Main, Homefax, Workfax, Otherfax, Pager, HomePage, Anniversary, Birthday,
 		iPhone, AssistantPhone, Radio, AIM, MSN, Yahoo, ICQ, Jabber, QQ, Skype, GoogleTalk, Facebook, Gadu, IM
 	}
