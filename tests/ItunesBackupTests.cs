@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Mono.Data.Sqlite;
+using Syromex.iTunes;
 using ZALRELIN.Device;
 using ZALRELIN.Device.iTunesBackupDevice;
 using Xunit;
@@ -130,6 +131,34 @@ namespace Tests
 			Assert.Equal (("Dentist", "Home"), (dentist.Title, dentist.CalendarName));
 			Assert.Equal (new DateTime (2001, 1, 1).AddSeconds (600000000), dentist.StartTime);
 			Directory.Delete (root, true);
+		}
+
+		// Music mode: the iTunes library of this computer, opened as a device, lists "All" and then
+		// its playlists with the songs whose files exist (the last playlist of the library first).
+		[Fact]
+		public void ItunesLibraryListsItsPlaylists ()
+		{
+			string dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
+			Directory.CreateDirectory (dir);
+			File.WriteAllBytes (Path.Combine (dir, "one.mp3"), new byte [10]);
+			var lib = iTunesLibrary.FromStream (ItunesTests.EmptyLibrary (Endian.Little));
+			var one = lib.Tracks.Add ("One", Path.Combine (dir, "one.mp3"), 10, 60000, 128, 44100, 2020, 1);
+			var gone = lib.Tracks.Add ("Gone", Path.Combine (dir, "gone.mp3"), 10, 60000, 128, 44100, 2020, 1);
+			var mix = lib.Playlists.Add ("Mix");
+			mix.Items.Add (one.Id);
+			mix.Items.Add (gone.Id);
+			var music = lib.Playlists.Add ("Music");
+			music.DistinguishedKind = 4;
+			music.Items.Add (one.Id);
+			using (var file = File.Create (Path.Combine (dir, "iTunes Library.itl")))
+				lib.Save (file);
+			BackupDiretoryManager.ITunesFolder = dir;
+
+			MusicDevice device = BackupDiretoryManager.GetMusicDevice ();
+			Assert.Equal (new [] { "All 1", "Music 1", "Mix 1" }, device.PlayLists.Select (p => p.Name + " " + p.MusicCount));
+			Assert.Equal (2, device.Device.MusicManager.Playlists.Count);
+			device.Device.DisConnect ();
+			Directory.Delete (dir, true);
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace Tests
 
 		// The smallest library: tracks, playlists, albums and artists sections, each with an empty
 		// list; deflated and partly encrypted inside the "hdfm" record of version 11.1.
-		static Stream EmptyLibrary (Endian endian)
+		internal static Stream EmptyLibrary (Endian endian)
 		{
 			var inner = new MemoryStream ();
 			var w = new EndianAwareBinaryWriter (inner, endian);

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         public IPlaylistItem Add(object mediaId)
         {
             PlaylistEntry item = new PlaylistEntry(Convert.ToInt32(mediaId), Count);
-            Add(item);
+            base.Add(item);
             return item;
         }
 

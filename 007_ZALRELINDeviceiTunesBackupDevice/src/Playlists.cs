@@ -47,7 +47,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
         public void Add(IPlaylist playlist)
         {
-            Add((Playlist)playlist);
+            base.Add((Playlist)playlist);
         }
 
         public IPlaylist Add(string name)
