@@ -4,6 +4,7 @@ using System.IO;
 
 using Syromex.iTunes;
 using ZALRELIN.Device.Backup;
+using PlaylistItem = Syromex.iTunes.PlaylistItem;
 using System.Xml.Serialization;
 using ZALRELIN.Serialization;
 

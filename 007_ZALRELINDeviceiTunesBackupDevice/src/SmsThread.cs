@@ -2,6 +2,7 @@ using System;
 using ZALRELIN.Common;
 using ZALRELIN.Device.Backup;
 using Syromex.IOSDatabase.Photos;
+using Util = Syromex.IOSDatabase.Photos.Util;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

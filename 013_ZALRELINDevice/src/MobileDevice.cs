@@ -358,7 +358,6 @@ namespace ZALRELIN.Device
 	{
 		Protected = SystemFile,
 		None = 0,
-		ReadOnly = None,
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
@@ -373,10 +372,6 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
-		Visible = 256,
-		SystemFile = 512,
-		IncludeMtp = 1024,
-		IsMovingPlace = 64,
 		ALLOWDELETE = CanRemove,
 		Delete = CanRemove,
 		Removable = CanRemove,
@@ -397,12 +392,17 @@ namespace ZALRELIN.Device
 		HideFileSystemFolder = 32768,
 		HideInOnlineStore = 65536,
 		HideInPC = 131072,
-		SmartAlbum = 262144
+		SmartAlbum = 262144,
+		ReadOnly = 1024,
+		Visible = 0x80000,
+		SystemFile = 0x100000,
+		IncludeMtp = 0x200000,
+		IsMovingPlace = 64
 	}
 	[Flags]
 	public enum MediaCapacitability
 	{
-		Audio = 0x200000,
+		Audio = 0x4000000,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -411,14 +411,8 @@ namespace ZALRELIN.Device
 		CanRead = 64,
 		CanWrite = 128,
 		Write = CanWrite,
-		CanNewFile = 256,
+		CanNewFile = 512,
 		Add = CanNewFile,
-		Delete = 512,
-		Rename = 1024,
-		CanReorder = 2048,
-		Organized = 4096,
-		Avaliable = 8192,
-		CameraReadOnly = 32,
 		CanGet = 64,
 		CanPut = 128,
 		CanClear = 256,
@@ -432,7 +426,13 @@ namespace ZALRELIN.Device
 		QualitativeAspectRatio = 131072,
 		Record = 262144,
 		SyncFiles = 524288,
-		Updatable = 1048576
+		Updatable = 1048576,
+		Delete = 0x200000,
+		Rename = 0x400000,
+		CanReorder = 0x800000,
+		Organized = 0x1000000,
+		Avaliable = 0x2000000,
+		CameraReadOnly = 32
 	}
 	[Flags]
 	public enum MediaCategoryType
@@ -476,10 +476,10 @@ namespace ZALRELIN.Device
 		System = Library,
 		Camera,
 		PhoneCamera = Camera,
-		User = Camera,
 		Download,
 		Virtual,
 		Playlist = Virtual,
+		User = Virtual,
 		MyStream,
 		SharedStream,
 		MyCamera = Camera,
@@ -922,11 +922,11 @@ namespace ZALRELIN.Device
         None,
         Before = None,
         InBox,
-        Inbox = InBox,
         Sent,
         Draft,
         Pending,
         Fail,
+        Inbox = InBox,
         Failed = Fail,
         Sending,
         InSending = Sending,
@@ -993,11 +993,11 @@ namespace ZALRELIN.Device
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
-		Device = 4,
 		Null = Unknown,
 		Internal = Memory,
 		ExtSDCard = SDCard,
-		ExternalMemory = SDCard
+		ExternalMemory = SDCard,
+		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
