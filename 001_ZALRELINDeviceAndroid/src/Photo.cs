@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Android
     /// One picture on the phone. The phone's media id is 0 until an upload has been scanned.
     /// </summary>
     internal class Photo : DataItem<Photo.PhotoRecord>,
-        IPhoto
+        IPhoto, IObjectIdKeyDataItem
     {
         public Photo(PhotoFolder folder, AP.ImageNode node)
         {
@@ -404,7 +404,7 @@ namespace ZALRELIN.Device.Android
                     this.filesize = node.filesize;
                 else
                     this.filesize = node.size;
-                this.orientation = node.orientation;
+                this.orientation = (PhotoOrientation)node.orientation;
                 this.addedTime = AndroidUtils.AutoUTCToDateTime(node.addtime);
                 this.modifiedTime = AndroidUtils.AutoUTCToDateTime(node.lastmodified);
                 this.mimetype = node.mimetype;
@@ -419,7 +419,7 @@ namespace ZALRELIN.Device.Android
                     case DataItemState.Added:
                         node.path = this.path;
                         node.size = this.filesize;
-                        node.orientation = this.orientation;
+                        node.orientation = (AP.ImageOrientation)this.orientation;
                         node.addtime = AndroidUtils.DateTimeToUTC(this.addedTime);
                         node.lastmodified = AndroidUtils.DateTimeToUTC(this.modifiedTime);
                         node.mimetype = this.mimetype;

@@ -8,6 +8,12 @@ namespace ZALRELIN.Device
     [Flags]
     public enum ContactCapacitabilities
     {
+        ContactDate = MultiDates,
+        ContactGroup = Groups,
+        ContactCreateTime = 0x4000,
+        ContactModifyTime = 0x8000,
+        ContactCustomRingtone = 0x10000,
+        ContactPicture = 0x20000,
         ContactGroups = Groups,
         ContactNickNameMulitple = MultiNickNames,
         ContactNotesMultiple = MultiNotes,
@@ -20,6 +26,12 @@ namespace ZALRELIN.Device
         IMLabels = 0x40,
         Readable = 0x100,
         Writeable = 0x200,
-        IMProviders = 0x80
+        IMProviders = 0x80,
+        GetList = 0x100,
+        AddContact = 0x200,
+        DeleteContact = 0x400,
+        AddNormalProperty = 0x800,
+        DeleteNormalProperty = 0x1000,
+        UpdateNormalProperty = 0x2000
     }
 }

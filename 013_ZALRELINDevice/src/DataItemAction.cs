@@ -8,6 +8,8 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemAction : int
     {
+        Modify = Change,
+        Set = Change,
         Nothing = 0,
         Delete = 1,
         Remove = Delete,
@@ -19,6 +21,9 @@ namespace ZALRELIN.Device
         Add = 16,
         Insert = Add,
         Inserted = Add,
-        Clear = 32
+        Clear = 32,
+        AcceptChanges = Commit,
+        RejectChanges = Rollback,
+        Item_ItemProperyChanged = Change
     }
 }

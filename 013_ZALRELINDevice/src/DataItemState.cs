@@ -8,6 +8,7 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
+        Unmodified = Unchanged,
         Completed = Unchanged,
         Created = Added,
         Virtual = Detached,
@@ -21,6 +22,15 @@ namespace ZALRELIN.Device
         Deleted = 8,
         Delete = Deleted,
         Modify = Modified,
-        Modified = 16
+        Modified = 16,
+        Add = Added,
+        Inserted = Added,
+        Change = Modified,
+        Changed = Modified,
+        Updated = Modified,
+        Remove = Deleted,
+        Removed = Deleted,
+        UnChanged = Unchanged,
+        Clean = Unchanged
     }
 }

@@ -4,8 +4,14 @@ namespace ZALRELIN.Device
     /// Each member is its own bit but there is no [Flags] attribute, so ToString prints a number
     /// for a combined value instead of the member names.
     /// </summary>
-    public enum DeviceCapacitabilities : int
+    public enum DeviceCapacitabilities : long
     {
+        Audio = Music,
+        File = FileManagable,
+        Graph = Photo,
+        MediaLibrary = Media,
+        Message = Sms,
+        Phone = Contact | CallLog,
         App = AppManagable,
         Apps = AppManagable,
         CallHistory = CallLog,
@@ -51,6 +57,17 @@ namespace ZALRELIN.Device
         /// <summary>
         /// ClearPrivacy is bit 25; adding a capability must take the next unused bit.
         /// </summary>
-        ClearPrivacy = 0x2000000
+        ClearPrivacy = 0x2000000,
+        Application = AppManagable,
+        FileExplorer = FileManagable,
+        Picture = Photo,
+        BackupRestore = 0x4000000,
+        Chat = 0x8000000,
+        DataTransferInOut = 0x10000000,
+        DeviceInfo = 0x20000000,
+        FtpManager = 0x40000000,
+        Settings = 0x80000000,
+        UserInfo = 0x100000000,
+        Wipe = 0x200000000
     }
 }

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
+        All = AllOk,
         OK = DriverOk,
         FileTransModeEnable = DeviceInterfaceOk,
         NeedPendingInstall = ServiceOk,
@@ -20,6 +21,10 @@ namespace ZALRELIN.Device
         SoftwareOk = 0x8,
         Ready = AllOk,
         RestoreDirNoFile = 0x10,
-        AllOk = 0xF
+        AllOk = 0xF,
+        HealthyDriver = DriverOk,
+        AdbInterface = DeviceInterfaceOk,
+        Exist = ServiceOk,
+        Normal = SoftwareOk
     }
 }

@@ -20,5 +20,8 @@ namespace ZALRELIN.Device
         BackupToPC = Backup,
         Restore = 7,
         RestoreOnPC = Restore,
+        Cable = USB,
+        Emulated = 8,
+        UsbStorage = 9
     }
 }

@@ -6,6 +6,9 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Located = Offline,
+        Normal = Online,
+        Connected = Online,
         Pending = Auth,
         NeedPermission = Password,
         LessDeviceTrustExpired = 11,
@@ -14,11 +17,14 @@ namespace ZALRELIN.Device
         Disconnected = Offline,
         Connecting = 2,
         Online = 3,
-        Connected = Online,
         Sleep = 4,
         Auth = 5,
         Password = 6,
         Freeze = 7,
         Recovery = 8,
+        Unknown = None,
+        AuthenticationFailed = Auth,
+        Disabled = 9,
+        Missing = 10
     }
 }

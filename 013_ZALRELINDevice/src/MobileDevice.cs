@@ -356,6 +356,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaAttributes
 	{
+		Protected = SystemFile,
 		None = 0,
 		CanRemove = 1,
 		CanRename = 2,
@@ -371,6 +372,27 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		ALLOWDELETE = CanRemove,
+		Delete = CanRemove,
+		Removable = CanRemove,
+		Rename = CanRename,
+		CanRenamed = CanRename,
+		ALLOWWRITE = CanModify,
+		ALLOWINSERT = CanAdd,
+		Extendible = CanAdd,
+		NEWADDED = NewAdded,
+		NewCreated = NewAdded,
+		Uploading = IsUploading,
+		Overwrite = 256,
+		ALLOWREAD = 512,
+		Authorization = 2048,
+		Authorized = 4096,
+		Drag = 8192,
+		HasArt = 16384,
+		HideFileSystemFolder = 32768,
+		HideInOnlineStore = 65536,
+		HideInPC = 131072,
+		SmartAlbum = 262144,
 		ReadOnly = 1024,
 		Visible = 0x80000,
 		SystemFile = 0x100000,
@@ -385,6 +407,7 @@ namespace ZALRELIN.Device
 		CameraSubFolder = 0x10000000,
 		SyncFromFile = 0x20000000,
 		SdProperty = 0x40000000,
+		Audio = 0x4000000,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -395,6 +418,20 @@ namespace ZALRELIN.Device
 		Write = CanWrite,
 		CanNewFile = 512,
 		Add = CanNewFile,
+		CanGet = 64,
+		CanPut = 128,
+		CanClear = 256,
+		Asyncable = 1024,
+		Batchable = 2048,
+		DeleteFromDevice = 4096,
+		LoadList = 8192,
+		LoadThumbnail = 16384,
+		ModifyName = 32768,
+		Playback = 65536,
+		QualitativeAspectRatio = 131072,
+		Record = 262144,
+		SyncFiles = 524288,
+		Updatable = 1048576,
 		Delete = 0x200000,
 		Rename = 0x400000,
 		CanReorder = 0x800000,
@@ -405,6 +442,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Visual = CameraVideo,
 		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
@@ -434,7 +472,7 @@ namespace ZALRELIN.Device
 		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
-		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos
+		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 	}
 	public enum MediaFolderCategory
 	{
@@ -449,10 +487,15 @@ namespace ZALRELIN.Device
 		User = Virtual,
 		MyStream,
 		SharedStream,
+		MyCamera = Camera,
+		MyPhotos = Library,
+		Ordinary = None,
 		CameraRoll = Camera,
 		CameraSync = Camera,
 		Hidden = 11,
 		Video = 12,
+		PhotoStream = MyStream,
+		Pictures = Camera,
 	}
 	public enum MediaType
 	{
@@ -475,7 +518,15 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
-		TextFile = 512
+		TextFile = 512,
+		Music = Audio,
+		audio = Audio,
+		video = Video,
+		image = Image,
+		Photos = Image,
+		JpgMedia = Image,
+		none = Unknown,
+		SmilDocument = 1024
 	}
 	public enum MobileFileErrorCode
 	{
@@ -491,6 +542,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobilePlatformID
 	{
+		Other = Unknown,
 		/// <summary>
 		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
 		/// (value &amp; All) == value fails for any value that carries Backup.
@@ -513,7 +565,8 @@ namespace ZALRELIN.Device
 		BlackBerry = 16,
 		MTK = 32,
 		Host = Backup,
-		Backup = 64
+		Backup = 64,
+		Blackberry = BlackBerry
 	}
 	[Flags]
 	public enum MobileSyncMethods
@@ -527,6 +580,10 @@ namespace ZALRELIN.Device
 		Incremental = Smart,
 		BothSync = All,
 		ReadonlySync = Batch,
+		Local = LocalMode,
+		Primary = 0x80000,
+		Modify = 0x20000,
+		Delete = 0x40000,
 		Item = Smart,
 		List = Batch,
 		LocalMode = Batch,
@@ -542,11 +599,25 @@ namespace ZALRELIN.Device
 		Batch = 1,
 		Smart = 2,
 		Auto = Smart,
-		Transaction = 4
+		Transaction = 4,
+		Incremental = Smart,
+		GetAll = 8,
+		PutAll = 16,
+		Read = 32,
+		Write = 64,
+		Page = 256,
+		Data = 512,
+		Full = 1024,
+		Asynchronous = 2048,
+		Synchronous = 4096,
+		PassiveReadWrite = 8192,
+		Statistics = 16384
 	}
 	[Flags]
 	public enum MobileSyncSupports
 	{
+		Contact = 2048,
+		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
 		Readable = Read,
@@ -555,7 +626,18 @@ namespace ZALRELIN.Device
 		Write = 2,
 		Writeable = Write,
 		Save = Write,
-		ReadWrite = Read | Write
+		ReadWrite = Read | Write,
+		GetAll = Read,
+		PutAll = Write,
+		PageRead = 4,
+		Add = 8,
+		Remove = 16,
+		Modified = 32,
+		New = 64,
+		GetInfo = 128,
+		MultiFolder = 256,
+		Sound = 512,
+		Video = 1024
 	}
 	internal static class NativeMethods
 	{
@@ -572,6 +654,7 @@ namespace ZALRELIN.Device
 		public const int CM_PROB_FAILED_START = 10;
 		public const int CM_PROB_WAITING_ON_DEPENDENCY = 51;
 		public const int CM_PROB_UNSIGNED_DRIVER = 52;
+		public static readonly Guid AndroidWinUSBClassId = new Guid("3F966BD9-FA04-4EC5-991C-D326973B5128");
 	}
 	public enum PhotoOrientation
 	{
@@ -597,7 +680,8 @@ namespace ZALRELIN.Device
 		/// Customer and takes 1.
 		/// </summary>
 		Customer = 0,
-		Smart
+		Smart,
+		Order = Normal
 	}
 	public enum PrivatedRootStatus
 	{
@@ -611,6 +695,8 @@ namespace ZALRELIN.Device
 		System = Preset,
 		User,
 		All,
+		Static = Preset,
+		AllowEdit = User,
 		Predefined = Preset,
 	}
 	[Flags]
@@ -640,7 +726,11 @@ namespace ZALRELIN.Device
 		/// All is 4095, which covers bits 1 through 2048 but leaves out InternetCall (8192) and
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
-		All = 4095
+		All = 4095,
+		PhoneNumber = Number,
+		SpecialDate = Dates,
+		Event = Dates,
+		Relation = 16
 	}
 	public enum PublicRootStatus
 	{
@@ -681,7 +771,25 @@ namespace ZALRELIN.Device
 		ResetIfSavingNow = Clear,
 		RewriteAll = Clear,
 		SyncReplaceAll = Clear,
-		Delete = Clear
+		Delete = Clear,
+		SaveChanges = Add,
+		SaveNowVisible = Add,
+		SyncChanges = Add,
+		DeletingItems = Add,
+		Normal = Add,
+		Load = Change,
+		LoadAll = Change,
+		AddNewChanges = Change,
+		ModifyingItems = Change,
+		MatchItem = Change,
+		Sync = Change,
+		ClearAll = Clear,
+		SaveAll = Clear,
+		SyncAll = Clear,
+		OverwriteAllChanges = Clear,
+		ReplacingAll = Clear,
+		Replace = Clear,
+		MakeVerion = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -784,6 +892,12 @@ namespace ZALRELIN.Device
 	public enum SmsCapacitabilities
 	{
 		SupportRead = None,
+		Send = SendMsg,
+		Sync = 256,
+		Add = 512,
+		Remove = 1024,
+		Clear = 2048,
+		SmsChanged = 4096,
 		None = 0,
 		/// <summary>
 		/// Thread is defined through Folders, so both equal 2 and a check for either flag also
@@ -793,7 +907,11 @@ namespace ZALRELIN.Device
 		Folders = 2,
 		MMS = 8,
 		MultiRecipients = 16,
-		SendMsg = 32
+		SendMsg = 32,
+		Asyncable = 1,
+		Batchable = 4,
+		Updatable = 64,
+		Transactionable = 128
 	}
 	public enum SmsChatType
 	{
@@ -809,7 +927,9 @@ namespace ZALRELIN.Device
 	public enum SmsDirection
 	{
 		Inbox,
-		Outbox = 1
+		Outbox = 1,
+		Incoming = Inbox,
+		Srv2MT = Inbox
 	}
 	public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
     public enum SmsSendState
@@ -821,11 +941,14 @@ namespace ZALRELIN.Device
         Draft,
         Pending,
         Fail,
-        Sending,
-        PendingSend = Pending,
-        SendFailed = Fail,
         Inbox = InBox,
         Failed = Fail,
+        Sending,
+        InSending = Sending,
+        Queued = Pending,
+        Finish = Sent,
+        PendingSend = Pending,
+        SendFailed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -854,7 +977,8 @@ namespace ZALRELIN.Device
         /// <summary>
         /// 未知
         /// </summary>
-        Unknown = -1
+        Unknown = -1,
+		MmsPush = 3
 	}
 	public enum StorageCardState
 	{
@@ -872,16 +996,22 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Unmounted,
 		Mounted,
-		Shared
+		Shared,
+		Unmount = Unmounted
 	}
 	public enum StoreMedium
 	{
+		Storage = Memory,
 		Unknown = 0,
 		Memory,
 		SDCard,
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
+		Null = Unknown,
+		Internal = Memory,
+		ExtSDCard = SDCard,
+		ExternalMemory = SDCard,
 		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
@@ -893,12 +1023,19 @@ namespace ZALRELIN.Device
 		New = Add,
 		Delete,
 		Change,
-		Modify = Change
+		Modify = Change,
+		Added = Add,
+		Modified = Change,
+		Remove = Delete,
+		Removed = Delete,
+		AsyncSaveRecord = Delete
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		UserAbort = Cancelled,
+		Successed = Success,
 		Completed = Success,
 		Done = Success,
 		Cancel = Cancelled,
@@ -910,7 +1047,6 @@ namespace ZALRELIN.Device
 		Success,
 		Succeed = Success,
 		Succeeded = Success,
-		Successed = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
@@ -918,7 +1054,16 @@ namespace ZALRELIN.Device
 		Failed = Failure,
 		Timeout,
 		Cancelled,
-		Canceled = Cancelled
+		OK = Success,
+		Ok = Success,
+		SucceedCompleted = Success,
+		Successful = Success,
+		Sucess = Success,
+		completed = Success,
+		error = Failure,
+		UnkownError = Unknown,
+		cancelled = Cancelled,
+		timeout = Timeout
 	}
 	public enum SyncState
 	{
@@ -930,13 +1075,45 @@ namespace ZALRELIN.Device
 		Clean = Loaded,
 		Saving,
 		Error,
+		Unloaded = Error,
+		Default = None,
+		NotInited = None,
+		NotLoaded = None,
+		NotSync = None,
+		Unsync = None,
+		Unknown = None,
+		Ready = None,
+		Inited = Loading,
+		InSync = Loading,
+		Running = Loading,
+		Sync = Loading,
+		Syncing = Loading,
+		Pending = Loading,
 		Complete = Loaded,
 		Done = Loaded,
+		Finish = Loaded,
+		Succeed = Loaded,
+		Successful = Loaded,
+		SyncCompleted = Loaded,
+		Synced = Loaded,
+		Synchronized = Loaded,
+		InSave = Saving,
+		SaveSyncing = Saving,
+		Saveing = Saving,
+		Fail = Error,
+		Failed = Error,
+		LoadFailed = Error,
+		NetError = Error,
+		SyncExceptionError = Error,
+		SyncFailed = Error,
+		SyncFailure = Error,
 		LoadComplete = Loaded,
 		Success = Loaded,
-		NotLoaded = None,
 		Cancelled = Error,
-		Unloaded = Error
+		Aborted = Error,
+		Connected = Loaded,
+		Failure = Error,
+		LoadCanceled = Error,
 	}
 	public enum TaskCompletedStatus
 	{
@@ -963,7 +1140,9 @@ namespace ZALRELIN.Device
 		Online,
 		Connected,
 		Freeze,
-		Reconnect
+		Reconnect,
+		ADBDevice = Online,
+		CommandChannel = Connected
 	}
 	/// <summary>
 	/// This enum has no Flags attribute, yet from Media onward its values are single bits, and
@@ -986,7 +1165,10 @@ namespace ZALRELIN.Device
 		Setting = 16,
 		WipeData = 32,
 		OpenFindMyiPhone = 64,
-		ResetFactory = 128
+		ResetFactory = 128,
+		FactoryRestore = ResetFactory,
+		Message = 256,
+		Sdcard = 512
 	}
 	public enum WipeLevel
 	{
@@ -1050,7 +1232,12 @@ namespace ZALRELIN.Device
 		WipeData = 17,
 		BackupiDevice = 18,
 		RestoreiDevice = 19,
-		RebootEfficient = 20
+		RebootEfficient = 20,
+		Common_Mobile_WipeApp = App,
+		Common_Mobile_WipeMusic = Media,
+		Common_Mobile_WipePhoto = Photo,
+		Common_Mobile_WipeSMS = Messages,
+		Common_Mobile_WipeSdcard = 21
 	}
 	public delegate void WipeStepChangedEventHandler(object sender, WipeStepChangedEventArgs e);
 
