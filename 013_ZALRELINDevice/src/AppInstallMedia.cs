@@ -1,7 +1,5 @@
 namespace ZALRELIN.Device{public enum AppInstallMedia{File = Auto,
 Unknown=-1,Auto=0,Memory=1,SD=
-2,}}
-namespace ZALRELIN.Device{public enum AppInstallMedia{Unknown=-1,Auto=0,Memory=1,SD=
 2,
 		Phone = Memory,
 		SDCard = SD,

@@ -571,13 +571,11 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
-		Write = All,
-		AsyncWrite = Batch,
+		AsyncWrite = Write,
 		save_one_after_stored = Smart,
 		multiple_save = Batch,
 		Tansaction = Transaction,
 		Simple = Batch,
-		Incremental = Smart,
 		BothSync = All,
 		ReadonlySync = Batch,
 		Local = LocalMode,
@@ -1034,6 +1032,7 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		Canceled = Cancelled,
 		UserAbort = Cancelled,
 		Successed = Success,
 		Completed = Success,

@@ -534,7 +534,7 @@ namespace MobileTrans
 				ZALRELIN.Device.IOS.IOSDeviceManager.GetManager ().Start ();
 				ZALRELIN.Device.IOS.DeviceListenerUtils.Start();
 			} catch (Exception ex) {
-				ZALRELIN.Device.IOS.Loger.WriteLine ("IOSDeviceManager Start Error" + ex.ToString(), ZALRELIN.Device.IOS.LogerLevel.Error);
+				Syromex.IOSDatabase.Photos.Loger.WriteLine ("IOSDeviceManager Start Error" + ex.ToString(), Syromex.IOSDatabase.Photos.LogerLevel.Error);
 			}
             
 
@@ -552,7 +552,7 @@ namespace MobileTrans
 				vendorID = usbDeviceInfo.ObjectForKey (new NSString ("idVendor")).ToString ();
                  dic = getDictionaryFromNSDictionary(usbDeviceInfo);
 			} catch (Exception ex) {
-				ZALRELIN.Device.IOS.Loger.WriteLine ("USB Connected! Read USB Device Information Error" + ex.ToString(), ZALRELIN.Device.IOS.LogerLevel.Error);
+				Syromex.IOSDatabase.Photos.Loger.WriteLine ("USB Connected! Read USB Device Information Error" + ex.ToString(), Syromex.IOSDatabase.Photos.LogerLevel.Error);
 			}
             
             // Device info is stored by USB locationID, and a reconnect on the same port replaces
@@ -571,7 +571,7 @@ namespace MobileTrans
 				DeviceManager.OnDeviceArrival (locationID, "null", int.Parse(vendorID), int.Parse(deviceIDStr), serialNumber, true);
 				Console.Write ("device:"+deviceName+" insert \n");
 			}catch (Exception ex) {
-				ZALRELIN.Device.IOS.Loger.WriteLine ("USB Connected! OnDeviceArrival Error" + ex.ToString(), ZALRELIN.Device.IOS.LogerLevel.Error);
+				Syromex.IOSDatabase.Photos.Loger.WriteLine ("USB Connected! OnDeviceArrival Error" + ex.ToString(), Syromex.IOSDatabase.Photos.LogerLevel.Error);
 			}
 		}
 		
@@ -589,7 +589,7 @@ namespace MobileTrans
 				deviceIDStr = usbDeviceInfo.ObjectForKey (new NSString ("idProduct")).ToString ();
 				vendorID = usbDeviceInfo.ObjectForKey (new NSString ("idVendor")).ToString ();
 			} catch (Exception ex) {
-				ZALRELIN.Device.IOS.Loger.WriteLine ("USB DisConnected! Read USB Device Information Error" + ex.ToString(), ZALRELIN.Device.IOS.LogerLevel.Error);
+				Syromex.IOSDatabase.Photos.Loger.WriteLine ("USB DisConnected! Read USB Device Information Error" + ex.ToString(), Syromex.IOSDatabase.Photos.LogerLevel.Error);
 			}
 			
 			try {
@@ -597,7 +597,7 @@ namespace MobileTrans
 				DeviceManager.OnDeviceArrival (locationID, "null", int.Parse(vendorID), int.Parse(deviceIDStr), serialNumber, false);
 				Console.Write ("device:"+deviceName+" remove \n");
 			} catch (Exception ex) {
-				ZALRELIN.Device.IOS.Loger.WriteLine ("USB DisConnected! OnDeviceArrival Error" + ex.ToString(), ZALRELIN.Device.IOS.LogerLevel.Error);
+				Syromex.IOSDatabase.Photos.Loger.WriteLine ("USB DisConnected! OnDeviceArrival Error" + ex.ToString(), Syromex.IOSDatabase.Photos.LogerLevel.Error);
 			}
 		}
 
@@ -933,7 +933,7 @@ namespace MobileTrans
                 this.transStatistician.Device = null;
                 this.transStatistician.OppositeDevice = null;
 
-                ZALRELIN.Device.IOS.Loger.WriteLine("ResetStatisticsInfo", ZALRELIN.Device.IOS.LogerLevel.Error);
+                Syromex.IOSDatabase.Photos.Loger.WriteLine("ResetStatisticsInfo", Syromex.IOSDatabase.Photos.LogerLevel.Error);
             }
         }
 

@@ -13,7 +13,6 @@ using ZALRELIN.Device.IOS;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using ZALRELIN.Common;
-using Loger = ZALRELIN.Common.Loger;
 using SMSFeature = ZALRELIN.Device.SmsCapacitabilities;
 
 namespace MobileTrans

@@ -6,7 +6,6 @@ using MobileTrans.UI;
 using ZALRELIN.Common;
 using ZALRELIN.Device;
 using ZALRELIN.Device.IOS;
-using Loger = ZALRELIN.Common.Loger;
 using AssemblyLoader;
 
 namespace ZALRELIN.Control.SE 
