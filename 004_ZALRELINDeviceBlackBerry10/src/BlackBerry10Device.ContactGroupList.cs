@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZALRELIN.Device.Mobile;
 
 namespace ZALRELIN.Device.BlackBerry10 {
 	internal class ContactGroupList : DataItemList<ContactGroup, IContactGroup>, IContactGroupList

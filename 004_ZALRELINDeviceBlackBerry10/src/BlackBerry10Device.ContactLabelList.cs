@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZALRELIN.Device.Mobile;
 using DORLAVIO.Localization;
 
 namespace ZALRELIN.Device.BlackBerry10 {

@@ -3,13 +3,8 @@ using System.Linq;
 using System.Drawing;
 using System.IO;
 
-using ZALRELIN.Backup;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Utilities;
-using ZALRELIN.Data;
-using ZALRELIN.Device.BlackBerry10.MVP;
-using ZALRELIN.Device.BlackBerry10.DataManager;
 
 namespace ZALRELIN.Device.BlackBerry10
 {
@@ -587,6 +582,11 @@ namespace ZALRELIN.Device.BlackBerry10
 		ContactManager contactManager;
 		VersionKind versionKind;
 		#endregion
+
+		internal BB10BackupFileInfo PacketInfo
+		{
+			get { return packetInfo; }
+		}
 
 		public VersionKind BBVersion
 		{

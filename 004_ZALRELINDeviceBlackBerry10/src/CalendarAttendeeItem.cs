@@ -1,5 +1,4 @@
 using System;
-using ZALRELIN.Backup;
 using ZALRELIN.Device.Backup;
 
 namespace ZALRELIN.Device.BlackBerry10

@@ -3,11 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Collections.Generic;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Resources;
 using ZALRELIN.Common;
 using System.Diagnostics;
-using ZALRELIN.Common.Utility;
-using ZALRELIN.Common.TimeZoneTranslation;
 using Mono.Data.Sqlite;
 
 namespace ZALRELIN.Device.BlackBerry10

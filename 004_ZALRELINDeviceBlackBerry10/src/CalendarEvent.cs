@@ -1,7 +1,5 @@
 using System;
-using ZALRELIN.Backup;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Device.BlackBerry10.MVP;
 
 namespace ZALRELIN.Device.BlackBerry10
 {

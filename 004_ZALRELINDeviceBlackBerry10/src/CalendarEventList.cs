@@ -1,8 +1,5 @@
 using System;
-using ZALRELIN.Utilities;
-using ZALRELIN.Backup;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Device.BlackBerry10.MVP;
 
 namespace ZALRELIN.Device.BlackBerry10
 {

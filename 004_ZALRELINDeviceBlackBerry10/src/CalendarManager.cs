@@ -1,6 +1,5 @@
 using System;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Device.BlackBerry10.MVP;
 
 namespace ZALRELIN.Device.BlackBerry10
 {

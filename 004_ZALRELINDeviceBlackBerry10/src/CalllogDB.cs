@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Resources;
 using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.BlackBerry10

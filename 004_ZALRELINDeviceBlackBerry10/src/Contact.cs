@@ -51,6 +51,11 @@ namespace ZALRELIN.Device.BlackBerry10
                 this.owner = owner;
             }
 
+            public PropertyList(IEnumerable<TI> collection)
+                : base(collection)
+            {
+            }
+
             public PropertyList(Contact owner, IEnumerable<TI> collection)
                 : this(collection)
             {
@@ -72,6 +77,11 @@ namespace ZALRELIN.Device.BlackBerry10
             /// Explicit interface members forward to the typed versions so callers through the
             /// interface get the same behaviour.
             /// </summary>
+            public void Add(TI item)
+            {
+                base.Add((T)item);
+            }
+
             TI IContactPropertyList<TI>.Add()
             {
                 return Add() as TI;

@@ -93,5 +93,13 @@ namespace ZALRELIN.Device.BlackBerry10
             get { return memberCount; }
             set { memberCount = value; }
         }
+
+        /// <summary>
+        /// A backup file is read-only.
+        /// </summary>
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

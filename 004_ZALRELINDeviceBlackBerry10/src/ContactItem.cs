@@ -26,5 +26,13 @@ namespace ZALRELIN.Device.BlackBerry10
                 sip = new NormalPropertyList(sip)
             };
         }
+
+        /// <summary>
+        /// A backup file is read-only.
+        /// </summary>
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

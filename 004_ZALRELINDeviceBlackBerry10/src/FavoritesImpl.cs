@@ -469,7 +469,7 @@ namespace ZALRELIN.Device.BlackBerry10
         public new FavoriteItem this[int index]
         {
             get { return (FavoriteItem)base[index]; }
-            set { base[index] = value; }
+            set { RemoveAt(index); Insert(index, value); }
         }
 
         bool IFavoriteItems.Contains(IFavoriteItem value)

@@ -120,7 +120,7 @@ namespace ZALRELIN.Device.BlackBerry10
         {
             List<BackupFileInfo> list = new List<BackupFileInfo>();
             string path =null;
-            Backup.Util.GetBerryBackupPath(ref path);
+            Backup.Util.GetBerryBackupPath(out path);
             if (!string.IsNullOrEmpty(path) && Directory.Exists(path))
             {
                 //Find path

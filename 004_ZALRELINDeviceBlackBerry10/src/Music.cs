@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 
 using ZALRELIN.Device.Backup;
-using ZALRELIN.Data;
 
 namespace ZALRELIN.Device.BlackBerry10
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ZALRELIN.Device.Backup;
 
 namespace ZALRELIN.Device.BlackBerry10
 {
@@ -98,7 +99,7 @@ namespace ZALRELIN.Device.BlackBerry10
             get { return this.supportExtensionList.ToArray(); }
         }
 
-        public Conversion.IEncodeParams EncodeParams
+        public IEncodeParams EncodeParams
         {
             // Built from the device's screen size, with the media type set to video, on every
             // read.

@@ -10,7 +10,6 @@ using System.ComponentModel;
 using ICSharpCode.SharpZipLib.Zip;
 using Mono.Data.Sqlite;
 using ZALRELIN.Common;
-using ZALRELIN.Device.BlackBerry10.IO;
 
 #endregion
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DORLAVIO.PhoneManager;
 using ZALRELIN.Device.Backup;
 using ZALRELIN.Common;
 using System.Threading;

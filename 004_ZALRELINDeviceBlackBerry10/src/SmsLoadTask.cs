@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using MobileDevice;
 using ZALRELIN;
 using ZALRELIN.Common;
 using ZALRELIN.Device.BlackBerry10;
-using ZALRELIN.Device.BlackBerry10.Backup;
 using ZALRELIN.Common.Data;
 using Mono.Data.Sqlite;
 

@@ -1,6 +1,5 @@
 using System;
 using ZALRELIN.Common;
-using ZALRELIN.Device.BlackBerry10.Backup;
 
 namespace ZALRELIN.Device.BlackBerry10 {
     /// <summary>
@@ -71,7 +70,7 @@ namespace ZALRELIN.Device.BlackBerry10 {
         /// <summary>
         /// Only reading is advertised, so callers should not expect to write or sync back.
         /// </summary>
-        public ZALRELIN.MobileSyncSupports SyncSupports {
+        public MobileSyncSupports SyncSupports {
             get { return MobileSyncSupports.Read; }
         }
 

@@ -5,6 +5,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum CallType
     {
+        Outgoing = OutAccept,
+        Incoming = InAccept,
+        Missed = InMissed,
+        Rejected = OutMissed,
         Unknown = 0,
         OutAccept = 1,
         OutMissed = 2,

@@ -8,6 +8,9 @@ namespace ZALRELIN.Device
     [Flags]
     public enum ContactCapacitabilities
     {
+        Accounts = 0x100,
+        Add = 0x200,
+        Edit = 0x400,
         Groups = 0x1,
         CustomLabels = 0x2,
         MultiOrganizations = 0x4,

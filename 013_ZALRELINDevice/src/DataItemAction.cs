@@ -8,6 +8,12 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemAction : int
     {
+        AddItem = Add,
+        DeleteItem = Delete,
+        ChangeItem = Change,
+        AddingItem = Add,
+        RemovingItem = Delete,
+        ClearingItems = Clear,
         Nothing = 0,
         Delete = 1,
         Change = 2,

@@ -8,6 +8,7 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
+        Completed = Unchanged,
         None = 0,
         Detached = 1,
         Unchanged = 2,

@@ -6,6 +6,13 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceCapacitabilities : int
     {
+        SupportContact = Contact,
+        SupportSms = Sms,
+        SupportCall = CallLog,
+        SupportCalendar = Calendar,
+        Supported = 0x4000000,
+        CASupportedMediaTypes = 0x8000000,
+        SupportMMS = 0x10000000,
         None = 0,
         ProcessManager = 0x1,
         Daemon = 0x2,

@@ -9,6 +9,8 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
+        DeviceOnline = AllOk,
+        DeviceBusy = None,
         None = 0x0,
         DriverOk = 0x1,
         DeviceInterfaceOk = 0x2,

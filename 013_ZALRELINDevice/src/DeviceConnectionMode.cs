@@ -5,6 +5,7 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionMode
     {
+        File = Restore,
         None = 0,
         USB = 1,
         WiFi = 2,

@@ -6,6 +6,8 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Connected = Online,
+        Disconnected = Offline,
         None = 0,
         Offline = 1,
         Connecting = 2,

@@ -5,6 +5,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FavoriteSubClass
     {
+        Regular = User,
+        LatestImported = 6,
+        LatestTaken = 7,
+        LatestViewed = 8,
         None = 0, 
         Default = 1,
         Face = 3,

@@ -356,6 +356,15 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaAttributes
 	{
+		New = NewAdded,
+		Added = NewAdded,
+		Deleted = IsDeleteting,
+		Modified = 256,
+		ConstAttributes = 512,
+		PersistAttrs = 1024,
+		Virtual = 2048,
+		Hidden = 4096,
+		Population = 8192,
 		None = 0,
 		CanRemove = 1,
 		CanRename = 2,
@@ -373,6 +382,16 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCapacitability
 	{
+		GPS = Location,
+		Save = 64,
+		SaveObject = 128,
+		Delete = 256,
+		FolderName = 512,
+		ThumbNail = 1024,
+		Duration = 2048,
+		AddFromPC = 4096,
+		ToPC = 8192,
+		CanSetThumbnail = 16384,
 		Location = 1,
 		Stream = 2,
 		RandomAccess = 4,
@@ -383,6 +402,9 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Movies = Movie,
+		Video = CameraVideo,
+		Screenshots = 32768,
 		Unknown = 0,
 		Music = 1,
 		Movie = 2,
@@ -419,10 +441,21 @@ namespace ZALRELIN.Device
 		Download,
 		Virtual,
 		MyStream,
-		SharedStream
+		SharedStream,
+		CameraRoll = Camera,
+		Album = 7,
+		Playlist = 8,
+		RootFolder = 9,
+		ScreenshotsFolder = 10,
 	}
 	public enum MediaType
 	{
+		Photo = Image,
+		Music = Audio,
+		File = Unknown,
+		Picture = Image,
+		VCard = vCard,
+		Vcard = vCard,
 		Unknown = 0,
 		Audio = 1,
 		Video = 2,
@@ -459,6 +492,7 @@ namespace ZALRELIN.Device
 		/// (value &amp; All) == value fails for any value that carries Backup.
 		/// </summary>
 		All = 63,
+		AllVersion = All,
 		Unknown = 0,
 		Android = 1,
 		iOS = 2,
@@ -471,6 +505,18 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Replace = Batch,
+		Full = Batch,
+		Merge = Smart,
+		Async = 8,
+		CompareOnly = 16,
+		DeviceDB = 32,
+		WebDAV = 64,
+		HelperSideDefault = 128,
+		Load = 256,
+		Save = 512,
+		SaveObject = 1024,
+		ReadWrite = Load | Save,
 		None = 0,
 		/// <summary>
 		/// All is defined by name before Batch and Smart, which C# allows; it evaluates to 3 and
@@ -484,6 +530,12 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncSupports
 	{
+		ReadOnly = Read,
+		Load = Read,
+		Save = Write,
+		ModifiedTime = 4,
+		DeviceCanonicalId = 8,
+		RecordSortable = 16,
 		None = 0,
 		Read = 1,
 		Write = 2,
@@ -541,11 +593,18 @@ namespace ZALRELIN.Device
 		None,
 		Preset,
 		User,
-		All
+		All,
+		Default = Preset,
 	}
 	[Flags]
 	public enum PropertyLabelType
 	{
+		MultiRecord = Number,
+		Messaging = Im,
+		Calendar = Dates,
+		Title = Organization,
+		Url = WebSites,
+		ALL = All,
 		None = 0,
 		Custom = 1,
 		Number = 2,
@@ -682,6 +741,8 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
+		Open = 64,
+		Delete = 128,
 		None = 0,
 		/// <summary>
 		/// Thread is defined through Folders, so both equal 2 and a check for either flag also
@@ -718,7 +779,10 @@ namespace ZALRELIN.Device
         Draft,
         Pending,
         Fail,
-        Sending
+        Sending,
+        Received = InBox,
+        Success = Sent,
+        NotSend = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -735,6 +799,10 @@ namespace ZALRELIN.Device
         /// 彩信
         /// </summary>
 		MMS,
+		Sms = SMS,
+		Text = SMS,
+		Mms = MMS,
+		Attach = MMS,
         /// <summary>
         /// iMessage
         /// </summary>
@@ -764,6 +832,12 @@ namespace ZALRELIN.Device
 	}
 	public enum StoreMedium
 	{
+		Card = BuiltinCard,
+		ExternalCard = SDCard,
+		RemovableMass = SDCard,
+		Device = Memory,
+		Internal = Memory,
+		Phone = Memory,
 		Unknown = 0,
 		Memory,
 		SDCard,
@@ -781,6 +855,9 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		Succeed = Success,
+		Canceled = Cancelled,
+		Successful = Success,
 		Unknown = 0,
 		Success,
 		Failure,
@@ -797,7 +874,12 @@ namespace ZALRELIN.Device
 		Loading,
 		Loaded,
 		Saving,
-		Error
+		Error,
+		NotSyncedYet = None,
+		HasSyncedWithDevice = Loaded,
+		Completed = Loaded,
+		Complete = Loaded,
+		Ready = Loaded,
 	}
 	public enum TaskCompletedStatus
 	{
