@@ -16,10 +16,15 @@ namespace ZALRELIN.Device
         ClearingItems = Clear,
         Nothing = 0,
         Delete = 1,
+        Remove = Delete,
+        Removed = Delete,
         Change = 2,
+        Changed = Change,
         Rollback = 4,
         Commit = 8,
         Add = 16,
+        Insert = Add,
+        Inserted = Add,
         Clear = 32
     }
 }

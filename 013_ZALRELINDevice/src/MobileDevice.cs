@@ -369,6 +369,9 @@ namespace ZALRELIN.Device
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
+		Writeable = CanModify,
+		Write = CanModify,
+		ReadWrite = CanModify,
 		/// <summary>
 		/// CanAdd is given 128, above the status bits 8 through 64 that come after it; a combined
 		/// value still decodes bit by bit.
@@ -377,6 +380,10 @@ namespace ZALRELIN.Device
 		NewAdded = 8,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		ReadOnly = 1024,
+		Visible = 0x80000,
+		SystemFile = 0x100000,
+		IncludeMtp = 0x200000,
 		IsMovingPlace = 64
 	}
 	[Flags]
@@ -397,6 +404,16 @@ namespace ZALRELIN.Device
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
+		CanRead = 64,
+		CanWrite = 128,
+		Write = CanWrite,
+		CanNewFile = 512,
+		Add = CanNewFile,
+		Delete = 0x200000,
+		Rename = 0x400000,
+		CanReorder = 0x800000,
+		Organized = 0x1000000,
+		Avaliable = 0x2000000,
 		CameraReadOnly = 32
 	}
 	[Flags]
@@ -407,7 +424,9 @@ namespace ZALRELIN.Device
 		Screenshots = 32768,
 		Unknown = 0,
 		Music = 1,
+		Realtime = Music,
 		Movie = 2,
+		Video = Movie,
 		Photo = 4,
 		/// <summary>
 		/// CameraPhoto shares the value 4 with Photo, so the two names cannot be told apart at run
@@ -437,9 +456,13 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Library,
+		System = Library,
 		Camera,
+		PhoneCamera = Camera,
 		Download,
 		Virtual,
+		Playlist = Virtual,
+		User = Virtual,
 		MyStream,
 		SharedStream,
 		CameraRoll = Camera,
@@ -457,10 +480,13 @@ namespace ZALRELIN.Device
 		VCard = vCard,
 		Vcard = vCard,
 		Unknown = 0,
+		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		JPEG = Image,
 		App = 8,
+		Application = App,
 		Text = 16,
 		Book = 32,
 		Playlist = 64,
@@ -493,6 +519,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		All = 63,
 		AllVersion = All,
+		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
 		iOS = 2,
@@ -500,6 +527,7 @@ namespace ZALRELIN.Device
 		Windows = 8,
 		BlackBerry = 16,
 		MTK = 32,
+		Host = Backup,
 		Backup = 64
 	}
 	[Flags]
@@ -525,6 +553,7 @@ namespace ZALRELIN.Device
 		All = Smart | Batch,
 		Batch = 1,
 		Smart = 2,
+		Auto = Smart,
 		Transaction = 4
 	}
 	[Flags]
@@ -538,7 +567,12 @@ namespace ZALRELIN.Device
 		RecordSortable = 16,
 		None = 0,
 		Read = 1,
+		Readable = Read,
+		Load = Read,
+		CanLoad = Read,
 		Write = 2,
+		Writeable = Write,
+		Save = Write,
 		ReadWrite = Read | Write
 	}
 	internal static class NativeMethods
@@ -592,6 +626,7 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		System = Preset,
 		User,
 		All,
 		Default = Preset,
@@ -638,8 +673,22 @@ namespace ZALRELIN.Device
 		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
 		/// </summary>
 		Add = 1,
+		OnlyNewMode = Add,
+		EnsureLoaded = Add,
+		SaveAsNewData = Add,
+		Back = Add,
 		Change,
-		Clear
+		OnlyModifyMode = Change,
+		SaveOptional = Change,
+		UpdateExisted = Change,
+		Restore = Change,
+		Modify = Change,
+		Clear,
+		AllClearAndNewMode = Clear,
+		ResetIfSavingNow = Clear,
+		RewriteAll = Clear,
+		SyncReplaceAll = Clear,
+		Delete = Clear
 	}
 	public enum RecoverDataType
 	{
@@ -774,6 +823,7 @@ namespace ZALRELIN.Device
     public enum SmsSendState
     {
         None,
+        Before = None,
         InBox,
         Sent,
         Draft,
@@ -783,6 +833,8 @@ namespace ZALRELIN.Device
         Received = InBox,
         Success = Sent,
         NotSend = Fail,
+        Inbox = InBox,
+        Failed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -807,6 +859,9 @@ namespace ZALRELIN.Device
         /// iMessage
         /// </summary>
         iMessage = 2,
+        Sms = SMS,
+        Mms = MMS,
+        IMessage = iMessage,
         /// <summary>
         /// 未知
         /// </summary>
@@ -841,15 +896,21 @@ namespace ZALRELIN.Device
 		Unknown = 0,
 		Memory,
 		SDCard,
-		BuiltinCard
+		ExternalCard = SDCard,
+		BuiltinCard,
+		Card = BuiltinCard,
+		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
 	{
 		None = 0,
+		Unknown = None,
 		Add,
+		New = Add,
 		Delete,
-		Change
+		Change,
+		Modify = Change
 	}
 	public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
@@ -860,19 +921,26 @@ namespace ZALRELIN.Device
 		Successful = Success,
 		Unknown = 0,
 		Success,
+		Succeed = Success,
+		Succeeded = Success,
+		Successed = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
 		/// </summary>
 		Failed = Failure,
 		Timeout,
-		Cancelled
+		Cancelled,
+		Canceled = Cancelled
 	}
 	public enum SyncState
 	{
 		None,
+		NotLoad = None,
 		Loading,
 		Loaded,
+		Completed = Loaded,
+		Clean = Loaded,
 		Saving,
 		Error,
 		NotSyncedYet = None,
@@ -880,6 +948,7 @@ namespace ZALRELIN.Device
 		Completed = Loaded,
 		Complete = Loaded,
 		Ready = Loaded,
+		Unloaded = Error
 	}
 	public enum TaskCompletedStatus
 	{
