@@ -11,6 +11,15 @@ namespace ZALRELIN.Device
         Accounts = 0x100,
         Add = 0x200,
         Edit = 0x400,
+        ContactDate = MultiDates,
+        ContactGroup = Groups,
+        ContactCreateTime = 0x4000,
+        ContactModifyTime = 0x8000,
+        ContactCustomRingtone = 0x10000,
+        ContactPicture = 0x20000,
+        ContactGroups = Groups,
+        ContactNickNameMulitple = MultiNickNames,
+        ContactNotesMultiple = MultiNotes,
         Groups = 0x1,
         CustomLabels = 0x2,
         MultiOrganizations = 0x4,
@@ -20,6 +29,12 @@ namespace ZALRELIN.Device
         IMLabels = 0x40,
         Readable = 0x100,
         Writeable = 0x200,
-        IMProviders = 0x80
+        IMProviders = 0x80,
+        GetList = 0x100,
+        AddContact = 0x200,
+        DeleteContact = 0x400,
+        AddNormalProperty = 0x800,
+        DeleteNormalProperty = 0x1000,
+        UpdateNormalProperty = 0x2000
     }
 }

@@ -14,6 +14,8 @@ namespace ZALRELIN.Device
         AddingItem = Add,
         RemovingItem = Delete,
         ClearingItems = Clear,
+        Modify = Change,
+        Set = Change,
         Nothing = 0,
         Delete = 1,
         Remove = Delete,
@@ -25,6 +27,9 @@ namespace ZALRELIN.Device
         Add = 16,
         Insert = Add,
         Inserted = Add,
-        Clear = 32
+        Clear = 32,
+        AcceptChanges = Commit,
+        RejectChanges = Rollback,
+        Item_ItemProperyChanged = Change
     }
 }

@@ -9,6 +9,10 @@ namespace ZALRELIN.Device
     public enum DataItemState : int
     {
         Completed = Unchanged,
+        Unmodified = Unchanged,
+        Completed = Unchanged,
+        Created = Added,
+        Virtual = Detached,
         None = 0,
         Detached = 1,
         Unchanged = 2,
@@ -19,6 +23,15 @@ namespace ZALRELIN.Device
         Deleted = 8,
         Delete = Deleted,
         Modify = Modified,
-        Modified = 16
+        Modified = 16,
+        Add = Added,
+        Inserted = Added,
+        Change = Modified,
+        Changed = Modified,
+        Updated = Modified,
+        Remove = Deleted,
+        Removed = Deleted,
+        UnChanged = Unchanged,
+        Clean = Unchanged
     }
 }

@@ -11,6 +11,11 @@ namespace ZALRELIN.Device
     {
         DeviceOnline = AllOk,
         DeviceBusy = None,
+        All = AllOk,
+        OK = DriverOk,
+        FileTransModeEnable = DeviceInterfaceOk,
+        NeedPendingInstall = ServiceOk,
+        NeedInstallToolKernel = SoftwareOk,
         None = 0x0,
         DriverOk = 0x1,
         DeviceInterfaceOk = 0x2,
@@ -18,6 +23,10 @@ namespace ZALRELIN.Device
         SoftwareOk = 0x8,
         Ready = AllOk,
         RestoreDirNoFile = 0x10,
-        AllOk = 0xF
+        AllOk = 0xF,
+        HealthyDriver = DriverOk,
+        AdbInterface = DeviceInterfaceOk,
+        Exist = ServiceOk,
+        Normal = SoftwareOk
     }
 }

@@ -6,6 +6,10 @@ namespace ZALRELIN.Device
     public enum DeviceConnectionMode
     {
         File = Restore,
+        Local = Backup,
+        PC = Backup,
+        Mobile = Restore,
+        Sync = 10,
         None = 0,
         Normal = None,
         USB = 1,
@@ -17,5 +21,8 @@ namespace ZALRELIN.Device
         BackupToPC = Backup,
         Restore = 7,
         RestoreOnPC = Restore,
+        Cable = USB,
+        Emulated = 8,
+        UsbStorage = 9
     }
 }

@@ -9,6 +9,7 @@ namespace ZALRELIN.Device
         LatestImported = 6,
         LatestTaken = 7,
         LatestViewed = 8,
+        All = 2,
         None = 0, 
         Unknown = None,
         Default = 1,
