@@ -2,10 +2,6 @@ namespace ZALRELIN.Device
 {
     public enum CalendarEventRepeatType
     {
-        Daily = EveryDay,
-        Weekly = EveryWeek,
-        Monthly = EveryMonth,
-        Yearly = EveryYear,
         None = 0,
         /// <summary>
         /// Never shares the value 0 with None, so the two names compare equal and a switch cannot

@@ -5,10 +5,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum CallType
     {
-        Outgoing = OutAccept,
-        Incoming = InAccept,
-        Missed = InMissed,
-        Rejected = OutMissed,
         In = InAccept,
         Out = OutAccept,
         NoAnswered = InMissed,
@@ -16,9 +12,13 @@ namespace ZALRELIN.Device
         Other = Unknown,
         Unknown = 0,
         OutAccept = 1,
+        Outgoing = OutAccept,
         OutMissed = 2,
+        Rejected = OutMissed,
         InAccept = 3,
+        Incoming = InAccept,
         InMissed = 4,
+        Missed = InMissed,
         Unsaved = 5,
         incoming = InAccept,
         missed = InMissed,

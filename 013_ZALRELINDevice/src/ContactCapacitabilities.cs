@@ -8,9 +8,6 @@ namespace ZALRELIN.Device
     [Flags]
     public enum ContactCapacitabilities
     {
-        Accounts = 0x100,
-        Add = 0x200,
-        Edit = 0x400,
         ContactDate = MultiDates,
         ContactGroup = Groups,
         ContactCreateTime = 0x4000,
@@ -35,6 +32,9 @@ namespace ZALRELIN.Device
         DeleteContact = 0x400,
         AddNormalProperty = 0x800,
         DeleteNormalProperty = 0x1000,
-        UpdateNormalProperty = 0x2000
+        UpdateNormalProperty = 0x2000,
+        Accounts = 0x40000,
+        Add = AddContact,
+        Edit = 0x80000,
     }
 }

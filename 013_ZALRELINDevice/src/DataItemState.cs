@@ -8,7 +8,6 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
-        Completed = Unchanged,
         Unmodified = Unchanged,
         Completed = Unchanged,
         Created = Added,

@@ -6,13 +6,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceCapacitabilities : long
     {
-        SupportContact = Contact,
-        SupportSms = Sms,
-        SupportCall = CallLog,
-        SupportCalendar = Calendar,
-        Supported = 0x4000000,
-        CASupportedMediaTypes = 0x8000000,
-        SupportMMS = 0x10000000,
         Audio = Music,
         File = FileManagable,
         Graph = Photo,
@@ -34,12 +27,16 @@ namespace ZALRELIN.Device
         AppManagable = 0x8,
         AppManager = AppManagable,
         Contact = 0x10,
+        SupportContact = Contact,
         ContactManager = Contact,
         Sms = 0x20,
+        SupportSms = Sms,
         SmsManager = Sms,
         CallLog = 0x40,
+        SupportCall = CallLog,
         CallManager = CallLog,
         Calendar = 0x80,
+        SupportCalendar = Calendar,
         CalendarManager = Calendar,
         Alarm = 0x100,
         BrowserMark = 0x200,
@@ -75,6 +72,9 @@ namespace ZALRELIN.Device
         FtpManager = 0x40000000,
         Settings = 0x80000000,
         UserInfo = 0x100000000,
-        Wipe = 0x200000000
+        Wipe = 0x200000000,
+        Supported = 0x400000000,
+        CASupportedMediaTypes = 0x800000000,
+        SupportMMS = 0x1000000000,
     }
 }

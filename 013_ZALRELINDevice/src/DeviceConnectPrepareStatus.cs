@@ -9,14 +9,13 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
-        DeviceOnline = AllOk,
-        DeviceBusy = None,
         All = AllOk,
         OK = DriverOk,
         FileTransModeEnable = DeviceInterfaceOk,
         NeedPendingInstall = ServiceOk,
         NeedInstallToolKernel = SoftwareOk,
         None = 0x0,
+        DeviceBusy = None,
         DriverOk = 0x1,
         DeviceInterfaceOk = 0x2,
         ServiceOk = 0x4,
@@ -24,6 +23,7 @@ namespace ZALRELIN.Device
         Ready = AllOk,
         RestoreDirNoFile = 0x10,
         AllOk = 0xF,
+        DeviceOnline = AllOk,
         HealthyDriver = DriverOk,
         AdbInterface = DeviceInterfaceOk,
         Exist = ServiceOk,

@@ -5,7 +5,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionMode
     {
-        File = Restore,
         Local = Backup,
         PC = Backup,
         Mobile = Restore,
@@ -20,6 +19,7 @@ namespace ZALRELIN.Device
         Backup = 6,
         BackupToPC = Backup,
         Restore = 7,
+        File = Restore,
         RestoreOnPC = Restore,
         Cable = USB,
         Emulated = 8,

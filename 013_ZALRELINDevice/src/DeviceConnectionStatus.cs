@@ -6,8 +6,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
-        Connected = Online,
-        Disconnected = Offline,
         Located = Offline,
         Normal = Online,
         Connected = Online,

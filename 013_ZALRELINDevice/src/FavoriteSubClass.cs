@@ -5,10 +5,6 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FavoriteSubClass
     {
-        Regular = User,
-        LatestImported = 6,
-        LatestTaken = 7,
-        LatestViewed = 8,
         All = 2,
         None = 0, 
         Unknown = None,
@@ -17,6 +13,10 @@ namespace ZALRELIN.Device
         Face = 3,
         Event = 4,
         Library = 5,
-        User = 0
+        User = 0,
+        Regular = User,
+        LatestImported = 6,
+        LatestTaken = 7,
+        LatestViewed = 8,
     }
 }

@@ -356,15 +356,6 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaAttributes
 	{
-		New = NewAdded,
-		Added = NewAdded,
-		Deleted = IsDeleteting,
-		Modified = 256,
-		ConstAttributes = 512,
-		PersistAttrs = 1024,
-		Virtual = 2048,
-		Hidden = 4096,
-		Population = 8192,
 		Protected = SystemFile,
 		None = 0,
 		CanRemove = 1,
@@ -379,8 +370,11 @@ namespace ZALRELIN.Device
 		/// </summary>
 		CanAdd = 128,
 		NewAdded = 8,
+		Added = NewAdded,
+		New = NewAdded,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		Deleted = IsDeleteting,
 		ALLOWDELETE = CanRemove,
 		Delete = CanRemove,
 		Removable = CanRemove,
@@ -406,31 +400,31 @@ namespace ZALRELIN.Device
 		Visible = 0x80000,
 		SystemFile = 0x100000,
 		IncludeMtp = 0x200000,
-		IsMovingPlace = 64
+		IsMovingPlace = 64,
+		Modified = 0x400000,
+		ConstAttributes = 0x800000,
+		PersistAttrs = 0x1000000,
+		Virtual = 0x2000000,
+		Hidden = 0x4000000,
+		Population = 0x8000000,
 	}
 	[Flags]
 	public enum MediaCapacitability
 	{
-		GPS = Location,
-		Save = 64,
-		SaveObject = 128,
-		Delete = 256,
-		FolderName = 512,
-		ThumbNail = 1024,
-		Duration = 2048,
-		AddFromPC = 4096,
-		ToPC = 8192,
-		CanSetThumbnail = 16384,
 		Audio = 0x4000000,
 		Location = 1,
+		GPS = Location,
 		Stream = 2,
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
 		CanRead = 64,
+		ToPC = CanRead,
 		CanWrite = 128,
+		Save = CanWrite,
 		Write = CanWrite,
 		CanNewFile = 512,
+		AddFromPC = CanNewFile,
 		Add = CanNewFile,
 		CanGet = 64,
 		CanPut = 128,
@@ -451,20 +445,23 @@ namespace ZALRELIN.Device
 		CanReorder = 0x800000,
 		Organized = 0x1000000,
 		Avaliable = 0x2000000,
-		CameraReadOnly = 32
+		CameraReadOnly = 32,
+		SaveObject = 0x8000000,
+		FolderName = 0x10000000,
+		ThumbNail = LoadThumbnail,
+		Duration = 0x20000000,
+		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
 	public enum MediaCategoryType
 	{
-		Movies = Movie,
-		Video = CameraVideo,
-		Screenshots = 32768,
 		Visual = CameraVideo,
 		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
 		Realtime = Music,
 		Movie = 2,
+		Movies = Movie,
 		Video = Movie,
 		Photo = 4,
 		/// <summary>
@@ -490,6 +487,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
 	{
@@ -502,22 +500,9 @@ namespace ZALRELIN.Device
 		Virtual,
 		Playlist = Virtual,
 		User = Virtual,
+		Album = User,
 		MyStream,
 		SharedStream,
-		CameraRoll = Camera,
-		Album = 7,
-		Playlist = 8,
-		RootFolder = 9,
-		ScreenshotsFolder = 10,
-	}
-	public enum MediaType
-	{
-		Photo = Image,
-		Music = Audio,
-		File = Unknown,
-		Picture = Image,
-		VCard = vCard,
-		Vcard = vCard,
 		MyCamera = Camera,
 		MyPhotos = Library,
 		Ordinary = None,
@@ -527,15 +512,20 @@ namespace ZALRELIN.Device
 		Video = 12,
 		PhotoStream = MyStream,
 		Pictures = Camera,
+		RootFolder = 7,
+		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
 	{
 		VCard = vCard,
 		Unknown = 0,
+		File = Unknown,
 		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		Picture = Image,
+		Photo = Image,
 		JPEG = Image,
 		App = 8,
 		Application = App,
@@ -549,6 +539,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
+		Vcard = vCard,
 		TextFile = 512,
 		Music = Audio,
 		audio = Audio,
@@ -603,18 +594,6 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
-		Replace = Batch,
-		Full = Batch,
-		Merge = Smart,
-		Async = 8,
-		CompareOnly = 16,
-		DeviceDB = 32,
-		WebDAV = 64,
-		HelperSideDefault = 128,
-		Load = 256,
-		Save = 512,
-		SaveObject = 1024,
-		ReadWrite = Load | Save,
 		Local = LocalMode,
 		Primary = 0x80000,
 		Modify = 0x20000,
@@ -632,7 +611,9 @@ namespace ZALRELIN.Device
 		/// </summary>
 		All = Smart | Batch,
 		Batch = 1,
+		Replace = Batch,
 		Smart = 2,
+		Merge = Smart,
 		Auto = Smart,
 		Transaction = 4,
 		Incremental = Smart,
@@ -646,21 +627,25 @@ namespace ZALRELIN.Device
 		Asynchronous = 2048,
 		Synchronous = 4096,
 		PassiveReadWrite = 8192,
-		Statistics = 16384
+		Statistics = 16384,
+		Async = Asynchronous,
+		CompareOnly = 32768,
+		DeviceDB = 0x100000,
+		WebDAV = 0x200000,
+		HelperSideDefault = 128,
+		Load = Read,
+		Save = Write,
+		SaveObject = 0x400000,
+		ReadWrite = Load | Save,
 	}
 	[Flags]
 	public enum MobileSyncSupports
 	{
-		ReadOnly = Read,
-		Load = Read,
-		Save = Write,
-		ModifiedTime = 4,
-		DeviceCanonicalId = 8,
-		RecordSortable = 16,
 		Contact = 2048,
 		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
+		ReadOnly = Read,
 		Readable = Read,
 		Load = Read,
 		CanLoad = Read,
@@ -678,7 +663,10 @@ namespace ZALRELIN.Device
 		GetInfo = 128,
 		MultiFolder = 256,
 		Sound = 512,
-		Video = 1024
+		Video = 1024,
+		ModifiedTime = 8192,
+		DeviceCanonicalId = 16384,
+		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
 	{
@@ -733,10 +721,10 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		Default = Preset,
 		System = Preset,
 		User,
 		All,
-		Default = Preset,
 		Static = Preset,
 		AllowEdit = User,
 		Predefined = Preset,
@@ -744,12 +732,6 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum PropertyLabelType
 	{
-		MultiRecord = Number,
-		Messaging = Im,
-		Calendar = Dates,
-		Title = Organization,
-		Url = WebSites,
-		ALL = All,
 		Phone = Number,
 		IM = Im,
 		Sip = SipAddress,
@@ -758,14 +740,19 @@ namespace ZALRELIN.Device
 		None = 0,
 		Custom = 1,
 		Number = 2,
+		MultiRecord = Number,
 		Email = 4,
 		Im = 8,
+		Messaging = Im,
 		Address = 32,
 		Organization = 64,
+		Title = Organization,
 		SipAddress = 128,
 		WebSites = 256,
+		Url = WebSites,
 		IMProviders = 512,
 		Dates = 1024,
+		Calendar = Dates,
 		NickName = 2048,
 		Note = 4096,
 		InternetCall = 8192,
@@ -775,6 +762,7 @@ namespace ZALRELIN.Device
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
 		All = 4095,
+		ALL = All,
 		PhoneNumber = Number,
 		SpecialDate = Dates,
 		Event = Dates,
@@ -939,8 +927,6 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
-		Open = 64,
-		Delete = 128,
 		Send = SendMsg,
 		Sync = 256,
 		Add = 512,
@@ -960,7 +946,9 @@ namespace ZALRELIN.Device
 		Asyncable = 1,
 		Batchable = 4,
 		Updatable = 64,
-		Transactionable = 128
+		Transactionable = 128,
+		Open = 8192,
+		Delete = Remove,
 	}
 	public enum SmsChatType
 	{
@@ -986,13 +974,12 @@ namespace ZALRELIN.Device
         None,
         Before = None,
         InBox,
+        Received = InBox,
         Sent,
+        Success = Sent,
         Draft,
         Pending,
         Fail,
-        Sending,
-        Received = InBox,
-        Success = Sent,
         NotSend = Fail,
         Inbox = InBox,
         Failed = Fail,
@@ -1014,13 +1001,11 @@ namespace ZALRELIN.Device
 		/// 短信服务
 		/// </summary>
 		SMS,
+		Text = SMS,
         /// <summary>
         /// 彩信
         /// </summary>
 		MMS,
-		Sms = SMS,
-		Text = SMS,
-		Mms = MMS,
 		Attach = MMS,
         Received = 4,
         Miscellaneous = 5,
@@ -1058,16 +1043,12 @@ namespace ZALRELIN.Device
 	}
 	public enum StoreMedium
 	{
-		Card = BuiltinCard,
-		ExternalCard = SDCard,
-		RemovableMass = SDCard,
-		Device = Memory,
-		Internal = Memory,
-		Phone = Memory,
 		Storage = Memory,
 		Unknown = 0,
 		Memory,
+		Phone = Memory,
 		SDCard,
+		RemovableMass = SDCard,
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
@@ -1097,9 +1078,6 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
-		Succeed = Success,
-		Canceled = Cancelled,
-		Successful = Success,
 		UserAbort = Cancelled,
 		Successed = Success,
 		Completed = Success,
@@ -1135,19 +1113,15 @@ namespace ZALRELIN.Device
 	public enum SyncState
 	{
 		None,
+		NotSyncedYet = None,
 		NotLoad = None,
 		Loading,
 		Loaded,
+		HasSyncedWithDevice = Loaded,
 		Completed = Loaded,
 		Clean = Loaded,
 		Saving,
 		Error,
-		NotSyncedYet = None,
-		HasSyncedWithDevice = Loaded,
-		Completed = Loaded,
-		Complete = Loaded,
-		Ready = Loaded,
-		Unloaded = Error
 		Unloaded = Error,
 		Default = None,
 		NotInited = None,
