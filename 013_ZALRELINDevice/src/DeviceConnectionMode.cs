@@ -19,6 +19,7 @@ namespace ZALRELIN.Device
         Backup = 6,
         BackupToPC = Backup,
         Restore = 7,
+        File = Restore,
         RestoreOnPC = Restore,
         Cable = USB,
         Emulated = 8,

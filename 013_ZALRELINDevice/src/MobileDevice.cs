@@ -370,8 +370,11 @@ namespace ZALRELIN.Device
 		/// </summary>
 		CanAdd = 128,
 		NewAdded = 8,
+		Added = NewAdded,
+		New = NewAdded,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		Deleted = IsDeleteting,
 		ALLOWDELETE = CanRemove,
 		Delete = CanRemove,
 		Removable = CanRemove,
@@ -397,7 +400,13 @@ namespace ZALRELIN.Device
 		Visible = 0x80000,
 		SystemFile = 0x100000,
 		IncludeMtp = 0x200000,
-		IsMovingPlace = 64
+		IsMovingPlace = 64,
+		Modified = 0x400000,
+		ConstAttributes = 0x800000,
+		PersistAttrs = 0x1000000,
+		Virtual = 0x2000000,
+		Hidden = 0x4000000,
+		Population = 0x8000000,
 	}
 	[Flags]
 	public enum MediaCapacitability
@@ -409,14 +418,18 @@ namespace ZALRELIN.Device
 		SdProperty = 0x40000000,
 		Audio = 0x4000000,
 		Location = 1,
+		GPS = Location,
 		Stream = 2,
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
 		CanRead = 64,
+		ToPC = CanRead,
 		CanWrite = 128,
+		Save = CanWrite,
 		Write = CanWrite,
 		CanNewFile = 512,
+		AddFromPC = CanNewFile,
 		Add = CanNewFile,
 		CanGet = 64,
 		CanPut = 128,
@@ -437,7 +450,12 @@ namespace ZALRELIN.Device
 		CanReorder = 0x800000,
 		Organized = 0x1000000,
 		Avaliable = 0x2000000,
-		CameraReadOnly = 32
+		CameraReadOnly = 32,
+		SaveObject = 0x8000000,
+		FolderName = 0x10000000,
+		ThumbNail = LoadThumbnail,
+		Duration = 0x20000000,
+		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
 	public enum MediaCategoryType
@@ -448,6 +466,7 @@ namespace ZALRELIN.Device
 		Music = 1,
 		Realtime = Music,
 		Movie = 2,
+		Movies = Movie,
 		Video = Movie,
 		Photo = 4,
 		/// <summary>
@@ -473,6 +492,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
 	{
@@ -485,6 +505,7 @@ namespace ZALRELIN.Device
 		Virtual,
 		Playlist = Virtual,
 		User = Virtual,
+		Album = User,
 		MyStream,
 		SharedStream,
 		MyCamera = Camera,
@@ -496,15 +517,20 @@ namespace ZALRELIN.Device
 		Video = 12,
 		PhotoStream = MyStream,
 		Pictures = Camera,
+		RootFolder = 7,
+		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
 	{
 		VCard = vCard,
 		Unknown = 0,
+		File = Unknown,
 		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		Picture = Image,
+		Photo = Image,
 		JPEG = Image,
 		App = 8,
 		Application = App,
@@ -518,6 +544,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
+		Vcard = vCard,
 		TextFile = 512,
 		Music = Audio,
 		audio = Audio,
@@ -556,6 +583,7 @@ namespace ZALRELIN.Device
 		WP = Windows,
 		WinPhone = Windows,
 		All = 63,
+		AllVersion = All,
 		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
@@ -595,7 +623,9 @@ namespace ZALRELIN.Device
 		/// </summary>
 		All = Smart | Batch,
 		Batch = 1,
+		Replace = Batch,
 		Smart = 2,
+		Merge = Smart,
 		Auto = Smart,
 		Transaction = 4,
 		Incremental = Smart,
@@ -609,7 +639,16 @@ namespace ZALRELIN.Device
 		Asynchronous = 2048,
 		Synchronous = 4096,
 		PassiveReadWrite = 8192,
-		Statistics = 16384
+		Statistics = 16384,
+		Async = Asynchronous,
+		CompareOnly = 32768,
+		DeviceDB = 0x100000,
+		WebDAV = 0x200000,
+		HelperSideDefault = 128,
+		Load = Read,
+		Save = Write,
+		SaveObject = 0x400000,
+		ReadWrite = Load | Save,
 	}
 	[Flags]
 	public enum MobileSyncSupports
@@ -618,6 +657,7 @@ namespace ZALRELIN.Device
 		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
+		ReadOnly = Read,
 		Readable = Read,
 		Load = Read,
 		CanLoad = Read,
@@ -635,7 +675,10 @@ namespace ZALRELIN.Device
 		GetInfo = 128,
 		MultiFolder = 256,
 		Sound = 512,
-		Video = 1024
+		Video = 1024,
+		ModifiedTime = 8192,
+		DeviceCanonicalId = 16384,
+		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
 	{
@@ -690,6 +733,7 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		Default = Preset,
 		System = Preset,
 		User,
 		All,
@@ -708,14 +752,19 @@ namespace ZALRELIN.Device
 		None = 0,
 		Custom = 1,
 		Number = 2,
+		MultiRecord = Number,
 		Email = 4,
 		Im = 8,
+		Messaging = Im,
 		Address = 32,
 		Organization = 64,
+		Title = Organization,
 		SipAddress = 128,
 		WebSites = 256,
+		Url = WebSites,
 		IMProviders = 512,
 		Dates = 1024,
+		Calendar = Dates,
 		NickName = 2048,
 		Note = 4096,
 		InternetCall = 8192,
@@ -725,6 +774,7 @@ namespace ZALRELIN.Device
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
 		All = 4095,
+		ALL = All,
 		PhoneNumber = Number,
 		SpecialDate = Dates,
 		Event = Dates,
@@ -909,7 +959,9 @@ namespace ZALRELIN.Device
 		Asyncable = 1,
 		Batchable = 4,
 		Updatable = 64,
-		Transactionable = 128
+		Transactionable = 128,
+		Open = 8192,
+		Delete = Remove,
 	}
 	public enum SmsChatType
 	{
@@ -935,10 +987,13 @@ namespace ZALRELIN.Device
         None,
         Before = None,
         InBox,
+        Received = InBox,
         Sent,
+        Success = Sent,
         Draft,
         Pending,
         Fail,
+        NotSend = Fail,
         Inbox = InBox,
         Failed = Fail,
         Sending,
@@ -959,10 +1014,12 @@ namespace ZALRELIN.Device
 		/// 短信服务
 		/// </summary>
 		SMS,
+		Text = SMS,
         /// <summary>
         /// 彩信
         /// </summary>
 		MMS,
+		Attach = MMS,
         Received = 4,
         Miscellaneous = 5,
         /// <summary>
@@ -1002,7 +1059,9 @@ namespace ZALRELIN.Device
 		Storage = Memory,
 		Unknown = 0,
 		Memory,
+		Phone = Memory,
 		SDCard,
+		RemovableMass = SDCard,
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
@@ -1067,9 +1126,11 @@ namespace ZALRELIN.Device
 	public enum SyncState
 	{
 		None,
+		NotSyncedYet = None,
 		NotLoad = None,
 		Loading,
 		Loaded,
+		HasSyncedWithDevice = Loaded,
 		Completed = Loaded,
 		Clean = Loaded,
 		Saving,
