@@ -10,7 +10,8 @@ namespace ZALRELIN.Device.Android.Protocols
     /// read or write request with a ReadResponse or WriteResponse header whose size is the number of
     /// bytes granted and whose code is 0 or an error code; the granted bytes follow the read answer, or
     /// the write request's answer (WriteData). A flush is answered with a FlushResponse once the phone
-    /// holds every byte written; a close is not answered.
+    /// holds every byte written; a close is not answered. Streams opened by the older send and
+    /// receive queries, and MMS parts, carry only the file bytes.
     /// </summary>
     partial class AndroidFileStream
     {
@@ -51,7 +52,7 @@ namespace ZALRELIN.Device.Android.Protocols
         /// </summary>
         public override void Flush()
         {
-            if (CanWrite && position >= writeEnd)
+            if (CanWrite && HasHeaders && position >= writeEnd)
             {
                 DataHeader answer = Exchange(new DataHeader(id, DataCode.FlushRequest, position, 0), DataCode.FlushResponse);
                 if (answer.code != 0)
@@ -61,9 +62,14 @@ namespace ZALRELIN.Device.Android.Protocols
             }
         }
 
+        bool HasHeaders
+        {
+            get { return device.SupportStreamMode && !mmsFileRequest; }
+        }
+
         void CloseSession()
         {
-            if (filesession.IsConnected)
+            if (filesession.IsConnected && HasHeaders)
             {
                 try
                 {

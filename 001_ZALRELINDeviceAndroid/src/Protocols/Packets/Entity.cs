@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Xml;
-using ZALRELIN.Serialization;
 
 namespace ZALRELIN.Device.Android.Protocols.Packets
 {
