@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ZALRELIN.Device.Backup;
 using Syromex.IOSDatabase.Photos;
+using Util = Syromex.IOSDatabase.Photos.Util;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {

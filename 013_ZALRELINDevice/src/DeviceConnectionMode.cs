@@ -5,14 +5,22 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionMode
     {
+        Local = Backup,
+        PC = Backup,
+        Mobile = Restore,
+        Sync = 10,
         None = 0,
+        Normal = None,
         USB = 1,
         WiFi = 2,
         BlueTooth = 3,
         Infrared = 4,
         SerialPort = 5,
         Backup = 6,
+        BackupToPC = Backup,
         Restore = 7,
+        File = Restore,
+        RestoreOnPC = Restore,
         Cable = USB,
         Emulated = 8,
         UsbStorage = 9

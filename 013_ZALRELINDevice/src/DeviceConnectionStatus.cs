@@ -6,8 +6,15 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Located = Offline,
+        Normal = Online,
+        Connected = Online,
+        Pending = Auth,
+        NeedPermission = Password,
+        LessDeviceTrustExpired = 11,
         None = 0,
         Offline = 1,
+        Disconnected = Offline,
         Connecting = 2,
         Online = 3,
         Sleep = 4,
@@ -15,7 +22,6 @@ namespace ZALRELIN.Device
         Password = 6,
         Freeze = 7,
         Recovery = 8,
-        Connected = Online,
         Unknown = None,
         AuthenticationFailed = Auth,
         Disabled = 9,

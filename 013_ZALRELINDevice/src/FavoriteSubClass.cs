@@ -5,11 +5,18 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FavoriteSubClass
     {
+        All = 2,
         None = 0, 
+        Unknown = None,
         Default = 1,
+        Basic = Default,
         Face = 3,
         Event = 4,
         Library = 5,
-        User = 0
+        User = 0,
+        Regular = User,
+        LatestImported = 6,
+        LatestTaken = 7,
+        LatestViewed = 8,
     }
 }

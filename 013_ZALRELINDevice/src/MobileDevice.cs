@@ -356,19 +356,25 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaAttributes
 	{
+		Protected = SystemFile,
 		None = 0,
 		CanRemove = 1,
 		CanRename = 2,
 		CanModify = 4,
+		Writeable = CanModify,
+		Write = CanModify,
+		ReadWrite = CanModify,
 		/// <summary>
 		/// CanAdd is given 128, above the status bits 8 through 64 that come after it; a combined
 		/// value still decodes bit by bit.
 		/// </summary>
 		CanAdd = 128,
 		NewAdded = 8,
+		Added = NewAdded,
+		New = NewAdded,
 		IsUploading = 16,
 		IsDeleteting = 32,
-		IsMovingPlace = 64,
+		Deleted = IsDeleteting,
 		ALLOWDELETE = CanRemove,
 		Delete = CanRemove,
 		Removable = CanRemove,
@@ -382,7 +388,6 @@ namespace ZALRELIN.Device
 		Uploading = IsUploading,
 		Overwrite = 256,
 		ALLOWREAD = 512,
-		ReadOnly = 1024,
 		Authorization = 2048,
 		Authorized = 4096,
 		Drag = 8192,
@@ -390,21 +395,40 @@ namespace ZALRELIN.Device
 		HideFileSystemFolder = 32768,
 		HideInOnlineStore = 65536,
 		HideInPC = 131072,
-		SmartAlbum = 262144
+		SmartAlbum = 262144,
+		ReadOnly = 1024,
+		Visible = 0x80000,
+		SystemFile = 0x100000,
+		IncludeMtp = 0x200000,
+		IsMovingPlace = 64,
+		Modified = 0x400000,
+		ConstAttributes = 0x800000,
+		PersistAttrs = 0x1000000,
+		Virtual = 0x2000000,
+		Hidden = 0x4000000,
+		Population = 0x8000000,
 	}
 	[Flags]
 	public enum MediaCapacitability
 	{
+		Audio = 0x4000000,
 		Location = 1,
+		GPS = Location,
 		Stream = 2,
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
-		CameraReadOnly = 32,
+		CanRead = 64,
+		ToPC = CanRead,
+		CanWrite = 128,
+		Save = CanWrite,
+		Write = CanWrite,
+		CanNewFile = 512,
+		AddFromPC = CanNewFile,
+		Add = CanNewFile,
 		CanGet = 64,
 		CanPut = 128,
 		CanClear = 256,
-		Add = 512,
 		Asyncable = 1024,
 		Batchable = 2048,
 		DeleteFromDevice = 4096,
@@ -415,14 +439,30 @@ namespace ZALRELIN.Device
 		QualitativeAspectRatio = 131072,
 		Record = 262144,
 		SyncFiles = 524288,
-		Updatable = 1048576
+		Updatable = 1048576,
+		Delete = 0x200000,
+		Rename = 0x400000,
+		CanReorder = 0x800000,
+		Organized = 0x1000000,
+		Avaliable = 0x2000000,
+		CameraReadOnly = 32,
+		SaveObject = 0x8000000,
+		FolderName = 0x10000000,
+		ThumbNail = LoadThumbnail,
+		Duration = 0x20000000,
+		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
 	public enum MediaCategoryType
 	{
+		Visual = CameraVideo,
+		Normal = Photo,
 		Unknown = 0,
 		Music = 1,
+		Realtime = Music,
 		Movie = 2,
+		Movies = Movie,
+		Video = Movie,
 		Photo = 4,
 		/// <summary>
 		/// CameraPhoto shares the value 4 with Photo, so the two names cannot be told apart at run
@@ -447,29 +487,48 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
-		Video = Movie
+		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
 	{
 		None,
 		Library,
+		System = Library,
 		Camera,
+		PhoneCamera = Camera,
 		Download,
 		Virtual,
+		Playlist = Virtual,
+		User = Virtual,
+		Album = User,
 		MyStream,
 		SharedStream,
 		MyCamera = Camera,
 		MyPhotos = Library,
 		Ordinary = None,
-		User = Virtual
+		CameraRoll = Camera,
+		CameraSync = Camera,
+		Hidden = 11,
+		Video = 12,
+		PhotoStream = MyStream,
+		Pictures = Camera,
+		RootFolder = 7,
+		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
 	{
+		VCard = vCard,
 		Unknown = 0,
+		File = Unknown,
+		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		Picture = Image,
+		Photo = Image,
+		JPEG = Image,
 		App = 8,
+		Application = App,
 		Text = 16,
 		Book = 32,
 		Playlist = 64,
@@ -480,6 +539,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
+		Vcard = vCard,
 		TextFile = 512,
 		Music = Audio,
 		audio = Audio,
@@ -504,11 +564,22 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobilePlatformID
 	{
+		Other = Unknown,
 		/// <summary>
 		/// All is 63, the OR of Android through MTK; Backup (64) lies outside it, so a test of
 		/// (value &amp; All) == value fails for any value that carries Backup.
 		/// </summary>
+		Mac = All,
+		Apple = iOS,
+		IOS = iOS,
+		iPhoneOS = iOS,
+		iPhoneiPod = iOS,
+		kMobilePlatformID_iOS = iOS,
+		WP = Windows,
+		WinPhone = Windows,
 		All = 63,
+		AllVersion = All,
+		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
 		iOS = 2,
@@ -516,12 +587,23 @@ namespace ZALRELIN.Device
 		Windows = 8,
 		BlackBerry = 16,
 		MTK = 32,
+		Host = Backup,
 		Backup = 64,
 		Blackberry = BlackBerry
 	}
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		Local = LocalMode,
+		Primary = 0x80000,
+		Modify = 0x20000,
+		Delete = 0x40000,
+		Item = Smart,
+		List = Batch,
+		LocalMode = Batch,
+		RemoteMode = Smart,
+		Add = Smart,
+		BackupProvider = 0x10000,
 		None = 0,
 		/// <summary>
 		/// All is defined by name before Batch and Smart, which C# allows; it evaluates to 3 and
@@ -529,28 +611,47 @@ namespace ZALRELIN.Device
 		/// </summary>
 		All = Smart | Batch,
 		Batch = 1,
+		Replace = Batch,
 		Smart = 2,
+		Merge = Smart,
+		Auto = Smart,
 		Transaction = 4,
 		Incremental = Smart,
 		GetAll = 8,
 		PutAll = 16,
 		Read = 32,
 		Write = 64,
-		List = 128,
 		Page = 256,
 		Data = 512,
 		Full = 1024,
 		Asynchronous = 2048,
 		Synchronous = 4096,
 		PassiveReadWrite = 8192,
-		Statistics = 16384
+		Statistics = 16384,
+		Async = Asynchronous,
+		CompareOnly = 32768,
+		DeviceDB = 0x100000,
+		WebDAV = 0x200000,
+		HelperSideDefault = 128,
+		Load = Read,
+		Save = Write,
+		SaveObject = 0x400000,
+		ReadWrite = Load | Save,
 	}
 	[Flags]
 	public enum MobileSyncSupports
 	{
+		Contact = 2048,
+		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
+		ReadOnly = Read,
+		Readable = Read,
+		Load = Read,
+		CanLoad = Read,
 		Write = 2,
+		Writeable = Write,
+		Save = Write,
 		ReadWrite = Read | Write,
 		GetAll = Read,
 		PutAll = Write,
@@ -562,7 +663,10 @@ namespace ZALRELIN.Device
 		GetInfo = 128,
 		MultiFolder = 256,
 		Sound = 512,
-		Video = 1024
+		Video = 1024,
+		ModifiedTime = 8192,
+		DeviceCanonicalId = 16384,
+		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
 	{
@@ -617,25 +721,38 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		Default = Preset,
+		System = Preset,
 		User,
 		All,
 		Static = Preset,
-		AllowEdit = User
+		AllowEdit = User,
+		Predefined = Preset,
 	}
 	[Flags]
 	public enum PropertyLabelType
 	{
+		Phone = Number,
+		IM = Im,
+		Sip = SipAddress,
+		Date = Dates,
+		Website = WebSites,
 		None = 0,
 		Custom = 1,
 		Number = 2,
+		MultiRecord = Number,
 		Email = 4,
 		Im = 8,
+		Messaging = Im,
 		Address = 32,
 		Organization = 64,
+		Title = Organization,
 		SipAddress = 128,
 		WebSites = 256,
+		Url = WebSites,
 		IMProviders = 512,
 		Dates = 1024,
+		Calendar = Dates,
 		NickName = 2048,
 		Note = 4096,
 		InternetCall = 8192,
@@ -645,10 +762,8 @@ namespace ZALRELIN.Device
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
 		All = 4095,
-		Phone = Number,
+		ALL = All,
 		PhoneNumber = Number,
-		IM = Im,
-		Sip = SipAddress,
 		SpecialDate = Dates,
 		Event = Dates,
 		Relation = 16
@@ -664,10 +779,35 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// Add is 1, so a default (zero) PurposeOfPrepareSave matches no named member.
 		/// </summary>
-		Add = 1,
-		Change,
-		Clear,
 		Save = Add,
+		open = Add,
+		WillAppend = Add,
+		AppendUsingExchange = Add,
+		PreAppendUsingExchange = Add,
+		PrepareSaveForAppending = Add,
+		SyncUsingExchange = Clear,
+		PrepareSaveForReplacing = Clear,
+		WillReplace = Clear,
+		DeleteAll = Clear,
+		ForReset = Clear,
+		clean = Clear,
+		Add = 1,
+		OnlyNewMode = Add,
+		EnsureLoaded = Add,
+		SaveAsNewData = Add,
+		Back = Add,
+		Change,
+		OnlyModifyMode = Change,
+		SaveOptional = Change,
+		UpdateExisted = Change,
+		Restore = Change,
+		Modify = Change,
+		Clear,
+		AllClearAndNewMode = Clear,
+		ResetIfSavingNow = Clear,
+		RewriteAll = Clear,
+		SyncReplaceAll = Clear,
+		Delete = Clear,
 		SaveChanges = Add,
 		SaveNowVisible = Add,
 		SyncChanges = Add,
@@ -787,6 +927,12 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
+		Send = SendMsg,
+		Sync = 256,
+		Add = 512,
+		Remove = 1024,
+		Clear = 2048,
+		SmsChanged = 4096,
 		None = 0,
 		/// <summary>
 		/// Thread is defined through Folders, so both equal 2 and a check for either flag also
@@ -800,7 +946,9 @@ namespace ZALRELIN.Device
 		Asyncable = 1,
 		Batchable = 4,
 		Updatable = 64,
-		Transactionable = 128
+		Transactionable = 128,
+		Open = 8192,
+		Delete = Remove,
 	}
 	public enum SmsChatType
 	{
@@ -824,16 +972,23 @@ namespace ZALRELIN.Device
     public enum SmsSendState
     {
         None,
+        Before = None,
         InBox,
+        Received = InBox,
         Sent,
+        Success = Sent,
         Draft,
         Pending,
         Fail,
-        Sending,
+        NotSend = Fail,
         Inbox = InBox,
+        Failed = Fail,
+        Sending,
         InSending = Sending,
         Queued = Pending,
-        Finish = Sent
+        Finish = Sent,
+        PendingSend = Pending,
+        SendFailed = Fail,
     }
     /// <summary>
     /// 表示sms的类型
@@ -846,14 +1001,21 @@ namespace ZALRELIN.Device
 		/// 短信服务
 		/// </summary>
 		SMS,
+		Text = SMS,
         /// <summary>
         /// 彩信
         /// </summary>
 		MMS,
+		Attach = MMS,
+        Received = 4,
+        Miscellaneous = 5,
         /// <summary>
         /// iMessage
         /// </summary>
         iMessage = 2,
+        Sms = SMS,
+        Mms = MMS,
+        IMessage = iMessage,
         /// <summary>
         /// 未知
         /// </summary>
@@ -881,25 +1043,31 @@ namespace ZALRELIN.Device
 	}
 	public enum StoreMedium
 	{
+		Storage = Memory,
 		Unknown = 0,
 		Memory,
+		Phone = Memory,
 		SDCard,
+		RemovableMass = SDCard,
+		ExternalCard = SDCard,
 		BuiltinCard,
+		Card = BuiltinCard,
 		Null = Unknown,
 		Internal = Memory,
-		Device = Memory,
-		Card = BuiltinCard,
-		ExternalCard = SDCard,
 		ExtSDCard = SDCard,
-		ExternalMemory = SDCard
+		ExternalMemory = SDCard,
+		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 	public enum SyncItemAction
 	{
 		None = 0,
+		Unknown = None,
 		Add,
+		New = Add,
 		Delete,
 		Change,
+		Modify = Change,
 		Added = Add,
 		Modified = Change,
 		Remove = Delete,
@@ -910,8 +1078,20 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		UserAbort = Cancelled,
+		Successed = Success,
+		Completed = Success,
+		Done = Success,
+		Cancel = Cancelled,
+		Canceled = Cancelled,
+		Error = Failure,
+		Fail = Failure,
+		SourceNotExists = 5,
+		TargetNotExists = 6,
 		Unknown = 0,
 		Success,
+		Succeed = Success,
+		Succeeded = Success,
 		Failure,
 		/// <summary>
 		/// Failed is an alias of Failure and takes the same value, 2; Timeout follows as 3.
@@ -919,17 +1099,12 @@ namespace ZALRELIN.Device
 		Failed = Failure,
 		Timeout,
 		Cancelled,
-		Completed = Success,
 		OK = Success,
 		Ok = Success,
-		Succeed = Success,
 		SucceedCompleted = Success,
-		Succeeded = Success,
 		Successful = Success,
 		Sucess = Success,
 		completed = Success,
-		Error = Failure,
-		Fail = Failure,
 		error = Failure,
 		UnkownError = Unknown,
 		cancelled = Cancelled,
@@ -938,10 +1113,16 @@ namespace ZALRELIN.Device
 	public enum SyncState
 	{
 		None,
+		NotSyncedYet = None,
+		NotLoad = None,
 		Loading,
 		Loaded,
+		HasSyncedWithDevice = Loaded,
+		Completed = Loaded,
+		Clean = Loaded,
 		Saving,
 		Error,
+		Unloaded = Error,
 		Default = None,
 		NotInited = None,
 		NotLoaded = None,
@@ -956,7 +1137,6 @@ namespace ZALRELIN.Device
 		Syncing = Loading,
 		Pending = Loading,
 		Complete = Loaded,
-		Completed = Loaded,
 		Done = Loaded,
 		Finish = Loaded,
 		Succeed = Loaded,
@@ -973,7 +1153,14 @@ namespace ZALRELIN.Device
 		NetError = Error,
 		SyncExceptionError = Error,
 		SyncFailed = Error,
-		SyncFailure = Error
+		SyncFailure = Error,
+		LoadComplete = Loaded,
+		Success = Loaded,
+		Cancelled = Error,
+		Aborted = Error,
+		Connected = Loaded,
+		Failure = Error,
+		LoadCanceled = Error,
 	}
 	public enum TaskCompletedStatus
 	{
@@ -994,6 +1181,8 @@ namespace ZALRELIN.Device
 		/// <summary>
 		/// The first value is 1, so a default (zero) WaitReadyState matches no named member.
 		/// </summary>
+		ReConnect = Reconnect,
+		ReCheckUsbDebug = Online,
 		Exists = 1,
 		Online,
 		Connected,
@@ -1008,6 +1197,13 @@ namespace ZALRELIN.Device
 	/// </summary>
 	public enum WipeCategory
 	{
+		eWipeApp = App,
+		eWipeMedia = Media,
+		ewipePhoto = Photo,
+		eWipeBattery = WipeData,
+		eWipeFactoryReset = ResetFactory,
+		eWipePersonalInfo = 256,
+		eWipeFreeSpace = 1024,
 		None = 0,
 		BackupEncry,
 		App,
@@ -1023,6 +1219,8 @@ namespace ZALRELIN.Device
 	}
 	public enum WipeLevel
 	{
+		Privateinformation = Medium,
+		TemporaryLevel = Lower,
 		High = 0,
 		Medium,
 		Lower
@@ -1059,6 +1257,11 @@ namespace ZALRELIN.Device
 		None,
 		Backup,
 		OpenFindMyiPhone,
+		Unknown = None,
+		FullWipeApp = App,
+		FullWipeMedia = Media,
+		FullWipePhoto = Photo,
+		FullWipeBattery = WipeData,
 		App = 3,
 		Media = 4,
 		Photo = 5,

@@ -4,7 +4,6 @@ namespace ZALRELIN.Device.Android.Protocols
     using System.IO;
     using System.Diagnostics;
     using ZALRELIN.Common;
-    using ZALRELIN.Common;
 
     using ZALRELIN.Device.Android.Protocols.Packets;
 
