@@ -62,6 +62,14 @@ namespace ZALRELIN.Conversion
             return p;
         }
 
+        /// <summary>
+        /// The settings for audio, which need no screen size.
+        /// </summary>
+        public static IEncodeParams BuildAudioEncodeParams(MobilePlatformID platform)
+        {
+            return Build(Size.Empty, MediaType.Audio, platform);
+        }
+
         private static uint FourCC(string code)
         {
             return code[0] | (uint)code[1] << 8 | (uint)code[2] << 16 | (uint)code[3] << 24;
