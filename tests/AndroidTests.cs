@@ -148,6 +148,12 @@ namespace Tests
             return device;
         }
 
+        // Closing the device ends its session; its threads stop at once.
+        static void Close(AndroidDevice device)
+        {
+            Assert.True(System.Threading.Tasks.Task.Run(() => device.Dispose()).Wait(5000));
+        }
+
         static XmlElement Sent(Phone phone, string ns)
         {
             lock (phone.Received)
@@ -179,6 +185,7 @@ namespace Tests
                 Assert.Equal("555 0101", number.InnerText);
                 Assert.Equal(77, contact.Id);
                 Assert.Equal(DataItemState.Unchanged, contact.ItemState);
+                Close(device);
             }
         }
 
@@ -200,6 +207,7 @@ namespace Tests
                     Assert.True(contacts.Load(null, null).WaitDone(5000));
                 Assert.Equal(new[] { "Ann", "Bob" }, new[] { contacts[0].GivenName, contacts[1].GivenName });
                 Assert.Equal(2, contacts.Count);
+                Close(device);
             }
         }
 
@@ -219,6 +227,7 @@ namespace Tests
                 Assert.Equal("Hi Ann", query["sms"]["content"].InnerText);
                 Assert.Equal(55, item.Id);
                 Assert.Equal(DataItemState.Unchanged, item.ItemState);
+                Close(device);
             }
         }
 
@@ -250,6 +259,7 @@ namespace Tests
                 Assert.Equal("1714989600000", sent["endtime"].InnerText);
                 Assert.Equal(9, calendar.Id);
                 Assert.Equal(31, ev.Id);
+                Close(device);
             }
         }
 
@@ -289,6 +299,7 @@ namespace Tests
                     Assert.Equal(0, stream.Read(back, 0, 1));
                 }
                 Assert.Equal(data, back);
+                Close(device);
             }
         }
     }

@@ -217,6 +217,9 @@ namespace ZALRELIN.Device.Android.Protocols{
                 // Wakes a send thread that is waiting up to 20 s for receive activity.
                 bool sendOK = this.receiveEvent.Set();
                 TcpClient client = this.tcpClient;
+                // Cleared at once, so IsConnected is false for the threads joined below: on Mono a
+                // closed socket still reports Connected, and they would wait for ever.
+                this.tcpClient = null;
                 if (client != null){
                     try{
                         if (client.Connected){
@@ -272,7 +275,6 @@ namespace ZALRELIN.Device.Android.Protocols{
                     }
                 }
                 if (client != null){
-                    tcpClient = null;
                     client.Close();
                     client = null;
                 }
