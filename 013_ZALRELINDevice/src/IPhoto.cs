@@ -3,7 +3,7 @@ namespace ZALRELIN.Device
 	/// <summary>
 	/// Description of IPhoto.
 	/// </summary>
-	public interface IPhoto: IVisualMedia
+	public interface IPhoto: IVisualMedia, IObjectIdKeyDataItem
 	{
 		/// <summary>
 		/// Orientation as stored with the photo.

@@ -1,12 +1,8 @@
 using System;
 
 
-using ZALRELIN.Api.Device;
-using ZALRELIN.Api.Device.Calendar;
-using ZALRELIN.Api.Device.Calendar.iCloudBackup;
 
 using Syromex.IOSDatabase.Calendars;
-using Syromex.IOSDatabase.Calendars.TableRecord;
 
 
 #pragma warning disable 414

@@ -1,10 +1,6 @@
 using System;
 
-using ZALRELIN.Api.Device;
-using ZALRELIN.Api.Device.Calendar;
-using ZALRELIN.Api.Device.Calendar.iCloudBackup;
 
-using Syromex.IOSDatabase.Calendars.TableRecord;
 
 
 namespace ZALRELIN.Device.iCloudBackup

@@ -1,8 +1,5 @@
 using System;
 
-using ZALRELIN.Api.Device;
-using ZALRELIN.Api.Device.Calendar;
-using ZALRELIN.Api.Device.Calendar.iCloudBackup;
 
 namespace ZALRELIN.Device.iCloudBackup
 {

@@ -1,9 +1,5 @@
 using System;
 
-using ZALRELIN.Api.Device;
-using ZALRELIN.Api.Device.Data;
-using ZALRELIN.Api.Device.Calendar;
-using ZALRELIN.Api.Device.Calendar.iCloudBackup;
 
 using Syromex.IOSDatabase.Calendars;
 

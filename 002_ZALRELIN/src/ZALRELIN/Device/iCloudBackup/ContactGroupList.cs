@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
-using Syromex.IOSDatabase.Books;
-using Syromex.IOSDatabase.ABPersonMultiValue;
 using Syromex.IOSDatabase;
-using Syromex.IOSDatabase.Group;
 
 namespace ZALRELIN.Device.iCloudBackup
 {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Syromex.IOSDatabase.Books;
 using DORLAVIO.Localization;
 
 namespace ZALRELIN.Device.iCloudBackup

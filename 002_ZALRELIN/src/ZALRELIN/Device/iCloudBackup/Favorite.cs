@@ -77,7 +77,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         #region IObjectIdKeyDataItem Members
 
-        object ZALRELIN.Device.Backup.IObjectIdKeyDataItem.Id
+        object IObjectIdKeyDataItem.Id
         {
             get { return this.Record.id; }
         }

@@ -86,7 +86,7 @@ namespace ZALRELIN.Device.iCloudBackup
         /// Rebuilds the list from the photo database each time; favourites are added only when a
         /// folder album of the same category exists.
         /// </summary>
-        protected override bool OnLoad(ZALRELIN.Device.Backup.AsyncTask task, object userState)
+        protected override bool OnLoad(AsyncTask task, object userState)
         {
             IPhotoDB photoDB = this.photoMgr.PhotoDB;
             base.ListClear();

@@ -279,7 +279,7 @@ namespace ZALRELIN.Device.iCloudBackup
                 if(folder == null)
                 {
 
-                    folder = new Backup.PhotoFolder(title, MediaFolderCategory.Custom, MediaAttributes.None);
+                    folder = new PhotoFolder(title, MediaFolderCategory.Custom, MediaAttributes.None);
                     this.folderList.Add(folder);
                 }
 

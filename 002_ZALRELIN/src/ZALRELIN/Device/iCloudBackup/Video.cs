@@ -3,12 +3,10 @@ using System.IO;
 using Syromex.iTunes;
 using System.Drawing;
 using ZALRELIN.Device.IOS;
-using ZALRELIN.Conversion.TestModules;
 using ZALRELIN.Conversion;
-using ZALRELIN.Data;
 using Syromex.IOSDatabase.Photos;
-using Syromex.IOSDatabase.Shared.Backup;
-using Syromex.Common;
+using ZALRELIN.Device.iTunesBackupDevice;
+using track = Syromex.iTunes.Track;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -28,9 +26,9 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             Record = new VideoRecord();
             Record.path = path;
-            Record.title = Path.GetFileNameWithoutExtension(path);
-            Record.filename = Path.GetFileName(path);
-            Record.extension = Path.GetExtension(path).TrimStart('.');
+            Record.title = System.IO.Path.GetFileNameWithoutExtension(path);
+            Record.filename = System.IO.Path.GetFileName(path);
+            Record.extension = System.IO.Path.GetExtension(path).TrimStart('.');
             Record.category = category;
             attrs = MediaAttributes.Readable;
         }
@@ -59,8 +57,8 @@ namespace ZALRELIN.Device.iCloudBackup
         {
             Record.id = cameraVideo.Id;
             Record.addedTime = cameraVideo.CreateTime;
-            Record.extension = Path.GetExtension(cameraVideo.Path).TrimStart('.');
-            Record.filename = Path.GetFileName(cameraVideo.Path);
+            Record.extension = System.IO.Path.GetExtension(cameraVideo.Path).TrimStart('.');
+            Record.filename = System.IO.Path.GetFileName(cameraVideo.Path);
             Record.storeMedium = StoreMedium.DeviceStore;
             Record.fileSize = cameraVideo.Size;
             Record.title = cameraVideo.Title;

@@ -2,14 +2,7 @@ using System;
 using System.Collections.Generic;
 using Syromex.iTunes;
 using ZALRELIN.Device.IOS;
-using iq = ZALRELIN.Conversion.TestModules.InputQueueList;
-using oq = ZALRELIN.Conversion.TestModules.OutputQueueList;
-using vq = ZALRELIN.Conversion.TestModules.VideoQueueList;
-using aq = ZALRELIN.Conversion.TestModules.AudioQueueList;
-using cm = ZALRELIN.Conversion.TestModules.Container;
-using us = ZALRELIN.Conversion.TestModules.UtilityServerSupported;
 using ZALRELIN.Conversion;
-using ZALRELIN.Data;
 
 namespace ZALRELIN.Device.iCloudBackup
 {

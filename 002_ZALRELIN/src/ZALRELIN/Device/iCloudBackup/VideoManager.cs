@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using ZALRELIN.Device.IOS;
 using Syromex.iTunes;
-using Syromex.Common;
 using track = Syromex.iTunes.Track;
 using Syromex.IOSDatabase.Photos;
 

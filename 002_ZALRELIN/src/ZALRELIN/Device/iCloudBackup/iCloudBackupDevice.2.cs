@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
-using ZALRELIN.Device.Restore.Erase;
 using ZALRELIN.PropertyList;
+using ZALRELIN.Common;
 using OperatingSystemVersion = System.Version;
 
 namespace ZALRELIN.Device.iCloudBackup

@@ -4,10 +4,11 @@ using System.IO;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device;
 using Syromex.IOSDatabase;
-using ZalrelinCommon;
+using ZALRELIN.Common;
 using System.Drawing;
 using Mono.Data.Sqlite;
 using Syromex.IOSDatabase.Photos;
+using ZALRELIN.Device.iTunesBackupDevice;
 //===========================================================================================================
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -305,7 +306,7 @@ namespace ZALRELIN.Device.iCloudBackup
             public DateTime modifiedTime;
             public PhotoOrientation orientation;
             public string mimetype;
-            public PhotoType photoType;
+            public Syromex.IOSDatabase.Photos.PhotoType photoType;
             public StoreMedium storeMedium = StoreMedium.Mobile;
             public MediaType type = MediaType.Photo;
 
@@ -507,7 +508,7 @@ namespace ZALRELIN.Device.iCloudBackup
             get { return this.Record.orientation; }
         }
 
-        public PhotoType PhotoType
+        public Syromex.IOSDatabase.Photos.PhotoType PhotoType
         {
             get { return this.Record.photoType; }
         }
