@@ -47,7 +47,7 @@ namespace ZALRELIN.Device.iCloudBackup
             MediaAttributes attr = this.attrs;
             switch (albumInfo.Category)
             {
-                case AlbumCategory.Unset:
+                case AlbumCategory.None:
                     this.attrs |= MediaAttributes.Added | MediaAttributes.Modified | MediaAttributes.New;
                     break;
                 default:

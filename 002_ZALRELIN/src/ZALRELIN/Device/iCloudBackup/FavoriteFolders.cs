@@ -96,7 +96,7 @@ namespace ZALRELIN.Device.iCloudBackup
             Dictionary<AlbumCategory, int> defalbums = new Dictionary<AlbumCategory, int>();
             foreach (IAlbumInfo album in albums)
             {
-                if (album.Kind == AlbumKind.Folder)
+                if (album.Kind == AlbumKind.Real)
                 {
                     if (!defalbums.ContainsKey(album.Category))
                     {
@@ -106,7 +106,7 @@ namespace ZALRELIN.Device.iCloudBackup
             }
             foreach (IAlbumInfo album in albums)
             {
-                if (album.Kind == AlbumKind.Favorite)
+                if (album.Kind == AlbumKind.Virtual)
                 {
                     int deFolderId;
                     if (defalbums.ContainsKey(album.Category))

@@ -370,7 +370,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
                 foreach (IAlbumInfo info in albums)
                 {
-                    if (info.Kind == AlbumKind.Folder)
+                    if (info.Kind == AlbumKind.Real)
                     {
                         PhotoFolder photoFolder = new PhotoFolder(info);
                         folderList.ListAdd(photoFolder);
@@ -389,12 +389,12 @@ namespace ZALRELIN.Device.iCloudBackup
 
                             Photo p;
                             // Only normal and camera photos are shown; any other type is dropped.
-                            if (photo.Type == Syromex.IOSDatabase.Photos.PhotoType.Normal)
+                            if (photo.Type == Syromex.IOSDatabase.Photos.PhotoType.Photo)
                             {
                                 p = new Photo(photo);
                                 
                             }
-                            else if (photo.Type == Syromex.IOSDatabase.Photos.PhotoType.Camera)
+                            else if (photo.Type == Syromex.IOSDatabase.Photos.PhotoType.Video)
                             {
                                 p = new CamPhoto(photo);
                                 // Falls back to the file length when the database gives no

@@ -66,10 +66,10 @@ namespace ZALRELIN.Device.iCloudBackup
             // Photo types other than MovieFile and Photo leave the type as Unknown.
             switch (cameraVideo.Type)
             {
-                case PhotoType.MovieFile:
+                case Syromex.IOSDatabase.Photos.PhotoType.Video:
                     Record.type = MediaType.Video;
                     break;
-                case PhotoType.Photo:
+                case Syromex.IOSDatabase.Photos.PhotoType.Photo:
                     Record.type = MediaType.Picture;
                     break;
             }

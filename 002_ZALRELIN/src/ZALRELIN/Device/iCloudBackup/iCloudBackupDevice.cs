@@ -37,7 +37,7 @@ namespace ZALRELIN.Device.iCloudBackup
             this.photos = new PhotoList(this);
             ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
 
-            this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.NoAlbum);
+            this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.None);
         }
 
         internal PhotoFolder(IAlbumInfo albumInfo)
@@ -76,7 +76,7 @@ namespace ZALRELIN.Device.iCloudBackup
             MediaAttributes atts = MediaAttributes.None;
             switch (albumInfo.Category)
             {
-                case AlbumCategory.PhotoStream:
+                case AlbumCategory.Stream:
                     {
                         cate = MediaFolderCategory.Normal;
                         atts |= MediaAttributes.Filter;
