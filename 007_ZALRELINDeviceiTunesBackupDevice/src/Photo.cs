@@ -71,8 +71,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 case Syromex.IOSDatabase.Photos.PhotoType.Video:
                     this.Record.type = MediaType.Video;
                     break;
-                case Syromex.IOSDatabase.Photos.PhotoType.Image:
-                    this.Record.type = MediaType.Photo;
+                case Syromex.IOSDatabase.Photos.PhotoType.Photo:
+                    this.Record.type = MediaType.Image;
                     break;
                 default:
                     break;
@@ -264,6 +264,21 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             throw new System.NotSupportedException();
         }
 
+        public IAsyncTask Write(Stream stream, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IAsyncTask GetThumbnail(Stream destStream, Size resolution, SyncCompletedHandler completed, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
+        {
+            throw new NotImplementedException();
+        }
+
         public double Longitude
         {
             get { return 0; }
@@ -296,8 +311,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             public PhotoOrientation orientation;
             public string mimetype;
             public Syromex.IOSDatabase.Photos.PhotoType photoType;
-            public StoreMedium storeMedium = StoreMedium.Phone;
-            public MediaType type = MediaType.Photo;
+            public StoreMedium storeMedium = StoreMedium.Memory;
+            public MediaType type = MediaType.Image;
         }
     }
 }

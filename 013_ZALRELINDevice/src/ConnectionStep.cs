@@ -16,6 +16,15 @@ namespace ZALRELIN.Device
         LoadingDeviceInfo = Loading,
         Loaded = 8,
         Ready = Finished,
-        Finished = 9
+        Finished = 9,
+        AndroidSettingTip = NeedAllowUnknownSource,
+        BeginOperateDaemon = 10,
+        WaitDaemonStarting = StartDaemon,
+        InstallDaemon = UpdateDaemon,
+        ForwardPort = 11,
+        ConnectCommandChannel = 12,
+        ConnectDaemonCommandChannel = StartSession,
+        CheckStorageInfo = Loading,
+        DeviceConnected = Finished
     }
 }

@@ -8,6 +8,10 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DataItemState : int
     {
+        Unmodified = Unchanged,
+        Completed = Unchanged,
+        Created = Added,
+        Virtual = Detached,
         None = 0,
         Detached = 1,
         Unchanged = 2,
@@ -18,6 +22,15 @@ namespace ZALRELIN.Device
         Deleted = 8,
         Delete = Deleted,
         Modify = Modified,
-        Modified = 16
+        Modified = 16,
+        Add = Added,
+        Inserted = Added,
+        Change = Modified,
+        Changed = Modified,
+        Updated = Modified,
+        Remove = Deleted,
+        Removed = Deleted,
+        UnChanged = Unchanged,
+        Clean = Unchanged
     }
 }

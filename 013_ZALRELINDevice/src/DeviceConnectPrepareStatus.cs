@@ -9,6 +9,11 @@ namespace ZALRELIN.Device
     [Flags]
     public enum DeviceConnectPrepareStatus
     {
+        All = AllOk,
+        OK = DriverOk,
+        FileTransModeEnable = DeviceInterfaceOk,
+        NeedPendingInstall = ServiceOk,
+        NeedInstallToolKernel = SoftwareOk,
         None = 0x0,
         DriverOk = 0x1,
         DeviceInterfaceOk = 0x2,
@@ -16,6 +21,10 @@ namespace ZALRELIN.Device
         SoftwareOk = 0x8,
         Ready = AllOk,
         RestoreDirNoFile = 0x10,
-        AllOk = 0xF
+        AllOk = 0xF,
+        HealthyDriver = DriverOk,
+        AdbInterface = DeviceInterfaceOk,
+        Exist = ServiceOk,
+        Normal = SoftwareOk
     }
 }

@@ -5,6 +5,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionMode
     {
+        Local = Backup,
+        PC = Backup,
+        Mobile = Restore,
+        Sync = 10,
         None = 0,
         Normal = None,
         USB = 1,
@@ -16,5 +20,8 @@ namespace ZALRELIN.Device
         BackupToPC = Backup,
         Restore = 7,
         RestoreOnPC = Restore,
+        Cable = USB,
+        Emulated = 8,
+        UsbStorage = 9
     }
 }

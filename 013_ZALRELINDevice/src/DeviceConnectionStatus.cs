@@ -6,16 +6,25 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum DeviceConnectionStatus : int
     {
+        Located = Offline,
+        Normal = Online,
+        Connected = Online,
+        Pending = Auth,
+        NeedPermission = Password,
+        LessDeviceTrustExpired = 11,
         None = 0,
         Offline = 1,
         Disconnected = Offline,
         Connecting = 2,
         Online = 3,
-        Connected = Online,
         Sleep = 4,
         Auth = 5,
         Password = 6,
         Freeze = 7,
         Recovery = 8,
+        Unknown = None,
+        AuthenticationFailed = Auth,
+        Disabled = 9,
+        Missing = 10
     }
 }
