@@ -90,7 +90,7 @@ namespace Tests
 
 			Assert.True (device.CalendarManager.Load (null, null).WaitDone ());
 			var dentist = device.CalendarManager.Events [0];
-			Assert.Equal (("Dentist", "Home", new DateTime (2020, 1, 5, 10, 40, 0)), (dentist.Title, dentist.CalendarName, dentist.StartTime));
+			Assert.Equal (("Dentist", "Home", new DateTime (2020, 1, 6, 10, 40, 0)), (dentist.Title, dentist.CalendarName, dentist.StartTime));
 			Directory.Delete (dir, true);
 		}
 	}

@@ -24,6 +24,7 @@ namespace ZALRELIN.Device
         Clear = 32,
         AcceptChanges = Commit,
         RejectChanges = Rollback,
+        Added = Add,
         Item_ItemProperyChanged = Change
     }
 }

@@ -31,6 +31,7 @@ namespace ZALRELIN.Device
         Remove = Deleted,
         Removed = Deleted,
         UnChanged = Unchanged,
+        Persistent = Unchanged,
         Clean = Unchanged
     }
 }

@@ -68,6 +68,9 @@ namespace ZALRELIN.Device
         FtpManager = 0x40000000,
         Settings = 0x80000000,
         UserInfo = 0x100000000,
+        WipeManager = Wipe,
+        VideoManager = Video,
+        CallLogManager = CallLog,
         Wipe = 0x200000000
     }
 }

@@ -25,6 +25,9 @@ namespace ZALRELIN.Device
         HealthyDriver = DriverOk,
         AdbInterface = DeviceInterfaceOk,
         Exist = ServiceOk,
+        AlreadyReady = AllOk,
+        NoDevice = None,
+        HasPassword = 0x20,
         Normal = SoftwareOk
     }
 }

@@ -22,6 +22,7 @@ namespace ZALRELIN.Device
         RestoreOnPC = Restore,
         Cable = USB,
         Emulated = 8,
+        WifiitunesSynced = 11,
         UsbStorage = 9
     }
 }

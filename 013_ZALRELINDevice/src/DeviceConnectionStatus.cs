@@ -25,6 +25,7 @@ namespace ZALRELIN.Device
         Unknown = None,
         AuthenticationFailed = Auth,
         Disabled = 9,
+        NotConnected = Offline,
         Missing = 10
     }
 }

@@ -13,6 +13,7 @@ namespace ZALRELIN.Device
         Face = 3,
         Event = 4,
         Library = 5,
+        Smart = 6,
         User = 0
     }
 }

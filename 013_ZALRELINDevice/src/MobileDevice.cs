@@ -397,6 +397,13 @@ namespace ZALRELIN.Device
 		Visible = 0x80000,
 		SystemFile = 0x100000,
 		IncludeMtp = 0x200000,
+		New = NewAdded,
+		Added = NewAdded,
+		Deleted = IsDeleteting,
+		Readable = ALLOWREAD,
+		Modified = 0x400000,
+		NameEdited = 0x800000,
+		Filter = 0x1000000,
 		IsMovingPlace = 64
 	}
 	[Flags]
@@ -432,6 +439,15 @@ namespace ZALRELIN.Device
 		CanReorder = 0x800000,
 		Organized = 0x1000000,
 		Avaliable = 0x2000000,
+		Read = CanRead,
+		ReadDevice = CanRead,
+		WriteDevice = CanWrite,
+		Thumbnail = LoadThumbnail,
+		Play = Playback,
+		Export = CanGet,
+		Preview = 0x8000000,
+		ReadiTunesLib = 0x10000000,
+		WriteiTunesLib = 0x20000000,
 		CameraReadOnly = 32
 	}
 	[Flags]
@@ -467,6 +483,8 @@ namespace ZALRELIN.Device
 		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Camera = CameraVideo,
+		PhotoCaptureVideo = CameraVideo,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 	}
 	public enum MediaFolderCategory
@@ -490,6 +508,11 @@ namespace ZALRELIN.Device
 		Hidden = 11,
 		Video = 12,
 		PhotoStream = MyStream,
+		Favorite = Virtual,
+		Photo = Library,
+		Custom = User,
+		Normal = None,
+		Nas = SharedStream,
 		Pictures = Camera,
 	}
 	public enum MediaType
@@ -521,6 +544,8 @@ namespace ZALRELIN.Device
 		Photos = Image,
 		JpgMedia = Image,
 		none = Unknown,
+		Picture = Image,
+		Photo = Image,
 		SmilDocument = 1024
 	}
 	public enum MobileFileErrorCode
@@ -597,6 +622,14 @@ namespace ZALRELIN.Device
 		Asynchronous = 2048,
 		Synchronous = 4096,
 		PassiveReadWrite = 8192,
+		Merge = Smart,
+		Copy = Batch,
+		TwoWay = Smart,
+		Refresh = Read,
+		FullSync = Full,
+		Clear = 0x100000,
+		IncludeUserFolder = 0x200000,
+		CustomFolder = 0x400000,
 		Statistics = 16384
 	}
 	[Flags]
@@ -623,6 +656,8 @@ namespace ZALRELIN.Device
 		GetInfo = 128,
 		MultiFolder = 256,
 		Sound = 512,
+		Mobile = 8192,
+		UserLibrary = 16384,
 		Video = 1024
 	}
 	internal static class NativeMethods
@@ -997,6 +1032,9 @@ namespace ZALRELIN.Device
 		Internal = Memory,
 		ExtSDCard = SDCard,
 		ExternalMemory = SDCard,
+		DeviceStore = Device,
+		Mobile = Memory,
+		File = 4,
 		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
@@ -1099,6 +1137,10 @@ namespace ZALRELIN.Device
 		Aborted = Error,
 		Connected = Loaded,
 		Failure = Error,
+		Nosync = None,
+		NotSynced = None,
+		Synchronizing = Loading,
+		Unsynchronized = Error,
 		LoadCanceled = Error,
 	}
 	public enum TaskCompletedStatus

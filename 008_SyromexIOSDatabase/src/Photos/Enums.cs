@@ -12,6 +12,10 @@ namespace Syromex.IOSDatabase.Photos
         Sampledata = Camera | Library | Stream,
 
         None = 5,
+        /// <summary>
+        /// A shared photo stream album (the iCloud backup shows it apart); this reader gives none.
+        /// </summary>
+        PhotoShared = 8,
     }
 
     public enum AlbumKind

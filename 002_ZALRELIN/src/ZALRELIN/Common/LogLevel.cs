@@ -7,6 +7,7 @@ namespace ZALRELIN.Common
     {
         Verbose,
         Info,
-        Error
+        Error,
+        ERROR = Error
     }
 }

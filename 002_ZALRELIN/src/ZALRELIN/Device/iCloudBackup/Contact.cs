@@ -89,6 +89,7 @@ namespace ZALRELIN.Device.iCloudBackup
             public T Add(int labelId) { throw new NotSupportedException(); }
             public T Add(string name) { throw new NotSupportedException(); }
             public T Find(int id) { return this.Find(item => item.Id == id); }
+            public void AcceptChanges() { }
             public void RejectChanges() { }
         }
 

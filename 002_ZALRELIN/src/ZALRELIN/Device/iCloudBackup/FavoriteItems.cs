@@ -23,7 +23,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         public IFavoriteItem Add(int folderId, int photoId)
         {
-            IFavoriteItem item = new FavoriteItem(this.owner, folderId, photoId);
+            FavoriteItem item = new FavoriteItem(this.owner, folderId, photoId);
             base.Add(item);
             return item;
         }
