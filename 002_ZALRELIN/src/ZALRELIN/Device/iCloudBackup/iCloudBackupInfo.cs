@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using ProtoBuf;
 using Syromex.IOSDatabase.Photos;
+using FileList = Google.ProtoBuf.FileList;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -111,16 +112,18 @@ namespace ZALRELIN.Device.iCloudBackup
             {
                 using (Stream stream = File.OpenRead(listPath))
                 {
-                    foreach (Google.ProtoBuf.FileList file in Serializer.DeserializeItems<Google.ProtoBuf.FileList>(stream, PrefixStyle.Base128, 1))
+                    foreach (FileList file in Serializer.DeserializeItems<FileList>(stream, PrefixStyle.Base128, 1))
                     {
                         if (file.IsDirectory != 0)
                         {
                             continue;
                         }
+                        bool cameraRoll = file.DomainName == CameraRollDomain
+                            && file.FilePath.StartsWith(CameraRollPath, StringComparison.OrdinalIgnoreCase);
                         records.Add(new PBFileRecord
                         {
                             name = Path.GetFileName(file.FilePath),
-                            isPhoto = file.DomainName == CameraRollDomain && file.FilePath.StartsWith(CameraRollPath, StringComparison.OrdinalIgnoreCase),
+                            isPhoto = cameraRoll,
                             localfilepath = Path.Combine(filePath, file.PostSHA1)
                         });
                     }
