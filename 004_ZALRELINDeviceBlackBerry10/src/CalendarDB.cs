@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Collections.Generic;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Resources;
 using ZALRELIN.Common;
 using System.Diagnostics;
 using Mono.Data.Sqlite;

@@ -27,12 +27,16 @@ namespace ZALRELIN.Device
         AppManagable = 0x8,
         AppManager = AppManagable,
         Contact = 0x10,
+        SupportContact = Contact,
         ContactManager = Contact,
         Sms = 0x20,
+        SupportSms = Sms,
         SmsManager = Sms,
         CallLog = 0x40,
+        SupportCall = CallLog,
         CallManager = CallLog,
         Calendar = 0x80,
+        SupportCalendar = Calendar,
         CalendarManager = Calendar,
         Alarm = 0x100,
         BrowserMark = 0x200,
@@ -72,5 +76,9 @@ namespace ZALRELIN.Device
         VideoManager = Video,
         CallLogManager = CallLog,
         Wipe = 0x200000000
+        Wipe = 0x200000000,
+        Supported = 0x400000000,
+        CASupportedMediaTypes = 0x800000000,
+        SupportMMS = 0x1000000000,
     }
 }

@@ -15,5 +15,10 @@ namespace ZALRELIN.Device
         Library = 5,
         Smart = 6,
         User = 0
+        User = 0,
+        Regular = User,
+        LatestImported = 6,
+        LatestTaken = 7,
+        LatestViewed = 8,
     }
 }

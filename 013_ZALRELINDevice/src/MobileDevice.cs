@@ -370,8 +370,11 @@ namespace ZALRELIN.Device
 		/// </summary>
 		CanAdd = 128,
 		NewAdded = 8,
+		Added = NewAdded,
+		New = NewAdded,
 		IsUploading = 16,
 		IsDeleteting = 32,
+		Deleted = IsDeleteting,
 		ALLOWDELETE = CanRemove,
 		Delete = CanRemove,
 		Removable = CanRemove,
@@ -405,20 +408,31 @@ namespace ZALRELIN.Device
 		NameEdited = 0x800000,
 		Filter = 0x1000000,
 		IsMovingPlace = 64
+		IsMovingPlace = 64,
+		Modified = 0x400000,
+		ConstAttributes = 0x800000,
+		PersistAttrs = 0x1000000,
+		Virtual = 0x2000000,
+		Hidden = 0x4000000,
+		Population = 0x8000000,
 	}
 	[Flags]
 	public enum MediaCapacitability
 	{
 		Audio = 0x4000000,
 		Location = 1,
+		GPS = Location,
 		Stream = 2,
 		RandomAccess = 4,
 		DenyNotSupported = 8,
 		FavoriteFolder = 16,
 		CanRead = 64,
+		ToPC = CanRead,
 		CanWrite = 128,
+		Save = CanWrite,
 		Write = CanWrite,
 		CanNewFile = 512,
+		AddFromPC = CanNewFile,
 		Add = CanNewFile,
 		CanGet = 64,
 		CanPut = 128,
@@ -449,6 +463,12 @@ namespace ZALRELIN.Device
 		ReadiTunesLib = 0x10000000,
 		WriteiTunesLib = 0x20000000,
 		CameraReadOnly = 32
+		CameraReadOnly = 32,
+		SaveObject = 0x8000000,
+		FolderName = 0x10000000,
+		ThumbNail = LoadThumbnail,
+		Duration = 0x20000000,
+		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
 	public enum MediaCategoryType
@@ -459,6 +479,7 @@ namespace ZALRELIN.Device
 		Music = 1,
 		Realtime = Music,
 		Movie = 2,
+		Movies = Movie,
 		Video = Movie,
 		Photo = 4,
 		/// <summary>
@@ -486,6 +507,7 @@ namespace ZALRELIN.Device
 		Camera = CameraVideo,
 		PhotoCaptureVideo = CameraVideo,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
 	{
@@ -498,6 +520,7 @@ namespace ZALRELIN.Device
 		Virtual,
 		Playlist = Virtual,
 		User = Virtual,
+		Album = User,
 		MyStream,
 		SharedStream,
 		MyCamera = Camera,
@@ -514,15 +537,20 @@ namespace ZALRELIN.Device
 		Normal = None,
 		Nas = SharedStream,
 		Pictures = Camera,
+		RootFolder = 7,
+		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
 	{
 		VCard = vCard,
 		Unknown = 0,
+		File = Unknown,
 		None = Unknown,
 		Audio = 1,
 		Video = 2,
 		Image = 4,
+		Picture = Image,
+		Photo = Image,
 		JPEG = Image,
 		App = 8,
 		Application = App,
@@ -536,6 +564,7 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Audio | Video,
 		vCard = 256,
+		Vcard = vCard,
 		TextFile = 512,
 		Music = Audio,
 		audio = Audio,
@@ -576,6 +605,7 @@ namespace ZALRELIN.Device
 		WP = Windows,
 		WinPhone = Windows,
 		All = 63,
+		AllVersion = All,
 		AllDevice = All,
 		Unknown = 0,
 		Android = 1,
@@ -608,7 +638,9 @@ namespace ZALRELIN.Device
 		/// </summary>
 		All = Smart | Batch,
 		Batch = 1,
+		Replace = Batch,
 		Smart = 2,
+		Merge = Smart,
 		Auto = Smart,
 		Transaction = 4,
 		Incremental = Smart,
@@ -631,6 +663,16 @@ namespace ZALRELIN.Device
 		IncludeUserFolder = 0x200000,
 		CustomFolder = 0x400000,
 		Statistics = 16384
+		Statistics = 16384,
+		Async = Asynchronous,
+		CompareOnly = 32768,
+		DeviceDB = 0x100000,
+		WebDAV = 0x200000,
+		HelperSideDefault = 128,
+		Load = Read,
+		Save = Write,
+		SaveObject = 0x400000,
+		ReadWrite = Load | Save,
 	}
 	[Flags]
 	public enum MobileSyncSupports
@@ -639,6 +681,7 @@ namespace ZALRELIN.Device
 		ContactAccount = 4096,
 		None = 0,
 		Read = 1,
+		ReadOnly = Read,
 		Readable = Read,
 		Load = Read,
 		CanLoad = Read,
@@ -659,6 +702,10 @@ namespace ZALRELIN.Device
 		Mobile = 8192,
 		UserLibrary = 16384,
 		Video = 1024
+		Video = 1024,
+		ModifiedTime = 8192,
+		DeviceCanonicalId = 16384,
+		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
 	{
@@ -713,6 +760,7 @@ namespace ZALRELIN.Device
 	{
 		None,
 		Preset,
+		Default = Preset,
 		System = Preset,
 		User,
 		All,
@@ -731,14 +779,19 @@ namespace ZALRELIN.Device
 		None = 0,
 		Custom = 1,
 		Number = 2,
+		MultiRecord = Number,
 		Email = 4,
 		Im = 8,
+		Messaging = Im,
 		Address = 32,
 		Organization = 64,
+		Title = Organization,
 		SipAddress = 128,
 		WebSites = 256,
+		Url = WebSites,
 		IMProviders = 512,
 		Dates = 1024,
+		Calendar = Dates,
 		NickName = 2048,
 		Note = 4096,
 		InternetCall = 8192,
@@ -748,6 +801,7 @@ namespace ZALRELIN.Device
 		/// Groups (16384), so masking with All drops those two.
 		/// </summary>
 		All = 4095,
+		ALL = All,
 		PhoneNumber = Number,
 		SpecialDate = Dates,
 		Event = Dates,
@@ -931,7 +985,9 @@ namespace ZALRELIN.Device
 		Asyncable = 1,
 		Batchable = 4,
 		Updatable = 64,
-		Transactionable = 128
+		Transactionable = 128,
+		Open = 8192,
+		Delete = Remove,
 	}
 	public enum SmsChatType
 	{
@@ -957,10 +1013,13 @@ namespace ZALRELIN.Device
         None,
         Before = None,
         InBox,
+        Received = InBox,
         Sent,
+        Success = Sent,
         Draft,
         Pending,
         Fail,
+        NotSend = Fail,
         Inbox = InBox,
         Failed = Fail,
         Sending,
@@ -981,10 +1040,12 @@ namespace ZALRELIN.Device
 		/// 短信服务
 		/// </summary>
 		SMS,
+		Text = SMS,
         /// <summary>
         /// 彩信
         /// </summary>
 		MMS,
+		Attach = MMS,
         Received = 4,
         Miscellaneous = 5,
         /// <summary>
@@ -1024,7 +1085,9 @@ namespace ZALRELIN.Device
 		Storage = Memory,
 		Unknown = 0,
 		Memory,
+		Phone = Memory,
 		SDCard,
+		RemovableMass = SDCard,
 		ExternalCard = SDCard,
 		BuiltinCard,
 		Card = BuiltinCard,
@@ -1092,9 +1155,11 @@ namespace ZALRELIN.Device
 	public enum SyncState
 	{
 		None,
+		NotSyncedYet = None,
 		NotLoad = None,
 		Loading,
 		Loaded,
+		HasSyncedWithDevice = Loaded,
 		Completed = Loaded,
 		Clean = Loaded,
 		Saving,
