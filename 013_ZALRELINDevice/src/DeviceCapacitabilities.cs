@@ -72,13 +72,12 @@ namespace ZALRELIN.Device
         FtpManager = 0x40000000,
         Settings = 0x80000000,
         UserInfo = 0x100000000,
-        WipeManager = Wipe,
-        VideoManager = Video,
-        CallLogManager = CallLog,
-        Wipe = 0x200000000
         Wipe = 0x200000000,
         Supported = 0x400000000,
         CASupportedMediaTypes = 0x800000000,
+        WipeManager = Wipe,
+        VideoManager = Video,
+        CallLogManager = CallLog,
         SupportMMS = 0x1000000000,
     }
 }

@@ -13,12 +13,11 @@ namespace ZALRELIN.Device
         Face = 3,
         Event = 4,
         Library = 5,
-        Smart = 6,
-        User = 0
         User = 0,
         Regular = User,
         LatestImported = 6,
         LatestTaken = 7,
+        Smart = 9,
         LatestViewed = 8,
     }
 }

@@ -400,20 +400,15 @@ namespace ZALRELIN.Device
 		Visible = 0x80000,
 		SystemFile = 0x100000,
 		IncludeMtp = 0x200000,
-		New = NewAdded,
-		Added = NewAdded,
-		Deleted = IsDeleteting,
-		Readable = ALLOWREAD,
-		Modified = 0x400000,
-		NameEdited = 0x800000,
-		Filter = 0x1000000,
-		IsMovingPlace = 64
 		IsMovingPlace = 64,
 		Modified = 0x400000,
 		ConstAttributes = 0x800000,
 		PersistAttrs = 0x1000000,
 		Virtual = 0x2000000,
 		Hidden = 0x4000000,
+		Readable = ALLOWREAD,
+		NameEdited = 0x10000000,
+		Filter = 0x20000000,
 		Population = 0x8000000,
 	}
 	[Flags]
@@ -453,21 +448,20 @@ namespace ZALRELIN.Device
 		CanReorder = 0x800000,
 		Organized = 0x1000000,
 		Avaliable = 0x2000000,
+		CameraReadOnly = 32,
+		SaveObject = 0x8000000,
+		FolderName = 0x10000000,
+		ThumbNail = LoadThumbnail,
+		Duration = 0x20000000,
 		Read = CanRead,
 		ReadDevice = CanRead,
 		WriteDevice = CanWrite,
 		Thumbnail = LoadThumbnail,
 		Play = Playback,
 		Export = CanGet,
-		Preview = 0x8000000,
-		ReadiTunesLib = 0x10000000,
-		WriteiTunesLib = 0x20000000,
-		CameraReadOnly = 32
-		CameraReadOnly = 32,
-		SaveObject = 0x8000000,
-		FolderName = 0x10000000,
-		ThumbNail = LoadThumbnail,
-		Duration = 0x20000000,
+		Preview = LoadThumbnail,
+		ReadiTunesLib = SyncFiles,
+		WriteiTunesLib = SyncFiles,
 		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
@@ -504,9 +498,9 @@ namespace ZALRELIN.Device
 		/// labels; Photo, Data, Keybag, CameraVideo and the rest fall outside both.
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		Camera = CameraVideo,
 		PhotoCaptureVideo = CameraVideo,
-		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
@@ -531,13 +525,13 @@ namespace ZALRELIN.Device
 		Hidden = 11,
 		Video = 12,
 		PhotoStream = MyStream,
+		Pictures = Camera,
+		RootFolder = 7,
 		Favorite = Virtual,
 		Photo = Library,
 		Custom = User,
 		Normal = None,
 		Nas = SharedStream,
-		Pictures = Camera,
-		RootFolder = 7,
 		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
@@ -573,8 +567,6 @@ namespace ZALRELIN.Device
 		Photos = Image,
 		JpgMedia = Image,
 		none = Unknown,
-		Picture = Image,
-		Photo = Image,
 		SmilDocument = 1024
 	}
 	public enum MobileFileErrorCode
@@ -654,15 +646,6 @@ namespace ZALRELIN.Device
 		Asynchronous = 2048,
 		Synchronous = 4096,
 		PassiveReadWrite = 8192,
-		Merge = Smart,
-		Copy = Batch,
-		TwoWay = Smart,
-		Refresh = Read,
-		FullSync = Full,
-		Clear = 0x100000,
-		IncludeUserFolder = 0x200000,
-		CustomFolder = 0x400000,
-		Statistics = 16384
 		Statistics = 16384,
 		Async = Asynchronous,
 		CompareOnly = 32768,
@@ -672,6 +655,13 @@ namespace ZALRELIN.Device
 		Load = Read,
 		Save = Write,
 		SaveObject = 0x400000,
+		Copy = Batch,
+		TwoWay = Smart,
+		Refresh = Read,
+		FullSync = Full,
+		Clear = 0x800000,
+		IncludeUserFolder = 0x1000000,
+		CustomFolder = 0x2000000,
 		ReadWrite = Load | Save,
 	}
 	[Flags]
@@ -699,12 +689,11 @@ namespace ZALRELIN.Device
 		GetInfo = 128,
 		MultiFolder = 256,
 		Sound = 512,
-		Mobile = 8192,
-		UserLibrary = 16384,
-		Video = 1024
 		Video = 1024,
 		ModifiedTime = 8192,
 		DeviceCanonicalId = 16384,
+		Mobile = 65536,
+		UserLibrary = 131072,
 		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
