@@ -30,6 +30,7 @@ namespace ZALRELIN.Device
         ClearingItems = Clear,
         AcceptChanges = Commit,
         RejectChanges = Rollback,
+        Added = Add,
         Item_ItemProperyChanged = Change
     }
 }

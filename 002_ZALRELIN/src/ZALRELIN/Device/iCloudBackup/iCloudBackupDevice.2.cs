@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using ZALRELIN.Device.Restore.Erase;
 using ZALRELIN.PropertyList;
 using ZALRELIN.Common;
 using OperatingSystemVersion = System.Version;

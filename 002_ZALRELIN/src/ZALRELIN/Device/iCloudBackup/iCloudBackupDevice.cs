@@ -8,6 +8,7 @@ using ZALRELIN.Common;
 using System.Drawing;
 using Mono.Data.Sqlite;
 using Syromex.IOSDatabase.Photos;
+using ZALRELIN.Device.iTunesBackupDevice;
 //===========================================================================================================
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -36,7 +37,7 @@ namespace ZALRELIN.Device.iCloudBackup
             this.photos = new PhotoList(this);
             ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
 
-            this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.NoAlbum);
+            this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.None);
         }
 
         internal PhotoFolder(IAlbumInfo albumInfo)
@@ -75,7 +76,7 @@ namespace ZALRELIN.Device.iCloudBackup
             MediaAttributes atts = MediaAttributes.None;
             switch (albumInfo.Category)
             {
-                case AlbumCategory.PhotoStream:
+                case AlbumCategory.Stream:
                     {
                         cate = MediaFolderCategory.Normal;
                         atts |= MediaAttributes.Filter;
@@ -305,7 +306,7 @@ namespace ZALRELIN.Device.iCloudBackup
             public DateTime modifiedTime;
             public PhotoOrientation orientation;
             public string mimetype;
-            public PhotoType photoType;
+            public Syromex.IOSDatabase.Photos.PhotoType photoType;
             public StoreMedium storeMedium = StoreMedium.Mobile;
             public MediaType type = MediaType.Photo;
 
@@ -507,7 +508,7 @@ namespace ZALRELIN.Device.iCloudBackup
             get { return this.Record.orientation; }
         }
 
-        public PhotoType PhotoType
+        public Syromex.IOSDatabase.Photos.PhotoType PhotoType
         {
             get { return this.Record.photoType; }
         }
