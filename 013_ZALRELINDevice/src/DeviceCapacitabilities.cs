@@ -75,6 +75,9 @@ namespace ZALRELIN.Device
         Wipe = 0x200000000,
         Supported = 0x400000000,
         CASupportedMediaTypes = 0x800000000,
+        WipeManager = Wipe,
+        VideoManager = Video,
+        CallLogManager = CallLog,
         SupportMMS = 0x1000000000,
     }
 }

@@ -17,6 +17,7 @@ namespace ZALRELIN.Device
         Regular = User,
         LatestImported = 6,
         LatestTaken = 7,
+        Smart = 9,
         LatestViewed = 8,
     }
 }

@@ -406,6 +406,9 @@ namespace ZALRELIN.Device
 		PersistAttrs = 0x1000000,
 		Virtual = 0x2000000,
 		Hidden = 0x4000000,
+		Readable = ALLOWREAD,
+		NameEdited = 0x10000000,
+		Filter = 0x20000000,
 		Population = 0x8000000,
 	}
 	[Flags]
@@ -455,6 +458,15 @@ namespace ZALRELIN.Device
 		FolderName = 0x10000000,
 		ThumbNail = LoadThumbnail,
 		Duration = 0x20000000,
+		Read = CanRead,
+		ReadDevice = CanRead,
+		WriteDevice = CanWrite,
+		Thumbnail = LoadThumbnail,
+		Play = Playback,
+		Export = CanGet,
+		Preview = LoadThumbnail,
+		ReadiTunesLib = SyncFiles,
+		WriteiTunesLib = SyncFiles,
 		CanSetThumbnail = 0x40000000,
 	}
 	[Flags]
@@ -492,6 +504,8 @@ namespace ZALRELIN.Device
 		/// </summary>
 		Media = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
 		All = Music | Movie | Podcast | iTunesU | MusicVideo | TVShow | AudioBook | HomeVideos,
+		Camera = CameraVideo,
+		PhotoCaptureVideo = CameraVideo,
 		Screenshots = 32768,
 	}
 	public enum MediaFolderCategory
@@ -518,6 +532,11 @@ namespace ZALRELIN.Device
 		PhotoStream = MyStream,
 		Pictures = Camera,
 		RootFolder = 7,
+		Favorite = Virtual,
+		Photo = Library,
+		Custom = User,
+		Normal = None,
+		Nas = SharedStream,
 		ScreenshotsFolder = 8,
 	}
 	public enum MediaType
@@ -648,6 +667,13 @@ namespace ZALRELIN.Device
 		Load = Read,
 		Save = Write,
 		SaveObject = 0x400000,
+		Copy = Batch,
+		TwoWay = Smart,
+		Refresh = Read,
+		FullSync = Full,
+		Clear = 0x800000,
+		IncludeUserFolder = 0x1000000,
+		CustomFolder = 0x2000000,
 		ReadWrite = Load | Save,
 	}
 	[Flags]
@@ -678,6 +704,8 @@ namespace ZALRELIN.Device
 		Video = 1024,
 		ModifiedTime = 8192,
 		DeviceCanonicalId = 16384,
+		Mobile = 65536,
+		UserLibrary = 131072,
 		RecordSortable = 32768,
 	}
 	internal static class NativeMethods
@@ -1069,6 +1097,9 @@ namespace ZALRELIN.Device
 		Internal = Memory,
 		ExtSDCard = SDCard,
 		ExternalMemory = SDCard,
+		DeviceStore = Device,
+		Mobile = Memory,
+		File = 4,
 		Device = Memory
 	}
 	public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
@@ -1173,6 +1204,10 @@ namespace ZALRELIN.Device
 		Aborted = Error,
 		Connected = Loaded,
 		Failure = Error,
+		Nosync = None,
+		NotSynced = None,
+		Synchronizing = Loading,
+		Unsynchronized = Error,
 		LoadCanceled = Error,
 	}
 	public enum TaskCompletedStatus

@@ -47,7 +47,7 @@ namespace ZALRELIN.Device.iCloudBackup
             MediaAttributes attr = this.attrs;
             switch (albumInfo.Category)
             {
-                case AlbumCategory.Unset:
+                case AlbumCategory.None:
                     this.attrs |= MediaAttributes.Added | MediaAttributes.Modified | MediaAttributes.New;
                     break;
                 default:
@@ -77,7 +77,7 @@ namespace ZALRELIN.Device.iCloudBackup
 
         #region IObjectIdKeyDataItem Members
 
-        object ZALRELIN.Device.Backup.IObjectIdKeyDataItem.Id
+        object IObjectIdKeyDataItem.Id
         {
             get { return this.Record.id; }
         }
