@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 // Tests share the program's static settings (ZalrelinConfig.AppConfig): they run one at a time.
@@ -7,12 +9,27 @@ namespace Tests
 {
 	public class StartTests
 	{
-		// The start runs Launcher.Main through the stand-in NSApplication to a clean end.
+		// The program's own start (Launcher.Main, the stand-in NSApplication, the AppDelegate) shows the
+		// connect window, unregistered (the trial checks stay in force), and ends on typed quit.
 		[Fact]
-		public void LauncherMainEndsCleanly ()
+		public void StartShowsTheConnectWindowUnregisteredAndEndsOnQuit ()
 		{
 			var main = typeof (AssemblyLoader.ResourceStringTable).Assembly.EntryPoint;
-			main.Invoke (null, new object [] { new string [0] });
+			var output = new StringWriter ();
+			TextWriter stdout = Console.Out;
+			TextReader stdin = Console.In;
+			Console.SetOut (output);
+			Console.SetIn (new StringReader ("mode OneClick\nquit\n"));
+			try {
+				main.Invoke (null, new object [] { new string [0] });
+			} finally {
+				Console.SetOut (stdout);
+				Console.SetIn (stdin);
+			}
+			string text = output.ToString ();
+			Assert.Contains ("window connect shown", text);
+			Assert.Contains ("title \"PhoneTransfer - Unregistered\"", text);
+			Assert.Contains ("ui: phones connected: 0", text);
 		}
 	}
 }

@@ -7,6 +7,21 @@ namespace ZALRELIN.Device.Android
     /// </summary>
     public enum AndroidAppInstallErrorCode
     {
+        FaildConflictingProvider = ConflictingProvider,
+        FailedConflictingShareUserID = SharedUserIncompatible,
+        FailedUpdateExistingSystemApp = ReplaceCouldntDelete,
+        FailedContainerResource = ContainerError,
+        FailedOlderSdk = OlderSdk,
+        FailedAlreadyExists = AlreadyExists,
+        FailedInvalidApk = InvalidApk,
+        FailedInvalidUri = InvalidUri,
+        FailedInsufficientStorage = InsufficientStorage,
+        FailedVerificationFailure = 31,
+        FailedPackageChanged = 32,
+        FailedVerificationTimeout = 33,
+        FailedVerificationRejected = 34,
+        FailedPackageUpdated = 35,
+        FailedPackageCorrupted = 36,
         AlreadyExists = 5,
         CanceledByUser = 4,
         Confirm = 1,

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using ZALRELIN.Common;
 using ZALRELIN.Device;
+using ZALRELIN.Device.Android;
 
 namespace ZALRELIN.DeviceManagement
 {
@@ -12,6 +14,7 @@ namespace ZALRELIN.DeviceManagement
     /// </summary>
     public static class DeviceManager
     {
+        private const int AdbClass = 0xFF, AdbSubClass = 0x42, AdbProtocol = 0x01;
         private static readonly List<IMobileDevice> devices = new List<IMobileDevice>();
 
         public static event Action<IMobileDevice> DeviceInserted;
@@ -38,8 +41,10 @@ namespace ZALRELIN.DeviceManagement
         public static bool IsClosedAlldevice { get; private set; }
 
         /// <summary>
-        /// A USB device arrived (arrival) or left at devicePath. No device part in the build takes
-        /// a USB device yet, so an arrival is only logged; a leaving device is dropped from the list.
+        /// A USB device arrived (arrival) or left at devicePath (its USB location, under which
+        /// DeviceHelper.allDeviceInfoDic holds what the notifier told of it). A device with an ADB
+        /// interface is an Android phone: it is listed; other devices are only logged. A leaving
+        /// device is dropped from the list.
         /// </summary>
         public static void OnDeviceArrival(string devicePath, string driverKey, int vendorId, int productId, string serialNumber, bool arrival)
         {
@@ -47,7 +52,15 @@ namespace ZALRELIN.DeviceManagement
                 return;
             if (arrival)
             {
-                Trace.WriteLine(string.Format("USB device {0:X4}:{1:X4} ({2}) at {3}: no device part takes it", vendorId, productId, serialNumber, devicePath));
+                Dictionary<string, object> info;
+                DeviceHelper.allDeviceInfoDic.TryGetValue(devicePath, out info);
+                UsbDeviceNode node = UsbDeviceNode.FromNotifier(devicePath, vendorId, productId, serialNumber, info);
+                if (node.Children.Find(AdbClass, AdbSubClass, AdbProtocol) == null)
+                {
+                    Trace.WriteLine(string.Format("USB device {0:X4}:{1:X4} ({2}) at {3}: no device part takes it", vendorId, productId, serialNumber, devicePath));
+                    return;
+                }
+                Add(new AndroidDevice(new DeviceBaseInfo(node, node.FriendlyName, null, null, MobilePlatformID.Android, null, null, false)));
                 return;
             }
             foreach (IMobileDevice device in Devices)
