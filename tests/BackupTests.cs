@@ -37,13 +37,23 @@ namespace Tests
 			return source;
 		}
 
+		// A new backup of source, holding its device info as a copy to it leaves it.
+		static IMobileDevice Backup (IMobileDevice source)
+		{
+			IMobileDevice dst = BackupFileManager.CreateDevice (source);
+			var info = (IBackupDeviceInfo) dst.DeviceInfo;
+			info.Assign (source.DeviceInfo);
+			Assert.True (info.Save (null, null).WaitDone ());
+			return dst;
+		}
+
 		// The "back up to computer" job: the backup device made for a source takes its items, and
 		// the backup it leaves is found among the backup files and restores the same items.
 		[Fact]
 		public void BackupOfASourceRestoresItsItems ()
 		{
 			string dir = UseBackupFolder ("key");
-			IMobileDevice dst = BackupFileManager.CreateDevice (Source (Path.Combine (dir, "phone.bak")));
+			IMobileDevice dst = Backup (Source (Path.Combine (dir, "phone.bak")));
 			IContact ann = dst.ContactManager.Contacts.Add ("Ann", null, "Lee");
 			ann.PhoneNumbers.Add (2, "555 0100");
 			ISmsItem sms = dst.SmsManager.Threads.Add (0, new [] { "555 0100" }, DateTime.Now).Items.Add (SmsType.MMS, "555 0100", "hi");
@@ -83,7 +93,7 @@ namespace Tests
 		public void WrongArchivePasswordIsRefused ()
 		{
 			string dir = UseBackupFolder ("right");
-			BackupFileManager.CreateDevice (Source (Path.Combine (dir, "phone.bak"))).DisConnect ();
+			Backup (Source (Path.Combine (dir, "phone.bak"))).DisConnect ();
 			string path = BackupFileManager.GetFiles ().Single ().FilePath;
 			Assert.False (BackupFileManager.CreateDevice (path, "wrong", BackupRestoreMode.Restore).Connect ());
 			Assert.True (BackupFileManager.CreateDevice (path, "right", BackupRestoreMode.Restore).Connect ());

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Android {
     /// to and from CalendarEventNode and sends add, change and remove requests through the owner's
     /// session.
     /// </summary>
-    internal class CalendarEvent : BaseCalendarEvent<CalendarEvent.CalRecord>, ICalendarEvent {
+    internal class CalendarEvent : BaseCalendarEvent<CalendarEvent.CalRecord>, ICalendarEvent, IAssignable<ICalendarEvent> {
 
         private CalendarManager owner;
 

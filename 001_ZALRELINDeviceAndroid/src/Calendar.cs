@@ -6,7 +6,7 @@ using ZALRELIN.Device.Android.Protocols.Packets;
 
 namespace ZALRELIN.Device.Android
 {
-	internal class Calendar : BaseCalendar<Calendar.CalRecord>, ICalendar
+	internal class Calendar : BaseCalendar<Calendar.CalRecord>, ICalendar, IAssignable<ICalendar>
 	{
 
 		private CalendarManager owner;

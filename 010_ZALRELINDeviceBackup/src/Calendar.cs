@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Backup
 	/// <summary>
 	/// Wraps one CalendarRecord; every property reads and writes that record directly.
 	/// </summary>
-	class Calendar : DeviceObject<CalendarRecord>, ICalendar
+	class Calendar : DeviceObject<CalendarRecord>, ICalendar, IAssignable<ICalendar>
 	{
 		private CalendarManager owner;
 

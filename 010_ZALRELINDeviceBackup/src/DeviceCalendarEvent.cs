@@ -6,7 +6,7 @@ using ZALRELIN.Device.Backup.Serialization;
 namespace ZALRELIN.Device.Backup {
 	// CalendarEvent
 	////////////////
-	class CalendarEvent : DeviceObject<CalendarEventRecord>, ICalendarEvent {
+	class CalendarEvent : DeviceObject<CalendarEventRecord>, ICalendarEvent, IAssignable<ICalendarEvent> {
 		private CalendarManager owner;
 
 		private CalendarReminderList reminders;

@@ -645,7 +645,7 @@ namespace ZALRELIN.Device
 		Replace = Batch,
 		Smart = 2,
 		Merge = Smart,
-		Auto = Smart,
+		Auto = Batch,
 		Transaction = 4,
 		Incremental = Smart,
 		GetAll = 8,

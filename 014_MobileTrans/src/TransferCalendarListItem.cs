@@ -227,7 +227,8 @@ namespace MobileTrans
 				}
 			}
 			
-			curItem.Step = ret ? DetialStepStates.Finish : DetialStepStates.Failed;
+			if (curItem != null)
+				curItem.Step = ret ? DetialStepStates.Finish : DetialStepStates.Failed;
 			return ret;
 		}
 		

@@ -234,6 +234,9 @@ namespace Frameworks
 		[Export ("task:didChangeTransferProgress:")]
 		void TaskProgress (int task, float progress) { Print ("transfer task " + task + ": " + Percent (progress)); }
 
+		[Export ("group:didChangeFinishItemCount:")]
+		void GroupFinished (int group, int count) { Print ("transfer group " + group + ": " + count + " done"); }
+
 		[Export ("group:didChangeState:")]
 		void GroupState (int group, int state) { Print ("transfer group " + group + ": " + UIEnum.Name ("TransferGroupState", state)); }
 

@@ -67,13 +67,6 @@ namespace ZALRELIN.Device.Backup.Archive
                 key, 
                 BackupRestoreMode.Backup);
             bool result = device.Connect();
-            // The source's device info goes into the archive with the items, so that a restore
-            // of this backup can connect.
-            if (result)
-            {
-                device.DeviceInfo.Assign(sourceDevice.DeviceInfo);
-                device.DeviceInfo.Save(null, null).WaitDone();
-            }
             return device;
         }
 

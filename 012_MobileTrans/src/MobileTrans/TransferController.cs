@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Threading;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
@@ -13,7 +15,9 @@ namespace MobileTrans
     /// Runs one copy from the source to the destination: a group (Transfer*ListItem) for each kind
     /// of content the TransferParam asks for, shown in the transfer window, run one after another on
     /// a worker thread while the window runs modally. Groups and items number from 1, each group
-    /// followed by its items (group 1, items 2..n, next group n+1...).
+    /// followed by its items (group 1, items 2..n, next group n+1...). Each group loads what it
+    /// needs (PrepareTransfer) and then copies (Transfer), preparing the destination first
+    /// (PrepareSave), which clears it when CleanBeforeTransfer is set.
     /// </summary>
     public class TransferController : IRootTransferTask
     {
@@ -23,11 +27,12 @@ namespace MobileTrans
         private readonly int trialContactLimit;
         private readonly Transface transUI;
         private readonly List<TransferListItem> groups = new List<TransferListItem>();
+        // Per group: steps done, and whether the group has ended (it then counts as whole).
         private readonly Dictionary<int, int> groupSteps = new Dictionary<int, int>();
+        private readonly HashSet<int> endedGroups = new HashSet<int>();
         private TransferListItem currentGroup;
-        private TransferWorkState state;
+        private volatile TransferWorkState state;
         private int totalSteps;
-        private int doneSteps;
 
         public TransferController(IMobileDevice dest, IMobileDevice source, TransferParam param, int trialContactLimit, Transface ui)
         {
@@ -40,7 +45,7 @@ namespace MobileTrans
 
         /// <summary>
         /// Runs the copy to its end; 1 when every group ran (some items may have failed), 0 when it
-        /// was cancelled, a device went away or it could not start.
+        /// was cancelled, a device went away or it was running already.
         /// </summary>
         public int StartTransfer()
         {
@@ -54,9 +59,11 @@ namespace MobileTrans
                 transUI.AddTransferGroup(group.GroupID, group.ListType, group.SubItems.Count);
                 foreach (TransferItem item in group.SubItems)
                     transUI.AddTransferTask(item.ID, item.Title, group.GroupID);
-                totalSteps += Math.Max(group.TotalCount, 1);
+                group.ItemProgressChanged += OnItemProgressChanged;
+                totalSteps += GroupSteps(group);
             }
             transUI.TransferDidStart();
+            transUI.SetTransferProgress(0f);
             TransferItem.stateChangedNotify += OnItemStateChanged;
             NSApplication app = NSApplication.SharedApplication;
             Thread worker = new Thread(() =>
@@ -68,6 +75,8 @@ namespace MobileTrans
             app.RunModalForWindow(transUI.TransferWindow);
             worker.Join();
             TransferItem.stateChangedNotify -= OnItemStateChanged;
+            foreach (TransferListItem group in groups)
+                group.ItemProgressChanged -= OnItemProgressChanged;
             return state == TransferWorkState.Completed ? 1 : 0;
         }
 
@@ -99,6 +108,11 @@ namespace MobileTrans
             return group.GroupID + group.SubItems.Count + 1;
         }
 
+        private static int GroupSteps(TransferListItem group)
+        {
+            return Math.Max(group.TotalCount, 1);
+        }
+
         private void Run()
         {
             using (new NSAutoreleasePool())
@@ -111,7 +125,13 @@ namespace MobileTrans
                     try
                     {
                         group.PrepareTransfer();
-                        if (!IsCanceled)
+                        long needSpace = group.TotalSize - (CleanBeforeTransfer ? group.DestTotalSize : 0);
+                        if (needSpace > 0 && !CheckDestDeviceFreeSpace(needSpace))
+                        {
+                            PhoneTransferTrace.Log("not enough space on the destination for " + group.ListType);
+                            group.StepState = StepStates.Failed;
+                        }
+                        else if (!IsCanceled)
                             group.Transfer();
                     }
                     catch (Exception ex)
@@ -123,11 +143,35 @@ namespace MobileTrans
                     {
                         group.Cleanup();
                     }
+                    if (!IsCanceled)
+                        EndGroup(group);
                 }
                 currentGroup = null;
-                if (!IsCanceled)
-                    state = IsDevicesOnline ? TransferWorkState.Completed : TransferWorkState.Failed;
+                if (IsCanceled)
+                    return;
+                if (IsDevicesOnline)
+                {
+                    SaveBackupDeviceInfo();
+                    state = TransferWorkState.Completed;
+                }
+                else
+                    state = TransferWorkState.Failed;
             }
+        }
+
+        /// <summary>
+        /// A backup (010) keeps the source's device info beside its items: a restore of it connects
+        /// only when the archive holds one.
+        /// </summary>
+        private void SaveBackupDeviceInfo()
+        {
+            IBackupDeviceInfo backupInfo = destDevice.DeviceInfo as IBackupDeviceInfo;
+            if (backupInfo == null)
+                return;
+            backupInfo.Assign(sourceDevice.DeviceInfo);
+            IAsyncTask task = backupInfo.Save(null, null);
+            if (task != null && !task.WaitDone())
+                PhoneTransferTrace.Log("the source's device info was not saved into the backup");
         }
 
         public void CancelTransfer()
@@ -154,6 +198,37 @@ namespace MobileTrans
             transUI.BeginInvokeOnMainThread(() => transUI.SetTaskState(e.ItemID, taskState));
         }
 
+        /// <summary>
+        /// An item's own progress (percent); reports whose state is the group itself count items,
+        /// which UpdateProgress shows already.
+        /// </summary>
+        private void OnItemProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            TransferItem item = e.UserState as TransferItem;
+            if (item == null)
+                return;
+            float progress = Math.Max(0, Math.Min(100, e.ProgressPercentage)) / 100f;
+            transUI.BeginInvokeOnMainThread(() => transUI.SetTaskProgress(item.ID, progress));
+        }
+
+        /// <summary>
+        /// A group that has ended counts whole in the transfer's progress, whatever its items did.
+        /// </summary>
+        private void EndGroup(TransferListItem group)
+        {
+            lock (groupSteps)
+                endedGroups.Add(group.GroupID);
+            UpdateProgress(group.GroupID, 0);
+        }
+
+        private float Progress()
+        {
+            int done = 0;
+            foreach (TransferListItem group in groups)
+                done += endedGroups.Contains(group.GroupID) ? GroupSteps(group) : Math.Min(groupSteps[group.GroupID], GroupSteps(group));
+            return totalSteps == 0 ? 1f : (float)done / totalSteps;
+        }
+
         #region IRootTransferTask
         public void Cancel()
         {
@@ -161,15 +236,22 @@ namespace MobileTrans
         }
 
         /// <summary>
-        /// Whether the destination's card, or else its memory, has needSpace bytes free.
+        /// Whether the destination's card, or else its memory, has needSpace bytes free (true when
+        /// the destination tells no space).
         /// </summary>
         public bool CheckDestDeviceFreeSpace(long needSpace)
         {
             IStorageSpaceInfos infos = destDevice.StorageInfos;
             if (infos == null)
                 return true;
+            if (infos.SyncState != SyncState.Loaded)
+            {
+                IAsyncTask task = infos.Load(null, null);
+                if (task == null || !task.WaitDone())
+                    return true;
+            }
             IStorageSpaceInfo space = infos.Card != null && infos.Card.Total > 0 ? infos.Card : infos.Memory;
-            return space == null || space.Available >= needSpace;
+            return space == null || space.Total <= 0 || space.Available >= needSpace;
         }
 
         /// <summary>
@@ -184,8 +266,7 @@ namespace MobileTrans
                 int done;
                 groupSteps.TryGetValue(nGroupID, out done);
                 groupSteps[nGroupID] = groupDone = Math.Max(0, done + step);
-                doneSteps = Math.Max(0, doneSteps + step);
-                progress = totalSteps == 0 ? 1f : Math.Min(1f, (float)doneSteps / totalSteps);
+                progress = Progress();
             }
             transUI.BeginInvokeOnMainThread(() =>
             {
@@ -194,9 +275,13 @@ namespace MobileTrans
             });
         }
 
+        /// <summary>
+        /// The folder the workers read media into (made when missing; the program empties it when
+        /// it quits).
+        /// </summary>
         public string TransferCachePath
         {
-            get { return ZalrelinConfig.AppConfig.WorkingDirectory.TransferCachePath; }
+            get { return Directory.CreateDirectory(ZalrelinConfig.AppConfig.WorkingDirectory.TransferCachePath).FullName; }
         }
 
         public bool CleanBeforeTransfer
