@@ -958,6 +958,7 @@ namespace ZALRELIN.Device.Android
             {
                 DeviceCapacitabilities caps = DeviceCapacitabilities.Chat |             //即时通信
                         DeviceCapacitabilities.Contact |                                //通讯录
+                        DeviceCapacitabilities.Calendar |
                         DeviceCapacitabilities.FileExplorer |                                //资源管理器
                         DeviceCapacitabilities.Music |                                  //音乐支持
                         DeviceCapacitabilities.Picture |                                //图片支持

@@ -370,7 +370,7 @@ namespace ZALRELIN.Device.Android
 
         public MobileSyncSupports SyncSupports
         {
-            get { return (MobileSyncSupports.MultiFolder | MobileSyncSupports.PageRead); }
+            get { return (MobileSyncSupports.Read | MobileSyncSupports.MultiFolder | MobileSyncSupports.PageRead); }
         }
 
         public string[] SupportFileExtensions

@@ -274,7 +274,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                return MobileSyncMethods.Read | MobileSyncMethods.Write | MobileSyncMethods.Statistics;
+                return MobileSyncMethods.Read | MobileSyncMethods.Write | MobileSyncMethods.Statistics | MobileSyncMethods.Transaction | MobileSyncMethods.RemoteMode;
             }
         }
 
@@ -295,7 +295,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                return MobileSyncSupports.New | MobileSyncSupports.Modified;
+                return MobileSyncSupports.Read | MobileSyncSupports.New | MobileSyncSupports.Modified;
             }
         }
         #endregion

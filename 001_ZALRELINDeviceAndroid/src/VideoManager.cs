@@ -396,7 +396,7 @@ namespace ZALRELIN.Device.Android
 
         public MobileSyncSupports SyncSupports
         {
-            get { return MobileSyncSupports.Video; }
+            get { return MobileSyncSupports.Read | MobileSyncSupports.Video; }
         }
 
         public String[] SupportFileExtensions

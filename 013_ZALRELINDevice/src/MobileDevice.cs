@@ -657,7 +657,7 @@ namespace ZALRELIN.Device
 		Full = 1024,
 		Asynchronous = 2048,
 		Synchronous = 4096,
-		PassiveReadWrite = 8192,
+		PassiveReadWrite = Smart,
 		Statistics = 16384,
 		Async = Asynchronous,
 		CompareOnly = 32768,

@@ -798,6 +798,8 @@ namespace MobileTrans
                         // OnProgressChanged marked the event cancelled because the task had failed
                         // or was stopped.
                         if (ce.Cancel) code = 1;
+                        // The engine reports a finished file as Encoding at 100 %: that ends the wait.
+                        else if (done >= total) m_owner.OnConversionMixNotify(true);
                         break;
                     case MediaEncodingStep.Failed:
                         m_owner.Failed();
