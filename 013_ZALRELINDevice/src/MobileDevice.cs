@@ -414,6 +414,11 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MediaCapacitability
 	{
+		FullPath = 0x4000000,
+		MediaExtension = 0x8000000,
+		CameraSubFolder = 0x10000000,
+		SyncFromFile = 0x20000000,
+		SdProperty = 0x40000000,
 		Audio = 0x4000000,
 		Location = 1,
 		GPS = Location,
@@ -613,6 +618,13 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum MobileSyncMethods
 	{
+		AsyncWrite = Write,
+		save_one_after_stored = Smart,
+		multiple_save = Batch,
+		Tansaction = Transaction,
+		Simple = Batch,
+		BothSync = All,
+		ReadonlySync = Batch,
 		Local = LocalMode,
 		Primary = 0x80000,
 		Modify = 0x20000,
@@ -955,6 +967,7 @@ namespace ZALRELIN.Device
 	[Flags]
 	public enum SmsCapacitabilities
 	{
+		SupportRead = None,
 		Send = SendMsg,
 		Sync = 256,
 		Add = 512,
@@ -1109,12 +1122,12 @@ namespace ZALRELIN.Device
 	public delegate void SyncPageReadHandler(object sender, SyncPageReadEventArgs e);
 	public enum SyncResult
 	{
+		Canceled = Cancelled,
 		UserAbort = Cancelled,
 		Successed = Success,
 		Completed = Success,
 		Done = Success,
 		Cancel = Cancelled,
-		Canceled = Cancelled,
 		Error = Failure,
 		Fail = Failure,
 		SourceNotExists = 5,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using ZALRELIN.Device;
-using ZALRELIN.Device.iOS;
 using ZALRELIN.Common;
 
 using MobileTrans.UI;
@@ -277,7 +276,7 @@ namespace MobileTrans
             else
             {
                 this.StepState = StepStates.Failed;
-				this.destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)this.destDevice.SmsManager.Threads).RejectChanges();
             }
         }
 

@@ -10,10 +10,10 @@ using ZALRELIN.Device.Android;
 using ZALRELIN.Device.IOS;
 
 
-using MonoMac.AppKitIntegration;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using ZALRELIN.Common;
+using SMSFeature = ZALRELIN.Device.SmsCapacitabilities;
 
 namespace MobileTrans
 {
@@ -559,7 +559,7 @@ namespace MobileTrans
                     {
                         Loger.WriteLine("[TransferSmsListItem] TransferSms Rollback");
                         tran.Rollback();
-                        destDevice.SmsManager.Threads.RejectChanges();
+                        ((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
                     }
                     else
                     {
@@ -595,7 +595,7 @@ namespace MobileTrans
 			if (e.Result != SyncResult.Done)
 			{
 				StepState = StepStates.Failed;
-				destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
 			}
 		}
 
@@ -608,7 +608,7 @@ namespace MobileTrans
 			else
 			{
 				StepState = StepStates.Failed;
-				destDevice.SmsManager.Threads.RejectChanges();
+				((IDataItemList)destDevice.SmsManager.Threads).RejectChanges();
 			}
 		}
 

@@ -14,13 +14,7 @@ using MobileTrans.UI;
 using Product.Sparkle;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
-using ZALRELIN.CacheDb;
-using ZALRELIN.Model;
 using ZALRELIN.Device;
-using ZALRELIN.DeviceDb;
-using ZALRELIN.Transfer;
-using ZALRELIN.Plist;
-using ZALRELIN.SEIOSDevice;
 using AssemblyLoader;
 
 namespace MobileTrans
@@ -968,7 +962,7 @@ namespace MobileTrans
         // MonoMac.Foundation.NSBundle.MainBundle.BundlePath is ../MobileTrans/WSTransfer.app/Contents/Resources
         private void RestoreAppResource()
         {
-            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationSupport);
+            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             apPath = System.IO.Path.GetDirectoryName(apPath);
             String volFilePath = System.IO.Path.Combine(new string[] { System.IO.Path.Combine(apPath, "WSTransfer/currentversion.ws")});
             if (NSFileManager.DefaultManager.FileExists(volFilePath))
@@ -993,7 +987,7 @@ namespace MobileTrans
         // extract the resource setting.xml
         private void InitializeAppResource()
         {
-            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationSupport);
+            String apPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             apPath = System.IO.Path.GetDirectoryName(apPath);
 
             String volFilePath = System.IO.Path.Combine(new string[] { System.IO.Path.Combine(apPath, "WSTransfer/setting.wapp")});
@@ -1219,6 +1213,17 @@ namespace MobileTrans
 
         [Action("clickFAQMenuItem:")]
         void clickFAQMenuItem(NSObject sender)
+        {
+            if (Reg != null)
+            {
+                Reg.ClickSupportURL(sender);
+            }
+        }
+
+        // The Help menu's support item, which InitializeTools titles "Support <app>", opens the
+        // support page as the FAQ item does.
+        [Action("clickSupportMenuItem:")]
+        void clickSupportMenuItem(NSObject sender)
         {
             if (Reg != null)
             {

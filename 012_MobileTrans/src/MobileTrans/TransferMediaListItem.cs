@@ -5,9 +5,6 @@ using System.ComponentModel;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Conversion;
-using ZALRELIN.BaseModel.Media;
-using ZALRELIN.BaseModel.Media.SQLiteAPI;
-using ZALRELIN.BaseModel.Device.AndroidDevice;
 
 namespace MobileTrans
 {
@@ -276,7 +273,7 @@ namespace MobileTrans
                     }
                     if (curItem.Step != DetialStepStates.Finish)
                     {
-                        destMedia.RejectChanges();
+                        ((IDataItem)destMedia).RejectChanges();
                     }
                 }
                 else
@@ -284,7 +281,7 @@ namespace MobileTrans
                     if (curItem.Step == DetialStepStates.Failed ||
                         curItem.Step == DetialStepStates.Cancelled)
                     {
-                        destMedia.RejectChanges();
+                        ((IDataItem)destMedia).RejectChanges();
                         DeleteFile();
                     }
                 }
