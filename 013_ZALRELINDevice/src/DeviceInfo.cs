@@ -69,6 +69,7 @@ namespace ZALRELIN.Device
 			IsUnknown = baseInfo.IsUnknown;
 			if (deviceNode != null)
 			{
+				Id = deviceNode.Id;
 				PSN = deviceNode.SerialNumber;
 				SerialNumber = deviceNode.SerialNumber;
 			}

@@ -4,12 +4,35 @@ using System.IO;
 namespace ZALRELIN.Device
 {
 	/// <summary>
-	/// The node of a device that has no hardware on the host bus, such as a backup file: it keeps
-	/// the ids it is given, mounts no drives, has no children and cannot change state or be ejected.
+	/// The node of a device that has no hardware the program drives itself, such as a backup file or
+	/// a USB device the notifier reported: it keeps the ids it is given, mounts no drives, has no
+	/// children and cannot change state or be ejected.
 	/// </summary>
 	public class DeviceNodeInfo : IDeviceNodeInfo
 	{
 		private static readonly DriveInfo[] NoDrives = new DriveInfo[0];
+
+		public DeviceNodeInfo()
+		{
+		}
+
+		/// <summary>
+		/// A USB device at devicePath; the class ids are those of the interface the device's driver
+		/// talks through (0 when it shows none).
+		/// </summary>
+		public DeviceNodeInfo(string id, string serialNumber, string friendlyName, string devicePath, int vid, int pid,
+			int classId, int subClassId, int protocolId)
+		{
+			Id = id;
+			SerialNumber = serialNumber;
+			FriendlyName = friendlyName;
+			DevicePath = devicePath;
+			VID = vid;
+			PID = pid;
+			ClassId = classId;
+			SubClassId = subClassId;
+			ProtocolId = protocolId;
+		}
 
 		public string Id { get; private set; }
 

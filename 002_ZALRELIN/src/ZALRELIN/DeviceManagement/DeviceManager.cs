@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using ZALRELIN.Common;
 using ZALRELIN.Device;
+using ZALRELIN.Device.Android;
 
 namespace ZALRELIN.DeviceManagement
 {
@@ -38,8 +40,15 @@ namespace ZALRELIN.DeviceManagement
         public static bool IsClosedAlldevice { get; private set; }
 
         /// <summary>
-        /// A USB device arrived (arrival) or left at devicePath. No device part in the build takes
-        /// a USB device yet, so an arrival is only logged; a leaving device is dropped from the list.
+        /// USB vendor ids of Android phone makers (Google, Samsung, HTC, Motorola, LG, Sony, Huawei,
+        /// ZTE, Xiaomi, OnePlus, Lenovo).
+        /// </summary>
+        private static readonly int[] AndroidVendorIds = { 0x18D1, 0x04E8, 0x0BB4, 0x22B8, 0x1004, 0x0FCE, 0x12D1, 0x19D2, 0x2717, 0x2A70, 0x17EF };
+
+        /// <summary>
+        /// A USB device arrived (arrival) or left at devicePath. An Android phone (an Android
+        /// maker's vendor id, or any device showing the adb interface) becomes an AndroidDevice;
+        /// other arrivals are only logged. A leaving device is dropped from the list.
         /// </summary>
         public static void OnDeviceArrival(string devicePath, string driverKey, int vendorId, int productId, string serialNumber, bool arrival)
         {
@@ -47,7 +56,11 @@ namespace ZALRELIN.DeviceManagement
                 return;
             if (arrival)
             {
-                Trace.WriteLine(string.Format("USB device {0:X4}:{1:X4} ({2}) at {3}: no device part takes it", vendorId, productId, serialNumber, devicePath));
+                IMobileDevice android = CreateAndroidDevice(devicePath, vendorId, productId, serialNumber);
+                if (android != null)
+                    Add(android);
+                else
+                    Trace.WriteLine(string.Format("USB device {0:X4}:{1:X4} ({2}) at {3}: no device part takes it", vendorId, productId, serialNumber, devicePath));
                 return;
             }
             foreach (IMobileDevice device in Devices)
@@ -58,6 +71,28 @@ namespace ZALRELIN.DeviceManagement
                     Remove(device);
                 }
             }
+        }
+
+        /// <summary>
+        /// The USB notifier's properties of the device (DeviceHelper.allDeviceInfoDic) give its name
+        /// and interfaces: the node carries the adb interface's class ids when the phone shows it
+        /// (USB debugging on). Null when the device is no Android phone.
+        /// </summary>
+        private static IMobileDevice CreateAndroidDevice(string devicePath, int vendorId, int productId, string serialNumber)
+        {
+            Dictionary<string, object> usb;
+            DeviceHelper.allDeviceInfoDic.TryGetValue(devicePath ?? string.Empty, out usb);
+            object value = null;
+            bool adb = usb != null && usb.TryGetValue("DeviceInterface", out value) && value is List<Dictionary<string, object>>
+                && ((List<Dictionary<string, object>>)value).Exists(i => Convert.ToString(i["bInterfaceClass"]) == "255"
+                    && Convert.ToString(i["bInterfaceSubClass"]) == "66" && Convert.ToString(i["bInterfaceProtocol"]) == "1");
+            if (!adb && Array.IndexOf(AndroidVendorIds, vendorId) < 0)
+                return null;
+            string name = usb != null && usb.TryGetValue("USB Product Name", out value) ? Convert.ToString(value) : "Android";
+            string maker = usb != null && usb.TryGetValue("USB Vendor Name", out value) ? Convert.ToString(value) : null;
+            string id = string.Format("USB\\VID_{0:X4}&PID_{1:X4}\\{2}", vendorId, productId, serialNumber);
+            DeviceNodeInfo node = new DeviceNodeInfo(id, serialNumber, name, devicePath, vendorId, productId, adb ? 0xFF : 0, adb ? 0x42 : 0, adb ? 1 : 0);
+            return new AndroidDevice(new DeviceBaseInfo(node, name, maker, name, MobilePlatformID.Android, null, null, false));
         }
 
         /// <summary>
