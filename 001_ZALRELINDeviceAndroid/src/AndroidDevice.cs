@@ -20,6 +20,8 @@ namespace ZALRELIN.Device.Android
 
         #region Components in Android Device
 
+        // Each manager is made on first use under lock (this): the program asks for them from several
+        // threads at once, and a second manager made meanwhile would hide the one being loaded.
         private PhotoManager photoMgr;
         private MusicManager musicMgr;
         private VideoManager movieMgr;
@@ -937,7 +939,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (wipeMgr == null)
+                lock (this) if (wipeMgr == null)
                     wipeMgr = new ZALRELIN.Device.Android.WipeManager(this);
 
                 return wipeMgr;
@@ -1029,7 +1031,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (storageInfos == null)
+                lock (this) if (storageInfos == null)
                     storageInfos = new StorageSpaceInfos(this);
 
                 return storageInfos;
@@ -1041,7 +1043,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (statistics == null)
+                lock (this) if (statistics == null)
                     statistics = new Statistics(this);
                 return statistics;
             }
@@ -1056,7 +1058,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (settingsMgr == null)
+                lock (this) if (settingsMgr == null)
                     settingsMgr = new DeviceSettingManager(this);
 
                 return settingsMgr;
@@ -1067,7 +1069,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (fileMgr == null)
+                lock (this) if (fileMgr == null)
                     fileMgr = new FileManager(this);
 
                 return fileMgr;
@@ -1082,7 +1084,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (appMgr == null)
+                lock (this) if (appMgr == null)
                     appMgr = new AppManager(this);
 
                 return appMgr;
@@ -1093,7 +1095,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (contactMgr == null)
+                lock (this) if (contactMgr == null)
                     contactMgr = new ContactManager(this);
 
                 return contactMgr;
@@ -1108,7 +1110,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-				if (smsMgr == null)
+				lock (this) if (smsMgr == null)
 					smsMgr = new SMSManager(this);
 
                 return smsMgr;
@@ -1119,7 +1121,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (photoMgr == null)
+                lock (this) if (photoMgr == null)
                     photoMgr = new PhotoManager(this);
 
                 return photoMgr;
@@ -1130,7 +1132,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (musicMgr == null)
+                lock (this) if (musicMgr == null)
                     musicMgr = new MusicManager(this);
 
                 return musicMgr;
@@ -1141,7 +1143,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (movieMgr == null)
+                lock (this) if (movieMgr == null)
                     movieMgr = new VideoManager(this);
                 return movieMgr;
             }
@@ -1159,7 +1161,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (calendarMgr == null)
+                lock (this) if (calendarMgr == null)
                     calendarMgr = new CalendarManager(this);
                 return calendarMgr;
             }
@@ -1169,7 +1171,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (callLogMgr == null)
+                lock (this) if (callLogMgr == null)
                     callLogMgr = new CallManager(this);
 
                 return callLogMgr;
@@ -1180,7 +1182,7 @@ namespace ZALRELIN.Device.Android
         {
             get
             {
-                if (ftpMgr == null)
+                lock (this) if (ftpMgr == null)
                     ftpMgr = new FtpManager(this);
                 return ftpMgr;
             }

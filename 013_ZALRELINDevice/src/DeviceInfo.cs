@@ -226,7 +226,8 @@ namespace ZALRELIN.Device
 		public DeviceDriverInstallState DriverInstallState { get; set; }
 
 		/// <summary>
-		/// A read-only view of the details dictionary.
+		/// A read-only view of the details dictionary; it enumerates KeyValuePair&lt;string, object&gt;
+		/// items, as a device info's Assign reads them.
 		/// </summary>
 		private class InfoDictionary : IDeviceInfoDictionary
 		{
@@ -249,7 +250,7 @@ namespace ZALRELIN.Device
 
 			public object this[string key] { get { return dict[key]; } }
 
-			public IDictionaryEnumerator GetEnumerator() { return ((IDictionary)dict).GetEnumerator(); }
+			public IDictionaryEnumerator GetEnumerator() { return (IDictionaryEnumerator)((IEnumerable<KeyValuePair<string, object>>)dict).GetEnumerator(); }
 
 			IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 

@@ -148,8 +148,9 @@ namespace MobileTrans
 					}
 
 					// Skips starting a second load while this item or the reader is already
-					// loading, yet still reports true.
-					if (itemUpdateState != UpdateState.Loading && 
+					// loading, yet still reports true. Locked: the statistics are loaded from several
+					// threads at once, and two loads of one list would mix their items.
+					lock (this) if (itemUpdateState != UpdateState.Loading && 
 					    reader.SyncState != SyncState.Loading &&
 					    sendingQuery) {
 
