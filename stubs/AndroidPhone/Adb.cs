@@ -144,8 +144,9 @@ namespace AndroidPhone
                     TcpListener listener = new TcpListener(IPAddress.Loopback, local);
                     try
                     {
-                        // as adb's listeners: a port whose last connections are still closing can be taken
-                        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                        // No ReuseAddress: on Mono it lets a second phone listen on the same port (SO_REUSEPORT),
+                        // and a session would then reach either phone; a port still closing is refused, as one
+                        // in use, and the program forwards the next port.
                         listener.Start();
                     }
                     catch (SocketException e)
