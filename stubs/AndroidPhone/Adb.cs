@@ -144,8 +144,6 @@ namespace AndroidPhone
                     TcpListener listener = new TcpListener(IPAddress.Loopback, local);
                     try
                     {
-                        // as adb's listeners: a port whose last connections are still closing can be taken
-                        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                         listener.Start();
                     }
                     catch (SocketException e)

@@ -34,7 +34,10 @@ namespace AndroidPhone
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.EndElement)
+                    {
+                        Write("</session>");
                         break;
+                    }
                     if (reader.NodeType != XmlNodeType.Element)
                         continue;
                     if (reader.Depth == 0)

@@ -615,7 +615,7 @@ namespace AndroidPhone
             }
             if (ns != "file")
                 throw new PhoneException(0, "unsupported action " + action);
-            string local = Local(path);
+            string local = string.IsNullOrEmpty(path) ? null : Local(path);
             switch (action)
             {
                 case "create":
@@ -672,9 +672,9 @@ namespace AndroidPhone
                     WipeCard();
                     new Thread(() =>
                     {
-                        Thread.Sleep(200);
+                        Thread.Sleep(1000);
                         Notify("storageinfo", "clearfinish");
-                        Thread.Sleep(200);
+                        Thread.Sleep(1000);
                         Notify("storageinfo", "wipefinish");
                     }) { IsBackground = true }.Start();
                     break;

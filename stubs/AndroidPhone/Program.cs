@@ -42,7 +42,7 @@ namespace AndroidPhone
             else
                 using (Stream stream = typeof(Program).Assembly.GetManifestResourceStream("phone.xml"))
                     doc.Load(stream);
-            dir = dir ?? Path.Combine(Path.GetTempPath(), "android-phone-" + serial + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            dir = dir != null ? Path.GetFullPath(dir) : Path.Combine(Path.GetTempPath(), "android-phone-" + serial + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Phone phone = new Phone(serial, doc, dir, silent);
             Adb adb = new Adb(phone);
             if (!adb.Register())
