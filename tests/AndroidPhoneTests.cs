@@ -22,9 +22,12 @@ namespace Tests
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "phones-" + Guid.NewGuid().ToString("N"));
         readonly List<Process> phones = new List<Process>();
+        static readonly List<string> plugged = new List<string>();
 
         public AndroidPhoneTests()
         {
+            // A start test before this one let go of every phone as the program quit; this is a new start.
+            typeof(DeviceManager).GetProperty("IsClosedAlldevice").SetValue(null, false);
             Environment.SetEnvironmentVariable("ANDROID_PHONES", Path.Combine(dir, "registry"));
             if (ZalrelinConfig.AppConfig == null)
                 ZalrelinConfig.AppConfig = new ZalrelinConfig(Path.Combine(Path.GetTempPath(), "none.wapp"), MobilePlatformID.Android, 1, "Test", "1.0");
@@ -38,7 +41,7 @@ namespace Tests
             Process phone = Process.Start(info);
             phones.Add(phone);
             ManualResetEvent ready = new ManualResetEvent(false);
-            phone.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("phone " + serial)) ready.Set(); lock (phones) File.AppendAllText("/tmp/phone-" + serial + ".log", e.Data + "\n"); };
+            phone.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("phone " + serial)) ready.Set(); };
             phone.BeginOutputReadLine();
             Assert.True(ready.WaitOne(20000));
         }
@@ -56,6 +59,10 @@ namespace Tests
                 { "DeviceInterface", new List<Dictionary<string, object>> { new Dictionary<string, object> { { "bInterfaceClass", "255" }, { "bInterfaceSubClass", "66" }, { "bInterfaceProtocol", "1" } } } },
             };
             DeviceManager.OnDeviceArrival(location, "null", 0x18D1, 0x4EE7, serial, arrival);
+            if (arrival)
+                plugged.Add(location);
+            else
+                plugged.Remove(location);
             DeviceManager.DeviceInserted -= handler;
             return (AndroidDevice)inserted;
         }
@@ -166,8 +173,11 @@ namespace Tests
             Usb("T2", "337641472", false);
         }
 
+        // Phones still plugged in are unplugged (disconnected) first: a later test must not find them.
         public void Dispose()
         {
+            foreach (string location in plugged.ToArray())
+                Usb(null, location, false);
             foreach (Process phone in phones)
             {
                 if (!phone.HasExited)

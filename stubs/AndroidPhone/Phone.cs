@@ -34,6 +34,7 @@ namespace AndroidPhone
         readonly List<CommandChannel> channels = new List<CommandChannel>();
         int lastId;
         bool daemonInstalled = true, daemonRunning;
+        XmlElement installed;
 
         public Phone(string serial, XmlDocument data, string dir, bool silent)
         {
@@ -190,7 +191,9 @@ namespace AndroidPhone
                     SetText(app, "versionname", decoder.VersionName);
                     SetText(app, "versioncode", decoder.VersionCode.ToString());
                     SetText(app, "sourcedir", path);
+                    SetText(app, "size", Length(path).ToString());
                     SetText(app, "installdate", Now().ToString());
+                    installed = app;
                     return "Success";
                 }
             }
@@ -738,7 +741,7 @@ namespace AndroidPhone
                     string result = Install(Local(Text(item, "sourcedir")), true);
                     if (result != "Success")
                         throw new PhoneException(0, result);
-                    response.AppendChild(Records("installedappinfo").Last().CloneNode(true));
+                    response.AppendChild(installed.CloneNode(true));
                     break;
                 case "set remove":
                 case "set clearappdata":
