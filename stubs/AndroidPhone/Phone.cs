@@ -572,8 +572,8 @@ namespace AndroidPhone
         }
 
         /// <summary>
-        /// Files: the "file" queries (create, del, prop, dir, rename, md5; a factory reset and the
-        /// memory card's wipe), and the file channel: a bound port takes, in order, the streams the
+        /// Files: the "file" queries (create, del, prop, dir, rename, md5; a media folder's add, update
+        /// and remove; a factory reset and the memory card's wipe), and the file channel: a bound port takes, in order, the streams the
         /// "filestream" queries open on it.
         /// </summary>
         void Files(XmlElement query, string ns, string action, XmlElement response)
@@ -621,12 +621,16 @@ namespace AndroidPhone
             string local = string.IsNullOrEmpty(path) ? null : Local(path);
             switch (action)
             {
+                case "update":
+                    break;
+                case "add":
                 case "create":
                     if (Text(query, "isdir") == "true")
                         Directory.CreateDirectory(local);
                     else if (!File.Exists(local))
                         File.WriteAllBytes(local, new byte[0]);
                     break;
+                case "remove":
                 case "del":
                     if (Directory.Exists(local))
                         Directory.Delete(local, true);
