@@ -144,9 +144,6 @@ namespace AndroidPhone
                     TcpListener listener = new TcpListener(IPAddress.Loopback, local);
                     try
                     {
-                        // No ReuseAddress: on Mono it lets a second phone listen on the same port (SO_REUSEPORT),
-                        // and a session would then reach either phone; a port still closing is refused, as one
-                        // in use, and the program forwards the next port.
                         listener.Start();
                     }
                     catch (SocketException e)

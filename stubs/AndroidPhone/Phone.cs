@@ -34,6 +34,7 @@ namespace AndroidPhone
         readonly List<CommandChannel> channels = new List<CommandChannel>();
         int lastId;
         bool daemonInstalled = true, daemonRunning;
+        XmlElement installed;
 
         public Phone(string serial, XmlDocument data, string dir, bool silent)
         {
@@ -190,7 +191,9 @@ namespace AndroidPhone
                     SetText(app, "versionname", decoder.VersionName);
                     SetText(app, "versioncode", decoder.VersionCode.ToString());
                     SetText(app, "sourcedir", path);
+                    SetText(app, "size", Length(path).ToString());
                     SetText(app, "installdate", Now().ToString());
+                    installed = app;
                     return "Success";
                 }
             }
@@ -569,8 +572,8 @@ namespace AndroidPhone
         }
 
         /// <summary>
-        /// Files: the "file" queries (create, del, prop, dir, rename, md5; a factory reset and the
-        /// memory card's wipe), and the file channel: a bound port takes, in order, the streams the
+        /// Files: the "file" queries (create, del, prop, dir, rename, md5; a media folder's add, update
+        /// and remove; a factory reset and the memory card's wipe), and the file channel: a bound port takes, in order, the streams the
         /// "filestream" queries open on it.
         /// </summary>
         void Files(XmlElement query, string ns, string action, XmlElement response)
@@ -615,15 +618,19 @@ namespace AndroidPhone
             }
             if (ns != "file")
                 throw new PhoneException(0, "unsupported action " + action);
-            string local = Local(path);
+            string local = string.IsNullOrEmpty(path) ? null : Local(path);
             switch (action)
             {
+                case "update":
+                    break;
+                case "add":
                 case "create":
                     if (Text(query, "isdir") == "true")
                         Directory.CreateDirectory(local);
                     else if (!File.Exists(local))
                         File.WriteAllBytes(local, new byte[0]);
                     break;
+                case "remove":
                 case "del":
                     if (Directory.Exists(local))
                         Directory.Delete(local, true);
@@ -672,9 +679,9 @@ namespace AndroidPhone
                     WipeCard();
                     new Thread(() =>
                     {
-                        Thread.Sleep(200);
+                        Thread.Sleep(1000);
                         Notify("storageinfo", "clearfinish");
-                        Thread.Sleep(200);
+                        Thread.Sleep(1000);
                         Notify("storageinfo", "wipefinish");
                     }) { IsBackground = true }.Start();
                     break;
@@ -738,7 +745,7 @@ namespace AndroidPhone
                     string result = Install(Local(Text(item, "sourcedir")), true);
                     if (result != "Success")
                         throw new PhoneException(0, result);
-                    response.AppendChild(Records("installedappinfo").Last().CloneNode(true));
+                    response.AppendChild(installed.CloneNode(true));
                     break;
                 case "set remove":
                 case "set clearappdata":
