@@ -171,6 +171,16 @@ namespace MobileTrans
         {
             _mainController.ChangeiTunesMusicSelects(selects);
         }
+
+        public override void SendBlackBerry10KeyWithAccount(string account, string password, string orSecrectKey)
+        {
+            _mainController.SendBlackBerry10KeyWithAccount(account, password, orSecrectKey);
+        }
+
+        public override void CancelBB10BackupDecrypt()
+        {
+            _mainController.CancelBB10BackupDecrypt();
+        }
         #endregion
 
         #region wipe Options
