@@ -48,8 +48,8 @@ namespace MobileTrans
         
         public override void ReadSupportedList()
         {
-            AppDelegate appDelegate = (AppDelegate)NSApplication.SharedApplication.Delegate;
-            appDelegate.OpenProductURL("http://www.mobiletrans.syromex.com/specs/#transfer");
+            // A URL, not one of the Info.plist keys that AppDelegate.OpenProductURL looks up.
+            NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl("http://www.mobiletrans.syromex.com/specs/#transfer"));
         }
 
         public override void StartTransfer()
