@@ -173,6 +173,43 @@ namespace Tests
             Usb("T2", "337641472", false);
         }
 
+        // Erasing a phone, as MainController runs it once its registration check has passed: the erase
+        // steps (apps, media, photos, the card's free space, the factory reset, answered "Done") are each
+        // reported to the erase window, and the phone keeps only its system apps.
+        [Fact]
+        public void ErasePhoneWipesAllItsData()
+        {
+            StartPhone("T3");
+            AndroidDevice device = Usb("T3", "338690048", true);
+            Assert.True(device.Connect());
+            StringWriter output = new StringWriter();
+            TextWriter stdout = Console.Out;
+            TextReader stdin = Console.In;
+            Console.SetOut(output);
+            Console.SetIn(new StringReader("1\n1\n"));
+            try
+            {
+                ZALRELIN.Control.SE.SEControl erase = new ZALRELIN.Control.SE.SEControl();
+                erase.eraseTaskID = 7;
+                erase.SEControl_setPara(device, new MobileTrans.UI.Transface(), WipeLevel.Privateinformation);
+                erase.prepareWipeData();
+                erase.SEControl_WipeData(null, EventArgs.Empty);
+                for (int i = 0; i < 600 && !output.ToString().Contains("erase step 4 (task 7): eWipeSuccess 100%"); i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+                Console.SetIn(stdin);
+            }
+            foreach (int step in new[] { 1, 2, 3, 6, 4 })
+                Assert.Contains("erase step " + step + " (task 7): eWipeSuccess 100%", output.ToString());
+            Dictionary<string, string[]> after = Load(device);
+            Assert.Empty(new[] { "contacts", "sms", "calls", "events", "photos", "music", "videos" }.SelectMany(k => after[k]));
+            Assert.DoesNotContain("com.example.notes", after["apps"]);
+            device.DisConnect();
+        }
+
         // Phones still plugged in are unplugged (disconnected) first: a later test must not find them.
         public void Dispose()
         {

@@ -1251,7 +1251,7 @@ namespace ZALRELIN.Device
 		eWipeBattery = WipeData,
 		eWipeFactoryReset = ResetFactory,
 		eWipePersonalInfo = 256,
-		eWipeFreeSpace = 1024,
+		eWipeFreeSpace = Sdcard,
 		None = 0,
 		BackupEncry,
 		App,
