@@ -1391,9 +1391,9 @@ namespace MobileTrans
         }
         public void btnWipeData_stop(object sender,EventArgs e)
         {
-            // Throws if no wipe has been prepared, because seController is set only by
-            // btnWipeData_prepare.
-            this.seController.ForceClose();
+            // seController is set only by btnWipeData_prepare (registered).
+            if (this.seController != null)
+                this.seController.ForceClose();
         }
         /// <summary>
         /// Returns 1 when the device limit blocks the source phone and 0 otherwise.
