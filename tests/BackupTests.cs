@@ -12,7 +12,7 @@ namespace Tests
 	public class BackupTests
 	{
 		// Settings whose backups go to a new folder, encrypted with key; the folder.
-		static string UseBackupFolder (string key)
+		internal static string UseBackupFolder (string key)
 		{
 			string dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ()), file = Path.Combine (dir, "setting.wapp");
 			Directory.CreateDirectory (Path.Combine (dir, "bak"));
@@ -23,7 +23,7 @@ namespace Tests
 		}
 
 		// A source to back up: an earlier backup of a phone, opened for restore.
-		static IMobileDevice Source (string path)
+		internal static IMobileDevice Source (string path)
 		{
 			var phone = new BackupDevice (path, "", BackupRestoreMode.Backup);
 			Assert.True (phone.Connect ());
@@ -38,7 +38,7 @@ namespace Tests
 		}
 
 		// A new backup of source, holding its device info as a copy to it leaves it.
-		static IMobileDevice Backup (IMobileDevice source)
+		internal static IMobileDevice Backup (IMobileDevice source)
 		{
 			IMobileDevice dst = BackupFileManager.CreateDevice (source);
 			var info = (IBackupDeviceInfo) dst.DeviceInfo;

@@ -28,7 +28,7 @@ namespace Tests
 
 		// A backup folder as iTunes leaves it (iOS 9, flat layout): its plists, and the phone's
 		// databases named by the SHA-1 of their domain path, a few rows each.
-		static string MakeBackup (string root, string name, bool encrypted)
+		internal static string MakeBackup (string root, string name, bool encrypted)
 		{
 			string dir = Path.Combine (root, name);
 			Directory.CreateDirectory (dir);
@@ -133,10 +133,8 @@ namespace Tests
 			Directory.Delete (root, true);
 		}
 
-		// Music mode: the iTunes library of this computer, opened as a device, lists "All" and then
-		// its playlists with the songs whose files exist (the last playlist of the library first).
-		[Fact]
-		public void ItunesLibraryListsItsPlaylists ()
+		// An iTunes folder whose library holds two songs (one file missing) in playlists "Mix" and "Music".
+		internal static string MakeLibrary ()
 		{
 			string dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
 			Directory.CreateDirectory (dir);
@@ -152,6 +150,15 @@ namespace Tests
 			music.Items.Add (one.Id);
 			using (var file = File.Create (Path.Combine (dir, "iTunes Library.itl")))
 				lib.Save (file);
+			return dir;
+		}
+
+		// Music mode: the iTunes library of this computer, opened as a device, lists "All" and then
+		// its playlists with the songs whose files exist (the last playlist of the library first).
+		[Fact]
+		public void ItunesLibraryListsItsPlaylists ()
+		{
+			string dir = MakeLibrary ();
 			BackupDiretoryManager.ITunesFolder = dir;
 
 			MusicDevice device = BackupDiretoryManager.GetMusicDevice ();

@@ -26,10 +26,9 @@ namespace Tests
 			File.WriteAllText (path, text);
 		}
 
-		// A downloaded backup folder opened as the restore screen's iCloud choice does gives back
-		// the photo database's albums, the camera roll's and apps' videos and the calendar's events.
-		[Fact]
-		public void BackupFolderReadsBackPhotosVideosAndEvents ()
+		// A downloaded backup folder: a photo database with the camera roll (a photo and a video), an
+		// app's photo and video, a camera video in the file list, a calendar event.
+		internal static string MakeBackup ()
 		{
 			string dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
 			var paths = new iCloudBackupInfo (dir);
@@ -68,7 +67,15 @@ namespace Tests
 				"INSERT INTO Store VALUES (1, 'iCloud')",
 				"INSERT INTO Calendar VALUES (1, 'Home', 0, 4, 1)",
 				"INSERT INTO CalendarItem (ROWID, summary, start_date, end_date, calendar_id) VALUES (1, 'Dentist', 600000000, 600003600, 1)");
+			return dir;
+		}
 
+		// A downloaded backup folder opened as the restore screen's iCloud choice does gives back
+		// the photo database's albums, the camera roll's and apps' videos and the calendar's events.
+		[Fact]
+		public void BackupFolderReadsBackPhotosVideosAndEvents ()
+		{
+			string dir = MakeBackup ();
 			var info = new iCloudDeviceInfo { Version = "7.1.2", DisplayName = "Ann's iPhone", BackupTime = "2020/01/05 10:40" };
 			IMobileDevice device = new iCloudManager ().FetchDeviceByPath (dir, info, true);
 			Assert.True (device.IsOnline);

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using MobileTrans;
+using MobileTrans.UI;
+using MonoMac.AppKit;
+using Xunit;
+using ZALRELIN.Device;
+using ZALRELIN.Device.iTunesBackupDevice;
+
+namespace Tests
+{
+	// The restore page as the program joins it: MainController and its RestoreControl behind the windows'
+	// delegate (MobileTransController); the user's choices typed on the console stand-in, what the windows are
+	// told read from the console. One test a kind of backup: listed, chosen, its contents counted.
+	public class RestoreTests : IDisposable
+	{
+		readonly StringWriter output = new StringWriter ();
+		readonly TextWriter stdout = Console.Out;
+		string dir;
+		int seen;
+
+		public RestoreTests ()
+		{
+			Console.SetOut (TextWriter.Synchronized (output));
+			var ui = new Transface ();
+			var main = new MainController ();
+			main.InitializeComponent (ui);
+			ui.Delegate = new MobileTransController (main);
+		}
+
+		public void Dispose ()
+		{
+			MainLoop.Execute ("exit");
+			Console.SetOut (stdout);
+			if (dir != null)
+				Directory.Delete (dir, true);
+		}
+
+		// Types a command, then waits for each text in what is printed after it.
+		void Type (string command, params string [] texts)
+		{
+			lock (output)
+				seen = output.GetStringBuilder ().Length;
+			MainLoop.Execute (command);
+			for (int i = 0; i < 300; i++, Thread.Sleep (100))
+				lock (output)
+					if (texts.All (t => output.ToString ().IndexOf (t, seen) >= 0))
+						return;
+			lock (output)
+				Assert.True (false, "no \"" + string.Join ("\", \"", texts) + "\" in:\n" + output.ToString ().Substring (seen));
+		}
+
+		[Fact]
+		public void OwnBackup ()
+		{
+			IMobileDevice backup = BackupTests.Backup (BackupTests.Source (Path.Combine (dir = BackupTests.UseBackupFolder ("key"), "phone.bak")));
+			backup.ContactManager.Contacts.Add ("Ann", null, "Lee");
+			Assert.True (backup.ContactManager.Contacts.Save (null, null).WaitDone ());
+			backup.DisConnect ();
+			Type ("mode Restore WSBackup", "ui: backup 1: {kRestoreDataItemTitle = Ann's phone;");
+			Type ("backup 1", "content Contact: 1 items");
+		}
+
+		[Fact]
+		public void ItunesBackup ()
+		{
+			ItunesBackupTests.MakeBackup (dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ()), "Ann's iPhone", false);
+			BackupDiretoryManager.BackupRoot = dir;
+			Type ("mode Restore iTBackup", "ui: backup 1: {kRestoreDataItemTitle = Ann's iPhone;");
+			Type ("backup 1", "content Contact: 1 items", "content SMS: 2 items");
+		}
+
+		// The library's playlists are listed, "All" chosen at first; choosing one gives its songs' size.
+		[Fact]
+		public void ItunesMusic ()
+		{
+			BackupDiretoryManager.ITunesFolder = dir = ItunesBackupTests.MakeLibrary ();
+			Type ("mode Restore iTMusic", "ui: backup 3: {kRestoreDataItemTitle = Mix;", "content Music: 1 items");
+			Type ("music 3", "music selected: 10 B");
+		}
+	}
+}
