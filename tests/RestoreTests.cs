@@ -80,5 +80,13 @@ namespace Tests
 			Type ("mode Restore iTMusic", "ui: backup 3: {kRestoreDataItemTitle = Mix;", "content Music: 1 items");
 			Type ("music 3", "music selected: 10 B");
 		}
+
+		// An iCloud backup is not listed: the windows name its downloaded folder.
+		[Fact]
+		public void ICloudBackup ()
+		{
+			Type ("mode Restore iCloud", "ui: no backups");
+			Type ("icloud " + (dir = iCloudBackupTests.MakeBackup ()) + " DisplayName=Ann Version=7.1.2 force", "content Photo: 3 items", "content Calendar: 1 items");
+		}
 	}
 }

@@ -35,7 +35,7 @@ namespace ZALRELIN.Device.iCloudBackup {
 
         #region IMobileSync Members
 
-        public MobileSyncSupports SyncSupports { get { return MobileSyncSupports.Save; } }
+        public MobileSyncSupports SyncSupports { get { return MobileSyncSupports.Load | MobileSyncSupports.Save; } }
 
         /// <summary>
         /// Always forces a reload and starts the task before returning it.
