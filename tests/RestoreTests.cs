@@ -88,5 +88,16 @@ namespace Tests
 			Type ("mode Restore iCloud", "ui: no backups");
 			Type ("icloud " + (dir = iCloudBackupTests.MakeBackup ()) + " DisplayName=Ann Version=7.1.2 force", "content Photo: 3 items", "content Calendar: 1 items");
 		}
+
+		// Choosing a BlackBerry 10 backup asks for its BlackBerry ID's password, which unpacks it.
+		[Fact]
+		public void BlackBerry10Backup ()
+		{
+			using (new BlackBerry10Tests ()) {
+				Type ("mode Restore BBBackup", "ui: backup 1: {kRestoreDataItemTitle = phone;");
+				Type ("backup 1", "BlackBerry ID password asked for me@bbid.test");
+				Type ("bbkey me@bbid.test secret", "password accepted", "content Contact: 1 items");
+			}
+		}
 	}
 }

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.BlackBerry10
 {
 	/// <summary>
 	/// The device facts of a BB10 backup: PIN and OS version from the backup file; loading succeeds
-	/// once the backup has been unpacked.
+	/// while the file exists (the restore connects the device before the password unpacks it).
 	/// </summary>
 	class DeviceInfo : DeviceInfoField, IDeviceInfo
 	{
@@ -30,7 +30,7 @@ namespace ZALRELIN.Device.BlackBerry10
 			BB10BackupFileInfo info = device.PacketInfo;
 			Id = SerialNumber = PSN = info.DevicePin;
 			DisplayName = Path.GetFileNameWithoutExtension(info.Name);
-			SyncState = info.Decompressed && Directory.Exists(info.UnzipDirPath) ? SyncState.Loaded : SyncState.Error;
+			SyncState = File.Exists(info.FilePath) ? SyncState.Loaded : SyncState.Error;
 			SyncVersion++;
 			bool result = SyncState == SyncState.Loaded;
 			SyncCompletedHandler handler = Loaded;

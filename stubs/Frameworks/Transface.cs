@@ -52,7 +52,7 @@ namespace Frameworks
 			Command ("icloud", "<folder> [<key>=<value>...] [force]", a => Call ("changeiCloudBackup:deviceInfo:forceLoad:", new NSString (a [0]),
 				NSDictionary.FromObjectsAndKeys (a.Skip (1).Where (p => p.Contains ("=")).Select (p => (object) p.Substring (p.IndexOf ('=') + 1)).ToArray (),
 					a.Skip (1).Where (p => p.Contains ("=")).Select (p => (object) p.Substring (0, p.IndexOf ('='))).ToArray ()), a.Contains ("force")));
-			Command ("bbkey", "<account> <password> [<key>]", a => Call ("sendBlackBerry10KeyWithAccount:password:secretKey:", a [0], a [1], a.Length > 2 ? a [2] : ""));
+			Command ("bbkey", "<account> <password> [<key>]", a => Call ("sendBlackBerry10KeyWithAccount:password:secretKey:", a [0], a [1], a.Length > 2 ? (object) a [2] : IntPtr.Zero));
 			Command ("bbcancel", "", a => Call ("cancelBB10BackupDecrypt"));
 			Command ("erase", "prepare <task>|start|stop", a => {
 				if (a [0] == "prepare")
