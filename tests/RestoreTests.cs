@@ -96,7 +96,7 @@ namespace Tests
 			using (new BlackBerry10Tests ()) {
 				Type ("mode Restore BBBackup", "ui: backup 1: {kRestoreDataItemTitle = phone;");
 				Type ("backup 1", "BlackBerry ID password asked for me@bbid.test");
-				Type ("bbkey me@bbid.test secret", "password accepted", "content Contact: 1 items");
+				Type ("bbkey me@bbid.test secret", "password accepted", "content Contact: 1 items", "content SMS: 2 items");
 			}
 		}
 	}

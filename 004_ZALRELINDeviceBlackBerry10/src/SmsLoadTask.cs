@@ -11,7 +11,7 @@ using Mono.Data.Sqlite;
 namespace ZALRELIN.Device.BlackBerry10 {
     /// <summary>
     /// Clears and reloads the manager's message and thread lists from the backup database, then
-    /// marks both lists Ready, or Error on failure.
+    /// marks both lists Loaded, or Error on failure.
     /// </summary>
     class SmsLoadTask : AsyncTask {
         private SMSManager manager;
@@ -40,8 +40,8 @@ namespace ZALRELIN.Device.BlackBerry10 {
                         manager.smsList.Add(item);
                     }
                 }
-                manager.smsList.SyncState = SyncState.Ready;
-                manager.threadList.SyncState = SyncState.Ready;
+                manager.smsList.SyncState = SyncState.Loaded;
+                manager.threadList.SyncState = SyncState.Loaded;
                 return true;
             } catch (Exception ex) {
                 manager.smsList.SyncState = SyncState.Error;

@@ -706,7 +706,7 @@ namespace ZALRELIN.Device
 		DeviceCanonicalId = 16384,
 		Mobile = 65536,
 		UserLibrary = 131072,
-		RecordSortable = 32768,
+		RecordSortable = 32768 | Read,
 	}
 	internal static class NativeMethods
 	{
