@@ -297,7 +297,7 @@ namespace Frameworks
 		void AskBlackBerryPassword (string account, string pin) { Print ("BlackBerry ID password asked for " + account + " (PIN " + pin + "); type bbkey or bbcancel"); }
 
 		[Export ("BB10PasswordValidOrBackupDecryptDidFinished:passwordIsValid:key:")]
-		void BlackBerryDecrypted (int error, bool valid, string key) { Print ("BlackBerry backup: " + (valid ? "password accepted" : "password refused") + ", error " + error); }
+		void BlackBerryDecrypted (int error, bool valid, string key) { Print ("BlackBerry backup: " + (valid ? "password accepted" : "decrypt ended, error " + error)); }
 
 		[Export ("openWipeWindowForSE")]
 		void OpenWipeWindow () { Print ("erase window shown"); }
