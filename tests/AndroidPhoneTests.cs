@@ -182,7 +182,9 @@ namespace Tests
             StartPhone("T3");
             AndroidDevice device = Usb("T3", "338690048", true);
             Assert.True(device.Connect());
-            StringWriter output = new StringWriter();
+            StringWriter text = new StringWriter();
+            TextWriter output = TextWriter.Synchronized(text);
+            Func<string> printed = () => { lock (output) return text.ToString(); };
             TextWriter stdout = Console.Out;
             TextReader stdin = Console.In;
             Console.SetOut(output);
@@ -194,7 +196,7 @@ namespace Tests
                 erase.SEControl_setPara(device, new MobileTrans.UI.Transface(), WipeLevel.Privateinformation);
                 erase.prepareWipeData();
                 erase.SEControl_WipeData(null, EventArgs.Empty);
-                for (int i = 0; i < 600 && !output.ToString().Contains("erase step 4 (task 7): eWipeSuccess 100%"); i++)
+                for (int i = 0; i < 600 && !printed().Contains("erase step 4 (task 7): eWipeSuccess 100%"); i++)
                     Thread.Sleep(100);
             }
             finally
@@ -203,7 +205,7 @@ namespace Tests
                 Console.SetIn(stdin);
             }
             foreach (int step in new[] { 1, 2, 3, 6, 4 })
-                Assert.Contains("erase step " + step + " (task 7): eWipeSuccess 100%", output.ToString());
+                Assert.Contains("erase step " + step + " (task 7): eWipeSuccess 100%", printed());
             Dictionary<string, string[]> after = Load(device);
             Assert.Empty(new[] { "contacts", "sms", "calls", "events", "photos", "music", "videos" }.SelectMany(k => after[k]));
             Assert.DoesNotContain("com.example.notes", after["apps"]);

@@ -16,14 +16,15 @@ namespace Tests
 	// told read from the console. One test a kind of backup: listed, chosen, its contents counted.
 	public class RestoreTests : IDisposable
 	{
-		readonly StringWriter output = new StringWriter ();
+		readonly StringWriter text = new StringWriter ();
+		readonly TextWriter output;
 		readonly TextWriter stdout = Console.Out;
 		string dir;
 		int seen;
 
 		public RestoreTests ()
 		{
-			Console.SetOut (TextWriter.Synchronized (output));
+			Console.SetOut (output = TextWriter.Synchronized (text));
 			var ui = new Transface ();
 			var main = new MainController ();
 			main.InitializeComponent (ui);
@@ -42,14 +43,14 @@ namespace Tests
 		void Type (string command, params string [] texts)
 		{
 			lock (output)
-				seen = output.GetStringBuilder ().Length;
+				seen = text.GetStringBuilder ().Length;
 			MainLoop.Execute (command);
 			for (int i = 0; i < 300; i++, Thread.Sleep (100))
 				lock (output)
-					if (texts.All (t => output.ToString ().IndexOf (t, seen) >= 0))
+					if (texts.All (t => text.ToString ().IndexOf (t, seen) >= 0))
 						return;
 			lock (output)
-				Assert.True (false, "no \"" + string.Join ("\", \"", texts) + "\" in:\n" + output.ToString ().Substring (seen));
+				Assert.True (false, "no \"" + string.Join ("\", \"", texts) + "\" in:\n" + text.ToString ().Substring (seen));
 		}
 
 		[Fact]
