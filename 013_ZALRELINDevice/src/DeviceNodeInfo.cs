@@ -6,42 +6,43 @@ namespace ZALRELIN.Device
 	/// <summary>
 	/// The node of a device that has no hardware on the host bus, such as a backup file: it keeps
 	/// the ids it is given, mounts no drives, has no children and cannot change state or be ejected.
+	/// UsbDeviceNode, a plugged USB device, is one with its ids, interfaces and hardware id.
 	/// </summary>
 	public class DeviceNodeInfo : IDeviceNodeInfo
 	{
 		private static readonly DriveInfo[] NoDrives = new DriveInfo[0];
 
-		public string Id { get; private set; }
+		public string Id { get; protected set; }
 
-		public string SerialNumber { get; }
+		public string SerialNumber { get; protected set; }
 
-		public string HardwareId { get; }
+		public virtual string HardwareId { get; }
 
 		public string WpdName { get; }
 
-		public string FriendlyName { get; }
+		public string FriendlyName { get; protected set; }
 
-		public string Description { get; }
+		public string Description { get; protected set; }
 
-		public string BusDescription { get; }
+		public string BusDescription { get; protected set; }
 
-		public string DevicePath { get; }
+		public string DevicePath { get; protected set; }
 
 		public string DriverKey { get; }
 
 		public Guid ClassGuid { get; }
 
-		public int VID { get; }
+		public int VID { get; protected set; }
 
-		public int PID { get; private set; }
+		public int PID { get; protected set; }
 
 		public int OldPID { get; set; }
 
-		public int ClassId { get; }
+		public int ClassId { get; protected set; }
 
-		public int SubClassId { get; }
+		public int SubClassId { get; protected set; }
 
-		public int ProtocolId { get; }
+		public int ProtocolId { get; protected set; }
 
 		public DriveInfo[] MountDrives
 		{
@@ -63,7 +64,7 @@ namespace ZALRELIN.Device
 			get { return DeviceNodeCapacility.None; }
 		}
 
-		public IDeviceNodeInfoList Children
+		public virtual IDeviceNodeInfoList Children
 		{
 			get { return null; }
 		}
@@ -82,7 +83,7 @@ namespace ZALRELIN.Device
 			return false;
 		}
 
-		public void ChangeId(string id, int pid)
+		public virtual void ChangeId(string id, int pid)
 		{
 			Id = id;
 			PID = pid;
@@ -108,7 +109,7 @@ namespace ZALRELIN.Device
 			return classId == ClassId;
 		}
 
-		public bool IsCompatible(string compatibleId)
+		public virtual bool IsCompatible(string compatibleId)
 		{
 			return false;
 		}

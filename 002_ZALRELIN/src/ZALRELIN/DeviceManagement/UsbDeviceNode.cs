@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using ZALRELIN.Device;
 
 namespace ZALRELIN.DeviceManagement
@@ -10,9 +9,9 @@ namespace ZALRELIN.DeviceManagement
     /// id and device path, the device's interfaces are its children. There is no driver to ask, so
     /// a node is working (OK) for as long as the device is plugged in.
     /// </summary>
-    public class UsbDeviceNode : IDeviceNodeInfo
+    public class UsbDeviceNode : DeviceNodeInfo
     {
-        private static readonly DriveInfo[] NoDrives = new DriveInfo[0];
+        private readonly UsbDeviceNodeList children;
 
         public UsbDeviceNode(string location, int vid, int pid, string serialNumber, string name,
             int classId, int subClassId, int protocolId, UsbDeviceNodeList children)
@@ -22,11 +21,11 @@ namespace ZALRELIN.DeviceManagement
             VID = vid;
             PID = pid;
             SerialNumber = serialNumber;
-            FriendlyName = name;
+            FriendlyName = Description = BusDescription = name;
             ClassId = classId;
             SubClassId = subClassId;
             ProtocolId = protocolId;
-            Children = children;
+            this.children = children;
         }
 
         /// <summary>
@@ -56,82 +55,18 @@ namespace ZALRELIN.DeviceManagement
             return info.TryGetValue(key, out value) && value != null && int.TryParse(value.ToString(), out n) ? n : -1;
         }
 
-        public string Id { get; private set; }
-        public string SerialNumber { get; private set; }
-        public string HardwareId { get { return string.Format("USB\\VID_{0:X4}&PID_{1:X4}", VID, PID); } }
-        public string WpdName { get { return null; } }
-        public string FriendlyName { get; private set; }
-        public string Description { get { return FriendlyName; } }
-        public string BusDescription { get { return FriendlyName; } }
-        public string DevicePath { get; private set; }
-        public string DriverKey { get { return null; } }
-        public Guid ClassGuid { get { return Guid.Empty; } }
-        public int VID { get; private set; }
-        public int PID { get; private set; }
-        public int OldPID { get; set; }
-        public int ClassId { get; private set; }
-        public int SubClassId { get; private set; }
-        public int ProtocolId { get; private set; }
-        public DriveInfo[] MountDrives { get { return NoDrives; } }
-        public DriveInfo[] CDROMDrives { get { return NoDrives; } }
-        public DeviceNodeStatus Status { get { return DeviceNodeStatus.OK; } }
-        public DeviceNodeCapacility Capacility { get { return DeviceNodeCapacility.None; } }
-        public IDeviceNodeInfoList Children { get; private set; }
+        public override string HardwareId { get { return string.Format("USB\\VID_{0:X4}&PID_{1:X4}", VID, PID); } }
+        public override IDeviceNodeInfoList Children { get { return children; } }
 
-        public void Refresh(bool rescan)
+        public override void ChangeId(string id, int pid)
         {
-        }
-
-        public bool ChangeState(DeviceNodeStateChange stateChange)
-        {
-            return false;
-        }
-
-        public bool Eject()
-        {
-            return false;
-        }
-
-        public void ChangeId(string id, int pid)
-        {
-            Id = id;
             OldPID = PID;
-            PID = pid;
+            base.ChangeId(id, pid);
         }
 
-        public bool IsCompatible(Guid classGuid, int classId, int subClassId, int protId)
-        {
-            return classGuid == ClassGuid && IsCompatible(classId, subClassId, protId);
-        }
-
-        public bool IsCompatible(int classId, int subClassId, int protId)
-        {
-            return IsCompatible(classId, subClassId) && protId == ProtocolId;
-        }
-
-        public bool IsCompatible(int classId, int subClassId)
-        {
-            return IsCompatible(classId) && subClassId == SubClassId;
-        }
-
-        public bool IsCompatible(int classId)
-        {
-            return classId == ClassId;
-        }
-
-        public bool IsCompatible(string compatibleId)
+        public override bool IsCompatible(string compatibleId)
         {
             return string.Equals(compatibleId, string.Format("USB\\Class_{0:X2}&SubClass_{1:X2}&Prot_{2:X2}", ClassId, SubClassId, ProtocolId), StringComparison.OrdinalIgnoreCase);
-        }
-
-        public bool Relocate()
-        {
-            return false;
-        }
-
-        public bool IsSame(string instanceId)
-        {
-            return string.Equals(Id, instanceId, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
