@@ -2,7 +2,8 @@
 // work posted to it (InvokeOnMainThread...) and the lines the user types. A line runs the command named by its
 // first word: the stand-in windows add their commands (stubs/Frameworks); "help" lists them, "quit" or the end
 // of the input ends the loop. Alerts and modal windows run nested loops. Before the loop runs (and after it
-// has ended), work for the main thread runs at once on the calling thread and an alert reads its answer from the input.
+// has ended), work for the main thread runs at once on the calling thread and an alert reads its answer
+// straight from the input.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
