@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
+using ZALRELIN.Device;
+using ZALRELIN.Device.Backup;
 
 namespace Tests
 {
@@ -76,10 +78,11 @@ namespace Tests
 			Type ("mode " + mode);
 		}
 
-		// Seven contacts, a message, a call, an event, a photo and a track.
+		// Seven contacts with a number and an email, a message, a call, an event, a photo and a track.
 		static readonly string records = string.Concat (Enumerable.Range (1, 7).Select (i =>
 				"<contact id=\"" + i + "\"><accountname>Phone</accountname><accounttype>com.android.localphone</accounttype><name>Person " + i + "</name>"
-				+ "<givenname>Person</givenname><familyname>P" + i + "</familyname><number><item id=\"" + (10 + i) + "\" name=\"Mobile\" primary=\"1\">555 010" + i + "</item></number></contact>"))
+				+ "<givenname>Person</givenname><familyname>P" + i + "</familyname><number><item id=\"" + (10 + i) + "\" name=\"Mobile\" primary=\"1\">555 010" + i + "</item></number>"
+				+ "<email><item id=\"" + (30 + i) + "\" name=\"Home\" primary=\"0\">p" + i + "@example.com</item></email></contact>"))
 			+ "<thread id=\"20\"><number>5550101</number></thread><sms id=\"21\"><number>5550101</number><threadid>20</threadid><time>1714986000000</time><content>See you</content><type>1</type><read>1</read></sms>"
 			+ "<calllog id=\"22\"><number>5550101</number><duration>65</duration><time>1714982400000</time><type>1</type></calllog>"
 			+ "<calendar id=\"23\"><calendarname>Home</calendarname><accountname>Phone</accountname><accounttype>LOCAL</accounttype><visible>1</visible></calendar>"
@@ -116,8 +119,8 @@ namespace Tests
 				"content Photo: 1 items", "content Music: 1 items");
 		}
 
-		// Back up a phone: the copy to a new backup in the backup folder, which the restore lists with the
-		// phone's name and contents.
+		// Back up a phone: the copy to a new backup in the backup folder (its contacts keep their numbers and
+		// emails), which the restore lists with the phone's name and contents.
 		[Fact]
 		public void StartCopyBacksUpAPhoneThatTheRestoreLists ()
 		{
@@ -126,7 +129,13 @@ namespace Tests
 			Type ("plug SRC", "content Contact: 7 items", "start button enabled");
 			ChooseContents ();
 			Type ("start", "transfer: 100%", "window register shown");
-			Assert.Single (Directory.GetFiles (Path.Combine (dir, "data", "Program", "Backup"), "*.bak"));
+			string bak = Assert.Single (Directory.GetFiles (Path.Combine (dir, "data", "Program", "Backup"), "*.bak"));
+			var backup = new BackupDevice (bak, "", BackupRestoreMode.Restore);
+			Assert.True (backup.Connect () && backup.ContactManager.Load (null, null).WaitDone ());
+			IContact p1 = backup.ContactManager.Contacts.Single (c => c.FamilyName == "P1");
+			Assert.Equal ("555 0101", p1.PhoneNumbers.Single ().Value);
+			Assert.Equal ("p1@example.com", p1.Emails.Single ().Value);
+			backup.DisConnect ();
 
 			Type ("close register");
 			Type ("exit");

@@ -96,7 +96,7 @@ namespace ZALRELIN.Device.BlackBerry10
                     // Adds and removes are counted as edits only after the folder has finished
                     // loading, so filling the list from the backup never flags the folder as
                     // modified.
-                    if (ItemState == DataItemState.Completed)
+                    if (ItemState == DataItemState.Unchanged)
                     {
                         SetModified();
                     }

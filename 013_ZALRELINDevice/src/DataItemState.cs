@@ -9,7 +9,7 @@ namespace ZALRELIN.Device
     public enum DataItemState : int
     {
         Unmodified = Unchanged,
-        Completed = Unchanged,
+        Completed = Deleted,
         Created = Added,
         Virtual = Detached,
         None = 0,
