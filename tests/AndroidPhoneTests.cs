@@ -33,7 +33,7 @@ namespace Tests
                 ZalrelinConfig.AppConfig = new ZalrelinConfig(Path.Combine(Path.GetTempPath(), "none.wapp"), MobilePlatformID.Android, 1, "Test", "1.0");
         }
 
-        void StartPhone(string serial, string options = "")
+        internal void StartPhone(string serial, string options = "")
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" --serial {1} --dir \"{2}\" {3}",
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AndroidPhone.exe"), serial, Path.Combine(dir, serial), options))
@@ -48,7 +48,7 @@ namespace Tests
 
         // The USB notifier's properties of a phone showing its adb interface, by USB location, then the
         // arrival or removal; gives the device DeviceManager announced.
-        static AndroidDevice Usb(string serial, string location, bool arrival)
+        internal static AndroidDevice Usb(string serial, string location, bool arrival)
         {
             IMobileDevice inserted = null;
             Action<IMobileDevice> handler = d => inserted = d;

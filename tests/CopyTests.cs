@@ -7,8 +7,11 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
+using ZALRELIN.Configuration;
 using ZALRELIN.Device;
+using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Backup;
+using ZALRELIN.DeviceManagement;
 
 namespace Tests
 {
@@ -16,11 +19,12 @@ namespace Tests
 	// stand-in Android phones (AndroidPhone.exe) plugged in by typed commands, the job typed on its console.
 	public class CopyTests : IDisposable
 	{
-		readonly string dir = Directory.CreateDirectory (Path.Combine (Path.GetTempPath (), "copy-" + Guid.NewGuid ().ToString ("N"))).FullName;
+		internal readonly string dir = Directory.CreateDirectory (Path.Combine (Path.GetTempPath (), "copy-" + Guid.NewGuid ().ToString ("N"))).FullName;
 		readonly List<Process> processes = new List<Process> ();
 		readonly StringBuilder output = new StringBuilder ();
 		Process program;
 		int seen;
+		string location;
 
 		static string Bin (string file) => Path.Combine (AppDomain.CurrentDomain.BaseDirectory, file);
 
@@ -39,7 +43,7 @@ namespace Tests
 
 		// What the phone's helper app answers (stubs/AndroidPhone/phone.xml), its records cut to the first
 		// contact group and the contacts, events... added.
-		void Phone (string serial, string records)
+		internal void Phone (string serial, string records)
 		{
 			string xml;
 			using (var reader = new StreamReader (Assembly.LoadFrom (Bin ("AndroidPhone.exe")).GetManifestResourceStream ("phone.xml")))
@@ -62,7 +66,7 @@ namespace Tests
 				Assert.True (false, "no \"" + string.Join ("\", \"", texts) + "\" in:\n" + output.ToString ().Substring (seen));
 		}
 
-		void Type (string command, params string [] waitFor)
+		internal void Type (string command, params string [] waitFor)
 		{
 			lock (output)
 				seen = output.Length;
@@ -70,7 +74,7 @@ namespace Tests
 			Wait (waitFor);
 		}
 
-		void StartProgram (string mode)
+		internal void StartProgram (string mode)
 		{
 			program = Start ("Program.exe", "", true);
 			Wait ("window registerAtLaunch shown");
@@ -144,8 +148,23 @@ namespace Tests
 				"content Photo: 1 items", "content Music: 1 items");
 		}
 
+		// The phone as the program's own Android device reads it once the program has quit and let it go.
+		internal AndroidDevice Reconnect (string serial)
+		{
+			Type ("quit", serial + " session closed");
+			Environment.SetEnvironmentVariable ("ANDROID_PHONES", Path.Combine (dir, "registry"));
+			typeof (DeviceManager).GetProperty ("IsClosedAlldevice").SetValue (null, false);
+			if (ZalrelinConfig.AppConfig == null)
+				ZalrelinConfig.AppConfig = new ZalrelinConfig (Path.Combine (dir, "none.wapp"), MobilePlatformID.Android, 1, "Test", "1.0");
+			AndroidDevice phone = AndroidPhoneTests.Usb (serial, location = "340787200", true);
+			Assert.True (phone.Connect ());
+			return phone;
+		}
+
 		public void Dispose ()
 		{
+			if (location != null)
+				AndroidPhoneTests.Usb (null, location, false);
 			if (program != null && !program.HasExited)
 				Type ("quit");
 			foreach (Process p in processes) {

@@ -16,7 +16,7 @@ namespace Tests
 			return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>" + body + "</dict></plist>";
 		}
 
-		static void Db (string path, params string [] sqls)
+		internal static void Db (string path, params string [] sqls)
 		{
 			using (var c = new SqliteConnection ("Data Source=" + path)) {
 				c.Open ();
@@ -26,14 +26,14 @@ namespace Tests
 			}
 		}
 
-		// A backup folder as iTunes leaves it (iOS 9, flat layout): its plists, and the phone's
+		// A backup folder as iTunes leaves it (iOS 9 by default, flat layout): its plists, and the phone's
 		// databases named by the SHA-1 of their domain path, a few rows each.
-		internal static string MakeBackup (string root, string name, bool encrypted)
+		internal static string MakeBackup (string root, string name, bool encrypted, string version = "9.3")
 		{
 			string dir = Path.Combine (root, name);
 			Directory.CreateDirectory (dir);
 			File.WriteAllText (Path.Combine (dir, "Manifest.plist"), Plist ("<key>IsEncrypted</key><" + (encrypted ? "true" : "false") + "/><key>Lockdown</key><dict>"
-				+ "<key>DeviceName</key><string>" + name + "</string><key>ProductVersion</key><string>9.3</string></dict>"));
+				+ "<key>DeviceName</key><string>" + name + "</string><key>ProductVersion</key><string>" + version + "</string></dict>"));
 			File.WriteAllText (Path.Combine (dir, "Status.plist"), Plist ("<key>UUID</key><string>U1</string><key>Date</key><date>2020-05-06T07:08:09Z</date>"));
 			File.WriteAllText (Path.Combine (dir, "Info.plist"), Plist ("<key>Device Name</key><string>" + name + "</string><key>Product Type</key><string>iPhone8,1</string>"));
 			Func<string, string> f = hash => Path.Combine (dir, hash);
@@ -124,7 +124,7 @@ namespace Tests
 
 			Assert.True (device.CallManager.CallLog.Load (null, null).WaitDone ());
 			ICallItem call = device.CallManager.CallLog.Cast<ICallItem> ().Single ();
-			Assert.Equal (("+15550100", CallType.InAccept, TimeSpan.FromSeconds (65)), (call.Number, call.CallType, call.Duration));
+			Assert.Equal (("+15550100", CallType.OutAccept, TimeSpan.FromSeconds (65)), (call.Number, call.CallType, call.Duration));
 
 			Assert.True (device.CalendarManager.Load (null, null).WaitDone ());
 			ICalendarEvent dentist = device.CalendarManager.Events.Single ();

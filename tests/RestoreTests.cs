@@ -7,13 +7,15 @@ using MobileTrans.UI;
 using MonoMac.AppKit;
 using Xunit;
 using ZALRELIN.Device;
+using ZALRELIN.Device.Android;
 using ZALRELIN.Device.iTunesBackupDevice;
 
 namespace Tests
 {
 	// The restore page as the program joins it: MainController and its RestoreControl behind the windows'
 	// delegate (MobileTransController); the user's choices typed on the console stand-in, what the windows are
-	// told read from the console. One test a kind of backup: listed, chosen, its contents counted.
+	// told read from the console. One test a kind of backup: listed, chosen, its contents counted (an iTunes
+	// backup folder restored to a phone in the started program, CopyTests' runner).
 	public class RestoreTests : IDisposable
 	{
 		readonly StringWriter text = new StringWriter ();
@@ -64,13 +66,35 @@ namespace Tests
 			Type ("backup 1", "content Contact: 1 items");
 		}
 
+		// An iOS 8 backup folder restored to a plugged phone in the started program: its text message arrives
+		// as an SMS, its calls (the older call database's and CallHistory.storedata's) each in its own
+		// direction, an unanswered outgoing one as an outgoing call.
 		[Fact]
 		public void ItunesBackup ()
 		{
-			ItunesBackupTests.MakeBackup (dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ()), "Ann's iPhone", false);
-			BackupDiretoryManager.BackupRoot = dir;
-			Type ("mode Restore iTBackup", "ui: backup 1: {kRestoreDataItemTitle = Ann's iPhone;");
-			Type ("backup 1", "content Contact: 1 items", "content SMS: 2 items");
+			using (var run = new CopyTests ()) {
+				string backup = ItunesBackupTests.MakeBackup (Path.Combine (run.dir, "Library", "Application Support", "MobileSync", "Backup"), "Ann's iPhone", false, "8.4");
+				ItunesBackupTests.Db (Path.Combine (backup, "5a4935c78a5255723f707230a451d79c540d2741"),
+					"CREATE TABLE ZCALLRECORD (Z_PK INTEGER PRIMARY KEY, ZCALLTYPE, ZORIGINATED, ZDATE, ZDURATION, ZADDRESS)",
+					"INSERT INTO ZCALLRECORD VALUES (1, 1, 0, 500000000, 30, '+15550101'), (2, 1, 1, 500000100, 0, '+15550102')");
+				run.Phone ("R1", "");
+				run.StartProgram ("Restore iTBackup");
+				run.Type ("plug R1", "phone Destination: Ready");
+				run.Type ("backup 1", "content Contact: 1 items", "content SMS: 2 items", "content CallLog: 3 items", "start button enabled");
+				run.Type ("start", "trial window");
+				run.Type ("trial try", "transfer: 100%", "window register shown");
+				run.Type ("close register");
+
+				AndroidDevice phone = run.Reconnect ("R1");
+				Assert.True (phone.SmsManager.Threads.Load (null, null).WaitDone ());
+				foreach (ISmsThread thread in phone.SmsManager.Threads)
+					Assert.True (thread.Items.Load (null, null).WaitDone ());
+				ISmsItem hi = phone.SmsManager.Threads.Cast<ISmsThread> ().SelectMany (t => t.Items.Cast<ISmsItem> ()).Single (m => m.Body == "Hi");
+				Assert.Equal ((SmsType.Sms, 0), (hi.SmsType, hi.Attachments.Count));
+				Assert.True (phone.CallManager.CallLog.Load (null, null).WaitDone ());
+				var calls = phone.CallManager.CallLog.Cast<ICallItem> ().OrderBy (c => c.Number);
+				Assert.Equal (new [] { CallType.OutAccept, CallType.InAccept, CallType.OutAccept }, calls.Select (c => c.CallType).ToArray ());
+			}
 		}
 
 		// The library's playlists are listed, "All" chosen at first; choosing one gives its songs' size.

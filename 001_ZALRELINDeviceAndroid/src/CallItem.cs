@@ -62,6 +62,8 @@ namespace ZALRELIN.Device.Android {
                         node.name = this.name;
                         switch (this.calltype) {
                             case CallType.outgoing:
+                            // Android has no unanswered outgoing type: an outgoing call of no duration.
+                            case CallType.OutMissed:
                                 node.type = CallLogType.Outgoing_Type;
                                 break;
                             // An unknown call type is written as outgoing, so reading it back

@@ -101,13 +101,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 time = IOSUtils.AutoUTCToDateTime(node.date);
                 duration = TimeSpan.FromMilliseconds(node.duration);
 
-                // Bit 1 of flags marks an incoming call; zero duration makes it missed. An
-                // outgoing call with zero duration is UnClaimed.
-                if ((node.flags & 1) == 1)
+                // Bit 0 of flags marks an outgoing call; zero duration makes an incoming call
+                // missed and an outgoing one UnClaimed.
+                if ((node.flags & 1) == 0)
                 {
                     calltype = node.duration == 0 ? CallType.NoAnswered : CallType.In;
                 }
-                else if ((node.flags & 1) == 0)
+                else if ((node.flags & 1) == 1)
                 {
                     calltype = node.duration == 0 ? CallType.UnClaimed : CallType.Out;
                 }

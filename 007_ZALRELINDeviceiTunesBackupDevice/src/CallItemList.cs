@@ -61,11 +61,11 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                             foreach (CallLogNode node in list)
                             {
                                 CallType callType = CallType.Other;
-                                if ((node.flags & 1) == 1)
+                                if ((node.flags & 1) == 0)
                                 {
                                     callType = node.duration == 0 ? CallType.NoAnswered : CallType.In;
                                 }
-                                else if ((node.flags & 1) == 0)
+                                else if ((node.flags & 1) == 1)
                                 {
                                     callType = node.duration == 0 ? CallType.UnClaimed : CallType.Out;
                                 }
@@ -103,13 +103,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                 foreach (CallLogNode node in list)
                                 {
                                     CallType callType = CallType.Other;
-                                    // The newer database records the direction in ZORIGINATED,
-                                    // mapped to originated, rather than in flags.
-                                    if ((node.originated & 1) == 1)
+                                    // The newer database records the direction in ZORIGINATED
+                                    // (1: outgoing), mapped to originated, rather than in flags.
+                                    if ((node.originated & 1) == 0)
                                     {
                                         callType = node.duration == 0 ? CallType.NoAnswered : CallType.In;
                                     }
-                                    else if ((node.originated & 1) == 0)
+                                    else if ((node.originated & 1) == 1)
                                     {
                                         callType = node.duration == 0 ? CallType.UnClaimed : CallType.Out;
                                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Xml.Serialization;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iTunesBackupDevice
 {
@@ -8,7 +9,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
     /// The phone a backup was made of, as the backup's Info.plist describes it. The iTunes library
     /// of music mode has no such file and loads with empty values.
     /// </summary>
-    internal class DeviceInfo : IDeviceInfo
+    internal class DeviceInfo : IIOSDeviceInfo
     {
         private iTunesBackupDevice device;
         private bool readInfo;
@@ -98,6 +99,19 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         {
             get { return info.ProductType; }
         }
+
+        /// <summary>
+        /// "iPhone" for the product type "iPhone8,1".
+        /// </summary>
+        public string DeviceClassName
+        {
+            get { return info.ProductType == null ? null : info.ProductType.TrimEnd("0123456789,".ToCharArray()); }
+        }
+
+        /// <summary>
+        /// Whether iTunes encrypts the phone's backups, as the program last asked (0: not asked, or no).
+        /// </summary>
+        public int EncryiTunesBackupFlag { get; set; }
 
         public string Carrier
         {

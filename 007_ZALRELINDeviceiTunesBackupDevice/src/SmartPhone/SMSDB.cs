@@ -989,7 +989,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
                         sb.Append(text[i]);
                     }
                 }
-                if (sb.Length > 0)
+                // A message without attachments keeps its text in the body alone.
+                if (sb.Length > 0 && mediaList != null)
                 {
                     string newStr = string.Empty;
                     if (!string.IsNullOrEmpty(subject) && !isFirstText)

@@ -50,8 +50,9 @@ namespace ZALRELIN.Common
         }
 
         /// <summary>
-        /// The kind named by the type's first part (image, audio, video, text); an Android package
-        /// is App; anything else is Unknown.
+        /// The kind named by the type's first part (image, audio, video); a vCard is Text (the kind a
+        /// message part of type text/x-vcard has), other text TextFile; an Android package is App;
+        /// anything else is Unknown.
         /// </summary>
         public static MediaType MediaTypeByMimeType(string mimeType)
         {
@@ -59,7 +60,7 @@ namespace ZALRELIN.Common
             if (type.StartsWith("image/")) return MediaType.Image;
             if (type.StartsWith("audio/")) return MediaType.Audio;
             if (type.StartsWith("video/")) return MediaType.Video;
-            if (type.StartsWith("text/")) return MediaType.Text;
+            if (type.StartsWith("text/")) return type.Contains("vcard") ? MediaType.Text : MediaType.TextFile;
             if (type == "application/vnd.android.package-archive") return MediaType.App;
             return MediaType.Unknown;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using ZALRELIN.Device.IOS;
 
 namespace ZALRELIN.Device.iCloudBackup
 {
@@ -7,7 +8,7 @@ namespace ZALRELIN.Device.iCloudBackup
     /// The phone an iCloud backup came from, as the backup's details name it (the sign-in that
     /// downloaded the backup hands them over with its folder).
     /// </summary>
-    internal class DeviceInfo : IDeviceInfo
+    internal class DeviceInfo : IIOSDeviceInfo
     {
         private iCloudBackupDevice device;
         private bool loadBackupInfo;
@@ -85,6 +86,19 @@ namespace ZALRELIN.Device.iCloudBackup
         public string Brand { get { return "Apple"; } }
 
         public string Model { get; private set; }
+
+        /// <summary>
+        /// "iPhone" for the product type "iPhone8,1".
+        /// </summary>
+        public string DeviceClassName
+        {
+            get { return Model == null ? null : Model.TrimEnd("0123456789,".ToCharArray()); }
+        }
+
+        /// <summary>
+        /// Whether iTunes encrypts the phone's backups, as the program last asked (0: not asked, or no).
+        /// </summary>
+        public int EncryiTunesBackupFlag { get; set; }
 
         public string Carrier { get { return null; } }
 
