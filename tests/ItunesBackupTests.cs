@@ -133,18 +133,22 @@ namespace Tests
 			Directory.Delete (root, true);
 		}
 
-		// An iTunes folder whose library holds two songs (one file missing) in playlists "Mix" and "Music".
-		internal static string MakeLibrary ()
+		// An iTunes folder (a new one unless given) whose library holds three songs (one file missing) in
+		// playlists "Mix" (all three) and "Music".
+		internal static string MakeLibrary (string dir = null)
 		{
-			string dir = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
+			dir = dir ?? Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
 			Directory.CreateDirectory (dir);
 			File.WriteAllBytes (Path.Combine (dir, "one.mp3"), new byte [10]);
+			File.WriteAllBytes (Path.Combine (dir, "two.mp3"), new byte [10]);
 			var lib = iTunesLibrary.FromStream (ItunesTests.EmptyLibrary (Endian.Little));
 			var one = lib.Tracks.Add ("One", Path.Combine (dir, "one.mp3"), 10, 60000, 128, 44100, 2020, 1);
 			var gone = lib.Tracks.Add ("Gone", Path.Combine (dir, "gone.mp3"), 10, 60000, 128, 44100, 2020, 1);
+			var two = lib.Tracks.Add ("Two", Path.Combine (dir, "two.mp3"), 10, 60000, 128, 44100, 2020, 1);
 			var mix = lib.Playlists.Add ("Mix");
 			mix.Items.Add (one.Id);
 			mix.Items.Add (gone.Id);
+			mix.Items.Add (two.Id);
 			var music = lib.Playlists.Add ("Music");
 			music.DistinguishedKind = 4;
 			music.Items.Add (one.Id);
@@ -162,7 +166,7 @@ namespace Tests
 			BackupDiretoryManager.ITunesFolder = dir;
 
 			MusicDevice device = BackupDiretoryManager.GetMusicDevice ();
-			Assert.Equal (new [] { "All 1", "Music 1", "Mix 1" }, device.PlayLists.Select (p => p.Name + " " + p.MusicCount));
+			Assert.Equal (new [] { "All 2", "Music 1", "Mix 2" }, device.PlayLists.Select (p => p.Name + " " + p.MusicCount));
 			Assert.Equal (2, device.Device.MusicManager.Playlists.Count);
 			device.Device.DisConnect ();
 			Directory.Delete (dir, true);

@@ -97,13 +97,25 @@ namespace Tests
 			}
 		}
 
-		// The library's playlists are listed, "All" chosen at first; choosing one gives its songs' size.
+		// The library's playlists are listed, "All" chosen at first; choosing one gives its songs' size, and
+		// restored to a plugged phone in the started program it arrives with both of its songs.
 		[Fact]
 		public void ItunesMusic ()
 		{
-			BackupDiretoryManager.ITunesFolder = dir = ItunesBackupTests.MakeLibrary ();
-			Type ("mode Restore iTMusic", "ui: backup 3: {kRestoreDataItemTitle = Mix;", "content Music: 1 items");
-			Type ("music 3", "music selected: 10 B");
+			using (var run = new CopyTests ()) {
+				ItunesBackupTests.MakeLibrary (Path.Combine (run.dir, "Music", "iTunes"));
+				run.Phone ("R2", "");
+				run.StartProgram ("Restore iTMusic");
+				run.Type ("plug R2", "phone Destination: Ready", "ui: backup 3: {kRestoreDataItemTitle = Mix;", "content Music: 2 items");
+				run.Type ("music 3", "music selected: 20 B");
+				run.Type ("start", "trial window");
+				run.Type ("trial try", "transfer: 100%", "window register shown");
+				run.Type ("close register");
+
+				AndroidDevice phone = run.Reconnect ("R2");
+				Assert.True (phone.MusicManager.Playlists.Load (null, null).WaitDone ());
+				Assert.Equal (2, phone.MusicManager.Playlists.Cast<IPlaylist> ().Single (p => p.Title == "Mix").Items.Count);
+			}
 		}
 
 		// An iCloud backup is not listed: the windows name its downloaded folder.

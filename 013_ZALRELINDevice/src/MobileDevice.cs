@@ -1177,7 +1177,7 @@ namespace ZALRELIN.Device
 		Inited = Loading,
 		InSync = Loading,
 		Running = Loading,
-		Sync = Loading,
+		Sync = Loaded,
 		Syncing = Loading,
 		Pending = Loading,
 		Complete = Loaded,
