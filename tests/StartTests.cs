@@ -10,7 +10,8 @@ namespace Tests
 	public class StartTests
 	{
 		// The program's own start (Launcher.Main, the stand-in NSApplication, the AppDelegate) shows the
-		// connect window, unregistered (the trial checks stay in force), and ends on typed quit.
+		// connect window, unregistered (the trial checks stay in force), opens the Live Chat menu item's page
+		// (an Info.plist key), and ends on typed quit.
 		[Fact]
 		public void StartShowsTheConnectWindowUnregisteredAndEndsOnQuit ()
 		{
@@ -19,7 +20,7 @@ namespace Tests
 			TextWriter stdout = Console.Out;
 			TextReader stdin = Console.In;
 			Console.SetOut (output);
-			Console.SetIn (new StringReader ("mode OneClick\nquit\n"));
+			Console.SetIn (new StringReader ("mode OneClick\nmenu 10\nquit\n"));
 			try {
 				main.Invoke (null, new object [] { new string [0] });
 			} finally {
@@ -30,6 +31,7 @@ namespace Tests
 			Assert.Contains ("window connect shown", text);
 			Assert.Contains ("title \"PhoneTransfer - Unregistered\"", text);
 			Assert.Contains ("ui: phones connected: 0", text);
+			Assert.Contains ("workspace: open http://", text);
 		}
 	}
 }
