@@ -134,18 +134,18 @@ namespace Tests
 			ChooseContents ();
 			Type ("start", "transfer: 100%", "window register shown");
 			string bak = Assert.Single (Directory.GetFiles (Path.Combine (dir, "data", "Program", "Backup"), "*.bak"));
-			var backup = new BackupDevice (bak, "", BackupRestoreMode.Restore);
-			Assert.True (backup.Connect () && backup.ContactManager.Load (null, null).WaitDone ());
-			IContact p1 = backup.ContactManager.Contacts.Single (c => c.FamilyName == "P1");
-			Assert.Equal ("555 0101", p1.PhoneNumbers.Single ().Value);
-			Assert.Equal ("p1@example.com", p1.Emails.Single ().Value);
-			backup.DisConnect ();
 
 			Type ("close register");
 			Type ("exit");
 			Type ("mode Restore", "ui: backup 1: {kRestoreDataItemTitle = Android;");
 			Type ("backup 1", "content Contact: 7 items", "content SMS: 1 items", "content CallLog: 1 items", "content Calendar: 1 items",
 				"content Photo: 1 items", "content Music: 1 items");
+			var backup = new BackupDevice (bak, "", BackupRestoreMode.Restore);
+			Assert.True (backup.Connect () && backup.ContactManager.Load (null, null).WaitDone ());
+			IContact p1 = backup.ContactManager.Contacts.Single (c => c.FamilyName == "P1");
+			Assert.Equal ("555 0101", p1.PhoneNumbers.Single ().Value);
+			Assert.Equal ("p1@example.com", p1.Emails.Single ().Value);
+			backup.DisConnect ();
 		}
 
 		// The phone as the program's own Android device reads it once the program has quit and let it go.
