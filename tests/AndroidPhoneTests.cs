@@ -26,9 +26,15 @@ namespace Tests
 
         public AndroidPhoneTests()
         {
+            UsePhones(Path.Combine(dir, "registry"));
+        }
+
+        // Phones plugged in from here are those that the fake adb finds in registry.
+        internal static void UsePhones(string registry)
+        {
             // A start test before this one let go of every phone as the program quit; this is a new start.
             typeof(DeviceManager).GetProperty("IsClosedAlldevice").SetValue(null, false);
-            Environment.SetEnvironmentVariable("ANDROID_PHONES", Path.Combine(dir, "registry"));
+            Environment.SetEnvironmentVariable("ANDROID_PHONES", registry);
             if (ZalrelinConfig.AppConfig == null)
                 ZalrelinConfig.AppConfig = new ZalrelinConfig(Path.Combine(Path.GetTempPath(), "none.wapp"), MobilePlatformID.Android, 1, "Test", "1.0");
         }
@@ -65,6 +71,12 @@ namespace Tests
                 plugged.Remove(location);
             DeviceManager.DeviceInserted -= handler;
             return (AndroidDevice)inserted;
+        }
+
+        internal static void UnplugAll()
+        {
+            foreach (string location in plugged.ToArray())
+                Usb(null, location, false);
         }
 
         static void Done(IAsyncTask task)
@@ -215,8 +227,7 @@ namespace Tests
         // Phones still plugged in are unplugged (disconnected) first: a later test must not find them.
         public void Dispose()
         {
-            foreach (string location in plugged.ToArray())
-                Usb(null, location, false);
+            UnplugAll();
             foreach (Process phone in phones)
             {
                 if (!phone.HasExited)

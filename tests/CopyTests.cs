@@ -7,11 +7,9 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
-using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Backup;
-using ZALRELIN.DeviceManagement;
 
 namespace Tests
 {
@@ -24,7 +22,6 @@ namespace Tests
 		readonly StringBuilder output = new StringBuilder ();
 		Process program;
 		int seen;
-		string location;
 
 		static string Bin (string file) => Path.Combine (AppDomain.CurrentDomain.BaseDirectory, file);
 
@@ -152,19 +149,15 @@ namespace Tests
 		internal AndroidDevice Reconnect (string serial)
 		{
 			Type ("quit", serial + " session closed");
-			Environment.SetEnvironmentVariable ("ANDROID_PHONES", Path.Combine (dir, "registry"));
-			typeof (DeviceManager).GetProperty ("IsClosedAlldevice").SetValue (null, false);
-			if (ZalrelinConfig.AppConfig == null)
-				ZalrelinConfig.AppConfig = new ZalrelinConfig (Path.Combine (dir, "none.wapp"), MobilePlatformID.Android, 1, "Test", "1.0");
-			AndroidDevice phone = AndroidPhoneTests.Usb (serial, location = "340787200", true);
+			AndroidPhoneTests.UsePhones (Path.Combine (dir, "registry"));
+			AndroidDevice phone = AndroidPhoneTests.Usb (serial, "340787200", true);
 			Assert.True (phone.Connect ());
 			return phone;
 		}
 
 		public void Dispose ()
 		{
-			if (location != null)
-				AndroidPhoneTests.Usb (null, location, false);
+			AndroidPhoneTests.UnplugAll ();
 			if (program != null && !program.HasExited)
 				Type ("quit");
 			foreach (Process p in processes) {
