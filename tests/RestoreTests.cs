@@ -68,7 +68,7 @@ namespace Tests
 
 		// An iOS 8 backup folder restored to a plugged phone in the started program: its text message arrives
 		// as an SMS, its calls (the older call database's and CallHistory.storedata's) each in its own
-		// direction, an unanswered outgoing one as an outgoing call.
+		// direction, an unanswered outgoing one as an outgoing call, its calendar event under its calendar.
 		[Fact]
 		public void ItunesBackup ()
 		{
@@ -80,12 +80,14 @@ namespace Tests
 				run.Phone ("R1", "");
 				run.StartProgram ("Restore iTBackup");
 				run.Type ("plug R1", "phone Destination: Ready");
-				run.Type ("backup 1", "content Contact: 1 items", "content SMS: 2 items", "content CallLog: 3 items", "start button enabled");
+				run.Type ("backup 1", "content Contact: 1 items", "content SMS: 2 items", "content CallLog: 3 items", "content Calendar: 1 items", "start button enabled");
 				run.Type ("start", "trial window");
 				run.Type ("trial try", "transfer: 100%", "window register shown");
 				run.Type ("close register");
 
 				AndroidDevice phone = run.Reconnect ("R1");
+				Assert.True (phone.CalendarManager.Load (null, null).WaitDone ());
+				Assert.Equal ("Dentist", phone.CalendarManager.Events.Cast<ICalendarEvent> ().Single ().Title);
 				Assert.True (phone.SmsManager.Threads.Load (null, null).WaitDone ());
 				foreach (ISmsThread thread in phone.SmsManager.Threads)
 					Assert.True (thread.Items.Load (null, null).WaitDone ());

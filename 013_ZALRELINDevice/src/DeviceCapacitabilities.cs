@@ -11,7 +11,7 @@ namespace ZALRELIN.Device
         Graph = Photo,
         MediaLibrary = Media,
         Message = Sms,
-        Phone = Contact | CallLog,
+        Phone = Contact | CallLog | Calendar,
         App = AppManagable,
         Apps = AppManagable,
         CallHistory = CallLog,
