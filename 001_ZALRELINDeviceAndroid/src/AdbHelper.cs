@@ -93,7 +93,10 @@ namespace ZALRELIN.Device.Android
             {
                 // Asks the bridge to retry authorisation before throwing, so the phone can prompt
                 // the user while the caller reports the need for authorisation.
-                RetryAuth(taskMgr, deviceSN);
+                if (cmd != "retry-auth")
+                {
+                    RetryAuth(taskMgr, deviceSN);
+                }
                 throw new DeviceNeedAuthException();
             }
 
@@ -102,11 +105,11 @@ namespace ZALRELIN.Device.Android
                 throw new AdbDeviceOfflineException();
             }
 
-            if (errStr.Contains("ADB server didn't ACK")
+            if (errStr.Contains("adb server didn't ack")
                 || errStr.Contains("adb server is out of date.  killing"))
             {
                 KillAllAdbs();
-                Execute(taskMgr, cmd, deviceSN, timeout, waitResult);
+                str = Execute(taskMgr, cmd, deviceSN, timeout, waitResult);
             }
 
             // A command that had to start the daemon first may print the start banner plus an
@@ -262,7 +265,7 @@ namespace ZALRELIN.Device.Android
 
             // Expects "package:/path/base.apk"; any other shape, such as a path containing a colon
             // or several lines, gives a length other than 2 and nothing is pulled.
-            string[] infos = result.Split(':');
+            string[] infos = (result ?? string.Empty).Split(':');
             if (infos.Length == 2)
             {
                 string apkpath = infos[1].TrimEnd(new[] { '\r', '\n' });
@@ -766,9 +769,8 @@ namespace ZALRELIN.Device.Android
 
         public static string GetState(ICancelTaskMgr taskmgr, string deviceSN)
         {
-            // Throws NullReferenceException if the command produced no output, since Execute can
-            // return null.
-            return Execute(taskmgr, "get-state", deviceSN, true).ToLower();
+            // An empty string when the command could not be run (Execute returned null).
+            return (Execute(taskmgr, "get-state", deviceSN, true) ?? string.Empty).ToLower();
         }
 
         /// <summary>
@@ -784,7 +786,7 @@ namespace ZALRELIN.Device.Android
             // bridge and one more try.
             while (true)
             {
-                string ret = Execute(taskmgr, cmd, deviceSN, true).ToLower();
+                string ret = (Execute(taskmgr, cmd, deviceSN, true) ?? string.Empty).ToLower();
                 // Any non-empty output without "error" counts as a successful start.
                 if (!string.IsNullOrEmpty(ret) && !ret.Contains("error"))
                 {
@@ -834,7 +836,7 @@ namespace ZALRELIN.Device.Android
 
         public static bool RetryAuth(ICancelTaskMgr taskmgr, string deviceSN)
         {
-            string ret = Execute(taskmgr, "retry-auth", deviceSN, true)
+            string ret = (Execute(taskmgr, "retry-auth", deviceSN, true) ?? string.Empty)
                 .ToLower();
             // True only when the output mentions success.
             return ret.Contains("success");
@@ -957,11 +959,11 @@ namespace ZALRELIN.Device.Android
             string cmd = "shell getprop ro.product.manufacturer ";
             // A short 2000 ms budget; the command is retried once if the output says the daemon is
             // not running.
-            str = Execute(taskmgr, cmd, deviceSN, 2000, true).ToLower();
+            str = (Execute(taskmgr, cmd, deviceSN, 2000, true) ?? string.Empty).ToLower();
 
             if (!string.IsNullOrEmpty(str) && str.Contains("not running"))
             {
-                str = Execute(taskmgr, cmd, deviceSN, 2000, true).ToLower();
+                str = (Execute(taskmgr, cmd, deviceSN, 2000, true) ?? string.Empty).ToLower();
             }
 
             if (string.IsNullOrEmpty(str) || str.Contains("error"))
@@ -987,10 +989,10 @@ namespace ZALRELIN.Device.Android
         {
             string cmd = "shell getprop ro.product.model ";
             // The first attempt allows 5000 ms, the retry 2000 ms.
-            str = Execute(taskmgr, cmd, deviceSN, 5000, true).ToLower();
+            str = (Execute(taskmgr, cmd, deviceSN, 5000, true) ?? string.Empty).ToLower();
             if (!string.IsNullOrEmpty(str) && str.Contains("not running"))
             {
-                str = Execute(taskmgr, cmd, deviceSN, 2000, true).ToLower();
+                str = (Execute(taskmgr, cmd, deviceSN, 2000, true) ?? string.Empty).ToLower();
             }
 
             if (string.IsNullOrEmpty(str) || str.Contains("error"))
@@ -1027,13 +1029,13 @@ namespace ZALRELIN.Device.Android
                 || str.IndexOf("error", StringComparison.CurrentCultureIgnoreCase)
                 != -1)
             {
-                if (str.IndexOf("device not found",
+                if (str != null && str.IndexOf("device not found",
                                 StringComparison.CurrentCultureIgnoreCase) != -1)
                 {
                     throw new DeviceNotFoundException();
                 }
 
-                if (str.IndexOf("does not exist",
+                if (str != null && str.IndexOf("does not exist",
                                 StringComparison.CurrentCultureIgnoreCase) != -1)
                 {
                     throw new DaemonNotExistsException();
