@@ -150,10 +150,16 @@ namespace ZALRELIN.Device.Android {
                         {
                             if (item.oldid != 0 && item.id != 0)
                             {
-                                CalendarEvent cal = GetCalendarEventByOriginID(item.oldid);
-                                if (cal != null)
+                                if (owner.Events != null)
                                 {
-                                    cal.OriginID = item.id;
+                                    foreach (ICalendarEvent calendar in owner.Events)
+                                    {
+                                        CalendarEvent cal = calendar as CalendarEvent;
+                                        if (cal != null && cal.OriginID == item.oldid)
+                                        {
+                                            cal.OriginID = item.id;
+                                        }
+                                    }
                                 }
                                 // The device answers an add or update with its own id next to the
                                 // temporary one (oldid). Any event whose OriginID points at the
@@ -201,10 +207,11 @@ namespace ZALRELIN.Device.Android {
                         foreach (CalendarReminderNode item in node.reminders)
                         {
                             DateTime dt = this.StartTime.AddMinutes(0 - item.minutes);
-                            // Each alert fires the reminder's minutes before the start. The result
-                            // is treated as local time and sent as UTC milliseconds. For a
+                            // Each alert fires the reminder's minutes before the start. A UTC result
+                            // is kept as it is, any other is treated as local time, and it
+                            // is sent as UTC milliseconds. For a
                             // 15-minute reminder on a 09:00 start, the alert is 08:45.
-                            long atime = AndroidUtils.DateTimeToUTC(new DateTime(dt.Ticks, DateTimeKind.Local));
+                            long atime = AndroidUtils.DateTimeToUTC(dt.Kind == DateTimeKind.Utc ? dt : new DateTime(dt.Ticks, DateTimeKind.Local));
                             ninst.Add(new CalendarAlertTimeNode
                                 {
                                     alarmtime = atime
@@ -485,8 +492,8 @@ namespace ZALRELIN.Device.Android {
                             }
                             // Only zone ids with a slash after the first character, such as
                             // "Europe/Paris", are sent as they are. Anything else, including an
-                            // empty zone, is sent as UTC. The original instance time is converted
-                            // differently in each branch.
+                            // empty zone, is sent as UTC. The original instance time, when not UTC, is
+                            // treated as local time.
                             if (string.IsNullOrEmpty(this.TimeZone) || this.TimeZone.IndexOf("/") <= 0)
                             {
                                 node.timezone = "UTC";
@@ -495,7 +502,7 @@ namespace ZALRELIN.Device.Android {
                             else
                             {
                                 node.timezone = this.TimeZone;
-                                node.originalinstancetime = OriginID <= 0 ? null : AndroidUtils.DateTimeToUTC(new DateTime(this.OriginDate.Ticks, DateTimeKind.Local)).ToString();
+                                node.originalinstancetime = OriginID <= 0 ? null : AndroidUtils.DateTimeToUTC(this.OriginDate.Kind == DateTimeKind.Utc ? this.OriginDate : new DateTime(this.OriginDate.Ticks, DateTimeKind.Local)).ToString();
                             }
                             break;
                     }
