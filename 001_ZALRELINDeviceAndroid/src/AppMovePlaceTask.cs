@@ -54,16 +54,16 @@ namespace ZALRELIN.Device.Android
                     AsyncExecuteProcessTask task;
                     AdbHelper.ExecuteAdbCmd(base.device, str, base.DeviceSN, true, null, null, out task);
 
-                    // Progress is only estimated when the command started and a size is known,
-                    // because the size is the divisor below.
-                    if ((task != null) && (this.appSize > 0L))
+                    // A started command is waited on; progress is only estimated when a size is
+                    // known, because the size is the divisor below.
+                    if (task != null)
                     {
                         while (!task.IsCompleted)
                         {
                             // The estimate grows with elapsed time and shrinks with app size. For
                             // example, 1000 ms on a 6,000,000-byte app gives 1000*60000/6000000 =
                             // 10.
-                            int num2 = (int)(((Environment.TickCount - tickCount) * 60000L) / this.appSize);
+                            int num2 = (this.appSize > 0L) ? (int)(((Environment.TickCount - tickCount) * 60000L) / this.appSize) : 0;
                             // Capped at 90 so the bar never looks finished before adb answers.
                             num2 = Math.Min(90, num2);
                             base.OnProgress(num2);
