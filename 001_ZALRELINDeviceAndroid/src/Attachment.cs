@@ -297,9 +297,9 @@ namespace ZALRELIN.Device.Android
 
 			public SmsResponse.part ToNode(DataItemState itemState)
 			{
-				// Every call to ToNode, not only for an insert, replaces path with a fresh random
-				// part file name for non-SMIL parts, so each call gives a different path.
-				if (this.mediaType != MediaType.SmilDocument)
+				// Only an insert gives a non-SMIL part a fresh random part file name, so each
+				// insert gets a different path.
+				if (this.mediaType != MediaType.SmilDocument && itemState == DataItemState.Inserted)
 					this.path = "/data/data/com.android.providers.telephony/app_parts/PART_" + new Random(Guid.NewGuid().GetHashCode()).Next(10000, 999999999); ;
 
 				SmsResponse.part node = new SmsResponse.part();
@@ -329,6 +329,7 @@ namespace ZALRELIN.Device.Android
 								{
 									node.data += "_" + this.fileName;
 								}
+								this.path = node.data;
 							}
 							node.text = this.title;
 							node.ct = this.mimeType;
