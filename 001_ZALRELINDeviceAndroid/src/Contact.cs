@@ -16,6 +16,20 @@ namespace ZALRELIN.Device.Android
     /// </summary>
     internal class Contact : DataItem<Contact.ContactRecord>, IContact, IDataItem, IIntIdKeyDataItem, IAccount, IMobileItemSync
     {
+        private static readonly Random localIdSource = new Random();
+
+        /// <summary>
+        /// A random local id for a new entry. The generator is shared, so entries made in quick
+        /// succession get different ids.
+        /// </summary>
+        private static int NewLocalId()
+        {
+            lock (localIdSource)
+            {
+                return localIdSource.Next();
+            }
+        }
+
         #region ContactRecord
         /// <summary>
         /// The contact's scalar fields in the shape exchanged with the phone. FromNode and ToNode
@@ -127,13 +141,13 @@ namespace ZALRELIN.Device.Android
                         node.accountname = this.accountname;
                         node.accounttype = this.accounttype;
                         node.version = this.version;
-                        node.name = this.name.FullInternal;
+                        node.name = this.fullName;
                         node.givenname = this.name.First;
                         node.middlename = this.name.Middle;
                         node.familyname = this.name.Last;
-                        // fullName is assigned after name.FullInternal, so fullName is the value
-                        // sent as node.name.
-                        node.name = this.fullName;
+                        // name.FullInternal is assigned after fullName, so name.FullInternal is the
+                        // value sent as node.name.
+                        node.name = this.name.FullInternal;
                         node.prefix = this.prefix;
                         node.suffix = this.suffix;
                         node.phoneticgiven = this.givenPronunciation;
@@ -543,8 +557,7 @@ namespace ZALRELIN.Device.Android
                                 }
                                 this.Record.picture = node.icon;
                             }
-                            // Property ids are remapped here for every list except dates. Dates
-                            // are still accepted below with whatever ids they already hold.
+                            // Property ids are remapped here for every list.
                             UpdateContactProperty(node.groups, (IPropertyCollection)this.Groups);
                             UpdateContactProperty(node.numbers, (IPropertyCollection)this.PhoneNumbers);
                             UpdateContactProperty(node.emails, (IPropertyCollection)this.Emails);
@@ -555,6 +568,7 @@ namespace ZALRELIN.Device.Android
                             UpdateContactProperty(node.websites, (IPropertyCollection)this.Websites);
                             UpdateContactProperty(node.notes, (IPropertyCollection)this.Notes);
                             UpdateContactProperty(node.addresses, (IPropertyCollection)this.Addresses);
+                            UpdateContactProperty(node.dates, (IPropertyCollection)this.Dates);
                             break;
                         }
                     }
@@ -1555,6 +1569,10 @@ namespace ZALRELIN.Device.Android
                 {
                     // The group name is looked up in the manager's group list on every read, and
                     // it is empty when that group is not found.
+                    if (this.owner == null)
+                    {
+                        return string.Empty;
+                    }
                     var group = this.owner.Owner.Groups.Find(this.GroupId);
                     return group == null ? string.Empty : group.Name;
                 }
@@ -1566,10 +1584,9 @@ namespace ZALRELIN.Device.Android
                 public int groupid;
                 public GroupRecord()
                 {
-                    Random r = new Random();
                     // The group link also starts with a random local id, which is replaced through
                     // UpdateId once the phone answers.
-                    this.id = r.Next();
+                    this.id = NewLocalId();
                 }
 
                 public void FromNode(ContactResponse.GroupItem node)
@@ -1699,10 +1716,9 @@ namespace ZALRELIN.Device.Android
 
                 public NormalRecord()
                 {
-                    Random r = new Random();
                     // This random starting id is what Find matches when the phone reports oldid
                     // for this entry.
-                    this.id = r.Next();
+                    this.id = NewLocalId();
                 }
 
                 /// <summary>
@@ -1862,8 +1878,7 @@ namespace ZALRELIN.Device.Android
                 public int primary;
                 public NormalRecord()
                 {
-                    Random r = new Random();
-                    this.id = r.Next();
+                    this.id = NewLocalId();
                 }
 
                 /// <summary>
@@ -1989,7 +2004,7 @@ namespace ZALRELIN.Device.Android
 
                 public StringRecord()
                 {
-                    this.id = new Random().Next();
+                    this.id = NewLocalId();
                 }
 
                 /// <summary>
@@ -2185,8 +2200,7 @@ namespace ZALRELIN.Device.Android
 
                 public AddressRecord()
                 {
-                    Random r = new Random();
-                    this.id = r.Next();
+                    this.id = NewLocalId();
                 }
 
                 /// <summary>
@@ -2387,7 +2401,7 @@ namespace ZALRELIN.Device.Android
                 public string officelocation;
                 public OrganizationRecord()
                 {
-                    this.id = new Random().Next();
+                    this.id = NewLocalId();
                 }
 
                 public void FromNode(ContactResponse.OrganizationItem node)
@@ -2507,8 +2521,7 @@ namespace ZALRELIN.Device.Android
                 public bool primary;
                 public DateRecord()
                 {
-                    Random r = new Random();
-                    this.id = r.Next();
+                    this.id = NewLocalId();
                 }
                 /// <summary>
                 /// Loads a date entry. The text value is parsed into a UTC DateTime.
