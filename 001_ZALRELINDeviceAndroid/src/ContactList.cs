@@ -85,9 +85,10 @@ namespace ZALRELIN.Device.Android {
                         }
                     }
                     args.PageItems = pageLoadedContacts;
-                    // Set after every page, so it reads Synchronized before the last page has
-                    // arrived.
-                    syncState = SyncState.Synchronized;
+                    // Set on the last page (an unpaged response is its own last page), so a paged
+                    // load reads Synchronized only once every page has arrived.
+                    if (res.IsLastPage)
+                        syncState = SyncState.Synchronized;
                 }
             } else {
                 syncState = SyncState.SyncExceptionError;
