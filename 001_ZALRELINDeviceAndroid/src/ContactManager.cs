@@ -87,7 +87,7 @@ namespace ZALRELIN.Device.Android {
                 // started and awaited.
                 return Load(null, null).WaitDone();
             }
-            return b;
+            return true;
         }
 
         internal void Reset() {
