@@ -480,7 +480,7 @@ namespace ZALRELIN.Device.Android
 
         public string Execute(string cmd, string param)
         {
-            return AdbHelper.Execute(this.device, cmd, String.Empty);
+            return AdbHelper.Execute(this.device, string.IsNullOrEmpty(param) ? cmd : cmd + " " + param, String.Empty);
         }
 
         public bool Start()
