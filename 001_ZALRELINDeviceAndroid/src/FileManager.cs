@@ -252,7 +252,7 @@ namespace ZALRELIN.Device.Android
         {
             if (!recursive)
             {
-                IDeviceFileInfo[] files = this.GetFiles(path);
+                IDeviceFileInfo[] files = this.GetFileAndDirectories(path);
                 if (files != null && files.Length > 0)
                 {
                     return false;
