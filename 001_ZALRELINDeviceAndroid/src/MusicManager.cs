@@ -23,6 +23,11 @@ namespace ZALRELIN.Device.Android
 
         SyncState syncState;
 
+        Dictionary<string, Music> newCreatedMusicDic = new Dictionary<string, Music>();
+        Dictionary<int, MusicCategory> albumDic = new Dictionary<int, MusicCategory>();
+        Dictionary<int, MusicCategory> artistDic = new Dictionary<int, MusicCategory>();
+        Dictionary<int, MusicCategory> genreDic = new Dictionary<int, MusicCategory>();
+
         #region Initial and reset band
 
         public MusicManager(AndroidDevice device)
@@ -135,9 +140,12 @@ namespace ZALRELIN.Device.Android
             if (args.State == IQResponseType.response)
             {
 
-                Dictionary<string, Music> newCreatedMusicDic = new Dictionary<string, Music>();
                 if (args.IsFirstPage)
                 {
+                    newCreatedMusicDic.Clear();
+                    albumDic.Clear();
+                    artistDic.Clear();
+                    genreDic.Clear();
                     // On the first page, the list is emptied from the end so indices stay valid
                     // while removing. Items flagged NewCreated are kept aside, keyed by
                     // lower-cased path, so the device's copy can be merged into the same object
@@ -162,11 +170,8 @@ namespace ZALRELIN.Device.Android
 
                 if (response.items != null)
                 {
-                    // These lookups are rebuilt for each page, so an album, artist or genre id
-                    // already added by an earlier page is added again as a separate category.
-                    Dictionary<int, MusicCategory> albumDic = new Dictionary<int, MusicCategory>();
-                    Dictionary<int, MusicCategory> artistDic = new Dictionary<int, MusicCategory>();
-                    Dictionary<int, MusicCategory> genreDic = new Dictionary<int, MusicCategory>();
+                    // These lookups are kept across pages and emptied only on the first page, so
+                    // an album, artist or genre id already added by an earlier page is reused.
 
                     foreach (AudioNode node in response.items)
                     {
