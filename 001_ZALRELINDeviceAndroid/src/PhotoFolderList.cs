@@ -46,7 +46,7 @@ namespace ZALRELIN.Device.Android
                 PhotoFolder cameraFolder = new PhotoFolder(owner,
                     AndroidUtils.PathCombile(owner.Device.StorageInfos.Card.RootPath, "DCIM/Camera"),
                     MediaFolderCategory.MyCamera,
-                    MediaAttributes.Authorized | MediaAttributes.Authorization | MediaAttributes.Extendible | MediaAttributes.Removable | MediaAttributes.CanRenamed);
+                    MediaAttributes.Authorized | MediaAttributes.Authorization | MediaAttributes.Extendible);
                 ListAdd(cameraFolder);
                 cameraFolder.AcceptChanges();
                 return cameraFolder;
