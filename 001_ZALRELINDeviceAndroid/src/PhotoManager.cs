@@ -22,6 +22,8 @@ namespace ZALRELIN.Device.Android
         private AndroidDevice device;
         private PhotoFolderList folderList;
         private SyncState syncState = SyncState.NotLoaded;
+        private Dictionary<int, PhotoFolder> folderMap = new Dictionary<int, PhotoFolder>();
+        private Dictionary<string, Photo> photoMap = new Dictionary<string, Photo>();
         /// <summary>
         /// Extensions are listed without a leading dot and in lower case.
         /// </summary>
@@ -103,13 +105,12 @@ namespace ZALRELIN.Device.Android
                 Protocols.Packets.ImageResponse response
                     = args.GetResponse<Protocols.Packets.ImageResponse>();
 
-                // Both maps are rebuilt on every call, so the matching against existing folders
-                // and new pictures only works on the first page.
-                var folderMap = new Dictionary<int, PhotoFolder>();
-                var photoMap = new Dictionary<string, Photo>();
-
+                // Both maps are kept across pages and rebuilt on the first page, so the matching
+                // against existing folders and new pictures works on every page.
                 if (response.IsFirstPage)
                 {
+                    folderMap.Clear();
+                    photoMap.Clear();
                     foreach (PhotoFolder folder in folderList)
                     {
                         // Folders with id 0 are not known to the phone yet and cannot be matched
@@ -246,6 +247,13 @@ namespace ZALRELIN.Device.Android
                                 }
                             }
                         }
+                    }
+                }
+                else if (response.IsFirstPage)
+                {
+                    foreach (Photo photo in photoMap.Values)
+                    {
+                        photo.Folder.Items.ListAdd(photo);
                     }
                 }
                 // Uses the args' last-page flag, not the response's, to end the sync state.
