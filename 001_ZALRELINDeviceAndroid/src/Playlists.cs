@@ -73,9 +73,8 @@ namespace ZALRELIN.Device.Android
             // Each changed playlist's task is added even when GetSaveTask returned null for it.
             foreach (Playlist item in GetChanges())
             {
-                // The per-item handler is passed as the user state and no per-item handler is
-                // given.
-                task.Add(item.GetSaveTask(null, callback));
+                // The per-item handler and the caller's user state are passed to each save task.
+                task.Add(item.GetSaveTask(callback, userState));
             }
             task.Start();
             return task;
