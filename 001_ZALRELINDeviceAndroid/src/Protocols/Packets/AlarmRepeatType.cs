@@ -6,6 +6,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
     /// Day flags can be combined with OR, but each member has its own XML value as a decimal
     /// string.
     /// </summary>
+    [System.Flags]
     public enum AlarmRepeatType
     {
         [XmlEnum("128")]
