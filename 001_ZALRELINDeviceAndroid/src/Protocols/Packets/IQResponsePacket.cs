@@ -69,7 +69,7 @@ namespace ZALRELIN.Device.Android.Protocols.Packets
                         int pos = errorText.IndexOf("Exception:", StringComparison.InvariantCultureIgnoreCase);
                         if (pos > 0)
                         {
-                            errorText = errorText.Substring(pos + "Exception:".Length);
+                            errorText = errorText.Substring(pos + "Exception:".Length).Trim();
                             //因硬件还有BUG,这里对set nothing特殊处理
                             if (string.Compare(errorText, ErrorTextSetNothing, true) == 0)
                             {
