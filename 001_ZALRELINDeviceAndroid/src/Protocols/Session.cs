@@ -725,7 +725,8 @@ namespace ZALRELIN.Device.Android.Protocols{
         public bool WaitSendDone(SendItem item){
             if (this.IsConnected){
                 bool readok = false;
-                while (this.IsConnected && !item.Sended && (readok = this.sendCompletedEvent.WaitOne())){
+                while (this.IsConnected && !item.Sended){
+                    readok = this.sendCompletedEvent.WaitOne(100, false);
                     if (item.Sended){
                         return true;
                     }
@@ -1370,6 +1371,9 @@ namespace ZALRELIN.Device.Android.Protocols{
             }
 
             protected internal override void Send(Session session, StreamWriter writer){
+                // A request cancelled while still queued is not written.
+                if (IsCancelled)
+                    return;
                 this.session = session;
                 // The id is generated once, so a resend reuses the same handler key.
                 base.OnProgress(5);
