@@ -319,9 +319,14 @@ namespace ZALRELIN.Device.Android.Protocols
 					// merge into one pass.
 					while (!terminated && transferEvent.WaitOne())
 					{
-						while (!terminated && transferQueue.Count > 0)
+						while (!terminated)
 						{
-							TransferItem task = transferQueue.Dequeue();
+							TransferItem task;
+							lock (transferQueue.SyncRoot)
+							{
+								if (transferQueue.Count == 0) { break; }
+								task = transferQueue.Dequeue();
+							}
 							this.transingItem = task;
 							try
 							{
