@@ -175,6 +175,7 @@ namespace ZALRELIN.Device.Android
             if (e.State == IQResponseType.response)
             {//clear succe
                 threads.ListClear();
+                this.sendingThread.Items.ListClear();
                 threads.MarkStatDirtied();
 
                 threads.SyncState = SyncState.SyncCompleted;
