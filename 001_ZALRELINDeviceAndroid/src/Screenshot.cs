@@ -184,7 +184,7 @@ namespace ZALRELIN.Device.Android
                     size = (int)capacity;
                 }
                 int receivedSize = 0;
-                UnmanagedMemoryStream mem = new UnmanagedMemoryStream((byte*)bitmapdata.Scan0, size, size, FileAccess.ReadWrite);
+                UnmanagedMemoryStream mem = new UnmanagedMemoryStream((byte*)bitmapdata.Scan0, capacity, capacity, FileAccess.ReadWrite);
 
 
                 int add = raw.bpp >> 3;
@@ -194,10 +194,13 @@ namespace ZALRELIN.Device.Android
                 int green_offset = raw.green_offset / 8;
                 int blue_offset = raw.blue_offset / 8;
                 int alpha_offset = raw.alpha_offset / 8;
+                // Bytes of an incomplete pixel are kept at the start of buffer for the next receive.
+                int pending = 0;
+                byte[] pixels = new byte[buffer.Length / Math.Max(add, 1) * 4];
 
                 while (receivedSize < size)
                 {
-                    int received = socket.Receive(buffer, 0, buffer.Length, SocketFlags.None);
+                    int received = socket.Receive(buffer, pending, buffer.Length - pending, SocketFlags.None);
                     if (received > size - receivedSize)
                     {
                         received = size - receivedSize;
@@ -209,9 +212,11 @@ namespace ZALRELIN.Device.Android
                         {
                             byte r, b, g, a;
                             int i = 0;
-                            // Rewrites each pixel in place into the B,G,R,A byte order that
+                            int o = 0;
+                            int avail = pending + received;
+                            // Converts each whole pixel into the B,G,R,A byte order that
                             // Format32bppArgb uses in memory. RGB565 data is copied unchanged.
-                            while (i < received && i + 3 < buffer.Length)
+                            while (i + add <= avail && i + 3 < buffer.Length && o + 4 <= capacity - mem.Position)
                             {
                                 r = buffer[i + red_offset];
                                 g = buffer[i + green_offset];
@@ -225,14 +230,21 @@ namespace ZALRELIN.Device.Android
                                 // A zero alpha is also forced opaque so an RGBX-style screen does
                                 // not come out fully transparent.
                                 if (a == 0) a = 255;
-                                buffer[i] = b;
-                                buffer[i + 1] = g;
-                                buffer[i + 2] = r;
-                                buffer[i + 3] = a;
+                                pixels[o] = b;
+                                pixels[o + 1] = g;
+                                pixels[o + 2] = r;
+                                pixels[o + 3] = a;
+                                o += 4;
                                 i += add;
                             }
+                            mem.Write(pixels, 0, o);
+                            pending = avail - i;
+                            Buffer.BlockCopy(buffer, i, buffer, 0, pending);
                         }
-                        mem.Write(buffer, 0, received);
+                        else
+                        {
+                            mem.Write(buffer, 0, received);
+                        }
                     }
                     else
                     {
