@@ -114,6 +114,7 @@ namespace ZALRELIN.Device.Android.Protocols
                     // commandLocalPort is passed by ref, so Forward may pick or change the local
                     // port before Session.Init uses it.
                     ok = AdbHelper.Forward(this.device, ref commandLocalPort, commandRemotePort, usbDeviceSN);
+                    ret = ok;
                 }
                 else
                 // AOA, Wi-Fi
@@ -234,6 +235,7 @@ namespace ZALRELIN.Device.Android.Protocols
         private DeviceConnectionMode connectMode;
         private string usbDeviceSN;
         private int bindPort;
+        private int requestedBindPort;
         private List<FileTransferSession> transSessions;
 
         #region MMS
@@ -266,7 +268,7 @@ namespace ZALRELIN.Device.Android.Protocols
         public bool BindFilePort(Session ownerSession, int newFileLocalPort, int newRemotePort)
         {
             // Same remote port: the device binding is kept and only the ADB forward is refreshed.
-            if (this.bindPort != newRemotePort)
+            if (this.bindPort == 0 || this.requestedBindPort != newRemotePort)
             {
                 if (bindPort != 0)
                 {   // unbind
@@ -281,6 +283,7 @@ namespace ZALRELIN.Device.Android.Protocols
                 {
                     if (bindPort == 0)
                         bindPort = newRemotePort;
+                    requestedBindPort = newRemotePort;
                     if (connectMode == DeviceConnectionMode.USB)
                     {
                         // Forwards to bindPort, the port the device reported, which may differ
