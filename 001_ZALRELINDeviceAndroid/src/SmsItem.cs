@@ -70,7 +70,7 @@ namespace ZALRELIN.Device.Android
                             {
                                 attachment.Size = node.pdu.m__size;
                             }
-                            smsItem.attachments.ListAdd(attachment);
+                            smsItem.Attachments.ListAdd(attachment);
                             attachment.AcceptChanges();
                         }
                     }
