@@ -112,6 +112,7 @@ namespace ZALRELIN.Device.Android
                     // response and stays as it was.
                     medias.Count = musics.Count + movies.Count;
                     medias.Size = musics.Size + movies.Size;
+                    medias.IsDirtied = false;
                 }
                 // The version advances even when deviceinfo is missing, so a successful but empty
                 // reply still counts as a new sync.
