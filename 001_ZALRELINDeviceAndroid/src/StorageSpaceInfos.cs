@@ -155,7 +155,9 @@ namespace ZALRELIN.Device.Android
                     }
                     // Every directory property below derives from this root. When neither path is
                     // writable, card keeps its previous object, so the root does not change.
-                    ANDROID_DIRECTORY_MNT_HEAD = card.RootPath;
+                    if (!string.IsNullOrEmpty(card.RootPath)) {
+                        ANDROID_DIRECTORY_MNT_HEAD = card.RootPath;
+                    }
                 }
                 ++syncVersion;
                 syncState = SyncState.Succeed;
