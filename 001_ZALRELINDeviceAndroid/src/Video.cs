@@ -229,7 +229,7 @@ namespace ZALRELIN.Device.Android
       if (e.State == IQResponseType.response)
       {
         string extension = System.IO.Path.GetExtension(this.Record.path);
-        string dest = AndroidUtils.PathCombile(AndroidUtils.GetDirectoryName(this.Record.path), System.IO.Path.ChangeExtension(this.Record.name, extension));
+        string dest = AndroidUtils.PathCombile(AndroidUtils.GetDirectoryName(this.Record.path), this.Record.name + extension);
         if (dest != this.Record.path)
         {
           // The path is edited and accepted here so the new path does not leave the item marked as
