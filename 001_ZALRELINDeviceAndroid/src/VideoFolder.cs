@@ -39,6 +39,8 @@ namespace ZALRELIN.Device.Android
         private MediaFolderCategory category;
         private MediaAttributes attrs;
 
+        private static readonly Random idRandom = new Random();
+
         /// <summary>
         /// A bare name with no directory is placed under the movies root: "Trips" becomes the
         /// movies root joined with "Trips". The title is always the last part of the path.
@@ -250,7 +252,10 @@ namespace ZALRELIN.Device.Android
         /// </summary>
         private void OnSaveChanged(object sender, IQResponseEventArgs e)
         {
-            this.Record.id = new Random().Next(1, Int32.MaxValue);
+            lock (idRandom)
+            {
+                this.Record.id = idRandom.Next(1, Int32.MaxValue);
+            }
         }
 
 
