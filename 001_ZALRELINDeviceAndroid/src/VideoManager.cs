@@ -24,6 +24,8 @@ namespace ZALRELIN.Device.Android
 
         private SyncState syncState;
 
+        private Dictionary<String, Video> smartMovies = new Dictionary<string, Video>();
+
         public VideoManager(AndroidDevice device)
         {
             this.device = device;
@@ -128,7 +130,8 @@ namespace ZALRELIN.Device.Android
                 VideoResponse result = args.GetResponse<VideoResponse>();
 
                 Dictionary<int, VideoFolder> folders = new Dictionary<int, VideoFolder>();
-                Dictionary<String, Video> smartMovies = new Dictionary<string, Video>();
+                if (args.IsFirstPage)
+                    smartMovies.Clear();
 
                 // Only folders that exist before the first page are indexed by id here; folders
                 // made on later pages are indexed as they are created.
@@ -237,6 +240,7 @@ namespace ZALRELIN.Device.Android
                         {
                             emulate.Folder.Items.ListAdd(emulate);
                         }
+                        smartMovies.Clear();
 
                         // Runs backwards so RemoveAt does not shift folders still to be checked.
                         // Empty folders that came from the phone are dropped; the system folder is
