@@ -197,7 +197,7 @@ namespace ZALRELIN.Device.Android
                                 this.device.Session.PacketDispatcher.AddHandler(xpath, new ReceivePacketHandler(re.SDwipeCallback));
                                 // The first phase waits for "clearfinish", a "failed" notice, or
                                 // the device going offline. It has no time limit.
-                                while (re.isClearfinished == false && this.device.IsOnline && re.isfailed == false)
+                                while (success && re.isClearfinished == false && this.device.IsOnline && re.isfailed == false)
                                 {
                                     if (this.bCancel)
                                     {
@@ -227,7 +227,7 @@ namespace ZALRELIN.Device.Android
                                 base.OnProgress((int)(FirstStepTime));
                                 // Gives up after 5 storage reads in a row that fail to complete. A
                                 // complete read resets the count to zero.
-                                while (trycount < 5 && (this.device.IsOnline && re.isWipefinished == false && iscancel == false && re.isfailed == false))
+                                while (success && trycount < 5 && (this.device.IsOnline && re.isWipefinished == false && iscancel == false && re.isfailed == false))
                                 {
                                     try
                                     {
