@@ -51,9 +51,8 @@ namespace ZALRELIN.Device.iCloudBackup
 
         IFavoriteFolder IFavoriteFolders.Find(object id)
         {
-            // Throws InvalidCastException unless id is a boxed long; a boxed int does not unbox to
-            // long.
-            return this.Find((long)id);
+            // Accepts any boxed integral id, such as a boxed int or a boxed long.
+            return this.Find(Convert.ToInt64(id));
         }
 
         public IFavoriteFolder Find(long id)
