@@ -115,10 +115,12 @@ namespace ZALRELIN.Device.iCloudBackup
             // BackupDiretoryInfo is dereferenced here before the null check below, so that check
             // never guards this read.
             string path = device.BackupDiretoryInfo.AppVideoPath;
-            // A missing app video path ends the load as Done with no folders, so camera-roll
-            // records are skipped too.
+            // A missing app video path ends the load as Done after loading only the camera-roll
+            // records.
             if (path == null || !Directory.Exists(path))
             {
+                device.BackupDiretoryInfo.UpdatePBRecord();
+                LoadCameraRollVideo();
                 this.syncState = SyncState.Done;
                 return true;
             }
