@@ -236,12 +236,14 @@ namespace Syromex.Multimedia.Converter
             }
 
             // Exceptions from the client are caught and logged so they cannot unwind back into
-            // native code. The client's return value is ignored here.
+            // native code. A client return value of 1 stops the conversion.
             try
             {
                 if (this.Progress != null)
                 {
                     int res = this.Progress.OnProgress(step, percent, 100);
+                    if (res == 1)
+                        Stop();
                 }
             }
             catch(Exception)
