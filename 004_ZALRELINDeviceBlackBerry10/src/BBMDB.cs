@@ -566,7 +566,10 @@ namespace ZALRELIN.Device.BlackBerry10
                             // Files in the share folder are copied under their suggested name
                             // before use, overwriting an existing copy.
                             attachPath = Path.Combine(filesDir, GetCopyFileName(attach.FileName, filePath));
-                            File.Copy(filePath, attachPath, true);
+                            if (attachPath != filePath)
+                            {
+                                File.Copy(filePath, attachPath, true);
+                            }
                         }
                     }
                     else
