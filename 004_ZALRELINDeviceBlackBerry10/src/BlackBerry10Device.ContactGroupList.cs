@@ -123,7 +123,7 @@ namespace ZALRELIN.Device.BlackBerry10 {
 
 		public MobileSyncSupports SyncSupports
 		{
-			get { return MobileSyncSupports.ReadOnly | MobileSyncSupports.ReadWrite; }
+			get { return MobileSyncSupports.ReadOnly; }
 		}
 
 		void IContactGroupList.RemoveAt(int index)
