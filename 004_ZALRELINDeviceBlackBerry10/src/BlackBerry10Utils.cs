@@ -29,11 +29,12 @@ namespace ZALRELIN.Device.BlackBerry10
 			if (string.IsNullOrEmpty(path))
 			{
 				// Falls back to the "documents" directory beside dirPath. A missing directory
-				// makes GetFiles throw instead of returning empty.
+				// yields no files.
 				string documentsPath = Path.Combine(Path.GetDirectoryName(dirPath), "documents");
 				List<FileInfo> documentFiles = new List<FileInfo>();
 				DirectoryInfo documentsInfo = new DirectoryInfo(documentsPath);
-				documentFiles.AddRange(documentsInfo.GetFiles("*", SearchOption.AllDirectories));
+				if (documentsInfo.Exists)
+					documentFiles.AddRange(documentsInfo.GetFiles("*", SearchOption.AllDirectories));
 				// An empty dirPath makes the helper copy a renamed file next to where it was
 				// found.
 				path = FindFile(documentFiles.ToArray(), string.Empty, fileName);
