@@ -220,6 +220,7 @@ namespace ZALRELIN.Device.BlackBerry10
 			}
 
 			List<CalendarDBItem> calendarDBList = QueryCalendarList();
+			List<int> loadedAccountIds = new List<int>();
 			foreach (CalendarDBItem item in calendarDBList)
 			{
 				//handle calendars
@@ -234,6 +235,11 @@ namespace ZALRELIN.Device.BlackBerry10
 				calendarList.Add(calendar);
 
 				//handle events
+				if (loadedAccountIds.Contains(calendar.AccountId))
+				{
+					continue;
+				}
+				loadedAccountIds.Add(calendar.AccountId);
 				List<EventDBItem> eventDBList = QueryEventsById(calendar.AccountId);
 				foreach (EventDBItem source in eventDBList)
 				{
