@@ -56,8 +56,8 @@ namespace ZALRELIN.Device.BlackBerry10
 
 		public MobileSyncSupports SyncSupports
 		{
-			// Save is advertised here even though both Save overloads throw NotSupportedException.
-			get { return MobileSyncSupports.Load | MobileSyncSupports.Save; }
+			// Save is not advertised here because both Save overloads throw NotSupportedException.
+			get { return MobileSyncSupports.Load; }
 		}
 
 		public ICallItem Add(string number, DateTime time, TimeSpan duration, CallType calltype)
