@@ -32,7 +32,14 @@ namespace ZALRELIN.Device.BlackBerry10
 
 		public IAsyncTask Load(int pageSize, SyncPageReadHandler pageCompleted, SyncCompletedHandler completed, object userState)
 		{
-			LoadContactDBTask loadTask = new LoadContactDBTask(this, this.unZipPath, device.BBVersion, completed, userState);
+			SyncCompletedHandler handler = this.OnLoadContacts;
+			if (completed != null)
+			{
+				handler += completed;
+			}
+			LoadContactDBTask loadTask = new LoadContactDBTask(this, this.unZipPath, device.BBVersion, handler, userState);
+			this.loadTask = loadTask;
+			this.syncState = SyncState.Loading;
 			loadTask.Start();
 			return loadTask;
 		}
@@ -60,7 +67,7 @@ namespace ZALRELIN.Device.BlackBerry10
 				IAsyncTask taskNew = this.Load(null, null);
 				return taskNew.WaitDone();
 			}
-			return WaitResult;
+			return true;
 		}
 
 		internal void Reset()
