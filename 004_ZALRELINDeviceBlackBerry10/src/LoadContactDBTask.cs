@@ -131,8 +131,8 @@ namespace ZALRELIN.Device.BlackBerry10
             public List<Contact> GetContacts()
             {
                 List<Contact> contacts = new List<Contact>();
-                // Errors while reading are swallowed. The contacts converted before the error are
-                // still returned, so a failure can yield a partial list.
+                // Errors while reading are swallowed. A contact that fails to convert is skipped on
+                // its own and the rest still load, so a failure can yield a partial list.
                 try
                 {
                     System.Data.DataRowCollection drcontacts = SqliteMethods.GetDatarows
@@ -141,8 +141,13 @@ namespace ZALRELIN.Device.BlackBerry10
                     {
                         foreach (System.Data.DataRow dr in drcontacts)
                         {
-                            Contact contact = ConvertToContact(dr);
-                            contacts.Add(contact);
+                            try
+                            {
+                                Contact contact = ConvertToContact(dr);
+                                contacts.Add(contact);
+                            }
+                            catch (Exception)
+                            { }
                         }
                     }
                 }
@@ -312,6 +317,10 @@ namespace ZALRELIN.Device.BlackBerry10
                             case PropertyKind.phone:
                                 Contact.NormalProperty phoneItem = ConvertToNormalItem<Contact.NormalProperty>(dr, kind);
                                 contact.PhoneNumbers.Add(phoneItem);
+                                break;
+                            case PropertyKind.fax:
+                                Contact.NormalProperty faxItem = ConvertToNormalItem<Contact.NormalProperty>(dr, kind);
+                                contact.PhoneNumbers.Add(faxItem);
                                 break;
                             case PropertyKind.email:
                                 Contact.NormalProperty emailItem = ConvertToNormalItem<Contact.NormalProperty>(dr, kind);
