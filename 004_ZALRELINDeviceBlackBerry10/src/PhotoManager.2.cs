@@ -361,7 +361,7 @@ namespace ZALRELIN.Device.BlackBerry10
                 this.uid = uid;
                 this.mediaType = mediaType;
                 this.addedTime = createTime;
-                this.modifiedTime = default(DateTime);
+                this.modifiedTime = modifiedTime;
                 this.longitude = double.PositiveInfinity;
                 this.latitude = double.PositiveInfinity;
             }
@@ -403,7 +403,7 @@ namespace ZALRELIN.Device.BlackBerry10
         {
             Record.id = photoInfo.Id;
             Record.addedTime = photoInfo.CreateTime;
-            Record.extension = System.IO.Path.GetExtension(photoInfo.Path).TrimStart('.');
+            Record.extension = (System.IO.Path.GetExtension(photoInfo.Path) ?? String.Empty).TrimStart('.');
             Record.title = photoInfo.Title;
             Record.filename = System.IO.Path.GetFileName(photoInfo.Path);
             Record.storeMedium = StoreMedium.Device;
@@ -846,12 +846,32 @@ namespace ZALRELIN.Device.BlackBerry10
         {
             foreach (ISmsThread thread in this)
             {
-                if (thread.Numbers == numbers)
+                if (NumbersEqual(thread.Numbers, numbers))
                 {
                     return thread;
                 }
             }
             return null;
+        }
+
+        private static bool NumbersEqual(string[] a, string[] b)
+        {
+            if (a == b)
+            {
+                return true;
+            }
+            if (a == null || b == null || a.Length != b.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < a.Length; i++)
+            {
+                if (a[i] != b[i])
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         #endregion
