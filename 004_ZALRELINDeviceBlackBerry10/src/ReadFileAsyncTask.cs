@@ -41,11 +41,11 @@ namespace ZALRELIN.Device.BlackBerry10 {
             get { throw new NotImplementedException(); }
         }
 
-        public bool WaitDone() {
+        public override bool WaitDone() {
             try {
                 int readSize = 0;
                 long currSize = 0;
-                using (FileStream fs = File.Open(path, FileMode.Open)) {
+                using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                     byte[] buffer = new byte[81960];
                     while (!this.IsCancelled && (readSize = fs.Read(buffer, 0, buffer.Length)) > 0) {
                         stream.Write(buffer, 0, readSize);
@@ -59,8 +59,9 @@ namespace ZALRELIN.Device.BlackBerry10 {
                 }
             } catch (Exception ex) {
                 Trace.WriteLine(ex);
+                return false;
             }
-            // Returns true even after an error or a cancel. The exception is only traced.
+            // Returns true even after a cancel. An error is traced and returns false.
             return true;
         }
 
