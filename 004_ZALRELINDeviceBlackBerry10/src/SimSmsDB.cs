@@ -213,19 +213,21 @@ namespace ZALRELIN.Device.BlackBerry10 {
                 switch (smsItem.folderId) {
                     case (int)SmsFolderID.Inbox:
                         result.SendState = SmsSendState.Received;
-                        // Read state is only taken from inbox rows (status 1). Other folders leave
-                        // Read false, so outbox, sent and draft messages count as unread in the
-                        // thread totals.
+                        // Read state is only taken from inbox rows (status 1). Outbox, sent and
+                        // draft messages are the user's own, so they are marked read.
                         result.Read = (smsItem.status == 1);
                         break;
                     case (int)SmsFolderID.Outbox:
                         result.SendState = SmsSendState.NotSend;
+                        result.Read = true;
                         break;
                     case (int)SmsFolderID.Sent:
                         result.SendState = SmsSendState.Success;
+                        result.Read = true;
                         break;
                     case (int)SmsFolderID.Draft:
                         result.SendState = SmsSendState.Draft;
+                        result.Read = true;
                         break;
                 }
 
