@@ -34,13 +34,13 @@ namespace ZALRELIN.Device.BlackBerry10
 
             /// <summary>
             /// Defaults are set here because the path constructor fills only the file fields; type
-            /// and category stay at their Music values.
+            /// and category stay at their Video values.
             /// </summary>
             public Size Resolution = new Size();
             public string mimeType = String.Empty;
             public StoreMedium storeMedium = StoreMedium.Phone;
-            public MediaType type = MediaType.Music;
-            public MediaCategoryType category = MediaCategoryType.Music;
+            public MediaType type = MediaType.Video;
+            public MediaCategoryType category = MediaCategoryType.Video;
 
             public VideoRecord()
             {
