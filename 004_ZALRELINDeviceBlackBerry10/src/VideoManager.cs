@@ -84,7 +84,7 @@ namespace ZALRELIN.Device.BlackBerry10
 
         public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.ReadWrite; }
+            get { return MobileSyncMethods.Read; }
         }
 
         #endregion
