@@ -242,10 +242,16 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions from handlers or OnExecute are only traced, so callers learn of
-                    // failure through SyncResult.
+                    // Exceptions from handlers or OnExecute are traced; a task not yet completed
+                    // ends as Failure with the message in ErrorText, so waiters are released.
                     Trace.WriteLine("AsyncExecuteTask execute exception: " + ex.Message);
                     Trace.Write(ex.StackTrace);
+                    if (!this.isCompleted)
+                    {
+                        this.syncResult = SyncResult.Failure;
+                        this.errorText = ex.Message;
+                    }
+                    FireComplete();
                 }
 
             }
@@ -327,6 +333,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         /// <param name="userState"></param>
         protected void OnProgress(int percent, object userState)
         {
+            this.progressPercentage = percent;
             CancelableProgressChangedEventArgs e = new CancelableProgressChangedEventArgs(percent, userState);
             
             this.OnProgress(e);
