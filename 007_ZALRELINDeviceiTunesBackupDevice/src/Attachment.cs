@@ -82,7 +82,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			{
 				// Once Path is set to another file, a new file stream is opened on every read and
 				// the caller must close it.
-				if (path != attachmentDBItem.location)
+				if (path != null && (attachmentDBItem == null || path != attachmentDBItem.location))
 				{
 					return File.OpenRead(path);
 				}
@@ -219,6 +219,13 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 				if (originAttaStream == null)
 				{
 					Stream attachmentStream = AttachmentStream;
+					if (attachmentStream != null && attachmentStream != originAttaStream)
+					{
+						using (attachmentStream)
+						{
+							return attachmentStream.Length;
+						}
+					}
 				}
 				if (originAttaStream == null)
 				{
