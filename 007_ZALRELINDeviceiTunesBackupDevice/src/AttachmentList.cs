@@ -89,9 +89,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			foreach (IAttachment item in (IEnumerable<IAttachment>)this)
 			{
-				// Ids are compared as object references, so boxed ids with the same value do not
+				// Ids are compared by value, so boxed ids with the same value
 				// match.
-				if (((IObjectIdKeyDataItem)item).Id == id)
+				if (object.Equals(((IObjectIdKeyDataItem)item).Id, id))
 				{
 					return item;
 				}
