@@ -95,8 +95,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice.Common
 
             SmartSetString(node, "first name", this.name.First);
             SmartSetString(node, "last name", this.name.Last);
-            node.TrySetNotNullString("last name yomi", this.familyPronunciation);
-            node.TrySetNotNullString("first name yomi", this.givenPronunciation);
+            SmartSetString(node, "last name yomi", this.familyPronunciation);
+            SmartSetString(node, "first name yomi", this.givenPronunciation);
             node.TrySetString("middle name", this.name.Middle);
 
             // A null picture removes the image from the device record rather than leaving the old
