@@ -376,8 +376,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                             break;
                     }
 
-                    // Conversion errors are only written to Debug, so a failure returns the
-                    // contacts converted so far and the load still counts as succeeded.
+                    // Conversion errors are written to Debug and rethrown, so OnExecute
+                    // reports the load as Failed.
                     List<Contact> contacts = new List<Contact>();
                     try
                     {
@@ -401,6 +401,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     catch (Exception ex)
                     {
                         Debug.WriteLine("Get Contacts: " + ex.Message);
+                        throw;
                     }
 
                     return contacts;
@@ -536,7 +537,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     catch (Exception ex)
                     {
                         Loger.WriteLine(ex.Message, LogerLevel.Error);
-                        // Unlike GetContacts, a failure here is rethrown, which makes OnExecute
+                        // As in GetContacts, a failure here is rethrown, which makes OnExecute
                         // report Failed and set Aborted.
                         throw (ex);
                     }
@@ -969,12 +970,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                                 // dates read so far.
                                 if (row["value"] != DBNull.Value)
                                 {
-                                    // The value is read as a 32-bit float before being truncated
-                                    // to whole seconds since 2001. Near 5e8 seconds a float step
-                                    // is 32, so the time is rounded to a 32-second grid. Reading
-                                    // it as Int64 directly, as createTime does, would keep every
-                                    // second.
-                                    Single result = Convert.ToSingle(row["value"]);
+                                    // The value is read as a double before being truncated
+                                    // to whole seconds since 2001, so every second is kept.
+                                    Double result = Convert.ToDouble(row["value"]);
                                     DateTime time = IOSUtils.DateTimeFrom2001((long)result);
                                     var Label = IOSUtils.SafeGetStr(row, "label");
                                     int uid = IOSUtils.SafeGetInt(row, "identifier");
@@ -1262,9 +1260,9 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     //date of birthday
                     if (row["Birthday"] != DBNull.Value)
                     {
-                        // Same float round trip as SetContactDates. The birthday is rounded to the
-                        // float's precision before conversion.
-                        Single result = Convert.ToSingle(row["Birthday"]);
+                        // Same double read as SetContactDates. The birthday is truncated to whole
+                        // seconds before conversion.
+                        Double result = Convert.ToDouble(row["Birthday"]);
                         DateTime time = IOSUtils.DateTimeFrom2001((long)result);
                         var tmp = item.Dates.Add(DORLAVIO.Localization.ML.GetText("INF_Birthday", "Birthday"), time);
                         item.Record.hasBirthday = true;
