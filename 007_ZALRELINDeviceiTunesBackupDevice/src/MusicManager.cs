@@ -154,8 +154,10 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         protected override bool OnLoad(AsyncTask task, object userState)
         {
             // Clears the shared playlist summaries before a reload so entries are not duplicated.
-            // TransferPlaylistIds and this.playlists are not cleared.
+            // TransferPlaylistIds and this.playlists are also reset.
             this.musicList.ListClear();
+            this.playlists = new Playlists(this);
+            BackupDiretoryManager.TransferPlaylistIds.Clear();
             BackupDiretoryManager.PlayList.Clear();
 
 
@@ -174,6 +176,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 
                 // The stream stays open after loading and blocks other opens of the file until
                 // DisposeStream runs, on failure or on DisConnect.
+                this.DisposeStream();
                 this.musicFileStream = File.Open(musicFilePath, FileMode.Open, FileAccess.Read, FileShare.None);
                 iTunesLibrary library = iTunesLibrary.FromStream(this.musicFileStream);
 
@@ -195,6 +198,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                     foreach (Track obj in library.Tracks)
                     {
                         string path = obj.Path;
+                        if (string.IsNullOrEmpty(path)) continue;
 
                         string pathExtension = System.IO.Path.GetExtension(path).Replace(".", string.Empty).ToLower();
                         // A track is kept if its media kind is 1, it is in the Music playlist, or
