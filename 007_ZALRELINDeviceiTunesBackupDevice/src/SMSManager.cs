@@ -45,7 +45,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		{
 			get
 			{
-				return SmsCapacitabilities.Sync | SmsCapacitabilities.Add | SmsCapacitabilities.Remove | SmsCapacitabilities.Clear | SmsCapacitabilities.SmsChanged | SmsCapacitabilities.Send;
+				return SmsCapacitabilities.Sync | SmsCapacitabilities.Clear;
 			}
 		}
 
