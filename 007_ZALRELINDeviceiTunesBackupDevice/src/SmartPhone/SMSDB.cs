@@ -397,7 +397,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             + "     from [chat_message_join] group by [chat_message_join].[chat_id] "
             + " ) [lastmsgidt]"
             + "       on [lastmsgidt].[chatid] = [chat].[ROWID] " 
-            +" where [chat].[chat] = @groupid " ;
+            +" where [chat].[ROWID] = @groupid " ;
 
             public const string SMSThreadItemsQuerySql = ""
             + "select [message_id] as [msgid] from [chat_message_join] where [chat_message_join].[chat_id] = @groupid";
@@ -1275,7 +1275,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice.SmartPhone
             + " (SELECT ROWID FROM msg_group) GROUP BY group_id) "
             + "AND group_id in (SELECT ROWID FROM msg_group) "
             + "GROUP BY group_id) c "
-            + "ON a.aid = b.bid AND a.aid = c.cid  where groupRecord.[ROWID] = @id";
+            + "ON a.aid = b.bid AND a.aid = c.cid  where a.aid = @id";
 
             /// <summary>
             /// Lists madrid_chat entries that have no messages at all, both group chats by room
