@@ -167,8 +167,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 		}
 
 		/// <summary>
-		/// The contact name and id found here are never written to the record, so DisplayName stays
-		/// unset for threads built this way.
+		/// The contact name found here is written to the record as DisplayName; the contact id is not
+		/// kept on the record.
 		/// </summary>
 		internal SmsThread(SMSManager owner, int id, string number, int contactId, string name, string content, DateTime time, bool isAllThread)
 		{
@@ -193,6 +193,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 			{
 				number
 			};
+			Record.displayName = text;
 		}
 
 		public override void AcceptChanges()
