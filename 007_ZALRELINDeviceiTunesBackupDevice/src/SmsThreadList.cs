@@ -34,6 +34,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
 				threads.ListClear();
 				if (threads.owner.Device.IsMusicMode)
 				{
+					threads.SyncState = SyncState.Loaded;
 					return true;
 				}
 				try
