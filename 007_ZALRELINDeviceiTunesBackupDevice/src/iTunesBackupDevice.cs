@@ -232,6 +232,7 @@ namespace ZALRELIN.Device.iTunesBackupDevice
             // The result of Start is ignored; the caller learns about failure only through the
             // task itself.
             AsyncTask task = new AsyncTask(this.ConnectWork, null, callback, state);
+            this.curTask = task;
             bool success = task.Start();
             return task;
         }
