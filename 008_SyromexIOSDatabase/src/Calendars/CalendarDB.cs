@@ -402,10 +402,10 @@ namespace Syromex.IOSDatabase.Calendars
                         long locationID = InsertLocationTable(itemDBID, calendarEvent);
                         if (locationID > 0)
                         {
-                            // The format string uses only the first argument, so the row updated
-                            // is the one whose ROWID equals locationID. itemDBID is passed but
+                            // The format string uses only the second argument, so the row updated
+                            // is the one whose ROWID equals itemDBID. locationID is passed but
                             // never used.
-                            DataTable updateRet = sqliteHelper.ExecuteQuery(string.Format("update CalendarItem set external_tracking_status=5 where ROWID=({0})", locationID, itemDBID));
+                            DataTable updateRet = sqliteHelper.ExecuteQuery(string.Format("update CalendarItem set external_tracking_status=5 where ROWID=({1})", locationID, itemDBID));
                         }
                         #endregion
 
