@@ -103,7 +103,7 @@ namespace Syromex.IOSDatabase.Calendars
                     {
                         repeat = CalendarEventRepeatType.Fortnightly;
                     }
-                    else if (specifier == "SU,MO,TU,WE,TH,FR,SA")
+                    else if (specifier == "MO,TU,WE,TH,FR")
                     {
                         repeat = CalendarEventRepeatType.WeekDays;
                     }
@@ -209,10 +209,11 @@ namespace Syromex.IOSDatabase.Calendars
                     frequencyValue = 1;
                     break;
                 // Fortnightly maps back to weekly frequency 2, so the interval has to be stored
-                // separately for it to round-trip. WeekDays falls to the default of 0 here, unlike
-                // in the string mapping below.
+                // separately for it to round-trip. WeekDays also maps to weekly frequency 2, as in
+                // the string mapping below.
                 case CalendarEventRepeatType.Weekly:
                 case CalendarEventRepeatType.Fortnightly:
+                case CalendarEventRepeatType.WeekDays:
                     frequencyValue = 2;
                     break;
                 case CalendarEventRepeatType.Monthly:
