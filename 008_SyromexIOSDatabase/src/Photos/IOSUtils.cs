@@ -548,7 +548,7 @@ namespace Syromex.IOSDatabase.Photos
         {
             // Shift counts are reduced modulo 32.
             nBits %= 32;
-            return (((value) << nBits) | ((value) >> (32 - nBits)));
+            return (int)(((uint)value << nBits) | ((uint)value >> (32 - nBits)));
         }
 
         /// <summary>
