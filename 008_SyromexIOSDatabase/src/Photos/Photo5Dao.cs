@@ -23,7 +23,7 @@ namespace Syromex.IOSDatabase.Photos
 		/// 获取ios5&6.1 libray的图片大小
 		/// param:assettype all albumkind(camera|stream|library) photo:256|video:1536|screenshot:256
 		/// </summary>
-		private const string SFromLibrarySizeSQL = "select sum(ZORIGINALFILESIZE) as size from [ZADDITIONALASSETATTRIBUTES] left join [ZGENERICASSET] where [ZGENERICASSET].[ZSAVEDASSETTYPE] = @assettype";
+		private const string SFromLibrarySizeSQL = "select sum(ZORIGINALFILESIZE) as size from [ZADDITIONALASSETATTRIBUTES] left join [ZGENERICASSET] on [ZADDITIONALASSETATTRIBUTES].[ZASSET] = [ZGENERICASSET].[Z_PK] where [ZGENERICASSET].[ZSAVEDASSETTYPE] = @assettype";
 		private const string SAlbumFieldSQL = "select [Z_PK] as [id] ,[ZKIND] as [kind],[ZCACHEDCOUNT] as [photocount],[ZTITLE] as [title],  [ZKEYASSET] as [keyphoto], [ZUUID] as [uid] ";
 		private const string SAlbumSQL = "select [Z_PK] as [id] ,[ZKIND] as [kind],[ZCACHEDCOUNT] as [photocount],[ZTITLE] as [title],  [ZKEYASSET] as [keyphoto], [ZUUID] as [uid] from [ZGENERICALBUM] ";
 		/// <summary>
@@ -63,6 +63,11 @@ namespace Syromex.IOSDatabase.Photos
 		private const string SDeleteAlbumPathSQLOS71 = "delete from [Z_11ASSETS] where [Z_11ASSETS].[Z_17ASSETS] = @id";
 		private const string SDeleteAlbumPathSQLOS7Dot2 = "delete from [Z_16ASSETS] where [Z_16ASSETS].[Z_23ASSETS] = @id";
 		private const string SDeleteAlbumPathSQLOS73 = "delete from [Z_{0}ASSETS] where [Z_{1}ASSETS] = @id";
+		private const string SDeleteAlbumLinksSQL = "delete from [Z_6ASSETS] where [Z_6ASSETS].[Z_6ALBUMS] = @id";
+		private const string SDeleteAlbumLinksSQLOS7 = "delete from [Z_8ASSETS] where [Z_8ASSETS].[Z_8ALBUMS] = @id";
+		private const string SDeleteAlbumLinksSQLOS71 = "delete from [Z_11ASSETS] where [Z_11ASSETS].[Z_11ALBUMS] = @id";
+		private const string SDeleteAlbumLinksSQLOS7Dot2 = "delete from [Z_16ASSETS] where [Z_16ASSETS].[Z_16ALBUMS] = @id";
+		private const string SDeleteAlbumLinksSQLOS73 = "delete from [Z_{0}ASSETS] where [Z_{0}ALBUMS] = @id";
 
 		private const string SDeletePhotoFromAlbumPathSQL = "delete from [Z_6ASSETS] where [Z_6ASSETS].[Z_11ASSETS] = @photoid and [Z_6ASSETS].[Z_6ALBUMS] = @albumid";
 		private const string SDeletePhotoFromAlbumPathSQLOS7 = "delete from [Z_8ASSETS] where [Z_8ASSETS].[Z_14ASSETS] = @photoid and [Z_8ASSETS].[Z_8ALBUMS] = @albumid";
@@ -377,28 +382,28 @@ namespace Syromex.IOSDatabase.Photos
 			if(osVersion.Major == 5)
 			{
 				sqls = new string[]{
-					SDeleteAlbumPathSQL,
+					SDeleteAlbumLinksSQL,
 					SDeleteAlbumSQL
 				};
 			}
 			else if(osVersion.Major == 6)
 			{
 				sqls = new string[]{
-					SDeleteAlbumPathSQLOS7,
+					SDeleteAlbumLinksSQLOS7,
 					SDeleteAlbumSQL
 				};
 			}
 			else if(osVersion.Major == 7)
 			{
 				sqls = new string[]{
-					SDeleteAlbumPathSQLOS71,
+					SDeleteAlbumLinksSQLOS71,
 					SDeleteAlbumSQL
 				};
 			}
 			else if(osVersion.Major == 8)
 			{
 				sqls = new string[]{
-					SDeleteAlbumPathSQLOS7Dot2,
+					SDeleteAlbumLinksSQLOS7Dot2,
 					SDeleteAlbumSQL
 				};
 			}
@@ -407,7 +412,7 @@ namespace Syromex.IOSDatabase.Photos
 				PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
 				PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
 				sqls = new string[]{
-					string.Format(SDeleteAlbumPathSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23)),
+					string.Format(SDeleteAlbumLinksSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23)),
 					SDeleteAlbumSQL
 				};
 			}
@@ -472,7 +477,7 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				parameter = new SqliteParameter("uid", uid.ToString());
+				parameter = new SqliteParameter("uid", ConvertUid(uid.ToByteArray()));
 			}
 			SqliteParameter[][] parameters = new SqliteParameter[][]{		
 				new SqliteParameter[]{
@@ -639,7 +644,7 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				parameter = new SqliteParameter("uid", uid.ToString());
+				parameter = new SqliteParameter("uid", ConvertUid(uid.ToByteArray()));
 			}
 			SqliteParameter[][] parameters = new SqliteParameter[][]{		
 				new SqliteParameter[]{
