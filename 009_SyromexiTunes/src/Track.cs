@@ -162,7 +162,7 @@ namespace Syromex.iTunes
         {
             // The stream wraps the existing header array, so writes land in it directly and cannot
             // grow it; writing past its end fails.
-            MemoryStream ms = new MemoryStream(this.data.Header);
+            MemoryStream ms = new MemoryStream(this.data.Header, 0, this.data.Header.Length, true, true);
             try
             {
                 // srcOffset is a byte position inside the header, not inside the source buffer.
