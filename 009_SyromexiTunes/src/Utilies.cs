@@ -294,10 +294,10 @@ namespace Syromex.iTunes
             if (seconds == 0)
                 return DateTime.MinValue;
 
-            // The product is computed in long arithmetic, so it wraps on overflow and this
-            // comparison never catches it.
-            if ((1000L * seconds * 10000L) > long.MaxValue ||
-                (1000L * seconds * 10000L) < long.MinValue)
+            // The limit is compared by dividing, so the tick product is never computed and cannot
+            // wrap.
+            if (seconds > long.MaxValue / 10000000L ||
+                seconds < long.MinValue / 10000000L)
             {
                 System.Diagnostics.Debug.WriteLine("SmartInfo data overflow.");
                 return DateTime.MinValue;
@@ -313,7 +313,7 @@ namespace Syromex.iTunes
             }
             catch (Exception)
             {
-                return dt.AddSeconds((double)seconds);
+                return DateTime.MinValue;
             }
         }
 
@@ -344,8 +344,8 @@ namespace Syromex.iTunes
             if (seconds == 0)
                 return DateTime.MinValue;
 
-            if ((1000L * seconds * 10000L) > long.MaxValue ||
-                (1000L * seconds * 10000L) < long.MinValue)
+            if (seconds > long.MaxValue / 10000000L ||
+                seconds < long.MinValue / 10000000L)
             {
                 System.Diagnostics.Debug.WriteLine("SmartInfo data overflow.");
                 return DateTime.MinValue;
@@ -392,8 +392,8 @@ namespace Syromex.iTunes
                 if (seconds == 0)
                     return DateTime.MinValue;
 
-                if ((1000L * seconds * 10000L) > long.MaxValue ||
-                    (1000L * seconds * 10000L) < long.MinValue)
+                if (seconds > long.MaxValue / 10000000L ||
+                    seconds < long.MinValue / 10000000L)
                 {
                     System.Diagnostics.Debug.WriteLine("SmartInfo data overflow.");
                     return DateTime.MinValue;
