@@ -18,8 +18,8 @@ namespace ZALRELIN.Device.Backup
 
         private AppManager owner;
         /// <summary>
-        /// Ids come from this counter, which starts at 0 each session and is not rebuilt from
-        /// loaded records, so new ids can repeat ones loaded from Apps.list.
+        /// Ids come from this counter, which starts at 0 each session and is raised past the ids
+        /// of records loaded from Apps.list, so new ids do not repeat loaded ones.
         /// </summary>
         private int maxId;
 
@@ -53,6 +53,8 @@ namespace ZALRELIN.Device.Backup
                 foreach (AppRecord cl in content.Applications)
                 {
                     AppItem item = new AppItem(owner, cl);
+                    if (item.Id > maxId)
+                        maxId = (int)item.Id;
                     ListAdd(item);
                     // Items just loaded are marked unchanged, so they are not treated as pending
                     // edits.
