@@ -56,6 +56,10 @@ namespace ZALRELIN.Device.Backup.Archive
                 device.Dispose();
                 device = null;
             }
+            else
+            {
+                fileInfo.Delete();
+            }
         }
 
         public IMobileDevice Device
