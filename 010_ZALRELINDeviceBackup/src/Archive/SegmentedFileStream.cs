@@ -140,7 +140,7 @@ namespace ZALRELIN.Device.Backup.Archive
                 zipLetter = extension[0];
             }
 
-            string segmentPattern = Path.ChangeExtension(fileInfo.Name, null) + "." + zipLetter + new string('?', extension.Length - 1);
+            string segmentPattern = Path.ChangeExtension(fileInfo.Name, null) + "." + zipLetter + new string('?', Math.Max(extension.Length - 1, 0));
             return directoryInfo.GetFiles(segmentPattern, SearchOption.TopDirectoryOnly);
         }
 
@@ -227,6 +227,7 @@ namespace ZALRELIN.Device.Backup.Archive
                     {
                         fi.Delete();
                     }
+                    this.fileMode = FileMode.Create;
                     break;
                 case FileMode.CreateNew:
                     if (segments.Length > 0)
