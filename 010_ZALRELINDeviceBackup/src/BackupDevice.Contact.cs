@@ -36,6 +36,7 @@ namespace ZALRELIN.Device.Backup
                     // contacts are not reported as pending changes on the next save.
                     Contact item = new Contact(owner, record);
                     ListAdd(item);
+                    maxId = Math.Max(maxId, item.Id);
                     item.AcceptChanges();
                 }
                 return true;
@@ -65,8 +66,8 @@ namespace ZALRELIN.Device.Backup
         public Contact Add()
         {
             Contact item = new Contact(owner);
-            // Ids come from a pre-increment, so the first contact added gets 1. Loading never
-            // raises maxId, so a new id can equal the id of a loaded contact.
+            // Ids come from a pre-increment, so the first contact added gets 1. Loading raises
+            // maxId to the highest loaded id, so a new id does not repeat a loaded one.
             item.Id = ++maxId;
             Add(item);
             
@@ -150,10 +151,12 @@ namespace ZALRELIN.Device.Backup
         }
 
         /// <summary>
-        /// This load does not clear the list first, so calling it twice adds every group twice.
+        /// Clears the list before reading, so a reload replaces the contents rather than appending.
         /// </summary>
         protected override bool OnLoad(AsyncTask task, object userState)
         {
+            ListClear();
+
             Serialization.GroupContent dic = owner.Device.FileManager.LoadPList<Serialization.GroupContent>(GroupListName);
             if (dic != null)
             {
@@ -161,6 +164,7 @@ namespace ZALRELIN.Device.Backup
                 {
                     ContactGroup item = new ContactGroup(owner, record);
                     ListAdd(item);
+                    maxId = Math.Max(maxId, item.Id);
                     item.AcceptChanges();
                 }
                 return true;
@@ -347,7 +351,9 @@ namespace ZALRELIN.Device.Backup
 
         protected override bool OnLoad(AsyncTask task, object userState)
         {
-            // This load does not clear the list first, so a second load adds every label again.
+            // Existing entries are removed first, so a second load replaces the labels.
+            Clear();
+
             Serialization.LabelContent dic = (Serialization.LabelContent)owner.Device.FileManager.LoadPList(LabelListName, typeof(Serialization.LabelContent));
 
             if (dic != null)
@@ -531,10 +537,12 @@ namespace ZALRELIN.Device.Backup
         }
 
         /// <summary>
-        /// This load does not clear the list first, so repeated loads add every account again.
+        /// Existing entries are removed first, so repeated loads replace the accounts.
         /// </summary>
         protected override bool OnLoad(AsyncTask task, object userState)
         {
+            Clear();
+
             Serialization.AccountContent dic = owner.Device.FileManager.LoadPList<Serialization.AccountContent>(AccountListName);
             if (dic != null)
             {
