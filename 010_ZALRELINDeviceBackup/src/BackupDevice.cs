@@ -204,6 +204,7 @@ namespace ZALRELIN.Device.Backup
 							this.curTask = null;
 							OnConnectStepChanged(new ConnectionStepChangedEventArgs(ConnectionStep.Ready));
 							this.status = DeviceConnectionStatus.Connected;
+							this.OnConnected(EventArgs.Empty);
 						}
 						else
 						{
@@ -220,6 +221,7 @@ namespace ZALRELIN.Device.Backup
                         if (!archive.Exists)
                         {
                             this.status = DeviceConnectionStatus.Connected;
+                            this.OnConnected(EventArgs.Empty);
                             return true;
                         }
 						else
