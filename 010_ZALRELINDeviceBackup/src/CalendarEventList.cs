@@ -40,6 +40,7 @@ namespace ZALRELIN.Device.Backup
 				{
 					CalendarEvent record = new CalendarEvent(this.owner, item);
 					this.ListAdd(record);
+					if (record.Id > this.maxId) this.maxId = record.Id;
 					// Marks loaded events unchanged so they are not treated as edits.
 					record.AcceptChanges();
 				}
@@ -52,8 +53,7 @@ namespace ZALRELIN.Device.Backup
 		public ICalendarEvent Add()
 		{
 			CalendarEvent record = new CalendarEvent(this.owner);
-			// maxId begins at 0 and ignores loaded events, so a new id can match an existing
-			// event's id after a load.
+			// maxId holds the highest id seen, including loaded events, so a new id is unique.
 			record.Id = ++this.maxId;
 			this.Add(record);
 			return record;
