@@ -41,6 +41,10 @@ namespace ZALRELIN.Device.Backup
 				{
 					Calendar record = new Calendar(this.owner, item);
 					this.ListAdd(record);
+					if (record.Id > this.maxId)
+					{
+						this.maxId = record.Id;
+					}
 					// Loaded items start unchanged so they are not seen as new edits.
 					record.AcceptChanges();
 				}
@@ -53,8 +57,7 @@ namespace ZALRELIN.Device.Backup
 		public ICalendar Add()
 		{
 			Calendar record = new Calendar(this.owner);
-			// maxId starts at 0 and is not raised by OnLoad, so after a load the first new id is 1
-			// and may match a loaded calendar's id.
+			// maxId is raised by OnLoad to the highest loaded id, so a new id follows the loaded ones.
 			record.Id = ++this.maxId;
 			this.Add(record);
 			return record;
