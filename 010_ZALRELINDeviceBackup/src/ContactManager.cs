@@ -81,7 +81,10 @@ namespace ZALRELIN.Device.Backup {
 		public IAsyncTask PrepareSave (PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState) {
 			switch (purpose) {
 				case PurposeOfPrepareSave.EnsureLoaded:
-					return new DummyAsyncTask (true, completed, userState);
+					if (this.SyncState == SyncState.Loaded) {
+						return new DummyAsyncTask (true, completed, userState);
+					}
+					return Load (completed, userState);
 
 				case PurposeOfPrepareSave.SaveOptional:
 					// Reads the manager's own state, which only Load and ClearAll set. It stays at
