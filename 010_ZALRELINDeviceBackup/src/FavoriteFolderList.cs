@@ -15,8 +15,8 @@ namespace ZALRELIN.Device.Backup
       private PhotoManager owner;
 
       /// <summary>
-      /// The last id handed out by Add; it starts at zero on each instance and is not raised by
-      /// loading.
+      /// The last id handed out by Add; it starts at zero on each instance and is raised to the
+      /// highest loaded id by loading.
       /// </summary>
       private long maxId;
 
@@ -73,6 +73,7 @@ namespace ZALRELIN.Device.Backup
                // than as new insertions.
                this.ListAdd(folder);
                folder.AcceptChanges();
+               maxId = Math.Max(maxId, Convert.ToInt64(folder.Id));
 
                foreach (var item in rec.Items)
                {
