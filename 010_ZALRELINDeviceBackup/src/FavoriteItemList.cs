@@ -12,8 +12,8 @@ namespace ZALRELIN.Device.Backup
       private FavoriteFolder folder;
 
       /// <summary>
-      /// Per-folder counter, so item ids are unique only within one folder and start at 1 after a
-      /// new load.
+      /// Per-folder counter, so item ids are unique only within one folder and continue after the
+      /// highest id already in the list.
       /// </summary>
       private long maxId;
 
@@ -25,6 +25,13 @@ namespace ZALRELIN.Device.Backup
       public IFavoriteItem Add(object folderId, object photoId)
       {
          var item = new FavoriteItem(this.folder);
+         foreach (var existing in this)
+         {
+            if (existing.Id is long && (long)existing.Id > maxId)
+            {
+               maxId = (long)existing.Id;
+            }
+         }
          item.Id = ++maxId;
          item.FolderId = folderId;
          item.MediaId = photoId;
