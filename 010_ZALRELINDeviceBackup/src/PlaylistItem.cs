@@ -17,6 +17,10 @@ namespace ZALRELIN.Device.Backup
       {
          this.owner = owner;
          this.Record = record;
+         if (record != null && record.Id > maxId)
+         {
+            maxId = (int) record.Id;
+         }
       }
 
       public PlaylistItem(Playlist owner, long mediaid)
