@@ -31,6 +31,7 @@ namespace ZALRELIN.Device.Backup
             foreach (var rec in plcon.Playlists)
             {
                var playlist = new Playlist(this, rec);
+               maxId = Math.Max(maxId, playlist.Id);
                // Loaded playlists and items are accepted at once so they count as saved, not as
                // new.
                this.ListAdd(playlist);
@@ -84,8 +85,7 @@ namespace ZALRELIN.Device.Backup
       public IPlaylist Add(string name)
       {
          var rec = new Playlist(this, name);
-         // Counter starts at zero per instance, so the first new playlist gets id 1 even if loaded
-         // playlists already use that id.
+         // Counter continues from the highest loaded id, so new playlists get unused ids.
          rec.Id = ++maxId;
          this.Add(rec);
          return rec;
