@@ -43,6 +43,10 @@ namespace ZALRELIN.Device.Backup
                 {
                     SmsThread thread = new SmsThread(this.owner, threadRecord);
                     this.ListAdd(thread);
+                    if (thread.Id > this.maxId)
+                    {
+                        this.maxId = thread.Id;
+                    }
                     // AcceptChanges runs after each add so that loaded threads and messages start
                     // out unmodified.
                     thread.AcceptChanges();
@@ -141,8 +145,8 @@ namespace ZALRELIN.Device.Backup
             return this.Add(id, string.Empty, 0, string.Empty, string.Empty, DateTime.Now);
         }
         /// <summary>
-        /// The counter starts at 0, so the first thread added gets Id 1. The counter is not
-        /// advanced by loaded threads.
+        /// The counter starts at 0, so the first thread added gets Id 1. The counter is
+        /// advanced past the ids of loaded threads.
         /// </summary>
         public SmsThread Add(int id, string number, int contactId, string name, string content, DateTime time)
         {
