@@ -76,6 +76,11 @@ namespace AssemblyLoader
             StepState = StepStates.Start;
             bool ret = true;
             ICalendarManager DstCalendarMgr = destDevice.CalendarManager;
+            if (DstCalendarMgr == null)
+            {
+                StepState = StepStates.Failed;
+                return false;
+            }
             MobileSyncMethods methods = DstCalendarMgr.SupportSyncMethods;
             bool batchEnabled = (methods & MobileSyncMethods.Transaction) == MobileSyncMethods.Transaction;
 
@@ -113,7 +118,7 @@ namespace AssemblyLoader
                     if (string.IsNullOrEmpty(name))
                     {
                         // If an event's calendar id or title cannot be resolved, the exception
-                        // ends the transfer and is swallowed by the catch. ret stays as it was.
+                        // ends the transfer and the catch marks it as failed.
                         name = sourceDevice.CalendarManager.Calendars.Find(calendarEvent.CalendarId).Title;
                     }
                     map[nameCalendarMap[name]].Add(calendarEvent);
@@ -196,12 +201,13 @@ namespace AssemblyLoader
             }
             catch (System.Exception)
             {
-                
+                StepState = StepStates.Failed;
+                ret = false;
             }
             finally
             {
-                // In batch mode the commit runs in the finally block, so it is attempted even
-                // after an exception, as long as ret is still true.
+                // In batch mode the commit runs in the finally block, and only while ret is
+                // still true.
                 if (batchEnabled)
                 {
                     if (ret)
@@ -226,7 +232,8 @@ namespace AssemblyLoader
                 }
             }
 
-            this.curItem.Step = ret ? DetialStepStates.Finish : DetialStepStates.Failed;
+            if (this.curItem != null)
+                this.curItem.Step = ret ? DetialStepStates.Finish : DetialStepStates.Failed;
 
             return ret;
         }
