@@ -991,7 +991,7 @@ namespace MobileTrans
             apPath = System.IO.Path.GetDirectoryName(apPath);
 
             String volFilePath = System.IO.Path.Combine(new string[] { System.IO.Path.Combine(apPath, "WSTransfer/setting.wapp")});
-            String internalResPath = System.IO.Path.Combine(NSBundle.MainBundle.ResourcePath, "currentversion.ws");
+            String internalResPath = System.IO.Path.Combine(NSBundle.MainBundle.ResourcePath, "setting.wapp");
             if (NSFileManager.DefaultManager.FileExists(volFilePath))
             {
                 String volMD5 = ComputeFileMD5(volFilePath);
