@@ -84,10 +84,10 @@ namespace MobileTrans
                 this.m_outputFile = MakeOutputFileName(convertSettings.OutputLocation,
                     convertSettings.MergedFilename, encodeParams.FormatExt);
             }
-            else if (this.m_inputFiles.Length == 1)
+            else if (null != this.m_inputMedia)
             {
                 this.m_outputFile = MakeOutputFileName(convertSettings.OutputLocation,
-                    this.m_inputFiles[0], encodeParams.FormatExt);
+                    inputMedia.Path, encodeParams.FormatExt);
             }
             else
             {
