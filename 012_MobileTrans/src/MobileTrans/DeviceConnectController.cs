@@ -384,11 +384,11 @@ namespace MobileTrans
         {
             Console.WriteLine (">>> SetIcon filepath = {0}",filePath);
 
-            // Locking on this serialises icon updates across threads. InvokeOnMainThread blocks
-            // until the main thread has run the body.
-            lock (this)
+            // Icon updates are serialised by locking on this inside the body, which runs on the
+            // main thread. InvokeOnMainThread blocks until the main thread has run the body.
+            InvokeOnMainThread(delegate
             {
-                InvokeOnMainThread(delegate
+                lock (this)
                 {
                     try
                     {
@@ -410,8 +410,8 @@ namespace MobileTrans
                     finally
                     {
                     }
-                });
-            }
+                }
+            });
         }
 
         private void UseSyncThreadInvokeWithClangCrashFixed(string filePath)
@@ -429,10 +429,11 @@ namespace MobileTrans
                         // When the icon cannot be read, a product image is tried on the host of
                         // the drivers database URL. The name is the model with its spaces removed:
                         // "Galaxy S5" becomes "GalaxyS5.png".
-                        if (!string.IsNullOrEmpty(_device.DeviceInfo.Model))
+                        var device = _device;
+                        if (device != null && !string.IsNullOrEmpty(device.DeviceInfo.Model))
                         {
                             var driversDbUri = new Uri(ZalrelinConfig.AppConfig.Drivers.DriversDBUrl);
-                            strUri = string.Format("http://{0}/images/products/{1}.png", driversDbUri.Host, _device.DeviceInfo.Model.Replace(" ", string.Empty));
+                            strUri = string.Format("http://{0}/images/products/{1}.png", driversDbUri.Host, device.DeviceInfo.Model.Replace(" ", string.Empty));
                             fileURL = new NSUrl(strUri);
                             deviceImageData = NSData.FromUrl(fileURL);
                         }
@@ -917,7 +918,8 @@ namespace MobileTrans
 
                 var s1 = ZALRELIN.Common.Utils.ProcessGARNOVOData(_device.DeviceInfo.Manufacturer + " " + _device.DeviceInfo.Model);
                 Syromex.GARNOVO.ProductClient.AutoCreatedIncreaseDataCollect("MobileNameAndModel", s1.ToUpper()); 
-                Syromex.GARNOVO.ProductClient.AutoCreatedIncreaseDataCollect("MobileManufacturer", _device.DeviceInfo.Manufacturer.ToUpper()); 
+                if(!String.IsNullOrEmpty (_device.DeviceInfo.Manufacturer))
+                    Syromex.GARNOVO.ProductClient.AutoCreatedIncreaseDataCollect("MobileManufacturer", _device.DeviceInfo.Manufacturer.ToUpper()); 
 
                 if(!String.IsNullOrEmpty (_device.DeviceInfo.Carrier))
                     Syromex.GARNOVO.ProductClient.AutoCreatedIncreaseDataCollect("MobileCarrier", _device.DeviceInfo.Carrier.ToUpper()); 
