@@ -282,9 +282,10 @@ namespace MobileTrans
             if (!string.IsNullOrEmpty(tagname)) { Syromex.GARNOVO.ProductClient.CommIncreaseDataCollect(ResourceStringTable.ReadEncodedString(1305), tagname); }
               
             #endregion
-            // Adds the handlers on every mode change; ExitTranferPage removes them once. Switching
-            // modes again without leaving the page adds them again, and each insert then runs more
-            // than once.
+            // Handlers are removed before they are added on every mode change, so switching modes
+            // again without leaving the page never attaches them twice.
+            DeviceManager.DeviceInserted -= DeviceInserted;
+            DeviceManager.DeviceRemoved -= DeviceRemoved;
             DeviceManager.DeviceInserted+= DeviceInserted;
             DeviceManager.DeviceRemoved += DeviceRemoved;
 
@@ -546,7 +547,7 @@ namespace MobileTrans
                 UsbNotifierSN = usbDeviceInfo.ObjectForKey(new NSString("USB Serial Number")).ToString();
                 deviceName = usbDeviceInfo.ObjectForKey(new NSString("USB Product Name")).ToString();
                 connectIndex1 = usbDeviceInfo.ObjectForKey(new NSString("USB Connection Index")).ToString();
-                devicesType = usbDeviceInfo.ObjectForKey(new NSString("USB Vendor Name")).ToString();
+                devicesType = usbDeviceInfo.ObjectForKey(new NSString("idVendor")).ToString();
                 adeType = usbDeviceInfo.ObjectForKey(new NSString("idProduct")).ToString();
                 dicMobileUsbNotifierInfo = getDictionaryFromNSDictionary(usbDeviceInfo);
             }
@@ -570,7 +571,7 @@ namespace MobileTrans
             }
             try
             {
-                // Vendor name and product id are parsed as integers; a non-numeric value throws
+                // Vendor id and product id are parsed as integers; a non-numeric value throws
                 // and is only logged.
                 ZALRELIN.DeviceManagement.DeviceManager.OnDeviceArrival(UsbNotifierSN, "UsbNotifierCallback", Int32.Parse(adeType), Int32.Parse(devicesType), connectIndex1, true);
                 Console.Write("ConnectName:" + deviceName + ResourceStringTable.ReadEncodedString(2142));
@@ -594,7 +595,7 @@ namespace MobileTrans
                 UsbNotifierSN = usbDeviceInfo.ObjectForKey(new NSString("USB Serial Number")).ToString();
                 deviceName = usbDeviceInfo.ObjectForKey(new NSString("USB Product Name")).ToString();
                 connectIndex1 = usbDeviceInfo.ObjectForKey(new NSString("USB Connection Index")).ToString();
-                devicesType = usbDeviceInfo.ObjectForKey(new NSString("USB Vendor Name")).ToString();
+                devicesType = usbDeviceInfo.ObjectForKey(new NSString("idVendor")).ToString();
                 adeType = usbDeviceInfo.ObjectForKey(new NSString("idProduct")).ToString();
             }
             catch (Exception exp)
