@@ -21,8 +21,8 @@ namespace MobileTrans
         #region ITimeZoneConvert implementation
 
         /// <summary>
-        /// Shifts the time by the named zone's current offset, e.g. 10:00 with an offset of +28800
-        /// s gives 18:00. Returns false, with utcTime set to now, if the lookup or addition throws.
+        /// Shifts the time back by the named zone's current offset, e.g. 10:00 with an offset of +28800
+        /// s gives 02:00. Returns false, with utcTime set to now, if the lookup or subtraction throws.
         /// </summary>
         public bool ConvertTimeToUTC(DateTime time, string timezone, out DateTime utcTime)
         {
@@ -31,7 +31,7 @@ namespace MobileTrans
             try
             {
                 var timeZone = NSTimeZone.FromName(timezone);
-                utcTime = time.AddSeconds(timeZone.GetSecondsFromGMT);
+                utcTime = time.AddSeconds(-timeZone.GetSecondsFromGMT);
                 isConverted = true;
             }
             catch
