@@ -80,9 +80,9 @@ namespace MobileTrans
                 device.SmsManager.Threads.CopyTo(threads, 0);
                 foreach (ISmsThread thread in threads)
                 {
-                    // Only threads whose item state is Loaded or Failed are reloaded. Every other
+                    // Only threads whose item state is NotLoaded or Failed are loaded. Every other
                     // state is skipped.
-                    if (thread.Items.SyncState != SyncState.Loaded && thread.Items.SyncState != SyncState.Failed)
+                    if (thread.Items.SyncState != SyncState.NotLoaded && thread.Items.SyncState != SyncState.Failed)
                     {
                         continue;
                     }
