@@ -413,7 +413,7 @@ namespace MobileTrans
             catch (Exception)
             {
                 // Any exception from the work marks the task Failed. The finally block still runs
-                // completion in asynchronous mode.
+                // completion.
                 this.State = TaskState.Failed;
                 return;
             }
@@ -421,8 +421,7 @@ namespace MobileTrans
             {
                 try
                 {
-                    // In synchronous mode this method does not call DoCompleted.
-                    if (this.execMode == TaskExecuteMode.Asynchronous)
+                    // Completion runs here in both asynchronous and synchronous mode.
                     {
                         this.DoCompleted(args);
                     }
@@ -750,13 +749,15 @@ namespace MobileTrans
             // Records the cancel first, so a worker polling progress sees it.
             this.RequestedState = TaskState.Cancelled;
 
-            switch (this.State)
+            switch (curState)
             {
                 // A task not yet running is cancelled at once. No completion event is raised in
                 // this branch.
                 case TaskState.None:
                 case TaskState.Waiting:
                     this.State = this.requestedState;
+                    return;
+                case TaskState.Finished:
                     return;
                 default:
                     break;
