@@ -228,6 +228,7 @@ namespace MobileTrans
                         // returns no item or no task.
                         while (true)
                         {
+                            iosSupportNotAlert = false;
                             IDeviceAppItem appItem = destDevice.AppManager.Applications.Install(appFilePath, AppInstallMedia.File, true, OnSaveAppCompleted, null, out curTask);
                             if (appItem != null && curTask != null)
                             {
@@ -252,9 +253,9 @@ namespace MobileTrans
                                     curTask = null;
                                     // Set by OnSaveAppCompletedMain when the user chose to go on
                                     // after the iOS "too many apps" alert. The install is then
-                                    // tried again for the same file. The flag is cleared by the
-                                    // next failure with any other code.
-                                    if (iosSupportNotAlert)
+                                    // tried again for the same file, unless the task was
+                                    // cancelled. The flag is cleared before each try.
+                                    if (iosSupportNotAlert && !rootTask.IsCanceled)
                                     { 
                                         continue;
                                     }
@@ -266,6 +267,10 @@ namespace MobileTrans
                         }
 
                         currentStep++;
+                    }
+                    else
+                    {
+                        curItem.Step = DetialStepStates.Failed;
                     }
                     curTask = null;
                 }
