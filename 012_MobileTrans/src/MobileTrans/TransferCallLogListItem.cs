@@ -54,6 +54,16 @@ namespace MobileTrans
 			}
 
 			StepState = StepStates.Start;
+			if (null == destDevice.CallManager)
+			{
+				StepState = StepStates.Failed;
+				return;
+			}
+			if (null == sourceDevice.CallManager)
+			{
+				StepState = StepStates.Finish;
+				return;
+			}
 
 			// Decides once, before the loop, whether each added entry is saved immediately.
 			bool supportSingleItemSave = (SyncMethods.save_one_after_stored
