@@ -297,7 +297,7 @@ namespace MobileTrans
         }
 
         /// <summary>
-        /// Returns null whenever accountName is empty, even if a group with that name exists.
+        /// When accountName is empty, a group is matched by its name alone.
         /// </summary>
         private IContactGroup FindMatchGroup(string accountName, string fullGroupName)
         {
@@ -305,12 +305,9 @@ namespace MobileTrans
             {
                 if (AppUtilities.IsPhoneTransferStringEqual(fullGroupName, ctGroup.Name))
                 {
-                    if (!string.IsNullOrEmpty(accountName))
+                    if (string.IsNullOrEmpty(accountName) || AppUtilities.IsPhoneTransferStringEqual(ctGroup.AccountName, accountName))
                     {
-                        if (AppUtilities.IsPhoneTransferStringEqual(ctGroup.AccountName, accountName))
-                        {
-                            return ctGroup;
-                        }
+                        return ctGroup;
                     }
                 }
             }
