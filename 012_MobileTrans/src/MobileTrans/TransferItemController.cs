@@ -75,10 +75,10 @@ namespace MobileTrans
 			get {
 				var copyOrReplace = false;
 				TransferItemList item = getTransferItemListByDevice(Device);
-				if (item != null) {
+				if (item != null && OppositeDevice != null) {
 					// True if at least one checked kind with items can be received by the target
-					// phone, judged by the target's capabilities only. OppositeDevice must be set
-					// whenever a list exists for Device.
+					// phone, judged by the target's capabilities only. With no target phone this
+					// is false.
 					copyOrReplace |= item.StApp.SaveChecked
 						&& (item.StApp.TotalCount > 0)
 						&& ((OppositeDevice.Capacitabilities & DeviceCapacitabilities.App) == DeviceCapacitabilities.App);
