@@ -132,12 +132,15 @@ namespace MobileTrans
                     fileIn = new FileStream(strCachePath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
                     this.curTask = sourceMedia.Read(fileIn, null, null);
                     // A null task means the source has no asynchronous read. The code then opens
-                    // the media directly. The cache FileStream already created is replaced without
-                    // being closed, and strCachePath still names that cache file.
+                    // the media directly and copies it into the cache file that strCachePath names.
                     if (this.curTask == null)
                     {
-                        // not a asynchronous read method, just try again without IStreamIo.Read.
-                        fileIn = sourceMedia.Open(FileStreamAccess.Read, System.IO.FileOptions.RandomAccess);
+                        // not a asynchronous read method, copy without IStreamIo.Read.
+                        using (Stream mediaIn = sourceMedia.Open(FileStreamAccess.Read, System.IO.FileOptions.RandomAccess))
+                        {
+                            mediaIn.CopyTo(fileIn);
+                        }
+                        fileIn.Seek(0, SeekOrigin.Begin);
                         this.currentStep++;
 
                     }
