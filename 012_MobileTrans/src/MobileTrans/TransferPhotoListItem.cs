@@ -585,13 +585,13 @@ namespace MobileTrans
                     if (savePhotoTask != null)
                     {
                         this.curTask = savePhotoTask;
-                        if (savePhotoTask.WaitDone())
+                        if (savePhotoTask.WaitDone() && (StepState != StepStates.Failed) && (rootTask.IsCanceled != true))
                         {
                             StepState = StepStates.Finish;
                         }
                         this.curTask = null;
                     }
-                    else
+                    else if ((StepState != StepStates.Failed) && (rootTask.IsCanceled != true))
                     {
                         StepState = StepStates.Finish;
                     }
@@ -638,7 +638,10 @@ namespace MobileTrans
                         }
                     }
 
-                    StepState = StepStates.Finish;
+                    if ((StepState != StepStates.Failed) && (rootTask.IsCanceled != true))
+                    {
+                        StepState = StepStates.Finish;
+                    }
                 }
 
 
