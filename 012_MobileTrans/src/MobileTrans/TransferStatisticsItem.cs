@@ -157,6 +157,7 @@ namespace MobileTrans
         {
             IMobileReadSync manager = ItemManager;
             bool hasTask = false;
+            UpdateState prevState = updateState;
 
             try
             {
@@ -223,6 +224,8 @@ namespace MobileTrans
             catch
             {
                 Console.WriteLine("---> iMobileDevice<{1}> dosn't have method ItemSync<{0}>.", manager, device);
+                updateState = prevState;
+                hasTask = false;
             }
 
             return hasTask;
