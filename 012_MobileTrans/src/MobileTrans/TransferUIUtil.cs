@@ -52,10 +52,11 @@ namespace MobileTrans
 		public void ShowModalWindow(NSWindow window)
 		{
             
-            lock (this)
+            // AppKit windows must be driven from the main thread. The lock is taken inside the
+            // body, on the main thread, so no thread holds it while waiting for the main thread.
+            InvokeOnMainThread(delegate
             {
-                // AppKit windows must be driven from the main thread.
-                InvokeOnMainThread(delegate
+                lock (this)
                 {
                     // A new sheet is started only when no modal window exists or the current one
                     // has no sheet attached, so a second request while a sheet is up is dropped.
@@ -64,8 +65,8 @@ namespace MobileTrans
                     if (null == tmp || null == tmp.AttachedSheet) {
                         ShowWindowSheetForrespond (window);
                     }
-                });
-            }
+                }
+            });
 		}
 		[Export("ShowWindowSelector:")]
 		public void ShowWindowSelector(NSObject obj)
