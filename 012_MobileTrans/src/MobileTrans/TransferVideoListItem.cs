@@ -54,7 +54,8 @@ namespace MobileTrans
             TotalCount = (sourceDevice.VideoManager != null) ? sourceDevice.VideoManager.VideoCount : 0;
 
             int id = groupID + 1;
-            // This loop reads VideoManager even when the null check above fell back to zero.
+            // This loop reads VideoManager only when the source has one.
+            if (sourceDevice.VideoManager != null)
             foreach (IVideoFolder folder in sourceDevice.VideoManager.Folders)
             {
                 if (folder.Category == MediaFolderCategory.Hidden)
@@ -92,7 +93,8 @@ namespace MobileTrans
                     curTask = null;
                 }
 
-                // This loop runs even when the check above found no video manager.
+                // This loop runs only when the destination has a video manager.
+                if (videoManager != null)
                 foreach (IVideoFolder folder in videoManager.Folders)
                 {
                     foreach (IVideo song in folder.Items)
@@ -238,6 +240,8 @@ namespace MobileTrans
                 // enum all folders.
                 foreach (IVideoFolder srcFolder in srcManager.Folders)
                 {
+                    if (srcFolder.Category == MediaFolderCategory.Hidden)
+                        continue;
                     IVideoFolder destFolder = null;
                     string curFolderTitle = srcFolder.Title;
                     string destFolderTitle = curFolderTitle;
@@ -329,7 +333,11 @@ namespace MobileTrans
                         // The source comes from the sub-item, not from the folder enumeration;
                         // both rely on Init using the same order.
                         IMedia sourceMedia = curItem.TransferObject as IMedia;
-                        IMedia destMedia = TransferInner(sourceMedia, destFolder, batchSave);
+                        IMedia destMedia = null;
+                        if (destFolder != null)
+                            destMedia = TransferInner(sourceMedia, destFolder, batchSave);
+                        else
+                            curItem.Step = DetialStepStates.Failed;
                         // In batch mode progress is not reported per item here.
                         if (!batchSave)
                             ShowProgressStep(1, (destMedia != null));
@@ -367,7 +375,8 @@ namespace MobileTrans
                     else
                     {
                         curTask = mobileTransaction.Commit(null, null);
-                        curTask.WaitDone();
+                        if (curTask.WaitDone())
+                            StepState = StepStates.Finish;
                         curTask = null;
 
                         curItemCount = 0;
