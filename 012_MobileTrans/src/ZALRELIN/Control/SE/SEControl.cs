@@ -222,6 +222,7 @@ namespace ZALRELIN.Control.SE
 		{
 			if (mPluginDevice == null)
 				return;
+			myIsWipeCanceled = false;
 			// Set here so that later failure paths latch mErrorCode.
 			myHasPassedWarning = true;
 			if (mPluginDevice.DeviceInfo.OSPlatform == MobilePlatformID.iPhoneiPod)
@@ -488,7 +489,6 @@ namespace ZALRELIN.Control.SE
 						wipeDataTransferStatus((int)curWipeListItem, WipeStatus.eWipeSuccess, 100);
 					else
 						wipeDataTransferStatus((int)curWipeListItem, WipeStatus.eWipeFailed, 100);
-					wipeDataTransferStatus((int)curWipeListItem, WipeStatus.eWipeSuccess, 100);
 					curWipeListItem = WipeListItem.WipePhoto;
 					wipeDataTransferStatus((int)curWipeListItem, WipeStatus.eInWiping, 1);
 					mDataWipeTask = mPluginDevice.WipeManager.FullWipe(myWipeLevel, WipeCategory.ewipePhoto, eventFinished_AndroidDeviceWipeAllData, onWipeStepChanged, null);
@@ -712,6 +712,12 @@ namespace ZALRELIN.Control.SE
 
 		private void eventFinished_FinalWipingFreeSpace(object sender, SyncCompletedEventArgs args)
 		{
+			if (args.Result != SyncResult.Successed)
+			{
+				wipeDataTransferStatus((int)curWipeListItem, WipeStatus.eWipeFailed, 100);
+				wrongButtonControlForSE();
+				return;
+			}
 			if (myHasPassedWarning) {
 				myHasPassedWarning = false;
 				mErrorCode = true;
