@@ -575,7 +575,7 @@ namespace ZALRELIN.Device
             else
             {
                 State = AsyncTaskState.Starting;
-                bool ret = ThreadPool.QueueUserWorkItem(new WaitCallback(DoWork), this.workUserState);
+                bool ret = ThreadPool.QueueUserWorkItem(new WaitCallback(DoWorkV2), this.workUserState);
                 flag = true;
             }
             return flag;
@@ -671,14 +671,14 @@ namespace ZALRELIN.Device
                             {
                                 // IsSuccess is ANDed, so a failure set before the run by
                                 // RunWithStatus can't be undone by a successful OnWork.
+                                workCallbackInvoked = false;
                                 IsSuccess &= OnWork(workUserState);
                             }
                             if (CanContinue)
                             {
-                                // The base OnWork also calls workCallback. A subclass that keeps
-                                // the base OnWork therefore has the callback run twice on this
-                                // path.
-                                if (this.workCallback != null)
+                                // The base OnWork also calls workCallback. The callback runs here
+                                // only when OnWork did not already run it.
+                                if (this.workCallback != null && !workCallbackInvoked)
                                 {
                                     IsSuccess &= workCallback(this, workUserState);
                                 }
@@ -817,6 +817,7 @@ namespace ZALRELIN.Device
         protected virtual bool OnWork(object workUserState) {
             taskState = AsyncTaskState.Working;
             if (this.workCallback != null) {
+                workCallbackInvoked = true;
                 return workCallback(this, workUserState);
             }
             return isSuccess;
@@ -944,6 +945,7 @@ namespace ZALRELIN.Device
         private int stepCount = 0;
         private int stepIndex = 0;
         private bool isSubTask = false;
+        private bool workCallbackInvoked = false;
         private IAsyncTask[] childTasks = null;
         /// <summary>
         /// Marks a weighted step inside the parent's run. It is meant for a using block:
