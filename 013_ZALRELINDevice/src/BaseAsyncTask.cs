@@ -155,10 +155,10 @@ taskState;}protected set{this.taskState=value;}}public string Name{get{return
 name;}protected set{name=value;}}public bool CanContinue{get{return!IsCancelled
 &&!IsCompleted;}}public
 SyncCompletedEventArgs GetCompletedEventArgs(){return GetCompletedEventArgs(this
-.CompletedStatus);}public SyncCompletedEventArgs GetCompletedEventArgs(bool
+.isSuccess&&this.status!=TaskCompletedStatus.Failure);}public SyncCompletedEventArgs GetCompletedEventArgs(bool
 isSucceed){TaskCompletedStatus status;if(isCancelled)status=TaskCompletedStatus
-.Cancelled;else status=isSucceed?TaskCompletedStatus.Success:this.
-CompletedStatus;return GetCompletedEventArgs(status);}public
+.Cancelled;else status=isSucceed?TaskCompletedStatus.Success:
+TaskCompletedStatus.Failure;return GetCompletedEventArgs(status);}public
 SyncCompletedEventArgs GetCompletedEventArgs(TaskCompletedStatus status){object
 result=null;try{result=this.Result;}catch(Exception ex){this.errorText=ex.
 Message;this.error=ex;}return new SyncCompletedEventArgs(this,this.UserState,
