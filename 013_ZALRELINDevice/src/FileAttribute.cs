@@ -5,9 +5,9 @@ namespace ZALRELIN.Device
     /// </summary>
     public enum FileAttribute : int
     {
-        None = FileStreamAccess.None,
-        Read = FileStreamAccess.Read,
-        Write = FileStreamAccess.ReadWrite,
+        None = (int)FileStreamAccess.None,
+        Read = (int)FileStreamAccess.Read,
+        Write = (int)FileStreamAccess.ReadWrite,
         ReadWrite = Read | Write,
         Delete = 4,
         Execute = 8,
