@@ -52,8 +52,8 @@ namespace MobileTrans
 				case BackupFileType.SyroMex:
 					// The cut drops everything from nine characters before the last underscore, so
 					// "Name_x_stamp" with a nine-character segment before the stamp keeps only the
-					// leading part; a name shorter than that throws.
-					if (file.Name.Contains ("_")) {
+					// leading part; a name shorter than that keeps its name without extension.
+					if (file.Name.Contains ("_") && file.Name.LastIndexOf ('_') >= 9) {
 						//wsbackup文件以_时间戳命名的插入一个文件夹的
 						backupName = file.Name.Substring (0, file.Name.LastIndexOf ('_') - 9);
 					} else {
