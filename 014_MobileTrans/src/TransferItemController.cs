@@ -223,9 +223,9 @@ namespace MobileTrans
 			get {
 				bool bHaveCopy = false;
 				TransferItemList tItemInfo = getTransferItemListByDevice (device);
-				if (tItemInfo != null) {
-					// Reads oppositeDevice without a null check, so this property assumes a
-					// destination is set whenever the source has a list.
+				if (tItemInfo != null && oppositeDevice != null) {
+					// Reads oppositeDevice only when a destination is set; without one nothing
+					// can be copied.
 					bHaveCopy |= ((tItemInfo.StApp.SaveChecked) &&
 						tItemInfo.StApp.TotalCount > 0 &&
 						((oppositeDevice.Capacitabilities & DeviceCapacitabilities.App) == DeviceCapacitabilities.App));
@@ -328,10 +328,12 @@ namespace MobileTrans
 			TransferItemList tItem = null;
 			if (pdevice == null)
 				return tItem;
-			foreach (TransferItemList tInfo in transferItemInfoList) {
-				if (tInfo.Device == pdevice) {
-					tItem = tInfo;
-					break;
+			lock (iTemLoadListLock) {
+				foreach (TransferItemList tInfo in transferItemInfoList) {
+					if (tInfo.Device == pdevice) {
+						tItem = tInfo;
+						break;
+					}
 				}
 			}
 			return tItem;
