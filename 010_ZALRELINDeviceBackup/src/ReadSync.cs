@@ -35,17 +35,23 @@ namespace ZALRELIN.Device.Backup
         /// </summary>
         private bool OnLoadWork(AsyncTask task, object userState)
         {
-            bool success = this.OnLoad(task, userState);
-
-            if (success == true)
+            bool success = false;
+            try
             {
-                this.syncState = SyncState.Fetched;
+                success = this.OnLoad(task, userState);
             }
-            else
+            finally
             {
-                this.syncState = SyncState.Failed;
+                if (success == true)
+                {
+                    this.syncState = SyncState.Fetched;
+                }
+                else
+                {
+                    this.syncState = SyncState.Failed;
+                }
+                ++this.syncVersion;
             }
-            ++this.syncVersion;
             return success;
         }
 

@@ -27,16 +27,23 @@ namespace ZALRELIN.Device.Backup
         /// </summary>
         private bool OnLoadWork(AsyncTask task, object userState)
         {
-            bool ok = this.OnLoad(task, userState);
-            if (ok)
+            bool ok = false;
+            try
             {
-                this.syncState = SyncState.Loaded;
+                ok = this.OnLoad(task, userState);
             }
-            else
+            finally
             {
-                this.syncState = SyncState.Error;
+                if (ok)
+                {
+                    this.syncState = SyncState.Loaded;
+                }
+                else
+                {
+                    this.syncState = SyncState.Error;
+                }
+                this.syncVersion++;
             }
-            this.syncVersion++;
             return ok;
         }
 
