@@ -19,6 +19,7 @@ namespace ZALRELIN.Device.Backup {
 
 		public IAsyncTask ClearAll (SyncCompletedHandler completed, object userState) {
 			AsyncTask task = new AsyncTask (new AsyncTaskWorkCallback (ClearWork), null, completed, userState);
+			task.Start ();
 			return task;
 		}
 		/// <summary>

@@ -56,11 +56,12 @@ namespace ZALRELIN.Device.Backup
         #region IMobilePrepareSaveSync 成员
 
         /// <summary>
-        /// Builds the clear task but does not start it; starting it is left to the caller.
+        /// Builds the clear task and starts it.
         /// </summary>
         public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
         {
             AsyncTask task = new AsyncTask(this.ClearWork, null, completed, userState);
+            task.Start();
             return task;
         }
 
