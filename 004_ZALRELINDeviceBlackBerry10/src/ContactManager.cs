@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.BlackBerry10
 
 		public MobileSyncSupports SyncSupports
 		{
-			get { return MobileSyncSupports.Load | MobileSyncSupports.Save; }
+			get { return MobileSyncSupports.Load; }
 		}
 
 		public ContactCapacitabilities Capacitabibities

@@ -152,7 +152,7 @@ namespace ZALRELIN.Device.BlackBerry10
 
 		public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.Save | MobileSyncMethods.SaveObject; }
+            get { return MobileSyncMethods.Read; }
 		}
 
 		public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)

@@ -50,7 +50,7 @@ namespace ZALRELIN.Device.BlackBerry10
 
         public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.Save | MobileSyncMethods.SaveObject; }
+            get { return MobileSyncMethods.Read; }
         }
 
         public IPlaylist Add(string name)
