@@ -47,9 +47,9 @@ namespace ZALRELIN.Device.BlackBerry10
 		/// <seealso cref="M:EndConnect(IAsyncTask,System)"/>
 		public IAsyncTask BeginConnect(AsyncCallback callback, object state)
 		{
-			// Runs Connect on the task. curTask is never assigned here, so CancelConnect has
-			// nothing to cancel for this task.
+			// Runs Connect on the task, kept in curTask so CancelConnect can cancel it.
 			AsyncTask task = new AsyncTask(this.ConnectWork, null, callback, state);
+			curTask = task;
 			task.Start();
 			return task;
 		}

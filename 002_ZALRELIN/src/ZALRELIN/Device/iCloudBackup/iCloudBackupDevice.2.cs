@@ -191,6 +191,7 @@ namespace ZALRELIN.Device.iCloudBackup
 			// Connect runs on the task's worker, and the task is returned even when it did not
 			// start.
 			var task = new AsyncTask(new AsyncTaskWorkCallback(ConnectWork), null, callback, state);
+			curTask = task;
 			var started = task.Start();
 			return task;
 		}
