@@ -39,9 +39,9 @@ namespace ZALRELIN.Device.Backup
             : this(owner, id, number, contactId, name, content, time, false) { }
 
 		/// <summary>
-		/// When no name is given, the number is looked up in the device contacts. The contact id
-		/// and name found there are only assigned to the parameters and are never written to the
-		/// record. Only the number reaches the record, as a one-element Numbers array.
+		/// When no name is given, the number is looked up in the device contacts. The name is
+		/// written to the record as DisplayName, the number as a one-element Numbers array; the
+		/// contact id is not kept.
 		/// </summary>
 		internal SmsThread(SMSManager owner, Int32 id, String number, Int32 contactId, String name, String content, DateTime time, Boolean isAllThread)
         {
@@ -66,6 +66,7 @@ namespace ZALRELIN.Device.Backup
 				}
 			}
 			Record.Numbers = new string[]{number};
+			Record.DisplayName = name;
 		}
 
 		/// <summary>
