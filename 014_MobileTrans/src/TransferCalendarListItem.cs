@@ -78,6 +78,11 @@ namespace MobileTrans
 		{              
 			StepState = StepStates.Start;
 			bool ret = true;
+			if(destDevice.CalendarManager == null)
+			{
+				StepState = StepStates.Failed;
+				return false;
+			}
 			var methods = destDevice.CalendarManager.SupportSyncMethods;
 			// Backup-provider destinations are committed once through the calendar manager in the
 			// finally block, not by the per-collection saves.
@@ -199,12 +204,12 @@ namespace MobileTrans
 			}
 			catch(Exception)
 			{
-				
+				StepState = StepStates.Failed;
+				ret = false;
 			}
 			finally
 			{
-			    // Runs even after an exception, so a backup destination is still committed while
-			    // ret is true.
+			    // A backup destination is committed here, only while ret is still true.
 			    if(isbackup)
 				{
 					if(ret)
