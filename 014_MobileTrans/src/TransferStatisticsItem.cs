@@ -127,6 +127,7 @@ namespace MobileTrans
 		{
 			IMobileReadSync reader = ItemManager;
 			bool sendingQuery = false;
+			UpdateState prevState = itemUpdateState;
 			try {
 				// Needs all category capability bits on the device and a reader that can load;
 				// otherwise nothing is queried.
@@ -177,6 +178,8 @@ namespace MobileTrans
 				}
 			} catch {
 				Console.WriteLine ("Load exception.LoadSourceStat:{0},device:{1}",reader,device);
+				itemUpdateState = prevState;
+				sendingQuery = false;
 			}
 				
 			return sendingQuery;
