@@ -297,9 +297,10 @@ namespace MobileTrans
                 // switch with an empty result, so nothing is reported for it.
                 Syromex.GARNOVO.ProductClient.CommIncreaseDataCollect("HomeSelect",resultStr);
             }
-            // These subscriptions are added on every mode change, while ExitTranferPage removes
-            // them only once, so switching modes several times without leaving the page attaches
-            // the same handler more than once.
+            // Handlers are removed before they are added on every mode change, so switching modes
+            // again without leaving the page never attaches them twice.
+            DeviceManager.DeviceInserted -= OnDeviceInserted;
+            DeviceManager.DeviceRemoved -= OnDeviceRemoved;
             DeviceManager.DeviceInserted += OnDeviceInserted;
             DeviceManager.DeviceRemoved += OnDeviceRemoved;
             this.restoreControl.ActionWorkModeChange(workMode);
