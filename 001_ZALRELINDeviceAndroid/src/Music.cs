@@ -213,7 +213,7 @@ namespace ZALRELIN.Device.Android
             if (e.State == IQResponseType.response)
             {
                 string ext = System.IO.Path.GetExtension(Record.path);
-                string newPath = AndroidUtils.PathCombile(AndroidUtils.GetDirectoryName(Record.path), System.IO.Path.ChangeExtension(Record.name, ext));
+                string newPath = AndroidUtils.PathCombile(AndroidUtils.GetDirectoryName(Record.path), Record.name + ext);
                 if (newPath != Record.path)
                 {
                     BeginEdit();

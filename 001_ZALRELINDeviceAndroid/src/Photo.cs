@@ -131,7 +131,7 @@ namespace ZALRELIN.Device.Android
                 string extension = System.IO.Path.GetExtension(Record.path);
 
                 string newPath = AndroidUtils.PathCombile(AndroidUtils.GetDirectoryName(Record.path),
-                    System.IO.Path.ChangeExtension(Record.name, extension));
+                    Record.name + extension);
                 if (newPath != Record.path)
                 {
                     // The edit is wrapped and then accepted so that changing the path does not
