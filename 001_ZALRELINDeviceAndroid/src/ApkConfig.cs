@@ -126,8 +126,8 @@ namespace ZALRELIN.Device.Android {
 			}
 
 			/// <summary>
-			/// An empty array name makes each Apk element a direct child of the root, with no
-			/// wrapper element.
+			/// An empty array name falls back to the member name, so the Apk elements are read
+			/// inside an ApkList element under the root.
 			/// </summary>
 			[XmlArray(""), XmlArrayItem("Apk")]
 			public List<ApkConfig> ApkList {
