@@ -715,7 +715,7 @@ namespace ZALRELIN.Device
             finally
             {
                 State = AsyncTaskState.Completed;
-                SyncCompletedEventArgs completedArgs = GetCompletedEventArgs(status);
+                SyncCompletedEventArgs completedArgs = GetCompletedEventArgs();
                 OnPostExecute(completedArgs);
                 Complete(completedArgs);
                 OnScheduleCompleted();
