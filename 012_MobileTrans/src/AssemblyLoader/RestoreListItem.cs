@@ -49,9 +49,9 @@ namespace MobileTrans
 				case BackupFileType.SyroMex:
 				{
 						// For "_ws" names, cuts the last underscore and the nine characters before
-						// it; a name with "_ws" but fewer than nine characters before its last
-						// underscore makes Substring throw.
-						backupName = file.Name.Contains("_ws") == false ? Path.GetFileNameWithoutExtension(file.Name) : file.Name.Substring(0, file.Name.LastIndexOf('_') - 9);
+						// it; a name with fewer than nine characters before its last underscore
+						// keeps its name without extension.
+						backupName = file.Name.Contains("_ws") == false || file.Name.LastIndexOf('_') < 9 ? Path.GetFileNameWithoutExtension(file.Name) : file.Name.Substring(0, file.Name.LastIndexOf('_') - 9);
 					break;
 				}
 				case BackupFileType.iTunesBackup:
