@@ -39,10 +39,12 @@ namespace ZALRELIN.Device.Backup {
 			// so default only operation of call items can.
 
 			switch (purpose) {
-				// The backup holds no extra call data that would need loading ahead of time, so
-				// this step completes at once with success.
+				// A list not loaded yet is read first, so appended calls join the saved ones.
 				case PurposeOfPrepareSave.EnsureLoaded:
-					return new DummyAsyncTask (true, completed, userState);
+					if (this.callList.SyncState == SyncState.Loaded) {
+						return new DummyAsyncTask (true, completed, userState);
+					}
+					return callList.Load (completed, userState);
 
 				case PurposeOfPrepareSave.SaveOptional:
 					// A list that is already loaded, or was cleared on purpose, is saved as it is.

@@ -60,8 +60,8 @@ namespace ZALRELIN.Device.Backup
         }
 
         /// <summary>
-        /// Adding needs no preparation. Modifying needs the threads loaded, and loads them only if
-        /// they are not loaded yet. Deleting clears everything. Any other purpose throws.
+        /// Adding and modifying need the threads loaded, and load them only if they are not loaded
+        /// yet. Deleting clears everything. Any other purpose throws.
         /// </summary>
         public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
         {
@@ -70,7 +70,6 @@ namespace ZALRELIN.Device.Backup
                 default:
                     throw new ArgumentOutOfRangeException("Purpose");
                 case PurposeOfPrepareSave.Add:
-                    return new DummyAsyncTask(true, completed, userState);
                 case PurposeOfPrepareSave.Modify:
                     if (this.threads.SyncState == SyncState.Loaded)
                     {
