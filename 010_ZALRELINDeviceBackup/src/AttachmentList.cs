@@ -13,8 +13,8 @@ namespace ZALRELIN.Device.Backup
     {
         private SmsItem smsItem;
 		/// <summary>
-		/// Ids are counted per list, starting at 1. Attachments added from a record through the
-		/// base Add do not advance this counter.
+		/// Ids are counted per list, starting at 1. The counter is raised past the ids of
+		/// attachments added from a record through the base Add, so new ids do not repeat them.
 		/// </summary>
 		private int maxId = 0;
 
@@ -36,6 +36,13 @@ namespace ZALRELIN.Device.Backup
         public IAttachment Add(String title, String fileName, String mimeType, MediaType mediaType)
 		{
 			Attachment attachment = new Attachment(this.smsItem, title, fileName, mimeType, mediaType);
+			foreach (Attachment existing in this)
+			{
+				if (existing.Id > maxId)
+				{
+					maxId = (int)existing.Id;
+				}
+			}
 			attachment.Id = ++maxId;
 			
 			switch (attachment.MimeType)

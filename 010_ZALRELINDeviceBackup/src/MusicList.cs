@@ -27,8 +27,8 @@ namespace ZALRELIN.Device.Backup
         }
 
         /// <summary>
-        /// Ids start at 1 and count up for each Add on this list. The counter is not reset by a
-        /// load.
+        /// Ids start at 1 and count up for each Add on this list, continuing after the highest id
+        /// already in the list, so loaded tracks advance the counter.
         /// </summary>
         private long maxId;
         public IAudio Add(string destFileName, MediaCategoryType category)
@@ -40,6 +40,13 @@ namespace ZALRELIN.Device.Backup
             {
                 destPath = Util.PathCombile(this.owner.Device.StorageInfos.Card.RootPath,
                     Util.PathCombile(musicFolder, destFileName));
+            }
+            foreach (Music existing in this)
+            {
+                if (existing.Id is long && (long)existing.Id > maxId)
+                {
+                    maxId = (long)existing.Id;
+                }
             }
             // Pre-incrementing gives the first track id 1.
             Music music = new Music(owner, maxId += 1, destPath, category);

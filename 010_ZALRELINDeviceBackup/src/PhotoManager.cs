@@ -17,7 +17,8 @@ namespace ZALRELIN.Device.Backup
         private FavoriteFolderList favorites;
 
         /// <summary>
-        /// Not used by the folder list, which keeps its own counter.
+        /// Photo id counter, raised past the ids of photos loaded from the file. Not used by the
+        /// folder list, which keeps its own counter.
         /// </summary>
         internal long maxId = 0;
         public PhotoManager(BackupDevice device)
@@ -122,6 +123,10 @@ namespace ZALRELIN.Device.Backup
                     {
 
                         Photo photo = new Photo(folder, record);
+                        if (record.Id > this.maxId)
+                        {
+                            this.maxId = record.Id;
+                        }
                         folder.Items.ListAdd(photo);
                         photo.AcceptChanges();
                     }
@@ -182,7 +187,8 @@ namespace ZALRELIN.Device.Backup
     }
 
     /// <summary>
-    /// Folder list with its own id counter, which starts at 1.
+    /// Folder list with its own id counter, which starts at 1 and is raised past the ids of
+    /// folders already in the list before a new id is taken.
     /// </summary>
     class PhotoFolderList : DataItemList<PhotoFolder, IPhotoFolder>, IPhotoFolderList
     {
@@ -198,6 +204,13 @@ namespace ZALRELIN.Device.Backup
             // Separators are normalized before the path is stored. Find compares paths as given,
             // ignoring case.
             path = Util.PathRepaceDirectorySeperatorChars(path);
+            foreach (PhotoFolder existing in this)
+            {
+                if (existing.Id is long && (long)existing.Id > maxId)
+                {
+                    maxId = (long)existing.Id;
+                }
+            }
             PhotoFolder folder = new PhotoFolder(this.owner, maxId += 1, path, category);
             base.Add(folder);
             return folder;
@@ -228,6 +241,10 @@ namespace ZALRELIN.Device.Backup
                     if (item.Category == MediaFolderCategory.PhoneCamera)
                     {
                         return item;
+                    }
+                    if (item.Id is long && (long)item.Id > maxId)
+                    {
+                        maxId = (long)item.Id;
                     }
                 }
                 PhotoFolder result = new PhotoFolder(this.owner, maxId += 1, Util.PathCombile(

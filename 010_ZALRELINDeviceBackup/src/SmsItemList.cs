@@ -81,11 +81,19 @@ namespace ZALRELIN.Device.Backup
             return null;
         }
         /// <summary>
-        /// Numbering is per thread and starts at 1. Loaded messages do not advance it.
+        /// Numbering is per thread and starts at 1. It continues after the highest id already in
+        /// the list, so loaded messages advance it.
         /// </summary>
         public SmsItem Add()
         {
             SmsItem item = new SmsItem(this.thread);
+            foreach (SmsItem existing in this)
+            {
+                if (existing.Id > this.maxId)
+                {
+                    this.maxId = existing.Id;
+                }
+            }
             item.Id = ++this.maxId;
             this.Add(item);
             return item;

@@ -6,8 +6,8 @@ using ZALRELIN.Device.Backup.Serialization;
 namespace ZALRELIN.Device.Backup
 {
     /// <summary>
-    /// Folders get ids from a counter starting at 1. Folders loaded from the file do not advance
-    /// it.
+    /// Folders get ids from a counter starting at 1. It is raised past the ids of folders loaded
+    /// from the file before a new id is taken.
     /// </summary>
     internal class VideoFolderList : DataItemList<VideoFolder, IVideoFolder>, IVideoFolderList
     {
@@ -23,6 +23,11 @@ namespace ZALRELIN.Device.Backup
         {
           
             path = Util.PathRepaceDirectorySeperatorChars(path);
+            foreach (VideoFolder existing in this)
+            {
+                if (existing.Id is long && (long)existing.Id > maxId)
+                    maxId = (long)existing.Id;
+            }
             VideoFolder Folder = new VideoFolder(owner, ++maxId, path, category);
             Add(Folder);
             return Folder;
@@ -55,6 +60,8 @@ namespace ZALRELIN.Device.Backup
                 {
                     if (Folder.Category == MediaFolderCategory.User)
                         return Folder;
+                    if (Folder.Id is long && (long)Folder.Id > maxId)
+                        maxId = (long)Folder.Id;
                 }
 
                 VideoFolder dcim = new VideoFolder(owner, ++maxId,

@@ -5,7 +5,8 @@ using ZALRELIN.Device.Backup.Serialization;
 namespace ZALRELIN.Device.Backup
 {
     /// <summary>
-    /// The videos in one folder, with ids counted per folder from 1.
+    /// The videos in one folder, with ids counted per folder from 1, continuing after the highest
+    /// id already in the list.
     /// </summary>
     internal class VideoList : ObjectKeyMediaList<Video, IVideo>, IVideoList
     {
@@ -29,6 +30,11 @@ namespace ZALRELIN.Device.Backup
 		public IVideo Add(String destFileName, MediaCategoryType category)
 		{
 			string path = Util.PathCombile(this.folder.Path, destFileName);
+			foreach (Video existing in this)
+			{
+				if (existing.Id is long && (long)existing.Id > this.maxId)
+					this.maxId = (long)existing.Id;
+			}
 			Video video = new Video(this.folder, ++this.maxId, path, category);
 			video.StoreMedium = this.folder.StoreMedium;
 			base.Add(video);
