@@ -166,25 +166,33 @@ namespace Tests
         }
 
         // A new contact goes out as an add with its names and labelled number under its local id;
-        // the phone's answer maps that id (oldid) to its own, which the contact then takes.
+        // the phone's answer maps that id (oldid) to its own, which the contact then takes. A load
+        // (answered empty) that has finished counts as loaded.
         [Fact]
         public void ContactIsAddedAndTakesThePhonesId()
         {
-            using (Phone phone = new Phone(iq => new[] { "<response ns=\"contact\"><contact id=\"77\" oldid=\"" + Id(iq, "contact") + "\"/></response>" }))
+            Func<XmlElement, string[]> answer = iq => iq.SelectSingleNode("*/contact") != null
+                ? new[] { "<response ns=\"contact\"><contact id=\"77\" oldid=\"" + Id(iq, "contact") + "\"/></response>" }
+                : new[] { "<response ns=\"" + ((XmlElement)iq.FirstChild).GetAttribute("ns") + "\"/>" };
+            using (Phone phone = new Phone(answer))
             {
                 AndroidDevice device = Connect(phone);
                 Contact contact = (Contact)device.ContactManager.Contacts.Add("Ann", null, "Lee");
+                contact.FullName = "Ann Lee";
                 contact.PhoneNumbers.Add("Mobile", "555 0101");
                 Assert.True(contact.Save(null, null).WaitDone(5000));
                 XmlElement query = (XmlElement)Sent(phone, "contact").FirstChild;
                 Assert.Equal("add", query["action"].InnerText);
                 Assert.Equal("Ann", query["contact"]["givenname"].InnerText);
                 Assert.Equal("Lee", query["contact"]["familyname"].InnerText);
+                Assert.Equal("Ann Lee", query["contact"]["name"]?.InnerText);
                 XmlElement number = (XmlElement)query.SelectSingleNode("contact/number/item");
                 Assert.Equal("Mobile", number.GetAttribute("name"));
                 Assert.Equal("555 0101", number.InnerText);
                 Assert.Equal(77, contact.Id);
                 Assert.Equal(DataItemState.Unchanged, contact.ItemState);
+                Assert.True(device.ContactManager.Load(null, null).WaitDone(5000));
+                Assert.True(device.ContactManager.EnsureLoad());
                 Close(device);
             }
         }

@@ -44,6 +44,22 @@ namespace Tests
 				task => { started.WaitOne (5000); task.Cancel (); });
 			Assert.Equal (SyncResult.Cancelled, e.Result);
 			Assert.True (e.Cancelled);
+
+			// A finished task's result says Failure too when its work returned false.
+			var failed = new AsyncTask ((t, s) => false, null);
+			failed.Start (true);
+			Assert.Equal (TaskCompletedStatus.Failure, failed.WaitResult (0).Status);
+		}
+
+		// A batch runs each child's work once.
+		[Fact]
+		public void MultiAsyncTaskRunsEachChildOnce ()
+		{
+			int runs = 0;
+			var m = new MultiAsyncTask (null, null);
+			m.Add (new AsyncTask ((t, s) => { runs++; return true; }, null));
+			Assert.True (m.Start (true));
+			Assert.Equal (1, runs);
 		}
 	}
 }

@@ -64,6 +64,8 @@ namespace Tests
 			dst.CalendarManager.Events.Add ().Title = "Dentist";
 			foreach (IMobileWriteSync list in new IMobileWriteSync [] { dst.ContactManager.Contacts, dst.SmsManager.Threads, dst.CallManager.CallLog, dst.CalendarManager })
 				Assert.True (list.Save (null, null).WaitDone ());
+			// A reset of the backup's videos runs and ends.
+			Assert.True (dst.VideoManager.PrepareSave (PurposeOfPrepareSave.ForReset, null, null).WaitDone (10000));
 			dst.DisConnect ();
 
 			IMobileDevice back = BackupFileManager.GetFiles ().Single ().Device;
@@ -86,6 +88,8 @@ namespace Tests
 			Assert.Equal (TimeSpan.FromSeconds (61), call.Duration);
 			Assert.Equal ("Home", back.CalendarManager.Calendars.Single ().Title);
 			Assert.Equal ("Dentist", back.CalendarManager.Events.Single ().Title);
+			// A contact added after the load does not take a loaded contact's id.
+			Assert.NotEqual (contact.Id, back.ContactManager.Contacts.Add ("Bob", null, "Ray").Id);
 		}
 
 		// A backup opened with another password than the one it was written with does not connect.

@@ -18,6 +18,8 @@ namespace Tests
 		const string Account = "me@bbid.test", Password = "secret", Key = "backup-key-1";
 		const string Pim = "S/settings/accounts/1000/_startup_data/sysdata/pim/db/";
 		readonly string dir = Path.Combine (Path.GetTempPath (), "bb10-" + Guid.NewGuid ().ToString ("N"));
+		// A video's bytes; the backup lists only media larger than 1 KB.
+		static readonly byte[] Clip = Enumerable.Range (0, 3000).Select (i => (byte)i).ToArray ();
 		readonly string bbb, dataHome = Environment.GetEnvironmentVariable ("XDG_DATA_HOME");
 
 		// A backup folder (the setting) holding one .bbb made here; the ID service stand-in knows
@@ -42,7 +44,8 @@ namespace Tests
 		}
 
 		// The restore screen's path: the scan finds the file as BB10, the password unpacks it, and
-		// the device reads contacts, SMS threads, the call log and calendar events back.
+		// the device reads contacts, SMS threads, the call log and calendar events back (an account's
+		// events once, though two of its calendars are listed).
 		[Fact]
 		public void BackupIsFoundUnpackedWithThePasswordAndRead ()
 		{
@@ -70,6 +73,23 @@ namespace Tests
 			Assert.Equal (new[] { CallType.InAccept, CallType.InMissed }, new[] { device.CallManager.CallLog[0].CallType, device.CallManager.CallLog[1].CallType });
 			((IMobileReadSync)device.CalendarManager).Load (null, null).WaitDone ();
 			Assert.Equal ("Lunch", device.CalendarManager.Events[0].Title);
+			Assert.Equal (1, device.CalendarManager.Events.Count);
+		}
+
+		// A video of the backup is copied into the stream it is read to.
+		[Fact]
+		public void BackupVideoIsReadIntoAStream ()
+		{
+			var info = FindPacket ();
+			BB10BackupManager.Instance.StartDecrypt (Password, info, null, null, null).WaitDone ();
+			var device = info.Device;
+			Assert.True (device.Connect ());
+			device.VideoManager.Load (null, null).WaitDone ();
+			IMedia video = device.VideoManager.Folders[0].Items[0];
+			var copy = new MemoryStream ();
+			IAsyncTask read = video.Read (copy, null, null);
+			Assert.True (System.Threading.Tasks.Task.Run (() => read.WaitDone ()).Wait (10000));
+			Assert.Equal (Clip, copy.ToArray ());
 		}
 
 		// The error codes the restore screen shows: a wrong password is refused by the ID service,
@@ -93,7 +113,7 @@ namespace Tests
 			return BB10BackupManager.Instance.BackupFileArray.Single (f => f.FilePath == bbb);
 		}
 
-		// The A/S/M tree with the four databases, packed as the program's container: a plain
+		// The A/S/M tree with the four databases and a video, packed as the program's container: a plain
 		// manifest and the tree AES-encrypted with the secret key.
 		void WriteBackup ()
 		{
@@ -124,8 +144,10 @@ namespace Tests
 			Db (tree, Pim + "1-pim.db", "CREATE TABLE Calendar (id INTEGER, account_id INTEGER, name TEXT);" +
 				"CREATE TABLE CalendarEvent (id INTEGER, account_id INTEGER, folder_id INTEGER, subject TEXT, start_time DATETIME, end_time DATETIME, all_day BOOLEAN, reminder INTEGER);" +
 				"CREATE TABLE EventAttendee (id INTEGER, event_id INTEGER, email TEXT, name TEXT)",
-				"Calendar", new object[] { 1, 1, "Calendar" },
+				"Calendar", new object[] { 1, 1, "Calendar" }, "Calendar", new object[] { 2, 1, "Birthdays" },
 				"CalendarEvent", new object[] { 1, 1, 1, "Lunch", DateTime.Today.AddHours (12), DateTime.Today.AddHours (13), false, 15 });
+			Directory.CreateDirectory (Path.Combine (tree, "M/media/videos"));
+			File.WriteAllBytes (Path.Combine (tree, "M/media/videos/clip.mp4"), Clip);
 
 			using (var zip = new ZipOutputStream (File.Create (bbb))) {
 				zip.PutNextEntry (new ZipEntry ("Manifest.xml"));

@@ -158,7 +158,8 @@ namespace Tests
 		}
 
 		// Music mode: the iTunes library of this computer, opened as a device, lists "All" and then
-		// its playlists with the songs whose files exist (the last playlist of the library first).
+		// its playlists with the songs whose files exist (the last playlist of the library first),
+		// and a reload lists them again once.
 		[Fact]
 		public void ItunesLibraryListsItsPlaylists ()
 		{
@@ -167,6 +168,8 @@ namespace Tests
 
 			MusicDevice device = BackupDiretoryManager.GetMusicDevice ();
 			Assert.Equal (new [] { "All 2", "Music 1", "Mix 2" }, device.PlayLists.Select (p => p.Name + " " + p.MusicCount));
+			Assert.Equal (2, device.Device.MusicManager.Playlists.Count);
+			Assert.True (device.Device.MusicManager.Load (null, null).WaitDone ());
 			Assert.Equal (2, device.Device.MusicManager.Playlists.Count);
 			device.Device.DisConnect ();
 			Directory.Delete (dir, true);

@@ -100,5 +100,19 @@ namespace Tests
 			Assert.Equal (("Dentist", "Home", new DateTime (2020, 1, 6, 10, 40, 0)), (dentist.Title, dentist.CalendarName, dentist.StartTime));
 			Directory.Delete (dir, true);
 		}
+
+		// A backup without the apps' video folder still lists the camera roll's videos.
+		[Fact]
+		public void BackupWithoutAppVideosListsCameraVideos ()
+		{
+			string dir = MakeBackup ();
+			Directory.Delete (new iCloudBackupInfo (dir).AppVideoPath, true);
+			var info = new iCloudDeviceInfo { Version = "7.1.2", DisplayName = "Ann's iPhone", BackupTime = "2020/01/05 10:40" };
+			IMobileDevice device = new iCloudManager ().FetchDeviceByPath (dir, info, true);
+			Assert.True (device.VideoManager.Load (null, null).WaitDone ());
+			var videos = device.VideoManager.Folders.Cast<IVideoFolder> ().SelectMany (f => f.Items.Cast<IVideo> ()).Select (v => v.Title);
+			Assert.Equal (new [] { "IMG_0003" }, videos);
+			Directory.Delete (dir, true);
+		}
 	}
 }
