@@ -1,9 +1,6 @@
-using ZALRELIN.Common;
-
 namespace MobileTrans
 {
-	/// <summary>
-	/// Raised when an item's state changes.
-	/// </summary>
-	public delegate void StateChangedHandler ( object sender, ItemChangedEventArgs e );
+	public delegate void TaskEventHandler(object sender, TaskEventArgs e);
+		
+	public delegate void TaskCompletedEventHandler(object sender, TaskCompletedEventArgs e);
 }

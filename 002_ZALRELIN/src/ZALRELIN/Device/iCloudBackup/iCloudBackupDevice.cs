@@ -1,666 +1,594 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using ZALRELIN.Device.IOS;
-using ZALRELIN.Device;
-using Syromex.IOSDatabase;
-using ZALRELIN.Common;
 using System.Drawing;
-using Mono.Data.Sqlite;
-using Syromex.IOSDatabase.Photos;
-using ZALRELIN.Device.iTunesBackupDevice;
-//===========================================================================================================
+using System.IO;
+using ZALRELIN.PropertyList;
+using ZALRELIN.Common;
+using OperatingSystemVersion = System.Version;
+
 namespace ZALRELIN.Device.iCloudBackup
 {
-    /// <summary>
-    /// An album read from the backup. Its photos are held in a PhotoList that reports changes back
-    /// to the folder.
-    /// </summary>
-    class PhotoFolder : DataItem<PhotoFolder.FolderRecoder>, IPhotoFolder
-    {
-        private PhotoList photos;
-        private PhotoManager photoManager;
-
-
-        /// <summary>
-        /// The folder gets id 0 until Assign(int) gives it a real id.
-        /// </summary>
-        internal PhotoFolder(string title, MediaFolderCategory category, MediaAttributes attributes)
-            : this(0, title, category, attributes)
-        {
-
-        }
-
-        internal PhotoFolder(int id, string title, MediaFolderCategory category, MediaAttributes attributes)
-        {
-            this.Record.attributes |= MediaAttributes.New;
-            this.photos = new PhotoList(this);
-            ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
-
-            this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.None);
-        }
-
-        internal PhotoFolder(IAlbumInfo albumInfo)
-        {
-            this.photos = new PhotoList(this);
-            ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
-            this.Assign(albumInfo);
-        }
-
-        // photos contents changed.
-        void photos_ItemChanged(object sender, DataItemChangeEventArgs e)
-        {
-            switch (e.Action)
-            {
-                case DataItemAction.Added:
-                case DataItemAction.Changed:
-                case DataItemAction.Removed:
-                    {
-                        // Only a persistent folder is marked modified when its photo list changes.
-                        // A folder in any other state keeps that state.
-                        if (this.ItemState == DataItemState.Persistent)
-                        {
-                            this.SetModified();
-                        }
-                    }
-                    break;
-            }
-        }
-
-        internal void Assign(IAlbumInfo albumInfo)
-        {
-            this.Record.id = albumInfo.Id;
-            this.Record.title = albumInfo.Title;
-
-            MediaFolderCategory cate = MediaFolderCategory.Normal;
-            MediaAttributes atts = MediaAttributes.None;
-            switch (albumInfo.Category)
-            {
-                case AlbumCategory.Stream:
-                    {
-                        cate = MediaFolderCategory.Normal;
-                        atts |= MediaAttributes.Filter;
-                    }
-                    break;
-                case AlbumCategory.PhotoShared:
-                    {
-                        cate = MediaFolderCategory.Nas;
-                        atts |= MediaAttributes.Filter;
-                    }
-                    break;
-            }
-
-
-            // This replaces every attribute bit, so a New flag set earlier is cleared. Categories
-            // other than PhotoStream and PhotoShared end up as Normal with no attributes.
-            this.Record.attributes = atts;
-            this.Record.category = cate;
-            this.Record.albumType = albumInfo.Category;
-        }
-
-        internal void Assign(int id)
-        {
-            this.Record.id = id;
-        }
-
-        internal void ResetNewAdded()
-        {
-            // Clears only the New bit and keeps the other attributes.
-            this.Record.attributes &= ~MediaAttributes.New;
-        }
-
-
-        public PhotoManager PhotoManager
-        {
-            get { return this.photoManager; }
-            set { this.photoManager = value; }
-        }
-
-
-        public MediaFolderCategory Category
-        {
-            get { return this.Record.category; }
-        }
-
-        public MediaAttributes Attributes
-        {
-            get { return this.Record.attributes; }
-        }
-
-        public AlbumCategory AlbumType
-        {
-            get { return this.Record.albumType; }
-        }
-
-        public PhotoList Items
-        {
-            get { return this.photos; }
-        }
-
-        IPhotoList IPhotoFolder.Items
-        {
-            get { return this.photos; }
-        }
-
-        #region IObjectIdKeyDataItem Members
-        object IObjectIdKeyDataItem.Id
-        {
-            get { return this.Record.id; }
-        }
-        #endregion
-
-        #region IPhotoFolder Members
-        public int Id
-        {
-            get { return this.Record.id; }
-        }
-
-        public string Title
-        {
-            get { return this.Record.title; }
-            set
-            {
-                // Assigning an equal title does nothing. A changed title does not mark the folder
-                // modified.
-                if (this.Title != value)
-                {
-                    this.Record.title = value;
-                }
-            }
-        }
-
-        public string Path
-        {
-            // The path is the folder id in decimal form, so id 42 gives "42".
-            get { return this.Id.ToString(); }
-        }
-
-        public IPhotoDB PhotoDB
-        {
-            get
-            {
-                // PhotoManager must be set before this is read, or this throws
-                // NullReferenceException. The database is looked up by folder id.
-                PhotoManager mgr = (PhotoManager)this.photoManager;
-                return mgr.GetPhotoDB(this.Id);
-            }
-        }
-        #endregion
-
-        #region IMobileItemSync Members
-        public event SyncItemCompletedHandler SyncItem
-        {
-            // Handlers are discarded, so SyncItem is never raised.
-            add { }
-            remove { }
-        }
-
-        public IAsyncTask GetThumbnail(Stream destStream, Size resolution, SyncCompletedHandler completed, object userState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
-        {
-            throw new NotImplementedException();
-        }
-        #endregion
-
-        public class FolderRecoder : DataRecord
-        {
-            public int id;
-            public string title;
-            public MediaFolderCategory category;
-            public MediaAttributes attributes;
-            public AlbumCategory albumType;
-
-            public FolderRecoder() { }
-
-            public FolderRecoder(int id, string title, MediaFolderCategory category, MediaAttributes attributes, AlbumCategory albumType)
-            {
-                this.id = id;
-                this.title = title;
-                this.category = category;
-                this.attributes = attributes;
-                this.albumType = albumType;
-            }
-        }
-    }
-
-
-    /// <summary>
-    /// Photo collection of a single folder. Adding photos by file name is not supported.
-    /// </summary>
-    class PhotoList : DataItemList<Photo, IPhoto>, IPhotoList
-    {
-        PhotoFolder folder;
-
-        public PhotoList(PhotoFolder folder)
-        {
-            this.folder = folder;
-        }
-
-        #region IPhotoList Members
-        public IPhoto Find(object id)
-        {
-            foreach (Photo item in this)
-            {
-                // The id must be a boxed int, or the cast throws InvalidCastException, and a null
-                // id throws NullReferenceException. The scan is linear and returns the first photo
-                // with a matching id, or null if none matches.
-                if (item.Id == (int)id)
-                {
-                    return item;
-                }
-            }
-
-            return null;
-        }
-
-        public IPhoto Add(string destFileName)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IPhoto Add(string destFileName, MediaType mediaType, DateTime createTime, DateTime modifiedTime)
-        {
-            throw new NotImplementedException();
-        }
-
-        void IPhotoList.Clear()
-        {
-            base.Clear();
-        }
-
-        bool IPhotoList.Remove(IPhoto value)
-        {
-            return base.Remove(value);
-        }
-
-        void IPhotoList.RemoveAt(int index)
-        {
-            base.RemoveAt(index);
-        }
-
-        IPhoto IPhotoList.this[int index]
-        {
-            get { return base[index]; }
-        }
-        #endregion
-    }
-
-    /// <summary>
-    /// Represents a photo file on device.
-    /// </summary>
-    class Photo : DataItem<Photo.PhotoRecord>, IPhoto
-    {
-        public class PhotoRecord : DataRecord
-        {
-            public int id;
-            public string name;
-            public string filename;
-            public string extension;
-            public string path;
-            public long filesize;
-            public DateTime addedTime;
-            public DateTime modifiedTime;
-            public PhotoOrientation orientation;
-            public string mimetype;
-            public Syromex.IOSDatabase.Photos.PhotoType photoType;
-            public StoreMedium storeMedium = StoreMedium.Mobile;
-            public MediaType type = MediaType.Photo;
-
-            public PhotoRecord() { }
-        }
-
-        PhotoFolder folder;
-        MediaAttributes attrs;
-
-        /// <summary>
-        /// Only this constructor marks the photo as New. fname supplies only the file name and the
-        /// extension, while localpath is where the data is read from. For example, fname
-        /// "IMG_0001.JPG" gives the extension "JPG".
-        /// </summary>
-        public Photo(int photoid, string photoname, string fname, string localpath, DateTime createTime, MediaType mediaType)
-        {
-            this.attrs = MediaAttributes.New;
-            this.Record = new PhotoRecord()
-            {
-                id = photoid,
-                name = photoname,
-                filename = System.IO.Path.GetFileName(fname),
-                extension = System.IO.Path.GetExtension(fname).TrimStart(new char[] { '.' }),
-                path = localpath,
-                addedTime = createTime,
-                type = mediaType
-            };
-        }
-
-        /// <summary>
-        /// Here one path supplies the file name, the extension and the read location, and the New
-        /// flag is not set.
-        /// </summary>
-        public Photo(int photoid, string name, string path, DateTime createTime, MediaType mediaType)
-        {
-            this.Record = new PhotoRecord()
-            {
-                id = photoid,
-                name = name,
-                filename = System.IO.Path.GetFileName(path),
-                extension = System.IO.Path.GetExtension(path).TrimStart(new char[] { '.' }),
-                path = path,
-                addedTime = createTime,
-                type = mediaType
-            };
-        }
-
-        public Photo(IPhotoInfo photoInfo)
-        {
-            this.Assign(photoInfo);
-        }
-
-        internal void Assign(IPhotoInfo photoInfo)
-        {
-            this.Record.id = photoInfo.Id;
-            this.Record.addedTime = photoInfo.CreateTime;
-            this.Record.extension = System.IO.Path.GetExtension(photoInfo.Path).TrimStart(new char[] { '.' });
-            this.Record.name = photoInfo.Title;
-            this.Record.filename = System.IO.Path.GetFileName(photoInfo.Path);
-            // Media assigned from backup info is read from the file system, not from the phone.
-            this.Record.storeMedium = StoreMedium.File;
-
-            // Any other type leaves the media type as it was. A new record defaults to Photo.
-            switch (photoInfo.Type)
-            {
-                case Syromex.IOSDatabase.Photos.PhotoType.Video:
-                    this.Record.type = MediaType.Video;
-                    break;
-                case Syromex.IOSDatabase.Photos.PhotoType.Photo:
-                    this.Record.type = MediaType.Photo;
-                    break;
-            }
-
-            // A null or empty path leaves the previous path in place. Before that,
-            // GetExtension(null) returns null and TrimStart would throw, so photoInfo.Path must
-            // not be null.
-            if (!string.IsNullOrEmpty(photoInfo.Path))
-            {
-                this.Record.path = photoInfo.Path;
-            }
-            this.Record.photoType = photoInfo.Type;
-            this.Record.filesize = photoInfo.Size;
-        }
-
-        internal void Assign(int id)
-        {
-            this.Record.id = id;
-        }
-
-        #region IFileMedia Members
-        public IAsyncTask Read(Stream destStream, SyncCompletedHandler completed, object userState)
-        {
-            // make the task as background.
-            ReadStreamFileAsyncTask task = new ReadStreamFileAsyncTask(this.Path, destStream, completed, null, userState);
-            // Execute runs on a thread-pool thread through the delegate's BeginInvoke, so this
-            // returns before the copy finishes. The BeginInvoke callback does nothing; completion
-            // is reported by the task through the completed handler it was given. The caller must
-            // keep destStream open until then.
-            IAsyncResult result = (((VoidReturnHandler)task.Execute).BeginInvoke((ia) => { }, completed));
-
-            return task;
-        }
-
-        /// <summary>
-        /// Always returns null, so callers must check for it before using the task.
-        /// </summary>
-        public IAsyncTask Read(string destPath, SyncCompletedHandler completed, object userState)
-        {
-            // not support.
-            return null;
-        }
-
-        public Stream Open(FileStreamAccess access, FileOptions options)
-        {
-            // access and options are ignored, so the file is always opened read-only with the
-            // default sharing. It throws if the file is not at Path.
-            return File.Open(this.Path, FileMode.Open, FileAccess.Read);
-        }
-        #endregion
-
-        /// <summary>
-        /// Reset the new added status.
-        /// </summary>
-        internal void ResetNewAdded()
-        {
-            this.attrs &= ~MediaAttributes.New;
-        }
-
-        /// <summary>
-        /// Gets the folder instance that this photo belongs to.
-        /// </summary>
-        public PhotoFolder Parent
-        {
-            get { return this.folder; }
-            internal set { this.folder = value; }
-        }
-        public PhotoManager PhotoManager
-        {
-            get
-            {
-                // Returns null for a photo with no parent folder.
-                return (folder == null) ? null : folder.PhotoManager;
-            }
-        }
-
-        #region IObjectIdKeyDataItem Members
-        object IObjectIdKeyDataItem.Id
-        {
-            get { return this.Id; }
-        }
-        #endregion
-
-        #region IPhoto Members
-        public int Id
-        {
-            get { return this.Record.id; }
-        }
-
-        public string Title
-        {
-            get { return this.Record.name; }
-            set { this.Record.name = value; }
-        }
-
-        public string FileName
-        {
-            get { return this.Record.filename; }
-        }
-
-        public string Extension
-        {
-            get { return this.Record.extension; }
-        }
-
-        public string Path
-        {
-            get { return this.Record.path; }
-            set { this.Record.path = value; }
-        }
-
-        public long Size
-        {
-            get { return this.Record.filesize; }
-            set { this.Record.filesize = value; }
-        }
-
-        public DateTime AddedTime
-        {
-            get { return this.Record.addedTime; }
-        }
-
-        public DateTime ModifiedTime
-        {
-            get { return this.Record.modifiedTime; }
-        }
-
-        public PhotoOrientation Orientation
-        {
-            get { return this.Record.orientation; }
-        }
-
-        public Syromex.IOSDatabase.Photos.PhotoType PhotoType
-        {
-            get { return this.Record.photoType; }
-        }
-
-        public int FolderId
-        {
-            // Throws NullReferenceException when the photo has not been attached to a folder.
-            get { return this.Parent.Id; }
-        }
-
-        public StoreMedium StoreMedium
-        {
-            get { return this.Record.storeMedium; }
-        }
-
-        public MediaType MediaType
-        {
-            get { return this.Record.type; }
-        }
-
-        public string MimeType
-        {
-            get { return this.Record.mimetype; }
-        }
-
-        public MediaAttributes Attributes
-        {
-            get { return this.attrs; }
-        }
-
-        public MediaCategoryType Category
-        {
-            // Every media type other than Video is reported as a photo.
-            get { return (this.MediaType == MediaType.Video) ? MediaCategoryType.Video : MediaCategoryType.Photo; } //photo or video
-        }
-
-        public IPhotoDB PhotoDB
-        {
-            get
-            {
-                // This needs both a parent folder and a PhotoManager on that folder. FolderId
-                // throws if Parent is null.
-                return this.PhotoManager.GetPhotoDB(this.FolderId);
-            }
-        }
-
-        #endregion
-
-        #region IMedia Members
-        public IAsyncTask Write(Stream stream, SyncCompletedHandler completed, object userState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IAsyncTask GetThumbnail(Stream destStream, Size resolution, SyncCompletedHandler completed, object userState)
-        {
-            throw new NotImplementedException();
-        }
-
-        public IAsyncTask SetThumbnail(Stream sourceStream, SyncCompletedHandler completed, object userState)
-        {
-            throw new NotSupportedException();
-        }
-        #endregion
-
-        #region IMobileItemSync Members
-        public IAsyncTask Save(SyncItemCompletedHandler callback, object userState)
-        {
-            throw new NotImplementedException();
-        }
-        #endregion
-
-        #region IVisualMedia Members
-        /// <summary>
-        /// Location and resolution are not read from the backup and are always reported as zero or
-        /// empty.
-        /// </summary>
-        public double Longitude { get { return 0; } }
-
-        public double Latitude { get { return 0; } }
-
-        public Size Resolution { get { return System.Drawing.Size.Empty; } }
-        #endregion
-    }
-
-    /// <summary>
-    /// Represents a photo file on device.
-    /// </summary>
-    class CamPhoto : Photo, IVideo
-    {
-        /// <summary>
-        /// 
-        /// </summary>
-        /// <param name="photoid">The identifier of the photo file id.</param>
-        /// <param name="fname">The file name of the photo file in mobile the manager.</param>
-        /// <param name="createTime"></param>
-        /// <param name="mediaType"></param>
-        public CamPhoto(int photoid, string photoname, string fname, string localpath, DateTime createTime, MediaType mediaType)
-            : base(photoid, photoname, fname, localpath, createTime, mediaType)
-        { }
-
-        public CamPhoto(int photoid, string name, string path, DateTime createTime, MediaType mediaType)
-            : base(photoid, name, path, createTime, mediaType)
-        { }
-
-        public CamPhoto(IPhotoInfo photoInfo)
-            : base(photoInfo)
-        {
-
-        }
-
-        #region IVisualMedia Members
-        /// <summary>
-        /// Re-declared for IVideo and always empty.
-        /// </summary>
-        public Size Resolution { get { return System.Drawing.Size.Empty; } }
-        #endregion
-
-        #region IVideo Members
-        /// <summary>
-        /// Video duration is not available, so it is always 0.
-        /// </summary>
-        public double Duration { get { return 0; } }
-        #endregion
-
-        #region IBaseMetaInfo Members
-        /// <summary>
-        /// The metadata setters discard their value and the getters always return empty or zero.
-        /// </summary>
-        public string Artist
-        {
-            get { return string.Empty; }
-            set { }
-        }
-
-        public string Album
-        {
-            get { return string.Empty; }
-            set { }
-        }
-
-        public string Genre
-        {
-            get { return string.Empty; }
-            set { }
-        }
-
-        public int Year
-        {
-            get { return 0; }
-            set { }
-        }
-        #endregion
-    }
+	public class iCloudBackupDevice : IMobileDevice, IDisposable
+	{
+		private DeviceInfo deviceInfo = null;
+		private PhotoManager photoManager = null;
+		private VideoManager videoManager = null;
+		private CallLogManager callLogManager = null;
+		private CalendarManager calendarManager = null;
+		private ContactManager contactManager = null;
+		private SMSManager smsManager = null;
+		private FileManager fileManager = null;
+		private IAsyncTask curTask = null;
+		private StorageSpaceInfos storageSpaceInfos = null;
+
+		//device bat infos
+		private iCloudBackupInfo backupInfo = null;
+
+		public iCloudBackupDevice(
+            string backupPath,
+            string uuid, 
+            OperatingSystemVersion version,
+            string ime, 
+            string displayName, 
+            string serialNumber, 
+            string backupTime,
+            string model
+            )
+		{
+			backupInfo = new iCloudBackupInfo( backupPath );
+			backupInfo.UUID = uuid;
+			backupInfo.Version = version;
+			backupInfo.IMEI = ime;
+			backupInfo.DisplayName = displayName;
+			backupInfo.SerialNumber = serialNumber;
+			backupInfo.Model = model;
+			// A null or empty backup time falls back to the current local time, so BackupTime is
+			// never empty.
+			if (string.IsNullOrEmpty(backupTime ) )
+			{
+				backupTime = System.DateTime.Now.ToString();
+			}
+			
+			// The time string is made safe to use in a file path: ':' and '/' are also replaced
+			// explicitly, so "10:20:30" becomes "10_20_30".
+			backupTime = PathUtils.ReplacePathInvalidChars( backupTime , '_');
+			backupTime = backupTime.Replace( ':', '_' );
+			backupTime = backupTime.Replace( '/', '_' );
+			backupInfo.BackupTime = backupTime;
+			// Back-reference so code holding only the backup info can reach this device.
+			backupInfo.BackupDevice = this;
+		}
+
+		#region -- Reboot methods --
+
+		public event EventHandler BeginReboot;
+
+		public event EventHandler EndReboot;
+
+		protected void OnBeginReboot( EventArgs e )
+		{
+			if ( BeginReboot != null )
+			{
+				BeginReboot( this, e );
+			}
+		}
+
+		protected void OnEndReboot( EventArgs e )
+		{
+			if ( EndReboot != null )
+			{
+				EndReboot( this, e );
+			}
+		}
+
+		public void WillReboot( object sender, EventArgs e )
+		{
+			// Forwards the reboot notification to this device's own BeginReboot subscribers.
+			OnBeginReboot( e );
+		}
+
+		public void RebootFinished( object sender, EventArgs e )
+		{
+			// Forwards the finished notification to EndReboot subscribers.
+			OnEndReboot( e );
+		}
+
+		#endregion -- Reboot methods --
+
+		public bool IsAuth()
+		{
+			throw new NotImplementedException();
+		}
+
+		public iCloudBackupInfo BackupDiretoryInfo
+		{
+			get
+			{
+				return backupInfo;
+			}
+		}
+
+		public OperatingSystemVersion Version
+		{
+			get
+			{
+				return this.backupInfo.Version;
+			}
+		}
+
+		#region IDisposable 成员
+
+		/// <summary>
+		/// 回收当前占有的非托管资源和托管资源
+		/// </summary>
+		~iCloudBackupDevice()
+		{
+			Dispose( false );
+		}
+
+		/// <summary>
+		/// 调用此方法回收当前占有的非托管资源和托管资源
+		/// </summary>
+		public void Dispose()
+		{
+			Dispose( true );
+			// The finalizer is suppressed so Dispose(false) does not run again for an object
+			// already disposed.
+			GC.SuppressFinalize( this );
+		}
+
+		/// <summary>
+		/// 释放托管和非托管资源
+		/// </summary>
+		/// <param name="disposing"></param>
+		private void Dispose( bool disposing )
+		{
+		}
+
+		#endregion IDisposable 成员
+		#region - Connection methods -
+		public DeviceConnectPrepareStatus ConnectPrepareCheck()
+		{
+			// A null or empty path, or a folder that does not exist, reports NoDevice. An existing
+			// folder reports ready and password-protected together as combined flags.
+			if (!string.IsNullOrEmpty(this.BackupDiretoryInfo.FilePath ))
+			{
+				if ( Directory.Exists(this.BackupDiretoryInfo.FilePath ) )
+				{
+					return ( DeviceConnectPrepareStatus.AlreadyReady | DeviceConnectPrepareStatus.HasPassword);
+				}
+			}
+			return DeviceConnectPrepareStatus.NoDevice;
+		}
+
+		private DeviceConnectionStatus status = DeviceConnectionStatus.NotConnected;
+
+		public bool Connect()
+		{
+			// Connecting means loading the device info from the backup, synchronously, on the
+			// calling thread.
+			IAsyncTask task = ((IMobileReadSync)DeviceInfo).Load( null, null );
+			var result = task.WaitDone();
+			if (result )
+			{
+				// Status changes only on success, so IsOnline stays false after a failed load.
+				status = DeviceConnectionStatus.Connected;
+			}
+			task = null;
+			// Connected is raised whether or not the load succeeded; listeners must check IsOnline
+			// or Status.
+			OnConnected(EventArgs.Empty );
+			return result;
+		}
+
+		private void OnConnected( EventArgs e )
+		{
+			if ( Connected != null)
+				Connected( this, e );
+		}
+
+		public IAsyncTask BeginConnect( AsyncCallback callback, object state )
+		{
+			// Connect runs on the task's worker, and the task is returned even when it did not
+			// start.
+			var task = new AsyncTask(new AsyncTaskWorkCallback(ConnectWork), null, callback, state);
+			curTask = task;
+			var started = task.Start();
+			return task;
+		}
+
+		private bool ConnectWork(AsyncTask task, object userState)
+		{
+			return Connect();
+		}
+
+		public void EndConnect( IAsyncTask task, bool isCancel)
+		{
+			// Cancelling leaves the outcome unknown; otherwise this blocks until Connect has
+			// finished.
+			if ( isCancel )
+				task.Cancel();
+			else
+				task.WaitDone();
+		}
+
+		public void CancelConnect()
+		{
+			if ( curTask != null)
+				curTask.Cancel();
+			curTask = null;
+		}
+
+		public bool DisConnect()
+		{
+			// Disconnecting only resets the status and raises DisConnected, so it always returns
+			// true.
+			status = DeviceConnectionStatus.NotConnected;
+			OnDisConnected( EventArgs.Empty );
+			return true;
+		}
+
+		private void OnDisConnected( EventArgs e )
+		{
+			if ( DisConnected != null)
+				DisConnected( this, e );
+		}
+
+		public IAsyncTask WaitReady( WaitReadyState expectState, SyncCompletedHandler callback, object state )
+		{
+			// No device has to come up here, so an already-finished dummy task is returned at
+			// once.
+			var task = new DummyAsyncTask( null, null );
+			return task;
+		}
+
+		public bool Eject()
+		{
+			return false;
+		}
+
+		public bool EnterRestoreMode()
+		{
+			return true;
+		}
+
+		public bool LeaveRestoreMode()
+		{
+			return true;
+		}
+
+		public bool Shutdown()
+		{
+			return false;
+		}
+
+		public bool Reboot()
+		{
+			return false;
+		}
+#endregion Connection methods
+
+		public Bitmap GetScreenshot()
+		{
+			return null;
+		}
+
+		#region IMobileDevice 成员
+
+		public bool IsOnline
+		{
+			get { return this.status == DeviceConnectionStatus.Connected; }
+		}
+
+		public bool IsBlockingEvents
+		{
+			get { return false; }
+			set { }
+		}
+
+		public bool IsStorageExists
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public bool IsRestoreMode
+		{
+			get { return true; }
+		}
+		public DeviceConnectionStatus Status
+		{
+			get { return status; }
+		}
+
+		public DeviceConnectionMode ConnectionMode
+		{
+			get
+			{
+				// A backup always reports the same fixed connection mode, since nothing is
+				// physically attached.
+				return DeviceConnectionMode.WifiitunesSynced;
+			}
+		}
+
+		public string Address
+		{
+			get
+			{
+				// The backup folder path stands in for a device address; assignments are ignored.
+				return this.BackupDiretoryInfo.FilePath;
+			}
+			set { }
+		}
+
+		public int Port
+		{
+			get { return 0; }
+		}
+
+		public IDeviceInfo DeviceInfo
+		{
+			get
+			{
+				// Created on first access and cached for the life of this device.
+				if ( deviceInfo == null )
+				{
+					this.deviceInfo = new DeviceInfo( this, true );
+				}
+				return deviceInfo;
+			}
+		}
+
+		public IDaemonManager DaemonManager
+		{
+			get { return null; }
+		}
+
+		public DeviceCapacitabilities Capacitabilities
+		{
+			get
+			{
+				return 
+							DeviceCapacitabilities.WipeManager
+							| DeviceCapacitabilities.StorageInfos
+							| DeviceCapacitabilities.PhotoManager
+							| DeviceCapacitabilities.ContactManager
+							| DeviceCapacitabilities.SmsManager
+							| DeviceCapacitabilities.VideoManager
+							| DeviceCapacitabilities.CallLogManager
+							| DeviceCapacitabilities.CalendarManager
+							;
+			}
+		}
+
+		public IDeviceSettings Settings
+		{
+			get
+			{
+				throw new NotImplementedException();
+			}
+		}
+
+		public IDataStatistics Statistics
+		{
+			get
+			{
+				throw new NotImplementedException();
+			}
+		}
+
+		public IStorageSpaceInfos StorageInfos
+		{
+			get
+			{
+				if ( storageSpaceInfos == null )
+				{
+					storageSpaceInfos = new StorageSpaceInfos( this );
+				}
+				return storageSpaceInfos;
+			}
+		}
+
+		public IFileManager FileManager
+		{
+			get
+			{
+				if ( fileManager == null )
+				{
+					fileManager = new FileManager( this );
+				}
+				return fileManager;
+			}
+		}
+
+		public IContactManager ContactManager
+		{
+			get
+			{
+				if ( contactManager == null )
+				{
+					// String literals are interned, so every instance locks on the same object.
+					// The second null check ensures only one manager is ever stored, even when
+					// threads race past the first check.
+					lock ( "创建ICloud联系人管理器" )
+					{
+						if ( contactManager == null )
+						{
+							contactManager = new ContactManager( this );
+						}
+					}
+				}
+				return contactManager;
+			}
+		}
+
+		public ISmsManager SmsManager
+		{
+			get
+			{
+				if ( smsManager == null )
+				{
+					lock ( "创建ICloud短信管理器" )
+					{
+						if ( smsManager == null )
+						{
+							smsManager = new SMSManager( this );
+						}
+					}
+				}
+				return smsManager;
+			}
+		}
+
+		public IWipeManager WipeManager
+		{
+			get
+			{
+                return null;
+			}
+		}
+
+		public IScanManager ScanManager
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		public IPhotoManager PhotoManager
+		{
+			get
+			{
+				if ( photoManager == null )
+				{
+					lock ( "创建ICloud图片管理器" )
+					{
+						if ( photoManager == null )
+						{
+							photoManager = new PhotoManager( this );
+						}
+					}
+				}
+				return photoManager;
+			}
+		}
+
+		public IMusicManager MusicManager
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		public IVideoManager VideoManager
+		{
+			get
+			{
+				if ( videoManager == null )
+				{
+					lock ( "创建ICloud视频管理器" )
+					{
+						if ( videoManager == null )
+						{
+							videoManager = new VideoManager(this );
+						}
+					}
+				}
+				return videoManager;
+			}
+		}
+
+		public IAppManager AppManager
+		{
+			get
+			{
+				return null;
+			}
+		}
+
+		public IMediaLibManager MediaManager
+		{
+			get
+			{
+				throw new NotImplementedException();
+			}
+		}
+
+		public ICallManager CallManager
+		{
+			get
+			{
+				if ( callLogManager == null)
+				{
+					lock ( "创建ICloud来电记录管理器" )
+					{
+						if ( callLogManager == null )
+						{
+							callLogManager = new CallLogManager( this );
+						}
+					}
+				}
+
+				return callLogManager;
+			}
+		}
+
+		public ICalendarManager CalendarManager
+		{
+			get
+			{
+				if ( calendarManager == null)
+				{
+					calendarManager = new CalendarManager( this );
+				}
+				return calendarManager;
+			}
+		}
+
+		public IFtpManager FtpManager
+		{
+			get
+			{
+				throw new NotImplementedException();
+			}
+		}
+
+		public event EventHandler BeginConnected
+		{
+			add { }
+			remove { }
+		}
+		public event EventHandler EndConnected
+		{
+			add { }
+			remove { }
+		}
+		public event ConnectionStepChangedEventHandler ConnectStepChanged
+		{
+			add { }
+			remove { }
+		}
+		public event EventHandler Connected;
+
+		public event EventHandler DisConnected;
+		public event EventHandler EnteredRestoreMode
+		{
+			add { }
+			remove { }
+		}
+		public event EventHandler LeavedRestoreMode
+		{
+			add { }
+			remove { }
+		}
+		public event DeviceShutdowningEventHandler Shutdowning
+		{
+			add { }
+			remove { }
+		}
+		#endregion
+	}
 }
