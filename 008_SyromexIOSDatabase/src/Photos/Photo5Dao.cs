@@ -409,8 +409,8 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-				PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+				PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+				PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 				sqls = new string[]{
 					string.Format(SDeleteAlbumLinksSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23)),
 					SDeleteAlbumSQL
@@ -447,7 +447,7 @@ namespace Syromex.IOSDatabase.Photos
 			int id = 0;
 			Guid uid;
 			CreateNewMaxUid(sqliteHelper, out uid);
-			PrimaryKey pkUserAlbum = GetPrimaryKeyByName(ModelUk, sqliteHelper);
+			PrimaryKey pkUserAlbum = GetPrimaryKeyByName(GenericAlbumEntity, sqliteHelper);
 			DataTable table = sqliteHelper.ExecuteDataTable(SAlbumMaxPkSQL);
 			// The new Z_PK comes from Z_MAX of the named entity plus one, not from the table.
 			// Z_MAX is bumped afterwards so Core Data does not hand out the same key again. For
@@ -538,8 +538,8 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-				PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+				PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+				PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 				sqls = new string[]{					
 					string.Format(SAddAlbumToAlbumPathSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23))
 				};
@@ -594,8 +594,8 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-				PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+				PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+				PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 				sqls = new string[]{					
 					string.Format(SDeletePhotoFromAlbumPathSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23))
 				};
@@ -713,8 +713,8 @@ namespace Syromex.IOSDatabase.Photos
 			}
 			else
 			{
-				PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-				PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+				PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+				PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 				sqls = new string[]{
 					string.Format(SDeleteAlbumPathSQLOS73,GetPrimaryKeyValue(albumPk, 16),GetPrimaryKeyValue(photoPk, 23)),
 					SDeletePhotoSQL
@@ -790,15 +790,15 @@ namespace Syromex.IOSDatabase.Photos
 				}
 				else if (osVersion.Major == 8)
 				{
-					PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-					PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+					PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+					PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 					string photoInAlbumSql = string.Format(SPhotoByAlbumKindSQL, GetPrimaryKeyValue(albumPk, 16), GetPrimaryKeyValue(photoPk, 23));
 					photoInfoTable = sqliteHelper.ExecuteDataTable(photoInAlbumSql, new SqliteParameter("id", albumId));
 				}
 				else
 				{
-					PrimaryKey albumPk = GetPrimaryKeyByName(ModelCSS, sqliteHelper);
-					PrimaryKey photoPk = GetPrimaryKeyByName(ModelPS, sqliteHelper);
+					PrimaryKey albumPk = GetPrimaryKeyByName(AlbumEntity, sqliteHelper);
+					PrimaryKey photoPk = GetPrimaryKeyByName(AssetEntity, sqliteHelper);
 					string photoInAlbumSql = string.Format(SPhotoByAlbumSQL, GetPrimaryKeyValue(albumPk, 16), GetPrimaryKeyValue(photoPk, 23));
 					photoInfoTable = sqliteHelper.ExecuteDataTable(photoInAlbumSql, new SqliteParameter("id", albumId));
 				}
