@@ -160,7 +160,7 @@ namespace ZALRELIN.Device.BlackBerry10
 
 		public MobileSyncSupports SyncSupports
 		{
-			get { return (MobileSyncSupports)0; }
+			get { return MobileSyncSupports.None; }
 		}
 
 		#endregion
