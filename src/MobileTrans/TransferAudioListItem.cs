@@ -196,9 +196,9 @@ namespace MobileTrans
                     curTask = null;
                 }
 
-                // A separate manager-level Save is needed only when the two low sync-method bits
-                // equal exactly 1.
-                if (((int)destDevice.MusicManager.SupportSyncMethods & 3) == 1)
+                // A separate manager-level Save is needed only when the manager saves in batches and
+                // not item by item.
+                if ((destDevice.MusicManager.SupportSyncMethods & MobileSyncMethods.All) == MobileSyncMethods.Batch)
                 {
                     task = destDevice.MusicManager.Save(OnBatchSave, null, null);
                     if (task != null)
@@ -301,7 +301,7 @@ namespace MobileTrans
             if (SrcPlaylists == null)
                 return;
 
-            bool deviceSupportAddItem = ((int)DstPlaylists.SupportSyncMethods & (int)MobileSyncMethods.Add) == (int)MobileSyncMethods.Add;
+            bool deviceSupportAddItem = (DstPlaylists.SupportSyncMethods & MobileSyncMethods.Add) == MobileSyncMethods.Add;
 
             foreach (IPlaylist srcPlaylist in SrcPlaylists)
             {
