@@ -127,9 +127,9 @@ namespace Syromex.Multimedia.Converter
 			param.nInterpolation		= (uint)copyEncodeParam.VideoEncodeParams.InterpolationMode;
 			param.dwCompression			= copyEncodeParam.VideoEncodeParams.Compression;
 			param.nBitsDepth			= copyEncodeParam.VideoEncodeParams.BitsDepth;
-			param.dwFormat				= (uint)(int)copyEncodeParam.VideoEncodeParams.MpegFormat;
-			param.dwNorm				= (uint)(int)copyEncodeParam.VideoEncodeParams.Norm;
-			param.dwAspect				= (uint)(int)copyEncodeParam.VideoEncodeParams.Aspect;
+			param.dwFormat				= (uint)copyEncodeParam.VideoEncodeParams.MpegFormat;
+			param.dwNorm				= (uint)copyEncodeParam.VideoEncodeParams.Norm;
+			param.dwAspect				= (uint)copyEncodeParam.VideoEncodeParams.Aspect;
 			param.videoFourCC			= copyEncodeParam.VideoEncodeParams.FourCC;
 			return 0;
 		}
@@ -163,9 +163,9 @@ namespace Syromex.Multimedia.Converter
 				updateEncodeparam.nInterpolation				= (uint)mediaEncodeParams.VideoEncodeParams.InterpolationMode;
 				updateEncodeparam.dwCompression					= mediaEncodeParams.VideoEncodeParams.Compression;
 				updateEncodeparam.nBitsDepth					= mediaEncodeParams.VideoEncodeParams.BitsDepth;
-				updateEncodeparam.dwFormat						= (uint)(int)mediaEncodeParams.VideoEncodeParams.MpegFormat;
-				updateEncodeparam.dwNorm						= (uint)(int)mediaEncodeParams.VideoEncodeParams.Norm;
-				updateEncodeparam.dwAspect						= (uint)(int)mediaEncodeParams.VideoEncodeParams.Aspect;
+				updateEncodeparam.dwFormat						= (uint)mediaEncodeParams.VideoEncodeParams.MpegFormat;
+				updateEncodeparam.dwNorm						= (uint)mediaEncodeParams.VideoEncodeParams.Norm;
+				updateEncodeparam.dwAspect						= (uint)mediaEncodeParams.VideoEncodeParams.Aspect;
 				updateEncodeparam.videoFourCC					= mediaEncodeParams.VideoEncodeParams.FourCC;
 
                 // The output file is read once per source, so every queued file names the same
