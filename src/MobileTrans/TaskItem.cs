@@ -422,9 +422,7 @@ namespace MobileTrans
                 try
                 {
                     // Completion runs here in both asynchronous and synchronous mode.
-                    {
-                        this.DoCompleted(args);
-                    }
+                    this.DoCompleted(args);
                 }
                 catch (Exception)
                 {

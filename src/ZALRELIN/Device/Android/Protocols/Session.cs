@@ -724,9 +724,8 @@ namespace ZALRELIN.Device.Android.Protocols{
         /// </summary>
         public bool WaitSendDone(SendItem item){
             if (this.IsConnected){
-                bool readok = false;
                 while (this.IsConnected && !item.Sended){
-                    readok = this.sendCompletedEvent.WaitOne(100, false);
+                    this.sendCompletedEvent.WaitOne(100, false);
                     if (item.Sended){
                         return true;
                     }
