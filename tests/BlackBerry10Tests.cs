@@ -76,7 +76,7 @@ namespace Tests
 			Assert.Equal (1, device.CalendarManager.Events.Count);
 		}
 
-		// A video of the backup is copied into the stream it is read to.
+		// A video of the backup is copied into the stream it is read to, and a song is listed as music.
 		[Fact]
 		public void BackupVideoIsReadIntoAStream ()
 		{
@@ -87,9 +87,15 @@ namespace Tests
 			device.VideoManager.Load (null, null).WaitDone ();
 			IMedia video = device.VideoManager.Folders[0].Items[0];
 			var copy = new MemoryStream ();
-			IAsyncTask read = video.Read (copy, null, null);
+			bool readDone = false;
+			IAsyncTask read = video.Read (copy, (s, e) => readDone = true, null);
 			Assert.True (System.Threading.Tasks.Task.Run (() => read.WaitDone ()).Wait (10000));
 			Assert.Equal (Clip, copy.ToArray ());
+			Assert.True (readDone);
+			// A song in the documents folder is music, though the backup has no music folder.
+			device.MusicManager.Load (null, null).WaitDone ();
+			IAudio song = device.MusicManager.Musics.Cast<IAudio> ().Single ();
+			Assert.Equal ((MediaType.Audio, MediaCategoryType.Music), (song.MediaType, song.Category));
 		}
 
 		// The error codes the restore screen shows: a wrong password is refused by the ID service,
@@ -148,6 +154,8 @@ namespace Tests
 				"CalendarEvent", new object[] { 1, 1, 1, "Lunch", DateTime.Today.AddHours (12), DateTime.Today.AddHours (13), false, 15 });
 			Directory.CreateDirectory (Path.Combine (tree, "M/media/videos"));
 			File.WriteAllBytes (Path.Combine (tree, "M/media/videos/clip.mp4"), Clip);
+			Directory.CreateDirectory (Path.Combine (tree, "M/media/documents"));
+			File.WriteAllBytes (Path.Combine (tree, "M/media/documents/song.mp3"), Clip);
 
 			using (var zip = new ZipOutputStream (File.Create (bbb))) {
 				zip.PutNextEntry (new ZipEntry ("Manifest.xml"));

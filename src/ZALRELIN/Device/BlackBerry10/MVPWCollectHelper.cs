@@ -74,14 +74,14 @@ namespace ZALRELIN.Device.BlackBerry10
                 DirectoryInfo dir = new DirectoryInfo(musicRootPath);
                 FileInfo[] musicFiles = dir.GetFiles("*",SearchOption.AllDirectories);
                 UpdateList(musicFiles,false,false,true);
-                // Runs after the music scan, so a name copied from both places is only listed
-                // once: AddToList skips duplicate paths.
-                AddTooLongPathFile(true, false, false);
             }
             else
             {
                 Trace.WriteLine("<MT_BB>GetMusics path does not exist: " + musicRootPath);
             }
+            // Runs after the music scan, so a name copied from both places is only listed
+            // once: AddToList skips duplicate paths.
+            AddTooLongPathFile(true, false, false);
             if (addVoiceMemo)
             {
                 string voiceRootPath = Path.Combine(mediaRootPath, "voice");

@@ -15,7 +15,7 @@ namespace ZALRELIN.Device.BlackBerry10
         MusicList parent;
 
         /// <summary>
-        /// Unless changed, each record is stored internally with type Video and category Movies.
+        /// Unless changed, each record is stored internally with type Audio and category Music.
         /// </summary>
         public class MusicRecord : DataRecord
         {
@@ -30,8 +30,8 @@ namespace ZALRELIN.Device.BlackBerry10
             public DateTime modifiedTime;
             public string mimeType = string.Empty;
             public StoreMedium storeMedium = StoreMedium.Internal;
-            public MediaType type = MediaType.Video;
-            public MediaCategoryType category = MediaCategoryType.Movies;
+            public MediaType type = MediaType.Audio;
+            public MediaCategoryType category = MediaCategoryType.Music;
             public string album;
             public string artist;
             public string genre;
@@ -89,12 +89,11 @@ namespace ZALRELIN.Device.BlackBerry10
         }
 
         /// <summary>
-        /// completed and userState are not passed on; the task copies the file at Path into
-        /// destStream.
+        /// Copies the file at Path into destStream when the task is waited on, then calls completed.
         /// </summary>
         public IAsyncTask Read(Stream destStream, SyncCompletedHandler completed, object userState)
         {
-            return new ReadFileAsyncTask(destStream, this.Path);
+            return new ReadFileAsyncTask(destStream, this.Path, completed, userState);
         }
 
         public IAsyncTask Read(string destPath, SyncCompletedHandler completed, object userState)

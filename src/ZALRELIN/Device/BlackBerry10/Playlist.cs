@@ -26,12 +26,14 @@ namespace ZALRELIN.Device.BlackBerry10
 
         public Playlist()
         {
+            this.items = new PlaylistItems(this);
         }
 
         /// <summary>
         /// Writes into Record, which the base class must already have created.
         /// </summary>
         public Playlist(int id, string name)
+            : this()
         {
             this.Record.id = id;
             this.Record.name = name;

@@ -5,8 +5,8 @@ using System.Threading;
 
 namespace ZALRELIN.Device.BlackBerry10 {
     /// <summary>
-    /// Copies a file into the given stream on the calling thread inside WaitDone. Most IAsyncResult
-    /// members throw.
+    /// Copies a file into the given stream on the calling thread inside WaitDone, then calls the
+    /// completed handler. Most IAsyncResult members throw.
     /// </summary>
     class ReadFileAsyncTask : AsyncTask {
         private Stream stream;
@@ -14,7 +14,8 @@ namespace ZALRELIN.Device.BlackBerry10 {
 
         private bool isCancelled = false;
 
-        public ReadFileAsyncTask(Stream stream, string path) {
+        public ReadFileAsyncTask(Stream stream, string path, SyncCompletedHandler completed, object userState)
+            : base(completed, userState) {
             this.stream = stream;
             this.path = path;
         }
@@ -59,9 +60,11 @@ namespace ZALRELIN.Device.BlackBerry10 {
                 }
             } catch (Exception ex) {
                 Trace.WriteLine(ex);
+                this.FireCompleted(ex);
                 return false;
             }
             // Returns true even after a cancel. An error is traced and returns false.
+            this.FireCompleted(true);
             return true;
         }
 

@@ -102,11 +102,11 @@ namespace ZALRELIN.Device.BlackBerry10
         }
 
         /// <summary>
-        /// Copies the file into the given stream; the handler and user state are not passed on.
+        /// Copies the file at Path into destStream when the task is waited on, then calls completed.
         /// </summary>
         public IAsyncTask Read(System.IO.Stream destStream, SyncCompletedHandler completed, object userState)
         {
-            return new ReadFileAsyncTask(destStream, this.Path);
+            return new ReadFileAsyncTask(destStream, this.Path, completed, userState);
         }
 
         public IAsyncTask Read(string destPath, SyncCompletedHandler completed, object userState)
