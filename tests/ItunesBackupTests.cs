@@ -133,6 +133,24 @@ namespace Tests
 			Directory.Delete (root, true);
 		}
 
+		// On an iOS 5 backup, a store whose identifier holds no address is taken as Other, and the
+		// stores after it are still read, with their contacts.
+		[Fact]
+		public void Ios5StoreWithoutAddressKeepsTheLaterStores ()
+		{
+			string root = Path.Combine (Path.GetTempPath (), Guid.NewGuid ().ToString ());
+			string dir = MakeBackup (root, "Old iPhone", false, "5.1");
+			Db (Path.Combine (dir, "31bb7ba8914766d4ba40d6dfb6113c8b614be442"),
+				"INSERT INTO ABStore (ROWID, Name, ExternalIdentifier, Type) VALUES (2, 'Work', 'https://contacts.example.com/carddav/', 2), (3, 'Mail', 'https://jane%40yahoo.com@contacts.example.com/home/', 2)",
+				"INSERT INTO ABPerson (ROWID, First, Last, StoreID) VALUES (2, 'Bob', 'Ray', 2), (3, 'Cy', 'Day', 3)");
+			BackupDiretoryManager.BackupRoot = root;
+			IMobileDevice device = BackupDiretoryManager.GetAllBackupDiretoryInfo ().Single ().Device;
+			Assert.True (device.Connect ());
+			Assert.True (device.ContactManager.Load (null, null).WaitDone ());
+			Assert.Equal (new [] { "Ann", "Bob", "Cy" }, device.ContactManager.Contacts.Select (c => c.GivenName).OrderBy (n => n));
+			Directory.Delete (root, true);
+		}
+
 		// An iTunes folder (a new one unless given) whose library holds three songs (one file missing) in
 		// playlists "Mix" (all three) and "Music".
 		internal static string MakeLibrary (string dir = null)

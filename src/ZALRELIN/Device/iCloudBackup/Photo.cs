@@ -33,11 +33,11 @@ namespace ZALRELIN.Device.iCloudBackup
 
         internal PhotoFolder(int id, string title, MediaFolderCategory category, MediaAttributes attributes)
         {
-            this.Record.attributes |= MediaAttributes.New;
             this.photos = new PhotoList(this);
             ((DataItemListInternal)this.photos).ItemChanged += new DataItemChangeEventHandler(photos_ItemChanged);
 
             this.Record = new FolderRecoder(id, title, category, attributes, AlbumCategory.None);
+            this.Record.attributes |= MediaAttributes.New;
         }
 
         internal PhotoFolder(IAlbumInfo albumInfo)

@@ -350,8 +350,7 @@ namespace ZALRELIN.Device.iCloudBackup
 			get
 			{
 				return 
-							DeviceCapacitabilities.WipeManager
-							| DeviceCapacitabilities.StorageInfos
+							DeviceCapacitabilities.StorageInfos
 							| DeviceCapacitabilities.PhotoManager
 							| DeviceCapacitabilities.ContactManager
 							| DeviceCapacitabilities.SmsManager

@@ -637,7 +637,20 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                             break;
                         default://iOS 5.0中。可能为 Yahoo, Aol, Gmail
                             var email = string.Empty;
-                            item.Type = GetAccountType(this.CutIdentifierStr(identifier, out email));
+                            AccountType accountType;
+                            try
+                            {
+                                accountType = this.CutIdentifierStr(identifier, out email);
+                            }
+                            catch (ArgumentException ex)
+                            {
+                                // An identifier that cannot be parsed leaves the account Other,
+                                // like one that is not http, so the later rows are still read.
+                                Loger.WriteLine(ex.Message, LogerLevel.Error);
+                                accountType = AccountType.Other;
+                                email = string.Empty;
+                            }
+                            item.Type = GetAccountType(accountType);
                             // An address recovered from the identifier becomes the name as is,
                             // without de-duplication. Only the fallback type name is made unique.
                             item.Name = string.IsNullOrEmpty(email) ? this.GetAccountName(item.Type) : email;
@@ -782,8 +795,8 @@ namespace ZALRELIN.Device.iTunesBackupDevice
                         {
                             email = string.Empty;
                             Debug.WriteLine("jdoe Unknown Email Format：" + pt1);
-                            // This throw is caught by SelectAccounts, which logs it and returns
-                            // the accounts converted before this row. Later rows are not read.
+                            // This throw is caught by ConvertToAccount, which logs it and takes
+                            // the account as Other.
                             throw new ArgumentException("jdoe Unknown Email Format：" + pt1);
                         }
                         #endregion

@@ -18,19 +18,17 @@ namespace ZALRELIN.Device.iTunesBackupDevice
         }
 
         /// <summary>
-        /// NewAdded is set on the record present before the assignment below, which replaces the
-        /// whole record with the given attributes.
+        /// The new record keeps the given attributes, with NewAdded set on top.
         /// </summary>
         internal PhotoFolder(int id, string title, MediaFolderCategory category, MediaAttributes attributes)
         {
-            this.Record.attributes |= MediaAttributes.NewAdded;
-
             this.photos = new PhotoList( this );
             ((DataItemListInternal)this.photos).ItemChanged += photos_ItemChanged;
 
             // Albums built this way are always typed as Library in the database sense, whatever
             // category is passed.
             this.Record = new FolderRecoder( id, title, category, attributes, Syromex.IOSDatabase.Photos.AlbumCategory.Library);
+            this.Record.attributes |= MediaAttributes.NewAdded;
         }
 
         internal PhotoFolder(Syromex.IOSDatabase.Photos.IAlbumInfo albumInfo)
