@@ -147,7 +147,8 @@ namespace ZALRELIN.Device.Android
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal devices may match by IMEI or by USB Id, so no one field hashes them alike.
+            return 0;
         }
 
         private void OnBeginSession(object sender, EventArgs e)

@@ -20,6 +20,7 @@ namespace ZALRELIN.Device.Android
 
         internal void Reset()
         {
+            this.syncState = SyncState.NotLoaded;
             this.calendarList.Reset();
             this.eventList.Reset();
         }
@@ -91,8 +92,8 @@ namespace ZALRELIN.Device.Android
                 case PurposeOfPrepareSave.SaveChanges:
                     return new DummyAsyncTask(true, completed, userState);
                 case PurposeOfPrepareSave.LoadAll:
-                    // A full load is skipped when the last load or clear already succeeded; Reset
-                    // does not touch this state.
+                    // A full load is skipped when the last load or clear already succeeded and no
+                    // Reset came after it.
                     if (this.SyncState == SyncState.Successful)
                     {
                         return new DummyAsyncTask(true, completed, userState);
@@ -213,8 +214,8 @@ namespace ZALRELIN.Device.Android
         {
             #region Calendar
             
-            // Only events under a changed calendar are saved here; changed events whose calendar
-            // is unchanged are not added to this batch.
+            // Events under a changed calendar are saved after it; the other changed events are
+            // saved on their own below.
             CalendarEvent[] events = this.CalendarEventList.GetChanges();
 
             MultiIQQueryTask tasks = new MultiIQQueryTask(device.Session, completed, userState);
@@ -255,6 +256,17 @@ namespace ZALRELIN.Device.Android
                 if (task != null)
                 {
                     tasks.Add(task);
+                }
+            }
+            foreach (CalendarEvent calEvent in events)
+            {
+                if (Array.Find(calendars, delegate(Calendar calendar) { return calendar.Id == calEvent.CalendarId; }) == null)
+                {
+                    IQQueryTask calEventTask = calEvent.GetSaveTask(null, null);
+                    if (calEventTask != null)
+                    {
+                        tasks.Add(calEventTask);
+                    }
                 }
             }
             #endregion

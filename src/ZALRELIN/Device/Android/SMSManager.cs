@@ -241,12 +241,15 @@ namespace ZALRELIN.Device.Android
                 }
                 else
                 {
-                    // false writes back the package last read by the DefaultSmsApp getter, which
-                    // is null if it was never read.
+                    // false writes back the other app last read by the DefaultSmsApp getter;
+                    // with none read there is nothing to restore.
                     smsApp = this.saveSmsAppName;
                 }
 
-                this.DefaultSmsApp = smsApp;
+                if (!string.IsNullOrEmpty(smsApp))
+                {
+                    this.DefaultSmsApp = smsApp;
+                }
             }
         }
 
@@ -261,7 +264,7 @@ namespace ZALRELIN.Device.Android
                 }
 
                 // Blocks up to 20 s on the device. On timeout the request is cancelled and the
-                // cached name, or this app's package if none, is returned.
+                // cached name (the last other app read), or this app's package if none, is returned.
                 if (this.SupportDefaultSmsApp)
                 {
                     IQResponseEventHandler handler = delegate(object sender, IQResponseEventArgs e)
@@ -269,7 +272,11 @@ namespace ZALRELIN.Device.Android
                         if (e.State == IQResponseType.response)
                         {
                             var response = e.GetResponse<InstallAppResponse>();
-                            smsApp = this.saveSmsAppName = response.item.packagename;
+                            smsApp = response.item.packagename;
+                            if (!string.Equals(smsApp, AndroidConfiger.ANDROID_PACKAGENAME, StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                this.saveSmsAppName = smsApp;
+                            }
                         }
                     };
 

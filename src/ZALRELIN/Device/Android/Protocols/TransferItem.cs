@@ -222,11 +222,11 @@ namespace ZALRELIN.Device.Android.Protocols
 
 		public void Failed()
 		{
-			// Cancel first; if the item was not yet terminal it becomes Cancelled and stays that
-			// way, so Failed only takes effect when the state was already terminal.
+			// Cancel stops the child task; an item that was not cancelled before ends Failed.
+			TransferState oldState = this.State;
 			this.Cancel();
 
-			if (this.State != TransferState.Cancelled)
+			if (oldState != TransferState.Cancelled)
 			{
 				this.State = TransferState.Failed;
 			}
