@@ -64,6 +64,15 @@ namespace Tests
 			dst.CalendarManager.Events.Add ().Title = "Dentist";
 			foreach (IMobileWriteSync list in new IMobileWriteSync [] { dst.ContactManager.Contacts, dst.SmsManager.Threads, dst.CallManager.CallLog, dst.CalendarManager })
 				Assert.True (list.Save (null, null).WaitDone ());
+			// A package file installed twice is listed once.
+			string apk = Path.Combine (dir, "com.example.notes.apk");
+			File.WriteAllBytes (apk, new byte [] { 1, 2 });
+			for (int i = 0; i < 2; i++) {
+				IAsyncTask install;
+				dst.AppManager.Applications.Install (apk, AppInstallMedia.File, true, null, null, out install);
+				Assert.True (install.WaitDone ());
+			}
+			Assert.Single (dst.AppManager.Applications);
 			// A reset of the backup's videos runs and ends.
 			Assert.True (dst.VideoManager.PrepareSave (PurposeOfPrepareSave.ForReset, null, null).WaitDone (10000));
 			dst.DisConnect ();

@@ -79,7 +79,7 @@ namespace Tests
 			Type ("mode " + mode);
 		}
 
-		// Seven contacts with a number and an email, a message, a call, an event, a photo and a track.
+		// Seven contacts with a number and an email, a message, a call, an event, a photo, a track and an app.
 		static readonly string records = string.Concat (Enumerable.Range (1, 7).Select (i =>
 				"<contact id=\"" + i + "\"><accountname>Phone</accountname><accounttype>com.android.localphone</accounttype><name>Person " + i + "</name>"
 				+ "<givenname>Person</givenname><familyname>P" + i + "</familyname><number><item id=\"" + (10 + i) + "\" name=\"Mobile\" primary=\"1\">555 010" + i + "</item></number>"
@@ -89,7 +89,8 @@ namespace Tests
 			+ "<calendar id=\"23\"><calendarname>Home</calendarname><accountname>Phone</accountname><accounttype>LOCAL</accounttype><visible>1</visible></calendar>"
 			+ "<event id=\"24\"><name>Dentist</name><starttime>1714986000000</starttime><endtime>1714989600000</endtime><timezone>UTC</timezone><repeat>once</repeat><calendarid>23</calendarid><calendarname>Home</calendarname><allday>0</allday><hasalarm>0</hasalarm><status>1</status></event>"
 			+ "<image id=\"25\"><path>/sdcard/DCIM/Camera/IMG_1.jpg</path><name>IMG_1</name><addtime>1714986000000</addtime><mimetype>image/jpeg</mimetype></image>"
-			+ "<audio id=\"26\"><name>Morning</name><path>/sdcard/Music/Morning.mp3</path><duration>3000</duration><addtime>1714986000000</addtime><mimetype>audio/mpeg</mimetype></audio>";
+			+ "<audio id=\"26\"><name>Morning</name><path>/sdcard/Music/Morning.mp3</path><duration>3000</duration><addtime>1714986000000</addtime><mimetype>audio/mpeg</mimetype></audio>"
+			+ "<installedappinfo><packagename>com.example.notes</packagename><versionname>1.2</versionname><appname>Notes</appname><issystem>0</issystem><sourcedir>/data/app/com.example.notes-1.apk</sourcedir><versioncode>12</versioncode><installdate>1714986000000</installdate><uid>10080</uid><isbootapp>0</isbootapp></installedappinfo>";
 
 		static readonly string [] contents = { "Contact", "SMS", "CallLog", "Calendar", "Photo", "Music" };
 
@@ -129,6 +130,7 @@ namespace Tests
 			StartProgram ("Backup");
 			Type ("plug SRC", "content Contact: 7 items", "start button enabled");
 			ChooseContents ();
+			Type ("content App on");
 			Type ("start", "transfer: 100%", "window register shown");
 			string bak = Assert.Single (Directory.GetFiles (Path.Combine (dir, "data", "Program", "Backup"), "*.bak"));
 
@@ -136,7 +138,7 @@ namespace Tests
 			Type ("exit");
 			Type ("mode Restore", "ui: backup 1: {kRestoreDataItemTitle = Android;");
 			Type ("backup 1", "content Contact: 7 items", "content SMS: 1 items", "content CallLog: 1 items", "content Calendar: 1 items",
-				"content Photo: 1 items", "content Music: 1 items");
+				"content Photo: 1 items", "content Music: 1 items", "content App: 1 items");
 			var backup = new BackupDevice (bak, "", BackupRestoreMode.Restore);
 			Assert.True (backup.Connect () && backup.ContactManager.Load (null, null).WaitDone ());
 			IContact p1 = backup.ContactManager.Contacts.Single (c => c.FamilyName == "P1");

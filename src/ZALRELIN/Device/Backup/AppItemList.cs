@@ -64,11 +64,19 @@ namespace ZALRELIN.Device.Backup
 
             return true;
         }
+
+        /// <summary>
+        /// Installs write the package files; the list (Apps.list) is written by a save after them.
+        /// </summary>
+        public override MobileSyncMethods SupportSyncMethods
+        {
+            get { return base.SupportSyncMethods | MobileSyncMethods.AsyncWrite; }
+        }
         #endregion
 
         /// <summary>
         /// Only the file name is kept, so two sources with the same name map to the same archive
-        /// entry, Apps/name.
+        /// entry, Apps/name, and the second one is written over the record already listed there.
         /// </summary>
         private AppItem Add(string path)
         {
@@ -76,6 +84,11 @@ namespace ZALRELIN.Device.Backup
             AppItem item = new AppItem(owner,
                 Util.PathCombile(owner.Device.StorageInfos.Card.RootPath,
                 Util.PathCombile(appsFolder, fileName)));
+            foreach (AppItem existing in this)
+            {
+                if (existing.Path == item.Path)
+                    return existing;
+            }
             // Pre-increment makes the first id 1.
             item.Id = ++maxId;
             return item;
@@ -90,7 +103,8 @@ namespace ZALRELIN.Device.Backup
             out IAsyncTask task)
         {
             AppItem item = Add(path);
-            Add(item);
+            if (!Contains(item))
+                Add(item);
             task = item.Write(path, callback, userState);
             return item;
         }
@@ -104,7 +118,8 @@ namespace ZALRELIN.Device.Backup
             out IAsyncTask task)
         {
             AppItem item = Add(destFileName);
-            Add(item);
+            if (!Contains(item))
+                Add(item);
             task = item.Write(sourceStream, callback, userState);
             return item;
         }

@@ -91,13 +91,10 @@ namespace ZALRELIN.Device.Backup
 		public StorageSpaceInfos(BackupDevice device)
 		{
 			this.device = device;
-			// The medium and the root name are crossed for the two cards. Card is built with
-			// StoreMedium.ExternalCard and root "Card", and externalCard is built with
-			// StoreMedium.Card and root "ExternalCard". Util.GetStoreMedium maps by root path, not
-			// by the medium set here.
+			// Each medium has the root of its name, as Util.GetStoreMedium maps them by root path.
 			this.memory = new StorageSpaceInfo(StoreMedium.Memory, "Phone");
-			this.card = new StorageSpaceInfo(StoreMedium.ExternalCard, "Card");
-			this.externalCard = new StorageSpaceInfo(StoreMedium.Card, "ExternalCard");
+			this.card = new StorageSpaceInfo(StoreMedium.Card, "Card");
+			this.externalCard = new StorageSpaceInfo(StoreMedium.ExternalCard, "ExternalCard");
 		}
 
 		private void OnMousetedChanged()
