@@ -28,6 +28,16 @@ namespace Tests
 			Assert.NotEqual (caller, worker);
 			Assert.Equal (SyncResult.Success, e.Result);
 			Assert.Equal ("caller", e.UserState);
+
+			// A wait that begins once the task is done, while its completion handler still runs,
+			// ends after the handler (a copy reads the step that handler sets).
+			bool handled = false;
+			var task = new AsyncTask ((t, s) => true, null, (sender, args) => { Thread.Sleep (300); handled = true; }, null);
+			task.Start ();
+			while (!task.IsCompleted)
+				Thread.Sleep (1);
+			task.WaitDone ();
+			Assert.True (handled);
 		}
 
 		[Fact]

@@ -40,7 +40,7 @@ millisecondsTimeout);if(this.IsCompleted)return GetCompletedEventArgs();else
 return new AsyncTaskCompletedEventArgs(this,this.UserState,this.Result,
 TaskCompletedStatus.Timeout,this.ErrorCode,this.ErrorText,this.Error);}private
 bool WaitDoneInternal(int millisecondsTimeout){WaitHandle tempWaiter=null;lock(
-invokeSyncObject){if(!isCompleted&&!isCancelled)tempWaiter=AsyncWaitHandle;}if(
+invokeSyncObject){if((!isCompleted||(raisingThread!=null&&raisingThread!=Thread.CurrentThread))&&!isCancelled)tempWaiter=AsyncWaitHandle;}if(
 tempWaiter!=null)tempWaiter.WaitOne(millisecondsTimeout,false);return
 this.IsSuccessCompleted;}private EventHandler canceling,waiting;private
 ProgressChangedEventHandler progressChanged;protected virtual
@@ -73,10 +73,10 @@ ErrorText=exception.Message;this.error=exception;Complete();}protected void
 Complete(SyncCompletedEventArgs e){bool raiseEvent=false;lock(invokeSyncObject){
 // Reads and sets the completed flag under the lock, so completion handlers run at most once even
 // when Complete races on several threads.
-raiseEvent=this.IsCompleted;isCompleted=true;}if(!raiseEvent)OnCompleted(e);
-// The wait handle is set after handlers have run, so waiters wake only once completion callbacks
-// have finished.
-lock(invokeSyncObject){if(resetEvent!=null)resetEvent.Set();}}protected void
+raiseEvent=this.IsCompleted;isCompleted=true;if(!raiseEvent)raisingThread=Thread.CurrentThread;}try{if(!raiseEvent)OnCompleted(e);}finally{
+// The wait handle is set after handlers have run, so waiters, also those that come while the
+// handlers run on another thread, wake only once completion callbacks have finished.
+lock(invokeSyncObject){if(!raiseEvent)raisingThread=null;if(resetEvent!=null)resetEvent.Set();}}}protected void
 Complete(){this.Complete(GetCompltedEventArgs(this.isSuccess));}public
 SyncCompletedEventArgs GetCompltedEventArgs(){return GetCompltedEventArgs(this.
 SyncResult);}public SyncCompletedEventArgs GetCompltedEventArgs(bool isSucceed)
