@@ -81,14 +81,14 @@ namespace ZALRELIN.Device.Backup
         private AppItem Add(string path)
         {
             string fileName = System.IO.Path.GetFileName(path);
-            AppItem item = new AppItem(owner,
-                Util.PathCombile(owner.Device.StorageInfos.Card.RootPath,
-                Util.PathCombile(appsFolder, fileName)));
+            string fullName = Util.PathCombile(owner.Device.StorageInfos.Card.RootPath,
+                Util.PathCombile(appsFolder, fileName));
             foreach (AppItem existing in this)
             {
-                if (existing.Path == item.Path)
+                if (existing.Path == fullName)
                     return existing;
             }
+            AppItem item = new AppItem(owner, fullName);
             // Pre-increment makes the first id 1.
             item.Id = ++maxId;
             return item;
