@@ -1631,14 +1631,14 @@ namespace MobileTrans
                     }
 
                     // A Local destination is a backup file; it is disconnected after every run,
-                    // and when the transfer did not return 1 the partial file at its address is
-                    // deleted.
+                    // and when the transfer did not return 1 or the file could not be saved the
+                    // partial file at its address is deleted.
                     if (destDeviceControl.Device != null && destDeviceControl.Device.ConnectionMode == DeviceConnectionMode.Local)
                     {
                         string address = destDeviceControl.Device.Address;
-                        destDeviceControl.Device.DisConnect ();
+                        bool saved = destDeviceControl.Device.DisConnect ();
 
-                        if (transferResult != 1)
+                        if (transferResult != 1 || !saved)
                         {
                             File.Delete(address);
                             if (this.sourceDeviceControl.Device == null)

@@ -291,10 +291,10 @@ namespace ZALRELIN.Device.Backup
 		{
 			this.status = DeviceConnectionStatus.Disconnected;
 			// Flushes pending archive writes before raising DisConnected, so listeners see a
-			// complete file.
-			this.archive.Flush();
+			// complete file; false when they could not be saved.
+			bool saved = this.archive.Flush();
 			this.OnDisConnected(EventArgs.Empty);
-			return true;
+			return saved;
 		}
 
 		private void OnConnected(EventArgs e)

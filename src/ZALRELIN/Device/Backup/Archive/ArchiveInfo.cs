@@ -101,7 +101,10 @@ namespace ZALRELIN.Device.Backup.Archive
         }
         #endregion
 
-        public void Flush()
+        /// <summary>
+        /// False when committing or closing failed (the error is traced); true otherwise.
+        /// </summary>
+        public bool Flush()
         {
             ZipFile zipFile = this.zipFile;
             if (zipFile != null)
@@ -123,9 +126,8 @@ namespace ZALRELIN.Device.Backup.Archive
                     }
                     catch (Exception e)
                     {
-                        // Errors while committing or closing are only traced, so a failed commit
-                        // is not reported to the caller.
                         Trace.WriteLine("Close ArchiveInfo Error: " + e.Message);
+                        return false;
                     }
                     finally
                     {
@@ -133,6 +135,7 @@ namespace ZALRELIN.Device.Backup.Archive
                     }
                 }
             }
+            return true;
         }
 
         /// <summary>
