@@ -20,8 +20,8 @@ namespace Tests
     {
         /// <summary>
         /// The helper app's side of the command channel on a loopback port: it answers the session
-        /// element, keeps each iq element it receives and answers it with answer(iq), and serves the
-        /// file channel on the next port from data.
+        /// element, keeps each iq element it receives and answers it with answer(iq) (an error iq for
+        /// an answer that is an error element), and serves the file channel on the next port from data.
         /// </summary>
         class Phone : IDisposable
         {
@@ -70,7 +70,7 @@ namespace Tests
                         XmlElement iq = doc.DocumentElement;
                         lock (Received) Received.Add(iq);
                         foreach (string body in answer(iq))
-                            Write(stream, string.Format("<iq type=\"response\" id=\"{0}\">{1}</iq>", iq.GetAttribute("id"), body));
+                            Write(stream, string.Format("<iq type=\"{2}\" id=\"{0}\">{1}</iq>", iq.GetAttribute("id"), body, body.StartsWith("<error") ? "error" : "response"));
                     }
                 }
             }
@@ -240,12 +240,14 @@ namespace Tests
         }
 
         // A new event of a new calendar goes out after its calendar, under the id the phone gave the
-        // calendar, with its title and times; it then takes the phone's id.
+        // calendar, with its title and times; it then takes the phone's id. Of two events saved, one
+        // that the phone refuses makes the save fail; the other is still saved.
         [Fact]
         public void CalendarEventIsAddedUnderItsCalendar()
         {
             Func<XmlElement, string[]> answer = iq => iq.SelectSingleNode("*/calendar") != null
                 ? new[] { "<response ns=\"calendar\"><calendar id=\"9\" oldid=\"" + Id(iq, "calendar") + "\"/></response>" }
+                : iq.SelectSingleNode("*/event[name='Refused']") != null ? new[] { "<error code=\"6\">refused</error>" }
                 : new[] { "<response ns=\"event\"><event id=\"31\" oldid=\"" + Id(iq, "event") + "\"/></response>" };
             using (Phone phone = new Phone(answer))
             {
@@ -267,6 +269,13 @@ namespace Tests
                 Assert.Equal("1714989600000", sent["endtime"].InnerText);
                 Assert.Equal(9, calendar.Id);
                 Assert.Equal(31, ev.Id);
+                manager.Events.Add().Title = "Refused";
+                ICalendarEvent kept = manager.Events.Add();
+                kept.Title = "Kept";
+                SyncResult saved = SyncResult.Success;
+                Assert.False(manager.Events.Save((sender, e) => saved = e.Result, null).WaitDone(5000));
+                Assert.Equal(SyncResult.Failure, saved);
+                Assert.Equal(31, kept.Id);
                 Close(device);
             }
         }

@@ -61,15 +61,16 @@ namespace ZALRELIN.Device.Android
 			object userState) {
 			syncState = SyncState.Saving;
 			MultiIQQueryTask tasks = new MultiIQQueryTask(owner.Session, OnSaveItems, allCompleted, userState);
-			// Each change is sent and waited for one at a time before the next; the batch started
-			// after the loop holds no tasks, so only it reports completion.
+			// Each change is sent and waited for one at a time before the next (a reply may move
+			// the origin id that a later event's packet carries); the batch started after the loop
+			// holds no tasks and reports completion, failed when an item failed.
 			foreach (CalendarEvent item in this.GetChanges())
 			{
 				IQQueryTask t = item.GetSaveTask(itemCompleted, userState);
 				if (t != null)
 				{
-					t.Start(owner.Session);
-					bool can = t.WaitDone();
+					if (!t.Start(owner.Session).WaitDone())
+						tasks.SyncResult = SyncResult.Failure;
 				}
 			}
 			tasks.Start();

@@ -333,7 +333,7 @@ namespace ZALRELIN.Device.Android
       else
       {
         // With no tasks, completion still fires, but on a pool thread, so callers always receive
-        // it asynchronously.
+        // it asynchronously; a result set before the start (a failure) is kept.
         ThreadPool.QueueUserWorkItem(this.AllCompleted, this.userState);
       }
     }
@@ -341,7 +341,7 @@ namespace ZALRELIN.Device.Android
     void AllCompleted(object userState)
     {
       this.OnProgress(100);
-      this.OnAllCompleted(null, new IQResponseEventArgs(IQResponseType.response, userState));
+      this.OnAllCompleted(null, new IQResponseEventArgs(this.IsSuccess ? IQResponseType.response : IQResponseType.error, userState));
     }
 
     void currentTaskProgressChanged(object sender, ProgressChangedEventArgs e)
