@@ -211,11 +211,11 @@ namespace Syromex.iTunes
         {
             get
             {
-                // Only major 11 or higher with minor 1 or higher selects the longer head. For
-                // example, 11.1 gives 724, 11.0 gives 648, and 12.0 also gives 648.
+                // Version 11.1 and every later version select the longer head. For example,
+                // 11.1 gives 724, 11.0 gives 648, and 12.0 gives 724.
                 if (Version.Major >= 11)
                 {
-                    if (Version.Minor >= 1)
+                    if (Version.Major > 11 || Version.Minor >= 1)
                     {
                         return TRACK_HEAD_LENGTH_111 - 12;
                     }
@@ -456,7 +456,9 @@ namespace Syromex.iTunes
             }
 
             // Albums are numbered only by the album group, the artist group and the feed-URL
-            // group, which is the last group in the list.
+            // group, which is the last group in the list. A library without an album or artist
+            // section has none to number.
+            if (albums != null)
             foreach (Album album in albums)
             {
                 FixNodeOrderNoSort(album.Properties, sortNodes[0]);
@@ -464,6 +466,7 @@ namespace Syromex.iTunes
 
                 FixNodeOrderNoSort(album.Properties, sortNodes[sortNodes.Count - 1]);
             }
+            if (this.Artists != null)
             foreach (Artist artist in this.Artists)
             {
                 FixNodeOrderNoSort(artist.Properties, sortNodes[1]);
@@ -1011,6 +1014,7 @@ namespace Syromex.iTunes
             public Track Add(string name, string category, string feedURL, int mediaKind)
             {
                 var t = new Track(maxId + 1, Util.GenerateRandomLongId(), name, endian, feedURL, feedURL, mediaKind, headLength);
+                t.SetProperty(TrackPropertyKind.Category, category);
                 // Only this overload stamps DateAdded with local time.
                 t.DateAdded = DateTime.Now;
                 InnerAdd(t);

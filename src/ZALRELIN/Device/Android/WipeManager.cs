@@ -320,9 +320,10 @@ namespace ZALRELIN.Device.Android
                 }
 
 
+                // The Message category has reset the phone already; it is not reset twice.
                 if ((this.category & WipeCategory.FactoryRestore) == WipeCategory.FactoryRestore)
                 {
-                    if (success == true)
+                    if (success == true && (this.category & WipeCategory.Message) != WipeCategory.Message)
                     {
                         IAsyncTask task6 = this.device.ResetFactory(null, null);
                         success = task6.WaitDone();
