@@ -320,7 +320,7 @@ namespace ZALRELIN.Device.Android
                 }
 
 
-                // The Message category has reset the phone already; it is not reset twice.
+                // A selected Message category resets the phone itself; it is not reset twice.
                 if ((this.category & WipeCategory.FactoryRestore) == WipeCategory.FactoryRestore)
                 {
                     if (success == true && (this.category & WipeCategory.Message) != WipeCategory.Message)
