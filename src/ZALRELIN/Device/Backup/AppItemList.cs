@@ -76,7 +76,8 @@ namespace ZALRELIN.Device.Backup
 
         /// <summary>
         /// Only the file name is kept, so two sources with the same name map to the same archive
-        /// entry, Apps/name, and the second one is written over the record already listed there.
+        /// entry, Apps/name, and the second one is written over the record already listed there;
+        /// a new record is listed here.
         /// </summary>
         private AppItem Add(string path)
         {
@@ -91,6 +92,7 @@ namespace ZALRELIN.Device.Backup
             AppItem item = new AppItem(owner, fullName);
             // Pre-increment makes the first id 1.
             item.Id = ++maxId;
+            Add(item);
             return item;
         }
 
@@ -103,8 +105,6 @@ namespace ZALRELIN.Device.Backup
             out IAsyncTask task)
         {
             AppItem item = Add(path);
-            if (!Contains(item))
-                Add(item);
             task = item.Write(path, callback, userState);
             return item;
         }
@@ -118,8 +118,6 @@ namespace ZALRELIN.Device.Backup
             out IAsyncTask task)
         {
             AppItem item = Add(destFileName);
-            if (!Contains(item))
-                Add(item);
             task = item.Write(sourceStream, callback, userState);
             return item;
         }
